@@ -1,0 +1,8 @@
+namespace QuaviTra.Downloader.DeviceFirmware;
+
+public class FirmwareId
+{
+    public ushort HWCode { get; set; }
+
+    public uint FWVersionCoded { get; set; }
+}

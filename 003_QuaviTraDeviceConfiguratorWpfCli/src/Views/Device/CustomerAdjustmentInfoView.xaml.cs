@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+namespace QuaviTra.DeviceConfigurator.WpfClient.Views.Device;
+/// <summary>
+/// Interaction logic for CustomerAdjustmentInfoView.xaml
+/// </summary>
+public partial class CustomerAdjustmentInfoView : UserControl {
+	/// <summary>
+	/// Builds the controls declared in the XAML; the page keeps no logic of its own.
+	/// </summary>
+	public CustomerAdjustmentInfoView()
+	{
+		InitializeComponent();
+	}
+}

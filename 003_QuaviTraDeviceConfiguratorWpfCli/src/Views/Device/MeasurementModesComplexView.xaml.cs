@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace QuaviTra.DeviceConfigurator.WpfClient.Views.Device;
+
+public partial class MeasurementModesComplexView : UserControl {
+    /// <summary>
+    /// Code-behind holds only component initialisation; everything the view shows comes from its
+    /// XAML and bindings.
+    /// </summary>
+    public MeasurementModesComplexView() => InitializeComponent();
+}

@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+namespace QuaviTra.DeviceConfigurator.WpfClient.Views.Device;
+/// <summary>
+/// Interaction logic for OutputSimulationInfoView.xaml
+/// </summary>
+public partial class OutputSimulationInfoView : UserControl {
+	/// <summary>
+	/// Builds the controls declared in the XAML; the page keeps no logic of its own.
+	/// </summary>
+	public OutputSimulationInfoView()
+	{
+		InitializeComponent();
+	}
+}

@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+
+namespace QuaviTra.DeviceConfigurator.WpfClient.Views.Device;
+
+public partial class ParametersView : UserControl
+{
+    /// <summary>
+    /// Code-behind holds only component initialisation; the view is defined in XAML.
+    /// </summary>
+    public ParametersView()
+    {
+        InitializeComponent();
+    }
+}

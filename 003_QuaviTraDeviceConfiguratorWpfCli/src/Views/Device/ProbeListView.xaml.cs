@@ -1,0 +1,10 @@
+using System.Windows.Controls;
+
+namespace QuaviTra.DeviceConfigurator.WpfClient.Views.Device;
+
+public partial class ProbeListView : UserControl {
+    /// <summary>
+    /// Code-behind holds only component initialisation; the view is defined in XAML.
+    /// </summary>
+    public ProbeListView() => InitializeComponent();
+}

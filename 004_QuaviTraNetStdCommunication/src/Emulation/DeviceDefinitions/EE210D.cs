@@ -1,0 +1,10 @@
+namespace QuaviTra.NetStd.Communication.Emulation.DeviceDefinitions
+{
+    /// <summary>
+    /// Behaves as EE212D, and only the model text differs.
+    /// </summary>
+    internal class EE210D : EE212D
+    {
+        public override string ModelText => "EE210D";
+    }
+}

@@ -1,0 +1,27 @@
+using System;
+
+namespace QuaviTra.NetStd.Communication.Protocol.Commands;
+
+/// <summary>
+/// Enum BusProtocol
+/// </summary>
+public enum BusProtocolType : byte {
+	/// <summary>
+	/// Values start at 174 and skip 179, so a zero byte maps to no named member.
+	/// </summary>
+	BootloaderMode = 174,
+	OnlyReportDoNotSwitch = 175,
+	INVALID = 176,
+	EE31Slave = 177,
+	EE31Master = 178,
+	E2Bus = 180,
+	Modbus = 181,
+	BACnet = 182,
+	Meterbus = 183,
+	UMB = 184,
+	I2C = 185,
+	EEASCII = 186,
+	ModbusMaster = 187,
+	CANopen = 188,
+	IOLink = 189
+}

@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using QuaviTra.Measurement;
+using QuaviTra.NetStd.Communication.Protocol.Commands;
+
+namespace QuaviTra.NetStd.Communication.TransmissionLayer;
+
+/// <summary>
+/// Emulation of EE381 device with probably 1.1.x firmware.
+/// </summary>
+internal class EE381 : EmulationDeviceBase, IEmulationDeviceDefinition, IEmulationCommands
+{
+	/// <summary>
+	/// Gets the bus address according to manual.
+	/// </summary>
+	/// <value>
+	/// The bus address according to manual.
+	/// </value>
+	public ushort BusAddr => 0x00;
+
+	/// <summary>
+	/// Gets the command converters.
+	/// </summary>
+	/// <value>
+	/// The converter.
+	/// </value>
+	public override IEECmdConverters CmdConverters { get; } = new EECmdConverters
+	{
+		UseMVCodeInsteadOfEE31Index = false,
+		CmdSpecialTreatments = new Dictionary<byte, CmdSpecialTreatment>
+		{
+			{
+				0x33, new CmdSpecialTreatment { Unsupported = true } // Deactivate FW-update mode
+			},
+			{
+				0x34, new CmdSpecialTreatment { Unsupported = true, MaxParams = 12 } // Activate FW-update mode
+			},
+			{
+				0x67, new CmdSpecialTreatment { MaxParams = 12 } // Configuration Mapping
+			},
+		},
+		CfgMVCodeTranslations = new Dictionary<byte, IList<MVCodeTranslationData>>()
+		{
+#pragma warning disable format // Should not be reformatted
+			{
+				0x67, // Configuration Mapping
+				new List<MVCodeTranslationData>(11)
+				{
+					new() { EE31Index = 0x00, MVCode = MVCode.HC, MVCodeUS = MVCode.HC_US }, // FHmui
+					new() { EE31Index = 0x01, MVCode = MVCode.T, MVCodeUS = MVCode.T },      // FT95343
+					new() { EE31Index = 0x02, MVCode = MVCode.Tdf, MVCodeUS = MVCode.Tdf_US }, // FTd95343
+					new() { EE31Index = 0x03, MVCode = MVCode.Tdf1, MVCodeUS = MVCode.Tdf1_US }, // FTd195343
+					new() { EE31Index = 0x04, MVCode = MVCode.Tdf2, MVCodeUS = MVCode.Tdf2_US }, // FTd295343
+					new() { EE31Index = 0x05, MVCode = MVCode.Td, MVCodeUS = MVCode.Td_US }, // FTd-95343
+					new() { EE31Index = 0x06, MVCode = MVCode.Tdf4, MVCodeUS = MVCode.Tdf4_US }, // FTd495343
+					new() { EE31Index = 0x07, MVCode = MVCode.Tdf5, MVCodeUS = MVCode.Tdf5_US }, // FTd595343
+					new() { EE31Index = 0x08, MVCode = MVCode.Tw, MVCodeUS = MVCode.Tw_US }, // FTw
+					new() { EE31Index = 0x0D, MVCode = MVCode.Tx, MVCodeUS = MVCode.Tx }, // FTx
+					new() { EE31Index = 0x0E, MVCode = MVCode.Hvb, MVCodeUS = MVCode.Hvb }, // FHvb
+				}
+			}
+#pragma warning restore format
+		},
+	};
+
+	/// <summary>
+	/// Gets the device name.
+	/// </summary>
+	/// <value>
+	/// The device name.
+	/// </value>
+	public override string DeviceName => "EE381";
+
+	/// <summary>
+	/// Gets the emulated commands.
+	/// </summary>
+	/// <value>
+	/// The emulated commands.
+	/// </value>
+	public virtual IReadOnlyCollection<EmulationCommand> EmulatedCommands { get; } = new[]
+	{
+		// 01 + 02 Read calibration cycle
+		EmulationCommand.Create(new GetLegacyEEPROMValueCmdParams(180 /* Cal_Interval */), BitConverter.GetBytes(0F)), // 0
+		EmulationCommand.Create(new GetLegacyEEPROMValueCmdParams(176 /* Cal_Cycle */), BitConverter.GetBytes(1F)), // 1
+		EmulationCommand.Create(new GetLegacyEEPROMValueCmdParams(248 /* Date_of_VO-Adjust */), new[]
+		{
+			(byte)(DateTime.Now.Year - 2000),
+			(byte)DateTime.Now.Month,
+			(byte)DateTime.Now.Day,
+		}), // 10
+		// 03 + 04 Read output freeze time
+		EmulationCommand.Create(new GetLegacyEEPROMValueCmdParams(188 /* OutFreeze */), BitConverter.GetBytes(0F)), // 0
+		EmulationCommand.Create(new GetLegacyEEPROMValueCmdParams(184 /* OutDelay */), BitConverter.GetBytes(1F)), // 1
+		EmulationCommand.Create(new GetLegacyEEPROMValueCmdParams(228 /* Date_of_FT-Adjust */), new[]
+		{
+			(byte)(DateTime.Now.Year - 2000),
+			(byte)DateTime.Now.Month,
+			(byte)DateTime.Now.Day,
+		}), // 10
+		// 58 ADC Raw value (internal)
+		EmulationCommand.Create(new GenericEmulationCommand(0x58), new byte[] { 0x00 }),
+		// 73 Request sensor value
+		EmulationCommand.Create(new GenericEmulationCommand(0x73), new byte[] { 0x00 }),
+		// CD Reset device
+		EmulationCommand.Create(new GenericEmulationCommand(0xCD), EE31NAKError.ParameterNotSupported),
+		// E1 Set device password (generic)
+		EmulationCommand.Create(new GenericEmulationCommand(0xE1), EE31NAKError.ParameterNotSupported),
+	};
+
+	/// <summary>
+	/// Gets the HWCode of the device.
+	/// </summary>
+	/// <value>
+	/// The device HWCode.
+	/// </value>
+	public ushort HWCode => 0;
+
+	/// <summary>
+	/// Gets the model text.
+	/// </summary>
+	/// <value>
+	/// The model text.
+	/// </value>
+	public override string ModelText => "3810";
+}

@@ -1,0 +1,9 @@
+namespace QuaviTra.NetStd.Communication.TransmissionLayer;
+
+/// <summary>
+/// Interface IEmulationEEPROMValues
+/// </summary>
+internal interface IEmulationEEPROMValues {
+	EmulationEEPROM EEPROMValues { get; }
+	void CustomValueHandling ();
+}

@@ -1,0 +1,9 @@
+using QuaviTra.NetStd.Devices.Common;
+using QuaviTra.NetStd.Devices.Features;
+
+namespace QuaviTra.NetStd.Devices
+{
+    internal partial class EEComplexDeviceI2C
+    {
+    }
+}

@@ -1,0 +1,16 @@
+namespace QuaviTra.NetStd.Devices.Features
+{
+    using QuaviTra.Measurement;
+
+    /// <summary>
+    /// Lower and upper range-bar bounds, held per measurand code.
+    /// </summary>
+    public interface IRangeBarLimits
+    {
+        (float Lower, float Upper) GetLimit(MVCode code);
+        /// <summary>
+        /// The lower bound is given before the upper bound.
+        /// </summary>
+        void SetLimit(MVCode code, float lower, float upper);
+    }
+}

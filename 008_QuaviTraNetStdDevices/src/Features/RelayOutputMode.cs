@@ -1,0 +1,12 @@
+namespace QuaviTra.NetStd.Devices.Features
+{
+    /// <summary>
+    /// Chooses how the relay switches: around a hysteresis threshold, inside a window, or on error.
+    /// </summary>
+    public enum RelayOutputMode
+    {
+        Hysteresis,
+        Window,
+        ErrorIndicator
+    }
+}

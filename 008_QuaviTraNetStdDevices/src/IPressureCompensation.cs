@@ -1,0 +1,7 @@
+namespace QuaviTra.NetStd.Devices
+{
+    public interface IPressureCompensation
+    {
+        bool Enabled { get; set; }
+    }
+}
