@@ -1,3 +1,4 @@
+using QuaviTra.NetStd.Communication.Protocol.Commands;
 using System.IO.Ports;
 
 namespace QuaviTra.NetStd.Communication;

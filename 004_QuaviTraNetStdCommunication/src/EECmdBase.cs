@@ -1,5 +1,7 @@
 using System;
 using System.Threading.Tasks;
+using QuaviTra.NetStd.Communication.Protocol;
+using QuaviTra.NetStd.Communication.Protocol.Commands;
 
 namespace QuaviTra.NetStd.Communication
 {

@@ -5,6 +5,8 @@ using System.Linq;using System.Threading;using System.Threading.Tasks;using mcp2
 
 namespace QuaviTra.NetStd.MCP2221
 {
+    using MCP2221 = mcp2221_dll_m.MCP2221;
+
     /// <summary>
     /// Static helpers for one MCP2221 bridge; every call that receives an invalid handle opens the
     /// first matching device itself and closes it again before returning.
@@ -20,9 +22,9 @@ namespace QuaviTra.NetStd.MCP2221
 
 
         /// <summary>
-        /// A handle counts as invalid when it is zero or negative when read as a 32-bit value.
+        /// A handle counts as invalid when it is zero or negative.
         /// </summary>
-        public static bool InvalidHandle(IntPtr handle) => handle == IntPtr.Zero || handle.ToInt32() < 0;
+        public static bool InvalidHandle(this IntPtr handle) => handle == IntPtr.Zero || (long)handle < 0;
 
 
         public static async Task<MCP2221_Transport_Protocol> GetModeAsync(IntPtr handle = 0) => await Task.Run(() => GetMode(handle));

@@ -16,7 +16,7 @@ namespace QuaviTra.NetStd.MCP2221
 
             // 1. Prüfen ob der HID Chip überhaupt da ist.
             // 2. Wenn ja, das drucheln nach dem zugehörigen COM port.
-            var mcp2221Hid = HidSharp.DeviceList.Local.GetHidDeviceOrNull(vid: vid, pid: pid);
+            var mcp2221Hid = HidSharp.DeviceList.Local.GetHidDeviceOrNull(vendorID: vid, productID: pid);
             if (mcp2221Hid is null)
             {
                 return comPortName;

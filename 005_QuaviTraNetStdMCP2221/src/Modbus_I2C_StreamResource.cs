@@ -9,6 +9,8 @@ using Modbus.IO;using Modbus.Utility;
 
 namespace QuaviTra.NetStd.MCP2221
 {
+    using MCP2221 = mcp2221_dll_m.MCP2221;
+
     /// <summary>
     /// Adapts the Modbus RTU byte stream to I2C transfers: the slave address byte is handled
     /// locally and the remaining frame bytes go over the bus.

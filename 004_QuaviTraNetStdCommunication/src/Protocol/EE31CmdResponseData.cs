@@ -1,3 +1,4 @@
+using QuaviTra.NetStd.Communication.Protocol.Commands;
 using QuaviTra.NetStd.Crc;
 using QuaviTra.DataTypeConverter;
 

@@ -60,13 +60,6 @@ namespace QuaviTra.NetStd.Communication.Protocol
             GetDisplaySlotConfigCmdParams cmdParams) =>
             await ExecuteAsync<GetDisplaySlotConfigCmdParams, GetDisplaySlotConfigCmdResult>(cmdParams);
 
-        /// <summary>
-        /// A null variant is passed straight into the parameters; how it is encoded is left to
-        /// GetEnabledMeasValuesCmdParams.
-        /// </summary>
-        public async Task<GetEnabledMeasValuesCmdResult> GetEnabledMeasValuesAsync(MVVariant? variant) =>
-            await ExecuteAsync<GetEnabledMeasValuesCmdParams, GetEnabledMeasValuesCmdResult>(new GetEnabledMeasValuesCmdParams(variant));
-
         public async Task<GetEthernetAdapterConfCmdResult> GetEthernetAdapterConfAsync(
             GetEthernetAdapterConfCmdParams cmdParams) =>
             await ExecuteAsync<GetEthernetAdapterConfCmdParams, GetEthernetAdapterConfCmdResult>(cmdParams);

@@ -1,5 +1,4 @@
 using QuaviTra.DataTypeConverter;
-using QuaviTra.MeasurementItems;
 using QuaviTra.NetStd.Communication.Protocol.Commands;
 using Microsoft.Extensions.Logging;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using QuaviTra.Measurement;
-using QuaviTra.NetStd.Communication.Interfaces;
 using QuaviTra.NetStd.Communication.Protocol.Commands;
 
 using Microsoft.Extensions.Logging;

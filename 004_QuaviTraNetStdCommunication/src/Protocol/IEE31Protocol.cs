@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using QuaviTra.Measurement;
-using QuaviTra.NetStd.Communication.CommInterface;
 using QuaviTra.NetStd.Communication.Protocol.Commands;
 
 namespace QuaviTra.NetStd.Communication.Protocol
@@ -899,6 +898,14 @@ namespace QuaviTra.NetStd.Communication.Protocol
         /// <param name="cmdParams">Settings for the range bar limit</param>
         /// <returns></returns>
         Task<IEECommandResult> SetRangeBarLimitsAsync(SetRangeBarLimitsCmdParams cmdParams);
+
+        /// <summary>
+        /// The analog bar is the range bar under its older name.
+        /// </summary>
+        Task<GetRangeBarStateCmdResult> GetAnalogBarStateAsync() => GetRangeBarStateAsync();
+        Task<IEECommandResult> SetAnalogBarStateAsync(SetAnalogBarStateCmdParams cmdParams) => SetRangeBarStateAsync(cmdParams);
+        Task<GetRangeBarLimitsCmdResult> GetAnalogBarLimitsAsync(int index) => GetRangeBarLimitsAsync(index);
+        Task<IEECommandResult> SetAnalogBarLimitsAsync(SetAnalogBarLimitsCmdParams cmdParams) => SetRangeBarLimitsAsync(cmdParams);
 
         /// <summary>
         /// Asynchronously Switch the device in the bootloader mode

@@ -105,6 +105,20 @@ namespace QuaviTra.NetStd.Communication.Scan
         }
 
         /// <summary>
+        /// Returns the BluetoothLE protocol scan result.
+        /// </summary>
+        /// <param name="deviceToScanFor">The ID of the device to scan for; null accepts every device.</param>
+        /// <returns>Protocol scan result.</returns>
+        public static Task<ProtocolScanResult> StartBLEAsync(Guid? deviceToScanFor = null)
+        {
+            return new ProtocolScanBLE
+            {
+                TimeoutMs = TimeoutMs,
+                DeviceToScanFor = deviceToScanFor
+            }.ScanAsync();
+        }
+
+        /// <summary>
         /// Gets or sets the scan timeout after the last received response.
         /// </summary>
         public static int TimeoutMs { get; set; } = 1000;

@@ -44,7 +44,7 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer {
       EmulationCommand.Create(new SetOutputMeasurandAndRangeCmdParams(2, 10, 0, 100), new GetOutputMeasurandAndRangeCmdParams(2)),
       EmulationCommand.Create(new SetConstantValueCmdParams_Off(1), new GetConstantValueCmdParams(1)),
       EmulationCommand.Create(new SetConstantValueCmdParams_Off(2), new GetConstantValueCmdParams(2)),
-      EmulationCommand.Create(new SetDisplayDetailsCmdParams(null, 100, 80), new GetDisplayDetailsCmdParams())
+      EmulationCommand.Create(new SetDisplayDetailsCmdParams(null, 100, 80, null), new GetDisplayDetailsCmdParams())
     };
   }
 
@@ -77,7 +77,7 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer {
       EmulationCommand.Create(new SetConstantValueCmdParams_Off(2), new GetConstantValueCmdParams(2)),
       EmulationCommand.Create(new SetConstantValueCmdParams_Off(3), new GetConstantValueCmdParams(3)),
       EmulationCommand.Create(new SetConstantValueCmdParams_Off(4), new GetConstantValueCmdParams(4)),
-      EmulationCommand.Create(new SetDisplayDetailsCmdParams(null, 100, 80), new GetDisplayDetailsCmdParams())
+      EmulationCommand.Create(new SetDisplayDetailsCmdParams(null, 100, 80, null), new GetDisplayDetailsCmdParams())
     };
   }
 
@@ -116,7 +116,7 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer {
     /// <inheritdoc />
     public virtual IReadOnlyCollection<EmulationCommand> EmulatedCommands { get; } = new[] {
       EmulationCommand.Create(new byte[] {0x2C, 0x2D, 0xCF, 0xA0, 0xA1, 0xA2, 0xA3}, (EE31NAKError)254),
-      EmulationCommand.Create(new SetDisplayDetailsCmdParams(null, 100, 80), new GetDisplayDetailsCmdParams())
+      EmulationCommand.Create(new SetDisplayDetailsCmdParams(null, 100, 80, null), new GetDisplayDetailsCmdParams())
     };
 
     #endregion Properties

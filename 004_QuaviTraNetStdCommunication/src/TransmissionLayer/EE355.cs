@@ -81,6 +81,6 @@ internal class EE355 : EE354, IEBParameters
 	/// </value>
 	public IReadOnlyCollection<IEBParamEmulation> EBParameters { get; } = new[]
 	{
-		new SetAutoAdjustmentBehaviorCmdParams(isSensorSideSupported: false),
+		new SetAutoAdjustmentBehaviorCmdParams(switchState: false),
 	};
 }

@@ -116,4 +116,10 @@ internal class EE371 : EmulationDeviceBase, IEmulationDeviceDefinition, IEmulati
 	/// The model text.
 	/// </value>
 	public override string ModelText => "3710";
+
+	/// <summary>
+	/// Temperature and dew point, as in the configuration mapping: relative humidity has no field
+	/// index here and would take index 1 of the temperature.
+	/// </summary>
+	public override IReadOnlyCollection<MVCode> Measurements => [MVCode.T, MVCode.Td];
 }

@@ -146,8 +146,8 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer
                 ),
                 EmulationCommand.Create
                 (
-                           new SetModeConfCmdParams(shortHHMode:7, enableABXBZ:EE31Value.Byte0),
-                           new GetModeConfCmdParams(shortHHMode:7)
+                           new SetModeConfCmdParams(modeIdx:7, value:EE31Value.Byte0),
+                           new GetModeConfCmdParams(modeIdx:7)
                 ),
                 EmulationCommand.Create
                 (

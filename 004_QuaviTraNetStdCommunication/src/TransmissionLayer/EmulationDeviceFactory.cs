@@ -15,8 +15,8 @@ public class EmulationDeviceFactory
     private static IReadOnlyCollection<IEmulationDeviceDefinition> deviceDefinitions;
 
     /// <summary>
-    /// The cached set never contains the Omniport model, since includeOmniport only takes effect on
-    /// a call that rebuilds the list.
+    /// The cached set holds every model; the Omniport model is only handed out when includeOmniport
+    /// is set.
     /// </summary>
     public static IReadOnlyCollection<IEmulationDeviceDefinition> DeviceDefinitions(bool includeOmniport = false, bool forceNewInstance = false)
     {
@@ -28,8 +28,7 @@ public class EmulationDeviceFactory
                 x => x.ImplementedInterfaces.Contains(typeof(IEmulationDeviceDefinition)) &&
                     !x.IsAbstract &&
                     x.IsClass &&
-                    x.AsType() != typeof(Generic) &&
-                    (includeOmniport || x.AsType() != typeof(Omniport)));
+                    x.AsType() != typeof(Generic));
             List<IEmulationDeviceDefinition> defs = new();
 
             foreach (var type in types)
@@ -43,21 +42,20 @@ public class EmulationDeviceFactory
             // Never cache a freshly-built instance.
             if (forceNewInstance)
             {
-                return defs;
+                return defs.Where(x => includeOmniport || x is not Omniport).ToList();
             }
 
-            // The first non-forced call fixes the cache; later calls return it whatever arguments
-            // they pass.
+            // The first non-forced call fills the cache; later calls filter the same instances.
             deviceDefinitions = defs;
         }
 
-        return deviceDefinitions;
+        return deviceDefinitions.Where(x => includeOmniport || x is not Omniport).ToList();
     }
 
     public static IEmulationDeviceDefinition GetDevice(ushort busAddr)
     {
-        // Throws if two models share a bus address, so a new model must not reuse an existing one.
-        return DeviceDefinitions().SingleOrDefault(x => x.BusAddr == busAddr) ?? new Generic();
+        // Several models share a bus address; the first one listed at that address is taken.
+        return DeviceDefinitions().FirstOrDefault(x => x.BusAddr == busAddr) ?? new Generic();
     }
 
     public static IEmulationDeviceDefinition GetDevice(string modelText, bool forceNewInstance)

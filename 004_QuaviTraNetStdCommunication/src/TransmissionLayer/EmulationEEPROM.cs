@@ -44,8 +44,8 @@ internal class EmulationEEPROM
         // Gain always resets to 1.0 and the date to today, whatever the remaining input bytes
         // hold.
         GainData = new(GainData.Key, BitConverter.GetBytes(1f));
-        // Year is stored as an offset from 2000 in one byte, so 2025 is stored as 25.
-        DateData = new(DateData.Key, [(byte)(DateTime.Now.Year - 2000), (byte)DateTime.Now.Month, (byte)DateTime.Now.Day]);
+        // Stored as day, month and year as an offset from 2000 in one byte, so 2025 is stored as 25.
+        DateData = new(DateData.Key, [(byte)DateTime.Now.Day, (byte)DateTime.Now.Month, (byte)(DateTime.Now.Year - 2000)]);
         return EE31NAKError.None;
     }
 }

@@ -31,16 +31,16 @@ internal class HTS401A_Meldetec : EmulationDeviceBase, IEmulationDeviceDefinitio
     [
         EmulationCommand.Create(
             new SetOutputConfigCmdParams_Analog(
-                outputIdx: 1,
-                testOutput: 1,
-                groupNr: 1,
-                scaleMin: -40,
-                scaleMax: 80,
-                outputMin: 0,
-                outputMax: 10,
-                mvNotAvailable: null,
-                showMVStateInError: false,
-                overMeasureMargin: 0),
+                outputNr: 1,
+                analogMode: 1,
+                mvCodeOrIndex: 1,
+                mvRangeMin: -40,
+                mvRangeMax: 80,
+                analogRangeMin: 0,
+                analogRangeMax: 10,
+                mvVariant: null,
+                errorIndicationEnabled: false,
+                errorIndication: 0),
             new GetOutputConfigCmdParams(1)),
 
         EmulationCommand.Create(

@@ -13,7 +13,7 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer;
 /// Emulated HTS401D reached over Modbus at bus address 0, with ten custom Modbus map slots and
 /// canned answers for mode, time, calibration-date and polynomial commands.
 /// </summary>
-internal class HTS401D : EmulationDeviceBase, IEmulationDeviceDefinition, IEBParameters
+internal class HTS401D : EmulationDeviceBase, IEmulationDeviceDefinition, IEBParameters, IEmulationCommands
 {
     /// <summary>
     /// Bus address 0 is fixed here; unlike MOP301 it is not virtual, so a derived emulation cannot
@@ -26,10 +26,10 @@ internal class HTS401D : EmulationDeviceBase, IEmulationDeviceDefinition, IEBPar
     /// The type code passed here is what the emulated firmware reports; it differs from the HTS801
     /// value, so the two models can be told apart by it.
     /// </summary>
-    public override EmulationFirmwareInfo Firmware => new(typeCode: 1000008);
+    public override EmulationFirmwareInfo Firmware => new(fWRev: 1000008);
     public ushort HWCode => 0x402;
 
-    public override string ModelText => "HTS401D-Sam";
+    public override string ModelText => "HTS401D-Dirk";
 
     /// <summary>
     /// One entry per custom map index from 0 through 9, all reading the same map source; removing
@@ -37,16 +37,16 @@ internal class HTS401D : EmulationDeviceBase, IEmulationDeviceDefinition, IEBPar
     /// </summary>
     public IReadOnlyCollection<IEBParamEmulation> EBParameters { get; } =
     [
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 0 ),
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 1 ),
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 2 ),
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 3 ),
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 4 ),
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 5 ),
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 6 ),
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 7 ),
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 8 ),
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 9 ),
+        new SetCustomModbusMapCmdParams( 0, 0 ),
+        new SetCustomModbusMapCmdParams( 1, 0 ),
+        new SetCustomModbusMapCmdParams( 2, 0 ),
+        new SetCustomModbusMapCmdParams( 3, 0 ),
+        new SetCustomModbusMapCmdParams( 4, 0 ),
+        new SetCustomModbusMapCmdParams( 5, 0 ),
+        new SetCustomModbusMapCmdParams( 6, 0 ),
+        new SetCustomModbusMapCmdParams( 7, 0 ),
+        new SetCustomModbusMapCmdParams( 8, 0 ),
+        new SetCustomModbusMapCmdParams( 9, 0 ),
     ];
 
     /// <summary>
@@ -55,28 +55,28 @@ internal class HTS401D : EmulationDeviceBase, IEmulationDeviceDefinition, IEBPar
     /// </summary>
     public virtual IReadOnlyCollection<EmulationCommand> EmulatedCommands { get; } =
     [
-        Create( command: new LastCommandDoneCmdParams(), responseValue: [0x00] ),
-        Create( command: new SetModeConfCmdParams( selector: 0x01, value: new EE31Value { Byte = 3 } ), new GetModeConfCmdParams( selector: 0x01 ) ),
-        Create( command: new SetModeConfCmdParams( selector: 0x05, value: EE31Value.Byte0 ), new GetModeConfCmdParams( selector: 0x05 ) ),
-        Create( command: new SetModeConfCmdParams( selector: 0x06, value: EE31Value.Byte0 ), new GetModeConfCmdParams( selector: 0x06 ) ),
+        Create( cmd: new LastCommandDoneCmdParams(), response: [0x00] ),
+        Create( setCmd: new SetModeConfCmdParams( modeIdx: 0x01, value: new EE31Value { Byte = 3 } ), new GetModeConfCmdParams( modeIdx: 0x01 ) ),
+        Create( setCmd: new SetModeConfCmdParams( modeIdx: 0x05, value: EE31Value.Byte0 ), new GetModeConfCmdParams( modeIdx: 0x05 ) ),
+        Create( setCmd: new SetModeConfCmdParams( modeIdx: 0x06, value: EE31Value.Byte0 ), new GetModeConfCmdParams( modeIdx: 0x06 ) ),
 
-        Create( command: new SetModeConfCmdParams( selector: 0x07, value: new EE31Value { Byte = 99 } ), new GetModeConfCmdParams( selector: 0x07 ) ),
-        Create( command: new SetModeConfCmdParams( selector: 0x08, value: new EE31Value { Byte = 0x01 } ), new GetModeConfCmdParams( selector: 0x08 ) ),
-        Create( command: new SetModeConfCmdParams( selector: 0x84, value: EE31Value.Byte0 ), new GetModeConfCmdParams( selector: 0x84 ) ),
-        Create( command: new SetModeConfCmdParams( selector: 0x94, value: EE31Value.Byte0 ), new GetModeConfCmdParams( selector: 0x94 ) ),
+        Create( setCmd: new SetModeConfCmdParams( modeIdx: 0x07, value: new EE31Value { Byte = 99 } ), new GetModeConfCmdParams( modeIdx: 0x07 ) ),
+        Create( setCmd: new SetModeConfCmdParams( modeIdx: 0x08, value: new EE31Value { Byte = 0x01 } ), new GetModeConfCmdParams( modeIdx: 0x08 ) ),
+        Create( setCmd: new SetModeConfCmdParams( modeIdx: 0x84, value: EE31Value.Byte0 ), new GetModeConfCmdParams( modeIdx: 0x84 ) ),
+        Create( setCmd: new SetModeConfCmdParams( modeIdx: 0x94, value: EE31Value.Byte0 ), new GetModeConfCmdParams( modeIdx: 0x94 ) ),
 
-        Create( command: new SetTimeConfCmdParams( timeSelector: 0x0A, value: new EE31Value() { UInt16 = 1200 } ), new GetTimeConfCmdParams( selector: 0x0A ) ),
-        Create( command: new SetTimeConfCmdParams( timeSelector: 0x0B, value: new EE31Value() { UInt16 = 1200 } ), new GetTimeConfCmdParams( selector: 0x0B ) ),
-        Create( command: new SetTimeConfCmdParams( timeSelector: 0x0E, new EE31Value() { UInt16 = 180 } ), new GetTimeConfCmdParams( selector: 0x0E ) ),
-        Create( command: new SetTimeConfCmdParams( timeSelector: 0x0F, new EE31Value() { UInt16 = 180 } ), new GetTimeConfCmdParams( selector: 0x0F ) ),
-        Create( command: new SetTimeConfCmdParams( timeSelector: 0x10, new EE31Value() { UInt32 = 86400 } ), new GetTimeConfCmdParams( selector: 0x10 ) ),
-        Create( command: new SetTimeConfCmdParams( timeSelector: 0x18, new EE31Value() { UInt16 = 180 } ), new GetTimeConfCmdParams( selector: 0x18 ) ),
-        Create( command: new SetCalibrationDateCmdParams( mvCode: MVCode.DewPoint_C, calDate: new DateTime( year: 2000, month: 1, day: 1 ) ), new GetCalibrationDateCmdParams( mvCode: MVCode.DewPoint_C ) ),
-        Create( command: new SetCalibrationDateCmdParams( mvCode: MVCode.Temperature_C, calDate: new DateTime( year: 2000, month: 1, day: 1 ) ), new GetCalibrationDateCmdParams( mvCode: MVCode.Temperature_C ) ),
-        Create( command: new SetCalibrationDateCmdParams( mvCode: MVCode.Pressure_mbar, calDate: new DateTime( year: 2000, month: 1, day: 1 ) ), new GetCalibrationDateCmdParams( mvCode: MVCode.Pressure_mbar ) ),
-        Create( commands: [ 0x2C, 0x2D, 0xCF, 0xA0, 0xA1, 0xA2, 0xA3, 0x4D, 0x4E ], responseError: EE31NAKError.InvalidCommand ),
+        Create( setCmd: new SetTimeConfCmdParams( modeIdx: 0x0A, value: new EE31Value() { UInt16 = 1200 } ), new GetTimeConfCmdParams( modeIdx: 0x0A ) ),
+        Create( setCmd: new SetTimeConfCmdParams( modeIdx: 0x0B, value: new EE31Value() { UInt16 = 1200 } ), new GetTimeConfCmdParams( modeIdx: 0x0B ) ),
+        Create( setCmd: new SetTimeConfCmdParams( modeIdx: 0x0E, new EE31Value() { UInt16 = 180 } ), new GetTimeConfCmdParams( modeIdx: 0x0E ) ),
+        Create( setCmd: new SetTimeConfCmdParams( modeIdx: 0x0F, new EE31Value() { UInt16 = 180 } ), new GetTimeConfCmdParams( modeIdx: 0x0F ) ),
+        Create( setCmd: new SetTimeConfCmdParams( modeIdx: 0x10, new EE31Value() { UInt32 = 86400 } ), new GetTimeConfCmdParams( modeIdx: 0x10 ) ),
+        Create( setCmd: new SetTimeConfCmdParams( modeIdx: 0x18, new EE31Value() { UInt16 = 180 } ), new GetTimeConfCmdParams( modeIdx: 0x18 ) ),
+        Create( setCmd: new SetCalibrationDateCmdParams( mvCode: MVCode.DewPoint_C, date: new DateTime( year: 2000, month: 1, day: 1 ) ), new GetCalibrationDateCmdParams( mvCode: MVCode.DewPoint_C ) ),
+        Create( setCmd: new SetCalibrationDateCmdParams( mvCode: MVCode.Temperature_C, date: new DateTime( year: 2000, month: 1, day: 1 ) ), new GetCalibrationDateCmdParams( mvCode: MVCode.Temperature_C ) ),
+        Create( setCmd: new SetCalibrationDateCmdParams( mvCode: MVCode.Pressure_mbar, date: new DateTime( year: 2000, month: 1, day: 1 ) ), new GetCalibrationDateCmdParams( mvCode: MVCode.Pressure_mbar ) ),
+        Create( cmds: [ 0x2C, 0x2D, 0xCF, 0xA0, 0xA1, 0xA2, 0xA3, 0x4D, 0x4E ], error: EE31NAKError.InvalidCommand ),
 
-        Create( command: new SetPolyCoefficientsCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, polyLevel: 1, polyType: 2, startIndexForMapping: 1, coefficients: [ 0, 1 ] ),
-            responseCommand: new GetPolyCoefficientsCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, polyLevel: 1, polyType: 2 ) )
+        Create( setCmd: new SetPolyCoefficientsCmdParams( sensorNr: 1, measurand: 1, polynomNr: 2, degree: 1, coefficients: [ 0, 1 ] ),
+            getCmd: new GetPolyCoefficientsCmdParams( sensorNr: 1, measurand: 1, polynomNr: 2 ) )
     ];
 }

@@ -11,12 +11,12 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer;
 /// Emulated HTS801 on the EE31 slave protocol. It also keeps raw parameter bytes, so reads can
 /// return what a test wrote.
 /// </summary>
-internal class HTS801 : EmulationDeviceBase, IEmulationDeviceDefinition, IEmulationParameterStorage, IEBParameters
+internal class HTS801 : EmulationDeviceBase, IEmulationDeviceDefinition, IEmulationParameterStorage, IEBParameters, IEmulationCommands
 {
     public ushort BusAddr => 0;
     public override BusProtocolType BusProtocol => BusProtocolType.EE31Slave;
 
-    public override EmulationFirmwareInfo Firmware => new(typeCode: 1001000);
+    public override EmulationFirmwareInfo Firmware => new(fWRev: 1001000);
     public ushort HWCode => 0x801;
 
     public override string ModelText => "HTS801";
@@ -44,38 +44,38 @@ internal class HTS801 : EmulationDeviceBase, IEmulationDeviceDefinition, IEmulat
     /// </summary>
     public IReadOnlyCollection<IEBParamEmulation> EBParameters { get; } =
     [
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 0 ),
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 1 ),
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 2 ),
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 3 ),
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 4 ),
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 5 ),
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 6 ),
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 7 ),
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 8 ),
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 9 ),
-        new SetArcParameterCmdParams(),
-        new SetCondensationGuardSetPointCmdParams(),
-        new SetCondensationGuardParameterCmdParams()
+        new SetCustomModbusMapCmdParams( 0, 0 ),
+        new SetCustomModbusMapCmdParams( 1, 0 ),
+        new SetCustomModbusMapCmdParams( 2, 0 ),
+        new SetCustomModbusMapCmdParams( 3, 0 ),
+        new SetCustomModbusMapCmdParams( 4, 0 ),
+        new SetCustomModbusMapCmdParams( 5, 0 ),
+        new SetCustomModbusMapCmdParams( 6, 0 ),
+        new SetCustomModbusMapCmdParams( 7, 0 ),
+        new SetCustomModbusMapCmdParams( 8, 0 ),
+        new SetCustomModbusMapCmdParams( 9, 0 ),
+        new SetArcParameterCmdParams( 0, 0, 0, 0 ),
+        new SetCondensationGuardSetPointCmdParams( 0 ),
+        new SetCondensationGuardParameterCmdParams( 0, 0, 0, 0 )
     ];
 
     public IReadOnlyCollection<EmulationCommand> EmulatedCommands { get; } =
     [
-        EmulationCommand.Create( command: new GenericEmulationCommand( 38 ), responseError: EE31NAKError.GeneralError ),
-        EmulationCommand.Create(command: new GetErrorCmdParams(firstReadOnly: false), responseValue:[ 0x01, 0x0B, 0x00, 0x00, 0x00 ] ),
-        EmulationCommand.Create(command: new LastCommandDoneCmdParams(), responseValue: [0x00] ),
-        EmulationCommand.Create(command: new SetModeConfCmdParams(selector: 0x02, value: EE31Value.Byte0), new GetModeConfCmdParams(selector: 0x02) ),
-        EmulationCommand.Create(command: new SetModeConfCmdParams(selector: 0x03, value: EE31Value.Byte0), new GetModeConfCmdParams(selector: 0x03) ),
-        EmulationCommand.Create(command: new SetModeConfCmdParams(selector: 0x04, value: EE31Value.Byte0), new GetModeConfCmdParams(selector: 0x04) ),
-        EmulationCommand.Create(command: new SetModeConfCmdParams(selector: 0x05, value: EE31Value.Byte1), new GetModeConfCmdParams(selector: 0x05) ),
-        EmulationCommand.Create(command: new SetModeConfCmdParams(selector: 0x21, value: EE31Value.Byte0), new GetModeConfCmdParams(selector: 0x21) ),
-        EmulationCommand.Create(command: new SetModeConfCmdParams(selector: 0x86, value: EE31Value.Byte0), new GetModeConfCmdParams(selector: 0x86) ),
-        EmulationCommand.Create(command: new SetModeConfCmdParams(selector: 0x89, value: EE31Value.Byte0), new GetModeConfCmdParams(selector: 0x89) ),
+        EmulationCommand.Create( cmd: new GenericEmulationCommand( 38 ), error: EE31NAKError.GeneralError ),
+        EmulationCommand.Create(cmd: new GetErrorCmdParams(forService: false), response:[ 0x01, 0x0B, 0x00, 0x00, 0x00 ] ),
+        EmulationCommand.Create(cmd: new LastCommandDoneCmdParams(), response: [0x00] ),
+        EmulationCommand.Create(setCmd: new SetModeConfCmdParams(modeIdx: 0x02, value: EE31Value.Byte0), new GetModeConfCmdParams(modeIdx: 0x02) ),
+        EmulationCommand.Create(setCmd: new SetModeConfCmdParams(modeIdx: 0x03, value: EE31Value.Byte0), new GetModeConfCmdParams(modeIdx: 0x03) ),
+        EmulationCommand.Create(setCmd: new SetModeConfCmdParams(modeIdx: 0x04, value: EE31Value.Byte0), new GetModeConfCmdParams(modeIdx: 0x04) ),
+        EmulationCommand.Create(setCmd: new SetModeConfCmdParams(modeIdx: 0x05, value: EE31Value.Byte1), new GetModeConfCmdParams(modeIdx: 0x05) ),
+        EmulationCommand.Create(setCmd: new SetModeConfCmdParams(modeIdx: 0x21, value: EE31Value.Byte0), new GetModeConfCmdParams(modeIdx: 0x21) ),
+        EmulationCommand.Create(setCmd: new SetModeConfCmdParams(modeIdx: 0x86, value: EE31Value.Byte0), new GetModeConfCmdParams(modeIdx: 0x86) ),
+        EmulationCommand.Create(setCmd: new SetModeConfCmdParams(modeIdx: 0x89, value: EE31Value.Byte0), new GetModeConfCmdParams(modeIdx: 0x89) ),
 
-        EmulationCommand.Create(command: new GetMemoryDumpCmdParamsEmulation() ),
+        EmulationCommand.Create(cmd: new GetMemoryDumpCmdParamsEmulation() ),
 
-        EmulationCommand.Create( command: new SetCalibrationDateCmdParams( mvCode: MVCode.DewPoint_C, calDate: new DateTime( year: 2000, month: 1, day: 1 ) ), new GetCalibrationDateCmdParams( mvCode: MVCode.DewPoint_C ) ),
-        EmulationCommand.Create( command: new SetCalibrationDateCmdParams( mvCode: MVCode.Temperature_C, calDate: new DateTime( year: 2000, month: 1, day: 1 ) ), new GetCalibrationDateCmdParams( mvCode: MVCode.Temperature_C ) ),
-        EmulationCommand.Create( command: new SetCalibrationDateCmdParams( mvCode: MVCode.Pressure_mbar, calDate: new DateTime( year: 2000, month: 1, day: 1 ) ), new GetCalibrationDateCmdParams( mvCode: MVCode.Pressure_mbar ) )
+        EmulationCommand.Create( setCmd: new SetCalibrationDateCmdParams( mvCode: MVCode.DewPoint_C, date: new DateTime( year: 2000, month: 1, day: 1 ) ), new GetCalibrationDateCmdParams( mvCode: MVCode.DewPoint_C ) ),
+        EmulationCommand.Create( setCmd: new SetCalibrationDateCmdParams( mvCode: MVCode.Temperature_C, date: new DateTime( year: 2000, month: 1, day: 1 ) ), new GetCalibrationDateCmdParams( mvCode: MVCode.Temperature_C ) ),
+        EmulationCommand.Create( setCmd: new SetCalibrationDateCmdParams( mvCode: MVCode.Pressure_mbar, date: new DateTime( year: 2000, month: 1, day: 1 ) ), new GetCalibrationDateCmdParams( mvCode: MVCode.Pressure_mbar ) )
     ];
 }

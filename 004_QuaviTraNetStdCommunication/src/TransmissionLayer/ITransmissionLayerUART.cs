@@ -12,8 +12,8 @@ public interface ITransmissionLayerUART : ITransmissionLayer {
 	ushort BusAddr { get; }
 	bool IsUniAdapter { get; }
 	/// <summary>
-	/// UpdatePortSettings replaces these settings. TryRaiseBaudRateAsync returns both the new and
-	/// old rates, so the old rate can later be passed to RestoreBaudRateAsync.
+	/// UpdatePortSettings replaces these settings. TryRaiseBaudRateAsync returns both the old and
+	/// new rates, so the old rate can later be passed to RestoreBaudRateAsync.
 	/// </summary>
 	ComPortSettings PortSettings { get; }
 
@@ -28,7 +28,7 @@ public interface ITransmissionLayerUART : ITransmissionLayer {
 	/// </summary>
 	/// <param name="forceBaud">The force baud.</param>
 	/// <returns>Task.</returns>
-	Task<(int newBaudRate, int oldBaudRate)> TryRaiseBaudRateAsync (IEE31Protocol protocol,
+	Task<(int oldBaud, int newBaud)> TryRaiseBaudRateAsync (IEE31Protocol protocol,
 		int? forceBaud = null);
 
 	/// <summary>

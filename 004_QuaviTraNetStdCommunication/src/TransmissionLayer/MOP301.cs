@@ -11,7 +11,7 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer;
 /// Emulated MOP301 over Modbus. Address and hardware code are virtual so a derived model can change
 /// them.
 /// </summary>
-internal class MOP301 : EmulationDeviceBase, IEmulationDeviceDefinition, IEBParameters
+internal class MOP301 : EmulationDeviceBase, IEmulationDeviceDefinition, IEBParameters, IEmulationCommands
 {
     /// <summary>
     /// This model sits at bus address 70, not 0 like the other Modbus emulations here.
@@ -24,16 +24,16 @@ internal class MOP301 : EmulationDeviceBase, IEmulationDeviceDefinition, IEBPara
 
     public IReadOnlyCollection<IEBParamEmulation> EBParameters { get; } =
     [
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 0 ),
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 1 ),
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 2 ),
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 3 ),
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 4 ),
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 5 ),
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 6 ),
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 7 ),
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 8 ),
-        new SetCustomModbusMapCmdParams( modbusTypeMap: EE31Command.GetCustomModbusMap, indexStart: 9 )
+        new SetCustomModbusMapCmdParams( 0, 0 ),
+        new SetCustomModbusMapCmdParams( 1, 0 ),
+        new SetCustomModbusMapCmdParams( 2, 0 ),
+        new SetCustomModbusMapCmdParams( 3, 0 ),
+        new SetCustomModbusMapCmdParams( 4, 0 ),
+        new SetCustomModbusMapCmdParams( 5, 0 ),
+        new SetCustomModbusMapCmdParams( 6, 0 ),
+        new SetCustomModbusMapCmdParams( 7, 0 ),
+        new SetCustomModbusMapCmdParams( 8, 0 ),
+        new SetCustomModbusMapCmdParams( 9, 0 )
     ];
 
     /// <summary>
@@ -42,7 +42,7 @@ internal class MOP301 : EmulationDeviceBase, IEmulationDeviceDefinition, IEBPara
     /// </summary>
     public IReadOnlyCollection<EmulationCommand> EmulatedCommands { get; } =
     [
-        Create( command: new SetParamABCmdParams( aH2OConstant: 0.0f, bH2OConstant: 0.0f, aO2Constant: 0.0f, bO2Constant: 0.0f, cO2Constant: 0.0f ),
-            responseCommand: new GetParamABCmdParams() )
+        Create( setCmd: new SetParamABCmdParams( paramA: 0.0f, paramB: 0.0f, paramC: 0.0f, paramD: 0.0f, paramE: 0.0f ),
+            getCmd: new GetParamABCmdParams() )
     ];
 }

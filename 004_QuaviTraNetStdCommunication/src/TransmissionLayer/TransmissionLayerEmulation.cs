@@ -9,6 +9,7 @@ using Microsoft.Extensions.Logging;
 using QuaviTra.BasicHelper;
 using QuaviTra.DataTypeConverter;
 using QuaviTra.Measurement;
+using QuaviTra.NetStd.Communication.Emulation.DeviceDefinitions;
 using QuaviTra.NetStd.Communication.Logging;
 using QuaviTra.NetStd.Communication.Protocol;
 using QuaviTra.NetStd.Communication.Protocol.Commands;
@@ -1067,16 +1068,19 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer
                                                 if (givenPw.SequenceEqual(encryptedPw)) // check provided encrypted pw
                                                 {
                                                     _authLevelGranted[userlevel] = true;
-                                                    ByteConverter.CopyToArray((UInt32)60, replyBytes, 6);
+                                                    // The reply hands out the challenge (60) that
+                                                    // masks a following password write.
+                                                    _authLastChallenge = 60;
+                                                    ByteConverter.CopyToArray(_authLastChallenge, replyBytes, 6);
                                                 }
                                                 else
                                                 {
                                                     nak = EE31NAKError.Invalid_Parameter;
+                                                    // The challenge is used once. A second check
+                                                    // without a new read challenge compares against
+                                                    // a challenge of 0.
+                                                    _authLastChallenge = 0;
                                                 }
-                                                // The challenge is used once. A second check without
-                                                // a new read challenge compares against a challenge
-                                                // of 0.
-                                                _authLastChallenge = 0;
                                             }
                                             else if (buffer[4] == 0x02) // write password
                                             {
@@ -2805,10 +2809,11 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer
                                                 reply = new byte[2];
                                                 ByteConverter.CopyToArray(_fwMaxBlockSize, reply, 0);
                                             }
-                                            else if (action == 40) // Send FW Data Packets
+                                            else if (action == 40 || action == 100) // Send FW Data Packets, progress information
                                             {
-                                                // Data announcements are accepted without action.
-                                                // They get an ACK with no data.
+                                                // Data announcements and progress information are
+                                                // accepted without action. They get an ACK with no
+                                                // data.
                                                 if (buffer.Length < 6 || buffer[3] < 1 || !_fwIsBootloader)
                                                 { nak = EE31NAKError.Invalid_Parameter; break; }
                                             }

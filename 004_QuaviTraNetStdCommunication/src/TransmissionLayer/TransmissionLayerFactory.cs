@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.Sockets;
+using Plugin.BluetoothLE;
 
 #nullable enable
 namespace QuaviTra.NetStd.Communication.TransmissionLayer
@@ -17,8 +18,16 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer
         /// <param name="settings">Settings for the UART port device.</param>
         /// <param name="isUniAdapter">Specifies whether the device is an unidirectional adapter (i.e. connected to TxD pin of the device).</param>
         /// <returns>TransmissionLayerUART.</returns>
-        public static ITransmissionLayerUART GetTransmissionLayerUART(ushort busAddr, string port, ComPortSettings settings, bool isUniAdapter) =>
+        public static ITransmissionLayerUART GetTransmissionLayerUART(ushort busAddr, string port, ComPortSettings settings, bool isUniAdapter = false) =>
             new TransmissionLayerUART(busAddr, port, settings, isUniAdapter);
+
+        /// <summary>
+        /// Creates transmission layer interface for a BluetoothLE device.
+        /// </summary>
+        /// <param name="device">The BluetoothLE device.</param>
+        /// <returns>TransmissionLayerBLE.</returns>
+        public static ITransmissionLayer GetTransmissionLayerBLE(IDevice device) =>
+            new TransmissionLayerBLE(device);
 
         /// <summary>
         /// Creates transmission layer interface for emulation.

@@ -1,4 +1,5 @@
 using QuaviTra.NetStd.Communication.Logging;
+using QuaviTra.NetStd.Communication.Protocol;
 using QuaviTra.NetStd.Communication.Protocol.Commands;
 using QuaviTra.NetStd.Communication.Protocol.Omniport.Commands;
 using Microsoft.Extensions.Logging;
@@ -92,7 +93,7 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer
             if (_isTransparentModeActiveForChannel == 0)
             {
                 var activateTransparentModeResult = await SendOmniportCommandAsync(new ActivateTransparentMode(_channel));
-                if (activateTransparentModeResult.Code == TransparentModeResultCode.Success)
+                if (activateTransparentModeResult.Code == OmniportCommandResultCode.Success)
                 {
                     Logger.LogDebug("Activated transparent mode (CH{channel})", _channel);
                     _isTransparentModeActiveForChannel = _channel;
@@ -263,7 +264,7 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer
             {
                 return EECmdResultFactory<TEE31CmdResult>.CreateResult(
                     EECmdResultCode.Success, receivedData.Skip(5).Take(receivedData.Count - 6).ToArray(),  // skip ACK
-                    cmdParams);
+                    cmdParams, null);
             }
         }
     }

@@ -1,4 +1,5 @@
 using QuaviTra.Measurement;
+using QuaviTra.NetStd.Communication.TransmissionLayer;
 
 namespace QuaviTra.NetStd.Communication.Emulation.DeviceDefinitions
 {

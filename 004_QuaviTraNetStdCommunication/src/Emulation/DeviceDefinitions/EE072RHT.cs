@@ -1,5 +1,6 @@
 using QuaviTra.NetStd.Communication.Protocol;
 using QuaviTra.NetStd.Communication.Protocol.Commands;
+using QuaviTra.NetStd.Communication.TransmissionLayer;
 
 namespace QuaviTra.NetStd.Communication.Emulation.DeviceDefinitions
 {

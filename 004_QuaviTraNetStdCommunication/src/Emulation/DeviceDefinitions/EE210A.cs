@@ -1,6 +1,7 @@
 using QuaviTra.NetStd.Communication.Protocol;
 using QuaviTra.NetStd.Communication.Protocol.Commands;
 using QuaviTra.NetStd.Communication.Protocol.Commands.Emulation;
+using QuaviTra.NetStd.Communication.TransmissionLayer;
 using System.Collections.Generic;
 
 namespace QuaviTra.NetStd.Communication.Emulation.DeviceDefinitions

@@ -1,7 +1,5 @@
-using QuaviTra.NetStd.Communication.Protocol.EE44Status;
 using QuaviTra.NetStd.Communication.Protocol;
-using QuaviTra.NetStd.Communication.Protocol.EE31Status;
-using QuaviTra.NetStd.Communication.Protocol.MeasureValues;
+using QuaviTra.NetStd.Communication.TransmissionLayer;
 
 namespace QuaviTra.NetStd.Communication.Emulation.DeviceDefinitions
 {

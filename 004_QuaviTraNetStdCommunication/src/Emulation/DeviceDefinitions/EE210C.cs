@@ -1,3 +1,5 @@
+using QuaviTra.NetStd.Communication.TransmissionLayer;
+
 namespace QuaviTra.NetStd.Communication.Emulation.DeviceDefinitions
 {
     /// <summary>

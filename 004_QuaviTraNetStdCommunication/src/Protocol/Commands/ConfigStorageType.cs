@@ -10,5 +10,9 @@ public enum ConfigStorageType {
 	/// Transient is 0, so default(ConfigStorageType) is Transient.
 	/// </summary>
 	Transient = 0,
-	Persistent = 1
+	Persistent = 1,
+	Current = Transient,
+	Runtime = Transient,
+	// Used by 008's probe scan for the same read that its older copy makes with Runtime
+	EE313 = Transient
 }

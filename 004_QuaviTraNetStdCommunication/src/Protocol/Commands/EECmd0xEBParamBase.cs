@@ -19,7 +19,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
         /// <param name="paramNr">The parameter number.</param>
         /// <param name="read">Read or write command.</param>
         /// <param name="payload">The actual command payload.</param>
-        internal EECmd0xEBParamBase(ushort ebClass, ushort ebCategory, uint ebId, byte paramNr, bool read = true, byte[] payload = null) : base(ebClass, ebCategory, ebId, paramNr, read, payload)
+        internal EECmd0xEBParamBase(ushort ebClass, ushort ebCategory, uint ebId, byte paramNr = 0, bool read = true, byte[] payload = null) : base(ebClass, ebCategory, ebId, paramNr, read, payload)
         {
         }
     }
@@ -33,7 +33,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
     {
         private readonly byte[] _signature = new byte[10];
 
-        internal EECmd0xEBParamBase(ushort ebClass, ushort ebCategory, uint ebId, byte paramNr, bool read = true, byte[] payload = null) : base(0xEB)
+        internal EECmd0xEBParamBase(ushort ebClass, ushort ebCategory, uint ebId, byte paramNr = 0, bool read = true, byte[] payload = null) : base(0xEB)
         {
             Class = ebClass;
             Category = ebCategory;

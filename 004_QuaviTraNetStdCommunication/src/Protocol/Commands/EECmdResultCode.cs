@@ -19,5 +19,19 @@ public enum EECmdResultCode {
 	InvalidParameter,
 	Busy,
 	Timeout,
-	NoSubModule
+	NoSubModule,
+
+	// Other names of the codes above, as the callers use them
+	OK = Success,
+	Ok = Success,
+	Okay = Success,
+	ACK = Success,
+	NoError = Success,
+	EE_SUCCESS = Success,
+	CMD_CODE_OK = Success,
+	Executed = Success,
+	DidExecute = Success,
+	Successful = Success,
+	Nak = Failed,
+	InvalidResponse = InvalidResult
 }

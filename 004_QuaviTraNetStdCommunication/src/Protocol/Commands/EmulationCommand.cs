@@ -27,7 +27,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
         /// </summary>
         private EmulationCommand(IEnumerable<IEmulationCommand> cmds, EE31NAKError nakResponse)
         {
-            _fixResponseCommands = new(cmds) ?? throw new ArgumentNullException(nameof(cmds));
+            _fixResponseCommands = new HashSet<IEmulationCommand>(cmds ?? throw new ArgumentNullException(nameof(cmds)));
             _nakResponse = nakResponse;
         }
 

@@ -55,6 +55,12 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
             this.CmdData[2] = mvCode;
             ByteConverter.CopyToArray(value, this.CmdData, 3);
         }
+
+        /// <summary>
+        /// A get frame carries 0 in byte 1 where a set carries its mode (1..3), so only a payload
+        /// with a mode is taken as a set.
+        /// </summary>
+        public override bool IsMatching(byte[] cmdPayload) => base.IsMatching(cmdPayload) && cmdPayload.Length > 1 && cmdPayload[1] != 0;
     }
 
     /// <summary>

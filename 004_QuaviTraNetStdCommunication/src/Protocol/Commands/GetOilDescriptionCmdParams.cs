@@ -1,3 +1,5 @@
+using System.Diagnostics.CodeAnalysis;
+
 namespace QuaviTra.NetStd.Communication.Protocol.Commands;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using QuaviTra.BasicHelper.NetStd;
 
 namespace QuaviTra.NetStd.Communication.Protocol.Commands;
 

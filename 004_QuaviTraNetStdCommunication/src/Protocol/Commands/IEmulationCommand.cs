@@ -1,5 +1,4 @@
 using System.Diagnostics.CodeAnalysis;
-using QuaviTra.BasicHelper.NetStd;
 using QuaviTra.Measurement;
 
 namespace QuaviTra.NetStd.Communication.Protocol.Commands;

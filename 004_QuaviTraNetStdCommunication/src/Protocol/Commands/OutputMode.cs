@@ -15,5 +15,7 @@ public enum OutputMode : byte {
 	Relay_Window = 17,
 	Relay_ErrorIndication = 18,
 	Pulse = 32,
-	Inactive = 255
+	Inactive = 255,
+	Window = Relay_Window,
+	ErrorIndicator = Relay_ErrorIndication
 }

@@ -1,3 +1,4 @@
+using System.Diagnostics.CodeAnalysis;
 using QuaviTra.DataTypeConverter;
 
 namespace QuaviTra.NetStd.Communication.Protocol.Commands;

@@ -1,9 +1,7 @@
 using QuaviTra.NetStd.Communication.Logging;
 using QuaviTra.NetStd.Communication.Protocol.Modbus;
 using QuaviTra.NetStd.Communication.Protocol.Modbus.Commands;
-using QuaviTra.NetStd.Communication.Protocol.Modbus.Enumerations;
 using Microsoft.Extensions.Logging;
-using NModbus.Utility;
 using System;
 using System.Text.Json.Serialization;
 using System.Threading.Tasks;

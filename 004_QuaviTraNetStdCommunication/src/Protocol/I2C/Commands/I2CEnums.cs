@@ -56,7 +56,9 @@ public enum BitResoloution : short {
 	Bits_11 = 4,
 	Bits_12 = 5,
 	Bits_13 = 6,
-	Bits_14 = 7
+	Bits_14 = 7,
+	// Encoded as 0 like Bits_8 (see MeasurementModeComplex)
+	OneTwo = 8
 }
 
 

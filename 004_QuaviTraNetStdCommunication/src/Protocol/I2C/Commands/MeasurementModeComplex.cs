@@ -1,5 +1,3 @@
-using QuaviTra.NetStd.Communication.Protocol.I2C.Models;
-
 namespace QuaviTra.NetStd.Communication.Protocol.I2C.Commands
 {
     /// <summary>

@@ -34,7 +34,7 @@ public abstract class OmniportCommandResult
         // A missing PIN gets its own exception so callers can ask for one.
         if (Code == OmniportCommandResultCode.NeedPin)
             throw new OmniportNeedsPinException(Error);
-        if (Code != OmniportCommandResultCode.Ok)
+        if (Code != OmniportCommandResultCode.Success)
             throw new System.Exception(Error);
     }
 

@@ -9,9 +9,9 @@ namespace QuaviTra.NetStd.Communication.Protocol.Omniport.Commands;
 public enum OmniportCommandResultCode {
 
 	/// <summary>
-	/// Ok is 0, so default(OmniportCommandResultCode) reads as success.
+	/// Success is 0, so default(OmniportCommandResultCode) reads as success.
 	/// </summary>
-	Ok,
+	Success,
 
 	Error,
 

@@ -47,7 +47,7 @@ public class GetOilDatabaseResult : OmniportCommandResult
     {
         var temp = new GetOilDatabaseResult
         {
-            Code = OmniportCommandResultCode.Ok,
+            Code = OmniportCommandResultCode.Success,
             Error = string.Empty,
             OilDatabase = [
                 new OilParameterDto
