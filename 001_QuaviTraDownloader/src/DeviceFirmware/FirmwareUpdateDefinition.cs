@@ -342,7 +342,7 @@ internal class FirmwareUpdateDefinition : IFirmwareUpdateDefinition
         {
             ret.BuildInfo = new BuildInfo
             {
-                BuildNo = ByteConverter.ToUInt32(fileContents, (int)idx, false),
+                BuildNo = QuaviTra.DataTypeConverter.ByteConverter.ToUInt32(fileContents, (int)idx, false),
             };
             idx += 4;
 

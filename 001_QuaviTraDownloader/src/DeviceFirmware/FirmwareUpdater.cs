@@ -28,7 +28,7 @@ public static class FirmwareUpdater
     /// <param name="portSettingsChangedCallback">Passes old port settings and new port settings if they have changed.</param>
     /// <param name="logger">Logging instance or null to omit logging.</param>
     /// <exception cref="Exception">Occurs on a protocol error or when the firmware update fails.</exception>
-    public static async Task ApplyAsync(IEE31Protocol ee31, BusProtocolType defaultBusProtocol, IFirmwareUpdateDefinition firmwareUpdate, bool isBootloader, int? forceBaud, Action<bool> bootloaderSwitchCallback, Action<int> progressCallback, Action<ComPortSettings, ComPortSettings>? portSettingsChangedCallback, ILogger? logger)
+    public static async Task ApplyAsync(IEE31Protocol ee31, BusProtocolType defaultBusProtocol, IFirmwareUpdateDefinition firmwareUpdate, bool isBootloader, int? forceBaud, Action<bool> bootloaderSwitchCallback, Action<int> progressCallback, Action<ComPortSettings, ComPortSettings>? portSettingsChangedCallback, ILogger? logger = null)
     {
         bool isUniAdapter = false;
         var uartDevice = ee31.TransmissionLayer as ITransmissionLayerUART;
@@ -103,12 +103,12 @@ public static class FirmwareUpdater
                 // Perform change anyway - in case that bootloader has switched to 9600/8N1 and UI still thinks it's licensed speed
                 if (uartDevice != null)
                 {
-                    SetCommParamsCmdResult result = await ee31.SetCommunicationParamsAsync(ComParamBitsFactory.GetBaudrateBits(settings9600_8N1),
+                    SetCommunicationParamsCmdResult result = await ee31.SetCommunicationParamsAsync(ComParamBitsFactory.GetBaudrateBits(settings9600_8N1),
                             ComParamBitsFactory.GetDataBits(settings9600_8N1),
                             ComParamBitsFactory.GetParityBits(settings9600_8N1),
                             ComParamBitsFactory.GetStopBits(settings9600_8N1),
                             (byte)254,
-                            ComParamMode.Standby).ConfigureAwait(false);
+                            ComParamMode.ApplyUntilRestart).ConfigureAwait(false);
 
                     if (result.Code == EECmdResultCode.OK)
                     {
@@ -294,10 +294,10 @@ public static class FirmwareUpdater
                 ee31.DestinationBusAddress = (ushort)restoreBusAddr;
             }
 
-            if (defaultBusProtocol != BusProtocolType.EPASP)
+            if (defaultBusProtocol != BusProtocolType.EE31Slave)
             {
-                // Restore bus protocol to EPASP
-                await ee31.DiscoveryAsync(new DiscoveryCmdParams(DiscoveryCmdParams.BuildNewDiscoveryId(100), ee31.DestinationBusAddress, 0, 500, BusProtocolType.EPASP)).ConfigureAwait(false);
+                // Restore bus protocol to EPASP (EE31 slave)
+                await ee31.DiscoveryAsync(new DiscoveryCmdParams(DiscoveryCmdParams.BuildNewDiscoveryId(100), ee31.DestinationBusAddress, 0, 500, BusProtocolType.EE31Slave)).ConfigureAwait(false);
             }
         }
     }

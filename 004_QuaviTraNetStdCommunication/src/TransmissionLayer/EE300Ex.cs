@@ -61,10 +61,10 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer {
     public virtual IReadOnlyCollection<EmulationCommand> EmulatedCommands { get; } = [
       EmulationCommand.Create(new GetLegacyEEPROMValueCmdParams(6292), BitConverter.GetBytes((float)0)),
       EmulationCommand.Create(new GetLegacyEEPROMValueCmdParams(6288), BitConverter.GetBytes((float)1)),
-      EmulationCommand.Create(new GetLegacyEEPROMValueCmdParams(6326), new byte[] {(byte)(DateTime.Now.Year - 2000), (byte)DateTime.Now.Month, (byte)DateTime.Now.Day}),
+      EmulationCommand.Create(new GetLegacyEEPROMValueCmdParams(6326), new byte[] {(byte)DateTime.Now.Day, (byte)DateTime.Now.Month, (byte)(DateTime.Now.Year - 2000)}),
       EmulationCommand.Create(new GetLegacyEEPROMValueCmdParams(6300), BitConverter.GetBytes((float)0)),
       EmulationCommand.Create(new GetLegacyEEPROMValueCmdParams(6296), BitConverter.GetBytes((float)1)),
-      EmulationCommand.Create(new GetLegacyEEPROMValueCmdParams(6322), new byte[] {(byte)(DateTime.Now.Year - 2000), (byte)DateTime.Now.Month, (byte)DateTime.Now.Day}),
+      EmulationCommand.Create(new GetLegacyEEPROMValueCmdParams(6322), new byte[] {(byte)DateTime.Now.Day, (byte)DateTime.Now.Month, (byte)(DateTime.Now.Year - 2000)}),
       EmulationCommand.Create(new GenericEmulationCommand(0x73), new byte[1]),
       EmulationCommand.Create(new GenericEmulationCommand(0x58), new byte[1]),
       EmulationCommand.Create(new byte[] { 0x2C, 0x2D, 0x5F, 0xCD, 0xA1, 0xA3, 0xE0, 0xE1, 0xE7 }, (EE31NAKError)254),

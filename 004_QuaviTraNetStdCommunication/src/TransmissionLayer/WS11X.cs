@@ -71,11 +71,11 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer
         public override IReadOnlyCollection<EmulationCommand> EmulatedCommands { get; }=[
                     EmulationCommand.Create(new GetLegacyEEPROMValueCmdParams(0x1894), 0f.GetBytes()),
                     EmulationCommand.Create(new GetLegacyEEPROMValueCmdParams(0x1890), 1f.GetBytes()),
-                    EmulationCommand.Create(new GetLegacyEEPROMValueCmdParams(0x18CE), [.. (System.DateTime.Now.Year-2000).GetBytes(), .. System.DateTime.Now.Month.GetBytes(), .. System.DateTime.Now.Day.GetBytes()]),
+                    EmulationCommand.Create(new GetLegacyEEPROMValueCmdParams(0x18CE), [(byte)System.DateTime.Now.Day, (byte)System.DateTime.Now.Month, (byte)(System.DateTime.Now.Year-2000)]),
 
                     EmulationCommand.Create(new GetLegacyEEPROMValueCmdParams(0x18AC), 0f.GetBytes()),
                     EmulationCommand.Create(new GetLegacyEEPROMValueCmdParams(0x18A8), 1f.GetBytes()),
-                    EmulationCommand.Create(new GetLegacyEEPROMValueCmdParams(0x18CA), [.. (System.DateTime.Now.Year-2000).GetBytes(), .. System.DateTime.Now.Month.GetBytes(), .. System.DateTime.Now.Day.GetBytes()]),
+                    EmulationCommand.Create(new GetLegacyEEPROMValueCmdParams(0x18CA), [(byte)System.DateTime.Now.Day, (byte)System.DateTime.Now.Month, (byte)(System.DateTime.Now.Year-2000)]),
 
                     EmulationCommand.Create(new GenericEmulationCommand(0x73), [0]),
                     EmulationCommand.Create(new GenericEmulationCommand(0x58), [0]),

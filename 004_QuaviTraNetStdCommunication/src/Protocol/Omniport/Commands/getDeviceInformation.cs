@@ -112,8 +112,7 @@ public class GetDeviceInformationResult : OmniportCommandResult
         sb.AppendLine("\"File System\": \"FileX\"");
         sb.AppendLine("\"USB System\": \"USBX\"");
         sb.AppendLine("\"C++ Compiler\": \"GNU C++\"");
-        // AppendLine ends lines with the platform newline, so the split on '\r' only matches the
-        // device format where that newline contains CR.
+        // AppendLine ends lines with the platform newline; values end at CR or LF, so either parses.
         DecodeReceivedData(sb.ToString());
     }
 
@@ -149,12 +148,12 @@ public class GetDeviceInformationResult : OmniportCommandResult
     /// <param name="property">the property</param>
     private string ExtractProperty(string property)
     {
-        // The first occurrence wins; the value runs to the next CR, or to the end of the text on
-        // the last line.
+        // The first occurrence wins; the value runs to the next CR or LF, or to the end of the text
+        // on the last line.
         var firstIndex = DeviceInformationRaw.IndexOf(property);
         if (firstIndex < 0)
             return string.Empty;
-        var lastIndex = DeviceInformationRaw.IndexOf('\r', firstIndex);
+        var lastIndex = DeviceInformationRaw.IndexOfAny(new[] { '\r', '\n' }, firstIndex);
         if (lastIndex < 0)
             lastIndex = DeviceInformationRaw.Length;
         // Example: "S/N: PDE00001\r" starts at 0 and its CR is at 13, so the substring starts at 5

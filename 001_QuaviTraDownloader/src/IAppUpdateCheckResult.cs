@@ -1,0 +1,10 @@
+namespace QuaviTra.Downloader;
+
+public interface IAppUpdateCheckResult
+{
+    bool FoundNewVersion { get; }
+
+    bool FromBlob { get; }
+
+    string Version { get; }
+}
