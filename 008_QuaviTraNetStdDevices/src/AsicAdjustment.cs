@@ -80,7 +80,7 @@ namespace QuaviTra.NetStd.Devices
                 offsetNew = referenceValueCorrected - currentValueCorrected + _offsetOld;
                 await WriteCalibrationDataAsync(ee31, (float)offsetNew, (float)_gainOld);
             }
-            else if (calibrationType == CalibrationType._2Point)
+            else if (calibrationType == CalibrationType.Adjustment)
             {
                 // Point 1 is only stored and nothing is written. Any currentPoint other than 1 is
                 // treated as the second point.

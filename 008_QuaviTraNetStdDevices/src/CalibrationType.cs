@@ -13,6 +13,11 @@ namespace QuaviTra.NetStd.Devices
     Default50PctOfRange1or2points = 0,
 
     /// <summary>
+    /// The name callers use for the one or two point calibration.
+    /// </summary>
+    Adjustment = Default50PctOfRange1or2points,
+
+    /// <summary>
     /// Just useful for simple offset calibrations.
     /// </summary>
     DefaultOffset = 1,

@@ -14,6 +14,9 @@ namespace QuaviTra.NetStd.Devices
         /// </summary>
         protected IEE31Protocol ee31;
 
+        /// <inheritdoc />
+        public IEE31Protocol EE31 => ee31;
+
         /// <summary>
         /// Gets the applied update as parseable translateable info text.
         /// </summary>
@@ -60,5 +63,9 @@ namespace QuaviTra.NetStd.Devices
             ee31 = protocol ?? throw new ArgumentNullException(nameof(protocol));
             return CheckRequirements();
         }
+
+        /// <inheritdoc />
+        public Task<(bool ok, DeviceError error)> CheckRequirementsAsync(IEE31Protocol protocol)
+            => Task.Run(() => (CheckRequirements(protocol), (DeviceError)null));
     }
 }

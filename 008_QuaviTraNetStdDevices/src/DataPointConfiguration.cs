@@ -1,6 +1,5 @@
 using System.Text.Json.Serialization;
 using QuaviTra.Measurement;
-using QuaviTra.NetStd.Communication.Base;
 using QuaviTra.NetStd.Communication.Protocol;
 using QuaviTra.NetStd.Communication.Protocol.Commands;
 using QuaviTra.NetStd.Devices.Common;
@@ -20,7 +19,7 @@ internal class DataPointConfiguration : IDataPointConfiguration
     /// <summary>
     /// Function code to use for requesting this data point from device.
     /// </summary>
-    public ModbusFunc FuncCode { get; set; } = ModbusFunc.ReadInputRegisters;
+    public ModbusFunc FuncCode { get; set; } = ModbusFunc.ReadInputRegister;
     /// <summary>
     /// Modbus index/address to use for requesting this data point from device.
     /// </summary>

@@ -3,15 +3,12 @@ using QuaviTra.NetStd.Communication;
 using QuaviTra.NetStd.Communication.Logging;
 using QuaviTra.NetStd.Communication.Protocol;
 using QuaviTra.NetStd.Communication.Protocol.Commands;
-using QuaviTra.NetStd.Communication.Recording;
 using QuaviTra.NetStd.Communication.TransmissionLayer;
-using QuaviTra.NetStd.Communication.TransmissionLayer.Network;
 using QuaviTra.NetStd.Devices.Authentication;
 using QuaviTra.NetStd.Devices.Common;
 using QuaviTra.NetStd.Devices.Configuration;
 using QuaviTra.NetStd.Devices.Features;
 using QuaviTra.NetStd.Devices.Features.Outputs;
-using QuaviTra.NetStd.Devices.Logging;
 using QuaviTra.NetStd.HelperFX;
 using Microsoft.Extensions.Logging;
 using System;
@@ -23,7 +20,7 @@ using System.Threading.Tasks;
 
 namespace QuaviTra.NetStd.Devices
 {
-	internal class EEComplexDevice : EEDeviceBase<IDeviceConfiguration>
+	internal class EEComplexDevice : EEDeviceBase<IDeviceConfiguration>, IEEDevice
 	{
 		#region Properties
 
@@ -184,7 +181,7 @@ namespace QuaviTra.NetStd.Devices
 
 		#region Feature: Display settings
 
-		public async Task<(IDisplaySettings displaySettings, IReadOnlyCollection<IDisplayWindowLine> displayLines)> GetDisplaySettingsAsync()
+		public async Task<(IDisplaySettings displaySettings, IReadOnlyCollection<IDisplayWindowLine> displayedLines)> GetDisplaySettingsAsync()
 		{
 			IReadOnlyCollection<IDataPointConfiguration> availableDataPoints;
 			lock (_MeasurementValuesLock)
@@ -592,7 +589,7 @@ namespace QuaviTra.NetStd.Devices
 						}
 
 						var calculatedMV = new List<MVCode>();
-						foreach (var mv in Enum.GetValues<MVCode>())
+						foreach (var mv in Enum.GetValues<MVCode>().Distinct())
 						{
 							// A code counts as calculated only if it can be derived from the
 							// measured set and is not itself measured, so no code ever appears in
@@ -864,7 +861,7 @@ namespace QuaviTra.NetStd.Devices
 		private async Task GetCustomerInterfaceSettingsFromDeviceAsync()
 		{
 			ComPortSettings comSettings;
-			if(DefaultBusProtocol == Transport.CANopen)
+			if(DefaultBusProtocol == BusProtocolType.CANopen)
 			{
 				var result = await _protEE31.GetCANopenBaudrateAsync();
 				result.ThrowOnFailure();
@@ -1029,7 +1026,7 @@ namespace QuaviTra.NetStd.Devices
 				if(!customerInterfaceSettings.ComPortSettings.Equals(_customerInterfaceSettings.ComPortSettings))
 				{
 					var newSettings = new CustomerInterfaceSettings(customerInterfaceSettings);
-					if(DefaultBusProtocol == Transport.CANopen)
+					if(DefaultBusProtocol == BusProtocolType.CANopen)
 					{
 						// CANopen only carries a baud rate, so only that value is validated.
 						if(!_deviceConfig.ComBaudRates.Contains(customerInterfaceSettings.ComPortSettings.Baudrate))

@@ -419,15 +419,15 @@ namespace QuaviTra.NetStd.Devices
         {
             switch (feature)
             {
-                // Any of these basic or digital-probe features starts the whole device: all four
+                // Any of these basic or base station features starts the whole device: all four
                 // base station features are marked initialized together and the measurement timers
                 // begin.
                 case DeviceFeature.Basic:
-                case DeviceFeature.DigitalProbeInformation:
-                case DeviceFeature.DigitalProbeSelectedParameter:
-                case DeviceFeature.DigitalProbeMeasurementValues:
+                case DeviceFeature.BaseStationProbes:
+                case DeviceFeature.BaseStationTransmitters:
+                case DeviceFeature.BaseStationConnectedDevices:
                     // Basic is marked done even when the request came through one of the
-                    // digital-probe features, so every entry path ends in the same initialized
+                    // base station features, so every entry path ends in the same initialized
                     // state.
                     SetFeatureInitDone(DeviceFeature.Basic);
                     SetFeatureInitDone(DeviceFeature.BaseStationProbes);

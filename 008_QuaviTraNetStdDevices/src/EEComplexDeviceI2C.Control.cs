@@ -3,7 +3,6 @@ using QuaviTra.NetStd.Communication.Logging;
 using QuaviTra.NetStd.Devices.Features;
 using QuaviTra.NetStd.Devices.I2C;
 using QuaviTra.NetStd.Devices.I2C.Features;
-using QuaviTra.NetStd.Devices.I2C.Features.Display;
 using Microsoft.Extensions.Logging;
 using System;
 

@@ -1,10 +1,6 @@
 using QuaviTra.Measurement;
-using QuaviTra.NetStd.Communication.Transfer;
 using QuaviTra.NetStd.Devices.Features;
 using QuaviTra.NetStd.Devices.I2C;
-using QuaviTra.NetStd.Devices.I2C.Features.Display;
-using QuaviTra.NetStd.Devices.I2C.Features.DisplayRange;
-using QuaviTra.NetStd.Devices.I2C.Features.LogData;
 using Microsoft.Extensions.Logging;
 
 namespace QuaviTra.NetStd.Devices

@@ -15,8 +15,6 @@ using QuaviTra.NetStd.Devices.MCP2221.Features.SensorSettings;
 using QuaviTra.NetStd.Devices.Omniport.Features;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
-using QuaviTra.NetStd.Devices.BACnet.Features;
-using QuaviTra.NetStd.Devices.I2C.Features.LogData;
 using QuaviTra.NetStd.Devices.Ethernet.Features.Probes;
 using QuaviTra.NetStd.Devices.Ethernet.Features.Transmitters;
 using QuaviTra.NetStd.Devices.Ethernet.Features.ConnectedDevices;
@@ -184,7 +182,7 @@ namespace QuaviTra.NetStd.Devices
 
             // Two-point calibration runs over two calls. Point 1 only stores the pair (reading,
             // reference), and a later call computes gain and offset from both pairs.
-            if (calibrationType == CalibrationType.One)
+            if (calibrationType == CalibrationType.Adjustment)
             {
                 if (currentPoint == 1)
                 {
@@ -311,7 +309,7 @@ namespace QuaviTra.NetStd.Devices
             throw new NotImplementedException();
         }
 
-        public async Task<(IDisplaySettings DisplaySettings, IReadOnlyCollection<IDisplayWindowLine> DisplayLines)> GetDisplaySettingsAsync()
+        public async Task<(IDisplaySettings displaySettings, IReadOnlyCollection<IDisplayWindowLine> displayedLines)> GetDisplaySettingsAsync()
         {
             // Periodic measurement is paused while reading, and the finally block restarts it even
             // when the read throws.
@@ -499,7 +497,7 @@ namespace QuaviTra.NetStd.Devices
 
         public async Task<string> ImportConfigurationAsync(string settingsFile)
         {
-            return await ImportConfigurationAsync(settingsFile, this);
+            return await ImportConfigurationAsync(settingsFile, this, null);
         }
 
         public bool IsProbeFeatureAvailable(IProbeConfiguration probe, DeviceFeature feature)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
 using System.Threading.Tasks;
-using QuaviTra.BasicHelper.DateTimeHelper;
 using QuaviTra.Downloader.DeviceFirmware;
 using QuaviTra.Measurement;
 using QuaviTra.NetStd.Communication.Protocol;

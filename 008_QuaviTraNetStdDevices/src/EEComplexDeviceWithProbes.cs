@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 
 using Microsoft.Extensions.Logging;
 
+using QuaviTra.NetStd.Communication;
 using QuaviTra.NetStd.Communication.Logging;
 using QuaviTra.NetStd.Communication.TransmissionLayer;
 using QuaviTra.NetStd.Devices.Common;
@@ -26,7 +27,7 @@ using QuaviTra.NetStd.Communication.Protocol.Commands;
 using QuaviTra.Measurement;
 
 namespace QuaviTra.NetStd.Devices {
-  internal class EEComplexDeviceWithProbes: EEDeviceBase<IDeviceConfigScannableProbes> {
+  internal class EEComplexDeviceWithProbes: EEDeviceBase<IDeviceConfigScannableProbes>, IEEDevice {
 #region fields
 
     private byte _modbusSubModuleNr;
@@ -167,7 +168,7 @@ namespace QuaviTra.NetStd.Devices {
 
     #region Display
 
-    public async Task<(IDisplaySettings displaySettings, IReadOnlyCollection<IDisplayWindowLine> displayWindowLines)> GetDisplaySettingsAsync() {
+    public async Task<(IDisplaySettings displaySettings, IReadOnlyCollection<IDisplayWindowLine> displayedLines)> GetDisplaySettingsAsync() {
       var availableDataPoints = AvailableDataPoints;
       var listLines = new List<DisplayWindowLine>();
 
@@ -178,7 +179,7 @@ namespace QuaviTra.NetStd.Devices {
             AvailableDataPoints = availableDataPoints,
             SelectedDataPoint = availableDataPoints.FirstOrDefault(dp => dp.Id == lineResult.DpIdx),
             Enabled = lineResult.Enabled,
-            Precision = (sbyte)lineResult.Precision,
+            Precision = lineResult.Precision,
             IsReadOnly = _ProbeDiscovery
           };
           listLines.Add(line);
@@ -205,11 +206,11 @@ namespace QuaviTra.NetStd.Devices {
     public override async Task<(IProbeSettings probeSettings, IReadOnlyCollection<IProbeConfiguration> probeList)> GetProbesAsync() {
       // get common probe settings
       var probeSettings = new ProbeSettings(_deviceConfig);
-      var resModeConf = await _protEE31.GetModeConfAsync(new GetModeConfCmdParams(_deviceConfig.ModeConfIndex[ConfigurableMode.NumberOfRetries]));
+      var resModeConf = await _protEE31.GetModeConfAsync(new GetModeConfCmdParams(_deviceConfig.ModeConfIndex[ConfigurableMode.GlobalProbeRetries]));
       resModeConf.ThrowOnFailure();
       probeSettings.NrOfRetries = resModeConf.Value.Byte;
 
-      resModeConf = await _protEE31.GetModeConfAsync(new GetModeConfCmdParams(_deviceConfig.ModeConfIndex[ConfigurableMode.ModbusResponseTimeout]));
+      resModeConf = await _protEE31.GetModeConfAsync(new GetModeConfCmdParams(_deviceConfig.ModeConfIndex[ConfigurableMode.GlobalProbeTimeoutMs]));
       resModeConf.ThrowOnFailure();
       probeSettings.TimeoutMs = resModeConf.Value.UInt16;
 
@@ -287,7 +288,7 @@ namespace QuaviTra.NetStd.Devices {
         var relayOutput = new RelayOutputConfiguration(id) {
           AvailableDataPoints = availableDataPoints,
           IsReadOnly = _ProbeDiscovery,
-          CheckMeasurementRangeMode = _ProbeDiscovery ? CheckOutputMeasurementRangeMode.IgnoreCheck : CheckOutputMeasurementRangeMode.Use,
+          CheckMeasurementRangeMode = _ProbeDiscovery ? CheckOutputMeasurementRangeMode.None : CheckOutputMeasurementRangeMode.Check,
         };
         await relayOutput.ReadFromDeviceAsync(_protEE31, new OptionalReadFeatureData {
           AvailableDataPoints = availableDataPoints,
@@ -348,8 +349,8 @@ namespace QuaviTra.NetStd.Devices {
 
       byte nr;
       if (probeSettings != null) {
-        (await _protEE31.SetModeConfAsync(new SetModeConfCmdParams(_deviceConfig.ModeConfIndex[ConfigurableMode.NumberOfRetries], new EE31Value { Byte = (byte)probeSettings.NrOfRetries }))).ThrowOnFailure();
-        (await _protEE31.SetModeConfAsync(new SetModeConfCmdParams(_deviceConfig.ModeConfIndex[ConfigurableMode.ModbusResponseTimeout], new EE31Value { UInt16 = (ushort)probeSettings.TimeoutMs }))).ThrowOnFailure();
+        (await _protEE31.SetModeConfAsync(new SetModeConfCmdParams(_deviceConfig.ModeConfIndex[ConfigurableMode.GlobalProbeRetries], new EE31Value { Byte = (byte)probeSettings.NrOfRetries }))).ThrowOnFailure();
+        (await _protEE31.SetModeConfAsync(new SetModeConfCmdParams(_deviceConfig.ModeConfIndex[ConfigurableMode.GlobalProbeTimeoutMs], new EE31Value { UInt16 = (ushort)probeSettings.TimeoutMs }))).ThrowOnFailure();
 
         (await _protEE31.SetCommunicationParamsAsync(
           ComParamBitsFactory.GetBaudrateBits(probeSettings.RS485Settings.ComPortSettings),
@@ -416,7 +417,7 @@ namespace QuaviTra.NetStd.Devices {
 
             // Data points marked with the invalid register type are empty slots and are not
             // copied.
-            if (res.SourceType != (byte)ModbusRegisterType.Invalid) {
+            if ((byte)res.SourceType != (byte)ModbusRegisterType.Invalid) {
               (await _protEE31.SetDataPointConfigAsync(new SetDataPointConfigCmdParams(nr, res.ProbeID, res.SourceType, res.FuncCode, res.SourceRegAddr, res.RequestIntervalMs, res.DataType, res.ScaleFactor, res.WarningMin, res.WarningMax, res.LimitHysteresis, res.Unit))).ThrowOnFailure();
             }
           }
@@ -550,7 +551,7 @@ namespace QuaviTra.NetStd.Devices {
           try {
             // Each probe is switched to the tunneled protocol for its reads, and the inner finally
             // switches it back to the sensor protocol even when the loop continues early.
-            var protRes = await TunnelHelper.SwitchProtocolAsync(_protEE31, busAddr, BusProtocolType.EE31, _modbusSubModuleNr);
+            var protRes = await TunnelHelper.SwitchProtocolAsync(_protEE31, busAddr, BusProtocolType.EE31Slave, _modbusSubModuleNr);
             if (protRes.Code != EECmdResultCode.OK) {
               Logger.LogError("Probe ({busAddr}) communication failed.", busAddr);
               continue;
@@ -746,7 +747,7 @@ namespace QuaviTra.NetStd.Devices {
       var busAddr = dataPoint?.ProbeId ?? throw new ArgumentNullException(nameof(dataPoint), $"{nameof(dataPoint)} and {nameof(dataPoint.ProbeId)} MUST NOT be null");
       try {
         await TunnelHelper.SilenceModbusCommunicationAsync(_protEE31, _deviceConfig, true);
-        await TunnelHelper.SwitchProtocolAsync(_protEE31, busAddr, BusProtocolType.EE31, _modbusSubModuleNr);
+        await TunnelHelper.SwitchProtocolAsync(_protEE31, busAddr, BusProtocolType.EE31Slave, _modbusSubModuleNr);
         var result = await _protEE31.TunneledEE31DataAsync<EECmdResultBase>(_modbusSubModuleNr, busAddr, new SetCalibrationOffsetGainCmdParams(mvCodeForCalib, offset, gain, lower, upper));
         if (result.Code != EECmdResultCode.OK) {
           Logger.LogWarning("Unable to set calibration data for {mvCodeForCalib} ({offset:F2}, {gain:F2}, {lower:F2}, {upper:F2})", mvCodeForCalib, offset, gain, lower, upper);

@@ -1,5 +1,4 @@
 using QuaviTra.Measurement;
-using QuaviTra.NetStd.Communication.Base;
 using QuaviTra.NetStd.Communication.TransmissionLayer;
 using QuaviTra.NetStd.Devices.Common;
 using QuaviTra.NetStd.Devices.Features.MultiPointCalibration;
@@ -9,7 +8,7 @@ namespace QuaviTra.NetStd.Devices;
 /// <summary>
 /// Common implementation for device classes without configurations.
 /// </summary>
-internal class EEDeviceNoConfig : EEDeviceBase<Configuration.IDeviceConfiguration>
+internal class EEDeviceNoConfig : EEDeviceBase<Configuration.IDeviceConfiguration>, IEEDevice
 {
     /// <summary>
     /// Initializes a new instance of the <see cref="EEDeviceNoConfig"/> class.

@@ -139,6 +139,8 @@ public sealed class EEDeviceManager : IDisposable
         {
             MCP2221Port.AddIfNotExists(ports, comPorts);
             DevicePortI2C.AddIfNotExists(ports, _availablePorts);
+            EthernetPort.AddIfNotExists(ports, _availablePorts, _httpClient);
+            DevicePortBLE.AddIfNotExists(ports, _availablePorts);
         }
 
         if (_enableEmulation)

@@ -136,6 +136,11 @@ namespace QuaviTra.NetStd.Devices
     CondensationDetected = 0x19,
 
     /// <summary>
+    /// Logging to the memory of the device is active (code not known, next free one).
+    /// </summary>
+    LogToMemoryActive = 0x1A,
+
+    /// <summary>
     /// [P][S] Power supply (USB) of the device has a failure (not stable).
     /// </summary>
     PowerSupplyFailure = 0x20,

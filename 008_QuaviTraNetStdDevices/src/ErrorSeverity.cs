@@ -36,5 +36,15 @@ namespace QuaviTra.NetStd.Devices
     /// guaranteed anymore. Please contact our support and send us the logfile for further investigation.
     /// </summary>
     Fatal = 4,
+
+    /// <summary>
+    /// Names the device configurations and the client use for the severities above.
+    /// </summary>
+    Info = None,
+    Information = None,
+    Warning = SubNormalOp,
+    SensorAlarm = SubNormalOp,
+    Error = ServiceRecommended,
+    SensorError = ServiceRecommended,
   }
 }

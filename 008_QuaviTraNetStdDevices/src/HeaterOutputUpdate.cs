@@ -42,7 +42,7 @@ internal class HeaterOutputUpdate : IConfigurationUpdateInternal
   }
 
   // Is the update relevant for the connected device
-  public async Task<(bool check, DeviceError error)> CheckRequirementsAsync(IEE31Protocol protocol)
+  public async Task<(bool ok, DeviceError error)> CheckRequirementsAsync(IEE31Protocol protocol)
   {
     // The protocol is kept so that a later ApplyAsync uses the same connection.
     this.EE31 = protocol ?? throw new ArgumentNullException(nameof(protocol));
@@ -51,7 +51,7 @@ internal class HeaterOutputUpdate : IConfigurationUpdateInternal
     // An invalid-parameter reply to the slave firmware query is reported as a missing sub-module
     // instead of thrown.
     if (fwResult.Code == EECmdResultCode.InvalidParameter)
-      return (false, new DeviceError(AppResources.Err_NoSubModule));
+      return (false, new DeviceError(AppResources.Err_NoSubModule, ErrorSeverity.None));
     else
       fwResult.ThrowOnFailure();
 

@@ -83,7 +83,7 @@ namespace QuaviTra.NetStd.Devices
         /// default.
         /// </summary>
         public FirmwareInfo FirmwareRev { get; }
-        IReadOnlyCollection<ILabeledValue<string>> FirmwareRevSlaves { get; }
+        IReadOnlyCollection<ILabeledValue> FirmwareRevSlaves { get; }
         ushort HWCode { get; }
 
         bool IsBootloader { get; }
@@ -101,8 +101,8 @@ namespace QuaviTra.NetStd.Devices
         /// Nullable, so null can mean the state is unknown.
         /// </summary>
         bool? SensorDiscoveryOn { get; }
-        ILabeledValue<string?> SerialNumber { get; }
-        IReadOnlyCollection<ILabeledValue<string>> SerialNumberSlaves { get; }
+        ILabeledValue SerialNumber { get; }
+        IReadOnlyCollection<ILabeledValue> SerialNumberSlaves { get; }
         /// <summary>
         /// Nullable, so null can mean the state is unknown.
         /// </summary>

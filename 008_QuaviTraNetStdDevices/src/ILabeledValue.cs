@@ -11,4 +11,8 @@ namespace QuaviTra.NetStd.Devices
         /// </summary>
         T Value { get; internal set;}
     }
+
+    public interface ILabeledValue : ILabeledValue<string>
+    {
+    }
 }

@@ -38,6 +38,8 @@ namespace QuaviTra.NetStd.Devices
         public ushort Group { get; set; }
         public string Label { get; private set; }
 
+        public FactoryResetType Type => FactoryResetType.Parameter;
+
         /// <summary>
         /// Clone goes through the copy constructor, so the copy gets a freshly localized Label.
         /// </summary>

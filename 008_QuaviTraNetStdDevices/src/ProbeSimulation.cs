@@ -1,4 +1,5 @@
 using System.Text.Json.Serialization;
+using QuaviTra.NetStd.Devices.Features;
 
 namespace QuaviTra.NetStd.Devices;
 

@@ -6,6 +6,11 @@ namespace QuaviTra.NetStd.Devices.Authentication
     public enum PCS10Role
     {
         /// <summary>
+        /// No role (not signed in), below User
+        /// </summary>
+        None = -1,
+
+        /// <summary>
         /// General user level roles (First level)
         /// </summary>
         User = 0,

@@ -1,5 +1,4 @@
 using QuaviTra.NetStd.Communication.Protocol.Commands;
-using QuaviTra.NetStd.Communication.Protocol.ExecutionResults;
 
 namespace QuaviTra.NetStd.Devices.Common
 {

@@ -11,5 +11,6 @@ namespace QuaviTra.NetStd.Devices.Common
         , Err_ExecuteCommand
         , Err_FeatureNotAvail
         , Err_FeatureNotInit
+        , Err_ExecuteCommandData
     }
 }

@@ -14,6 +14,12 @@ namespace QuaviTra.NetStd.Devices.Common
   public static class Globals
   {
     private static readonly ILogger Logger = LogManager.GetLogger(nameof(Globals));
+
+    /// <summary>
+    /// 0 °C in Kelvin.
+    /// </summary>
+    public const double ZERO_CELCIUS = 273.15;
+
     public static string DeviceExceptionString(DeviceExceptions exc)
     {
       return GetLocalizedString($"{exc}");
@@ -38,7 +44,7 @@ namespace QuaviTra.NetStd.Devices.Common
     /// Looks up "{resourceName}_{deviceIdentifier}" first, then the plain name; a missing resource
     /// or a failing format returns resourceName itself, so callers always get a non-null string.
     /// </summary>
-    public static string GetLocalizedString(string resourceName, string? deviceIdentifier = null, params object[] args)
+    public static string GetLocalizedString(this string resourceName, string? deviceIdentifier = null, params object[] args)
     {
       try
       {

@@ -20,7 +20,7 @@ namespace QuaviTra.NetStd.Devices.Common
       bool silence)
     {
       var modeResult = await ee31.SetModeConfAsync(new SetModeConfCmdParams(
-        config.ModeConfIndex[ConfigurableMode.ModbusSilent],
+        config.ModeConfIndex[ConfigurableMode.SilenceModbus],
         silence ? Communication.Protocol.EE31Value.Byte1 : Communication.Protocol.EE31Value.Byte0
         ));
       if (modeResult.Code != EECmdResultCode.Executed)

@@ -86,7 +86,7 @@ namespace QuaviTra.NetStd.Devices.Configuration {
 		public override int MaxNumberOfLiveMeasurements => 6;
 
 		/// <inheritdoc/>
-		public override IReadOnlyCollection<Measurement.MeasurementVariant> MeasurementVariants { get; }
+		public override IReadOnlyCollection<Measurement.MeasurementVariant> MeasurementVariants { get; } = [];
 
 		/// <inheritdoc/>
 		public override Features.ProcessParameters.MediumCorrection MediumCorrection { get; }
@@ -95,7 +95,7 @@ namespace QuaviTra.NetStd.Devices.Configuration {
 		public override OpticalStatusIndication OpticalStatusIndication { get; }
 
 		/// <inheritdoc/>
-		public override IReadOnlyDictionary<int, string> OutputDescriptionResource { get; }
+		public override IReadOnlyDictionary<int, string> OutputDescriptionResource { get; } = new Dictionary<int, string>();
 
 		/// <inheritdoc/>
 		public override bool ShareAnalogOutputMode => true;

@@ -16,7 +16,6 @@ using QuaviTra.NetStd.Devices.Features.MultiPointCalibration;
 using QuaviTra.NetStd.Devices.Features.Outputs;
 using QuaviTra.NetStd.Devices.Features.ProcessParameters;
 using QuaviTra.NetStd.Devices.Features.VolFlowCrossSection;
-using QuaviTra.NetStd.Devices.Measurement;
 
 namespace QuaviTra.NetStd.Devices.Configuration
 {
@@ -73,8 +72,8 @@ namespace QuaviTra.NetStd.Devices.Configuration
     /// </summary>
     public virtual Dictionary<BusProtocolType, Limit<ushort>> BusAddressRanges { get; } = new()
     {
-      { BusProtocolType.ModBus_RTU, _defaultBusAddressRange },
-      { BusProtocolType.CANOpen, new Limit<ushort>(1, 127) },
+      { BusProtocolType.Modbus, _defaultBusAddressRange },
+      { BusProtocolType.CANopen, new Limit<ushort>(1, 127) },
       { BusProtocolType.PROFIBUS, new Limit<ushort>(0, 127) },
       { BusProtocolType.ModBus_TCP, new Limit<ushort>(1, 247) },
     };
@@ -358,7 +357,7 @@ namespace QuaviTra.NetStd.Devices.Configuration
       if (StatusInformation != null)
         ret.Add(DeviceFeature.StatusInformation);
       else
-        ret.Add(DeviceFeature.DeviceErrorList);
+        ret.Add(DeviceFeature.DeviceErrors);
 
       if (ModbusMap != null)
         ret.Add(DeviceFeature.ModbusMap);

@@ -371,7 +371,7 @@ namespace QuaviTra.NetStd.Devices.Configuration
 
         /// <inheritdoc/>
         public override bool OutputSupportsConstValueOutputOverride =>
-            _firmwareRev >= DeviceFirmware.VersionFormat.BuildFirmwareVersionCoded(2, 0, 0);
+            _firmwareRev >= Downloader.DeviceFirmware.VersionFormat.BuildFirmwareVersionCoded(2, 0, 0);
 
         /// <inheritdoc />
         public override IReadOnlyCollection<byte> RequestOutputIds(
@@ -566,7 +566,7 @@ namespace QuaviTra.NetStd.Devices.Configuration
             DeviceFeature feature,
             HashSet<PCS10Role> roles)
         {
-            if (feature == DeviceFeature.SensingElement && !roles.IsElevated(requestedRole: PCS10Role.EEUser)) 
+            if (feature == DeviceFeature.SensingElement && !roles.IsElevated(minRequired: PCS10Role.EEUser)) 
                 return false;
 
             // Features other than SensingElement are never refused here, even when the role set is

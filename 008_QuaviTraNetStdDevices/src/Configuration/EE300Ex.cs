@@ -30,7 +30,7 @@ namespace QuaviTra.NetStd.Devices.Configuration
 			{0xBABA , ModelText },
 		};
 
-		public override BusProtocolType CustomerBusProtocol => BusProtocolType.Protocol177;
+		public override BusProtocolType CustomerBusProtocol => BusProtocolType.EE31Slave;
 
 		/// <summary>
 		/// Firmware at or below 1000004 uses the oldest table, at or above 2001010 the newest,

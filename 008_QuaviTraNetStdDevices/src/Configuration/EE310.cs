@@ -69,14 +69,14 @@ namespace QuaviTra.NetStd.Devices.Configuration
 			{
 				return MVCodeRangeFactory.Build(new Dictionary<MVCode, Limit<double>>
 				{
-					[MeasurementValue.FrostPointTemperature] = new Limit<double>(-80, 250),
-					[MeasurementValue.RelativeHumidity] = new Limit<double>(0, 100),
-					[MeasurementValue.ElectricCurrent] = new Limit<double>(0, 10000),
-					[MeasurementValue.LowerOutputLimit] = new Limit<double>(-80, 200),
-					[MeasurementValue.UpperOutputLimit] = new Limit<double>(-80, 200),
-					[MeasurementValue.UpperOutputValue] = new Limit<double>(0, 5000),
-					[MeasurementValue.FrostPointAndFrostPointTemperature] = new Limit<double>(0, 10_000),
-					[MeasurementValue.RelativeHumidityAndFrostPointTemperature] = new Limit<double>(0, 10_000),
+					[MVCode.FrostPointTemperature] = new Limit<double>(-80, 250),
+					[MVCode.RelativeHumidity] = new Limit<double>(0, 100),
+					[MVCode.ElectricCurrent] = new Limit<double>(0, 10000),
+					[MVCode.LowerOutputLimit] = new Limit<double>(-80, 200),
+					[MVCode.UpperOutputLimit] = new Limit<double>(-80, 200),
+					[MVCode.UpperOutputValue] = new Limit<double>(0, 5000),
+					[MVCode.FrostPointAndFrostPointTemperature] = new Limit<double>(0, 10_000),
+					[MVCode.RelativeHumidityAndFrostPointTemperature] = new Limit<double>(0, 10_000),
 					[MVCode.Pressure2] = new Limit<double>(-80, 200),
 					[MVCode.MixingRatio] = new Limit<double>(0, 100_000),
 					[MVCode.MolarConcentration] = new Limit<double>(0, 200_000),
@@ -280,8 +280,8 @@ namespace QuaviTra.NetStd.Devices.Configuration
 		{
 			Definitions = new[]
 			{
-				new SlaveFirmwareVersionDefinition(1, true, nameof(AppResources.FirmwareRevSlave_Display), feature: DeviceFeature.DisplayLines),
-				new SlaveFirmwareVersionDefinition(2, true, nameof(AppResources.FirmwareRevSlave_Ethernet), feature:DeviceFeature.EthernetSettings),
+				new SlaveFirmwareVersionDefinition(1, true, nameof(AppResources.FirmwareRevSlave_Display), Requires: DeviceFeature.DisplayLines),
+				new SlaveFirmwareVersionDefinition(2, true, nameof(AppResources.FirmwareRevSlave_Ethernet), Requires:DeviceFeature.EthernetSettings),
 			},
 		};
 

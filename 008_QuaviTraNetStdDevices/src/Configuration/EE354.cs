@@ -76,9 +76,9 @@ namespace QuaviTra.NetStd.Devices.Configuration
 			{
 				return MVCodeRangeFactory.Build(new Dictionary<MVCode, Limit<double>>
 				{
-					[MeasurementValue.FrostPointTemperature] = new Limit<double>(-80, 250),
-					[MeasurementValue.RelativeHumidity] = new Limit<double>(0, 100),
-					[MeasurementValue.ElectricCurrent] = new Limit<double>(0, 10000),
+					[MVCode.FrostPointTemperature] = new Limit<double>(-80, 250),
+					[MVCode.RelativeHumidity] = new Limit<double>(0, 100),
+					[MVCode.ElectricCurrent] = new Limit<double>(0, 10000),
 					[MVCode.LowerOutputLimit] = new Limit<double>(-100, 200),
 					[MVCode.UpperOutputLimit] = new Limit<double>(-80, 200),
 					[MVCode.UpperOutputValue] = new Limit<double>(0, 5000),
@@ -102,16 +102,16 @@ namespace QuaviTra.NetStd.Devices.Configuration
 			{
 				return new[]
 				{
-					MeasurementValue.LowerOutputLimit,
+					MVCode.LowerOutputLimit,
 					MVCode.LowerOutputLimitUS,
-					MeasurementValue.Pressure2,
-					MeasurementValue.Pressure2US,
+					MVCode.Pressure2,
+					MVCode.Pressure2US,
 					MVCode.MolarConcentration,
-					MeasurementValue.FrostPointTemperature,
-					MeasurementValue.FrostPointTemperatureUS,
-					MeasurementValue.RelativeHumidity,
-					MeasurementValue.ElectricCurrent,
-					MeasurementValue.ElectricCurrentUS,
+					MVCode.FrostPointTemperature,
+					MVCode.FrostPointTemperatureUS,
+					MVCode.RelativeHumidity,
+					MVCode.ElectricCurrent,
+					MVCode.ElectricCurrentUS,
 				};
 			}
 		}
@@ -122,10 +122,10 @@ namespace QuaviTra.NetStd.Devices.Configuration
 			{
 				return new[]
 				{
-					MeasurementValue.LowerOutputLimit,
+					MVCode.LowerOutputLimit,
 					MVCode.LowerOutputLimitUS,
-					MeasurementValue.Pressure2,
-					MeasurementValue.Pressure2US,
+					MVCode.Pressure2,
+					MVCode.Pressure2US,
 					MVCode.MolarConcentration,
 				};
 			}
@@ -173,7 +173,7 @@ namespace QuaviTra.NetStd.Devices.Configuration
 		public EE354()
 		{
 			// Fallback has no lower bound and an upper bound of 1.
-			AnalogOutputFallback = new AnalogOutputFallback2(minValue: null, maxValue: 1);
+			AnalogOutputFallback = new AnalogOutputFallback2(null, 1);
 
 			// Commands are addressed by EE31 index, so the translation table below must stay
 			// consistent with the device's index layout.
@@ -204,17 +204,17 @@ namespace QuaviTra.NetStd.Devices.Configuration
 						103,
 						new List<MVCodeTranslationData>(12)
 						{
-							new MVCodeTranslationData { EE31Index = 0, MVCode = MeasurementValue.FrostPointTemperature, MVCodeUS = MeasurementValue.FrostPointTemperatureUS },
-							new MVCodeTranslationData { EE31Index = 1, MVCode = MeasurementValue.RelativeHumidity, MVCodeUS = MeasurementValue.RelativeHumidity },
-							new MVCodeTranslationData { EE31Index = 2, MVCode = MeasurementValue.ElectricCurrent, MVCodeUS = MeasurementValue.ElectricCurrentUS },
-							new MVCodeTranslationData { EE31Index = 3, MVCode = MeasurementValue.LowerOutputLimit, MVCodeUS = MVCode.LowerOutputLimitUS },
-							new MVCodeTranslationData { EE31Index = 4, MVCode = MeasurementValue.UpperOutputLimit, MVCodeUS = MVCode.UpperOutputLimitUS },
-							new MVCodeTranslationData { EE31Index = 5, MVCode = MeasurementValue.UpperOutputValue, MVCodeUS = MVCode.UpperOutputValueUS },
-							new MVCodeTranslationData { EE31Index = 6, MVCode = MeasurementValue.FrostPointAndFrostPointTemperature, MVCodeUS = MVCode.FrostPointAndFrostPointTemperatureUS },
-							new MVCodeTranslationData { EE31Index = 7, MVCode = MeasurementValue.RelativeHumidityAndFrostPointTemperature, MVCodeUS = MVCode.RelativeHumidityAndFrostPointTemperatureUS },
-							new MVCodeTranslationData { EE31Index = 8, MVCode = MeasurementValue.Pressure2, MVCodeUS = MeasurementValue.Pressure2US },
-							new MVCodeTranslationData { EE31Index = 13, MVCode = MeasurementValue.ActivityA_w, MVCodeUS = MeasurementValue.ActivityA_w },
-							new MVCodeTranslationData { EE31Index = 14, MVCode = MeasurementValue.MixingRatio, MVCodeUS = MeasurementValue.MixingRatio },
+							new MVCodeTranslationData { EE31Index = 0, MVCode = MVCode.FrostPointTemperature, MVCodeUS = MVCode.FrostPointTemperatureUS },
+							new MVCodeTranslationData { EE31Index = 1, MVCode = MVCode.RelativeHumidity, MVCodeUS = MVCode.RelativeHumidity },
+							new MVCodeTranslationData { EE31Index = 2, MVCode = MVCode.ElectricCurrent, MVCodeUS = MVCode.ElectricCurrentUS },
+							new MVCodeTranslationData { EE31Index = 3, MVCode = MVCode.LowerOutputLimit, MVCodeUS = MVCode.LowerOutputLimitUS },
+							new MVCodeTranslationData { EE31Index = 4, MVCode = MVCode.UpperOutputLimit, MVCodeUS = MVCode.UpperOutputLimitUS },
+							new MVCodeTranslationData { EE31Index = 5, MVCode = MVCode.UpperOutputValue, MVCodeUS = MVCode.UpperOutputValueUS },
+							new MVCodeTranslationData { EE31Index = 6, MVCode = MVCode.FrostPointAndFrostPointTemperature, MVCodeUS = MVCode.FrostPointAndFrostPointTemperatureUS },
+							new MVCodeTranslationData { EE31Index = 7, MVCode = MVCode.RelativeHumidityAndFrostPointTemperature, MVCodeUS = MVCode.RelativeHumidityAndFrostPointTemperatureUS },
+							new MVCodeTranslationData { EE31Index = 8, MVCode = MVCode.Pressure2, MVCodeUS = MVCode.Pressure2US },
+							new MVCodeTranslationData { EE31Index = 13, MVCode = MVCode.ActivityA_w, MVCodeUS = MVCode.ActivityA_w },
+							new MVCodeTranslationData { EE31Index = 14, MVCode = MVCode.MixingRatio, MVCodeUS = MVCode.MixingRatio },
 							new MVCodeTranslationData { EE31Index = 17, MVCode = MVCode.MolarConcentration, MVCodeUS = MVCode.MolarConcentration },
 						}
 					},
@@ -228,7 +228,7 @@ namespace QuaviTra.NetStd.Devices.Configuration
 					[MVClass.FrostpointTemperature] = new SelfAdjustment
 					{
 						CmdWrite = 111,
-						MVCode = MeasurementValue.LowerOutputLimit,
+						MVCode = MVCode.LowerOutputLimit,
 						CmdRead = 107,
 						AddressOffset = 437,
 						AddressGain = 433,

@@ -54,9 +54,9 @@ namespace QuaviTra.NetStd.Devices.Configuration
             {
                 return MVCodeRangeFactory.Build(new Dictionary<MVCode, Limit<double>>
                 {
-                    [MeasurementValue.FrostPointTemperature] = new Limit<double>(-80, 250),
-                    [MeasurementValue.RelativeHumidity] = new Limit<double>(0, 100),
-                    [MeasurementValue.ElectricCurrent] = new Limit<double>(0, 10000),
+                    [MVCode.FrostPointTemperature] = new Limit<double>(-80, 250),
+                    [MVCode.RelativeHumidity] = new Limit<double>(0, 100),
+                    [MVCode.ElectricCurrent] = new Limit<double>(0, 10000),
                     [MVCode.LowerOutputLimit] = new Limit<double>(-125, 200),
                     [MVCode.UpperOutputLimit] = new Limit<double>(-80, 200),
                     [MVCode.UpperOutputValue] = new Limit<double>(0, 5000),

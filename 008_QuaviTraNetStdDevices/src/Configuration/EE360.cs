@@ -27,11 +27,11 @@ namespace QuaviTra.NetStd.Devices.Configuration
 			{
 				return new[]
 				{
-					MeasurementValue.FrostPointTemperature,
-					MeasurementValue.FrostPointTemperatureUS,
-					MeasurementValue.RelativeHumidity,
-					MeasurementValue.MixingRatio,
-					MeasurementValue.ActivityA_w
+					MVCode.FrostPointTemperature,
+					MVCode.FrostPointTemperatureUS,
+					MVCode.RelativeHumidity,
+					MVCode.MixingRatio,
+					MVCode.ActivityA_w
 				};
 			}
 		}

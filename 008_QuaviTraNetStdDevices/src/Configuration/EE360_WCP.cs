@@ -2,8 +2,6 @@ using QuaviTra.Measurement;
 using System.Collections.Generic;
 using QuaviTra.NetStd.Devices.Common;
 using QuaviTra.NetStd.Devices.Features;
-using QuaviTra.NetStd.Devices.Features.Deserialization;
-using QuaviTra.NetStd.Devices.Services.CmdExecution;
 
 namespace QuaviTra.NetStd.Devices.Configuration
 {

@@ -6,9 +6,7 @@ using QuaviTra.NetStd.Communication.Protocol.Commands;
 using QuaviTra.NetStd.Devices.Authentication;
 using QuaviTra.NetStd.Devices.Common;
 using QuaviTra.NetStd.Devices.Features;
-using QuaviTra.NetStd.Devices.Features.Deserialization;
 using QuaviTra.NetStd.Devices.Features.Outputs;
-using QuaviTra.NetStd.Devices.Services.CmdExecution;
 
 namespace QuaviTra.NetStd.Devices.Configuration
 {
@@ -182,8 +180,8 @@ namespace QuaviTra.NetStd.Devices.Configuration
             // Analog output limits per mode: 4 to 20 mA for current and 0 to 10 V for voltage.
             AnalogOutLimit = new Dictionary<AnalogOutputMode, Limit<float>>
             {
-                { AnalogOutputMode.mA, new Limit<float>(4, 20) },
-                { AnalogOutputMode.V, new Limit<float>(0, 10) }
+                { AnalogOutputMode.Current, new Limit<float>(4, 20) },
+                { AnalogOutputMode.Voltage, new Limit<float>(0, 10) }
             };
 
             // Commands 51 and 52 are marked unsupported; 52 and 103 are capped at 12 parameters.

@@ -4,9 +4,7 @@ using QuaviTra.NetStd.Communication.Protocol.Commands;
 using QuaviTra.NetStd.Devices.Authentication;
 using QuaviTra.NetStd.Devices.Common;
 using QuaviTra.NetStd.Devices.Features;
-using QuaviTra.NetStd.Devices.Features.Deserialization;
 using QuaviTra.NetStd.Devices.Features.Outputs;
-using QuaviTra.NetStd.Devices.Services.CmdExecution;
 
 namespace QuaviTra.NetStd.Devices.Configuration
 {

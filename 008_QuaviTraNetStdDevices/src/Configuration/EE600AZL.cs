@@ -17,8 +17,8 @@ internal class EE600AZL : EE600A
     public override IReadOnlyDictionary<AnalogOutputMode, Limit<float>> AnalogOutputErrorIndicationLimit =>
         new Dictionary<AnalogOutputMode, Limit<float>>
         {
-            { AnalogOutputMode.Mode420mA, new Limit<float>(4, 21) },
-            { AnalogOutputMode.Mode0V10V, new Limit<float>(0, 11) },
+            { AnalogOutputMode.Current, new Limit<float>(4, 21) },
+            { AnalogOutputMode.Voltage, new Limit<float>(0, 11) },
         };
 
     public override IDictionary<ushort, string> BootloaderHWCode =>

@@ -42,7 +42,7 @@ namespace QuaviTra.NetStd.Devices.Configuration
 
         ///<inheritdoc/>
         public override IReadOnlyCollection<DisplayMode> DisplayModes => [
-                                                                             DisplayMode.MVCode
+                                                                             DisplayMode.OneLine
                                                                          ];
 
         ///<inheritdoc/>

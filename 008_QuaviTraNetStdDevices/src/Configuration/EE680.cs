@@ -4,7 +4,6 @@ using QuaviTra.NetStd.Communication.Protocol;
 using QuaviTra.NetStd.Communication.Protocol.Commands;
 using QuaviTra.NetStd.Devices.Common;
 using QuaviTra.NetStd.Devices.Features;
-using QuaviTra.NetStd.Devices.Properties;
 
 namespace QuaviTra.NetStd.Devices.Configuration
 {
@@ -151,17 +150,17 @@ namespace QuaviTra.NetStd.Devices.Configuration
         {
             AvailableModesSinceFwRev = new Dictionary<string, IReadOnlyCollection<CommunicationMode>>
             {
-                {"0.0.0", new []{CommunicationMode.Analogue, CommunicationMode.Modbus} }
+                {"0.0.0", new []{Features.CommunicationMode.Analogue, Features.CommunicationMode.Modbus} }
             },
             EE31_0xD5_Values = new Dictionary<CommunicationMode, EE31Value>
             {
-                {CommunicationMode.Analogue, new EE31Value{ Byte = 0x0A } },
-                {CommunicationMode.Modbus, new EE31Value{ Byte = 0x00 } }
+                {Features.CommunicationMode.Analogue, new EE31Value{ Byte = 0x0A } },
+                {Features.CommunicationMode.Modbus, new EE31Value{ Byte = 0x00 } }
             },
             EE31_0xE5_Values = new Dictionary<CommunicationMode, BusProtocolType>
             {
-                {CommunicationMode.Analogue, BusProtocolType.EE_ASCII_CHECKSUM_BIN },
-                {CommunicationMode.Modbus, BusProtocolType.EE_ASCII_CHECKSUM_BIN }
+                {Features.CommunicationMode.Analogue, BusProtocolType.EE_ASCII_CHECKSUM_BIN },
+                {Features.CommunicationMode.Modbus, BusProtocolType.EE_ASCII_CHECKSUM_BIN }
             }
         };
 

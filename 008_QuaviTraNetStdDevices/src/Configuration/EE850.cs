@@ -5,7 +5,6 @@ using QuaviTra.NetStd.Communication.Protocol;
 using QuaviTra.NetStd.Communication.Protocol.Commands;
 using QuaviTra.NetStd.Devices.Common;
 using QuaviTra.NetStd.Devices.Features;
-using QuaviTra.NetStd.Devices.Properties;
 
 namespace QuaviTra.NetStd.Devices.Configuration
 {
@@ -215,10 +214,10 @@ namespace QuaviTra.NetStd.Devices.Configuration
         public override IReadOnlyDictionary<AnalogOutputMode, Limit<float>> AnalogOutLimit { get; } = new Dictionary<AnalogOutputMode, Limit<float>>()
         {
             {
-                AnalogOutputMode.UA, new Limit<float>(4, 20)
+                AnalogOutputMode.Current, new Limit<float>(4, 20)
             },
             {
-                AnalogOutputMode.UV, new Limit<float>(0, 10)
+                AnalogOutputMode.Voltage, new Limit<float>(0, 10)
             }
         };
         /// <summary>

@@ -3,7 +3,6 @@ using QuaviTra.Measurement;
 using QuaviTra.NetStd.Communication.Protocol.Commands;
 using QuaviTra.NetStd.Devices.Common;
 using QuaviTra.NetStd.Devices.Features;
-using QuaviTra.NetStd.Devices.Properties;
 
 namespace QuaviTra.NetStd.Devices.Configuration
 {

@@ -24,11 +24,11 @@ internal class EE872OM : DeviceConfigurationBase, IDeviceConfigMultiComSettings<
             // A new dictionary is built on every get, so callers cannot change the lists kept by
             // this configuration.
             var result = new Dictionary<BusProtocolType, IReadOnlyCollection<int>>();
-            result.Add(BusProtocolType.MODBUS, new[] { 9600, 19200, 38400, 57600 });
+            result.Add(BusProtocolType.Modbus, new[] { 9600, 19200, 38400, 57600 });
             result.Add(BusProtocolType.RS485, new[] { 9600, 19200, 38400 });
             // BACnet is the only protocol offered speeds above 57600 (76800 and 115200). RS485
             // stops at 38400.
-            result.Add(BusProtocolType.BACNET, new[] { 9600, 19200, 38400, 57600, 76800, 115200 });
+            result.Add(BusProtocolType.BACnet, new[] { 9600, 19200, 38400, 57600, 76800, 115200 });
             return result;
         }
     }
@@ -38,11 +38,11 @@ internal class EE872OM : DeviceConfigurationBase, IDeviceConfigMultiComSettings<
         get
         {
             var result = new Dictionary<BusProtocolType, IReadOnlyCollection<Parity>>();
-            result.Add(BusProtocolType.MODBUS, new Parity[] { Parity.Even, Parity.None, Parity.Odd });
+            result.Add(BusProtocolType.Modbus, new Parity[] { Parity.Even, Parity.None, Parity.Odd });
             result.Add(BusProtocolType.RS485, new Parity[] { Parity.Even, Parity.None, Parity.Odd });
             // BACnet allows only no parity and one stop bit, while Modbus and RS485 offer even,
             // none and odd parity with one or two stop bits.
-            result.Add(BusProtocolType.BACNET, new Parity[] { Parity.None });
+            result.Add(BusProtocolType.BACnet, new Parity[] { Parity.None });
             return result;
         }
     }
@@ -52,9 +52,9 @@ internal class EE872OM : DeviceConfigurationBase, IDeviceConfigMultiComSettings<
         get
         {
             var result = new Dictionary<BusProtocolType, IReadOnlyCollection<StopBits>>();
-            result.Add(BusProtocolType.MODBUS, new StopBits[] { StopBits.One, StopBits.Two });
+            result.Add(BusProtocolType.Modbus, new StopBits[] { StopBits.One, StopBits.Two });
             result.Add(BusProtocolType.RS485, new StopBits[] { StopBits.One, StopBits.Two });
-            result.Add(BusProtocolType.BACNET, new StopBits[] { StopBits.One });
+            result.Add(BusProtocolType.BACnet, new StopBits[] { StopBits.One });
             return result;
         }
     }
@@ -62,7 +62,7 @@ internal class EE872OM : DeviceConfigurationBase, IDeviceConfigMultiComSettings<
     /// <summary>
     /// Starts at MODBUS, so before any change the Com* lists are the Modbus ones.
     /// </summary>
-    public BusProtocolType Selector { get; set; } = BusProtocolType.MODBUS;
+    public BusProtocolType Selector { get; set; } = BusProtocolType.Modbus;
 
     /// <summary>
     /// All three bootloader hardware codes map to the same model text, so a device reporting any of
@@ -203,20 +203,20 @@ internal class EE872OM : DeviceConfigurationBase, IDeviceConfigMultiComSettings<
     {
         AvailableModesSinceFwRev = new Dictionary<string, IReadOnlyCollection<CommunicationMode>>
         {
-            { "0.0.0", new[] { CommunicationMode.Analogue, CommunicationMode.Modbus} },
-            { "1.1.10", new[] { CommunicationMode.Analogue, CommunicationMode.Modbus, CommunicationMode.BACnet } },
+            { "0.0.0", new[] { Features.CommunicationMode.Analogue, Features.CommunicationMode.Modbus} },
+            { "1.1.10", new[] { Features.CommunicationMode.Analogue, Features.CommunicationMode.Modbus, Features.CommunicationMode.BACnet } },
         },
         EE31_0xD5_Values = new Dictionary<CommunicationMode, EE31Value>
         {
-            [CommunicationMode.Analogue] = new EE31Value { Byte = 0x0A },
-            [CommunicationMode.Modbus] = new EE31Value { Byte = 0x00 },
-            [CommunicationMode.BACnet] = new EE31Value { Byte = 0x0A },
+            [Features.CommunicationMode.Analogue] = new EE31Value { Byte = 0x0A },
+            [Features.CommunicationMode.Modbus] = new EE31Value { Byte = 0x00 },
+            [Features.CommunicationMode.BACnet] = new EE31Value { Byte = 0x0A },
         },
         EE31_0xE5_Values = new Dictionary<CommunicationMode, BusProtocolType>
         {
-            [CommunicationMode.Analogue] = BusProtocolType.RS485,
-            [CommunicationMode.Modbus] = BusProtocolType.RS485,
-            [CommunicationMode.BACnet] = BusProtocolType.BACNET
+            [Features.CommunicationMode.Analogue] = BusProtocolType.RS485,
+            [Features.CommunicationMode.Modbus] = BusProtocolType.RS485,
+            [Features.CommunicationMode.BACnet] = BusProtocolType.BACnet
         }
     };
 

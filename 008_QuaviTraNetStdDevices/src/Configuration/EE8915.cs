@@ -29,7 +29,7 @@ internal class EE8915 : DeviceConfigurationBase
     /// <summary>
     /// This model always uses Modbus for its customer bus.
     /// </summary>
-    public override BusProtocolType CustomerBusProtocol => BusProtocolType.MODBUS;
+    public override BusProtocolType CustomerBusProtocol => BusProtocolType.Modbus;
 
     public override HashSet<DeviceFeature> DefaultFeatures
         => base.DefaultFeatures.Append(

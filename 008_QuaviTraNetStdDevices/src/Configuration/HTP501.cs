@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using QuaviTra.Measurement;
 using QuaviTra.NetStd.Communication.Protocol.Commands;
+using QuaviTra.NetStd.Devices.Authentication;
 using QuaviTra.NetStd.Devices.Common;
 using QuaviTra.NetStd.Devices.Features;
 

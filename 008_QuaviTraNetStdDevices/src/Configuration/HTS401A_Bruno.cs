@@ -28,10 +28,10 @@ namespace QuaviTra.NetStd.Devices.Configuration
 			= new Dictionary<AnalogOutputMode, Limit<float>>
 				{
 					// 4-20 mA: 4 mA to 20 mA
-					{ AnalogOutputMode.mA4_20, new Limit<float>(4, 20) },
+					{ AnalogOutputMode.Current, new Limit<float>(4, 20) },
 
 					// 0-10 mA: 0 mA to 10 mA
-					{ AnalogOutputMode.mA0_10, new Limit<float>(0, 10) },
+					{ AnalogOutputMode.Voltage, new Limit<float>(0, 10) },
 				};
 
 		/// <inheritdoc />
@@ -39,10 +39,10 @@ namespace QuaviTra.NetStd.Devices.Configuration
 			= new Dictionary<AnalogOutputMode, Limit<float>>
 				{
 					// 4-20 mA: 21 mA - constant current, no fluctuation
-					{ AnalogOutputMode.mA4_20, new Limit<float>(4, 21) },
+					{ AnalogOutputMode.Current, new Limit<float>(4, 21) },
 
 					// 0-10 mA: 11 mA - constant current, no fluctuation
-					{ AnalogOutputMode.mA0_10, new Limit<float>(0, 11) },
+					{ AnalogOutputMode.Voltage, new Limit<float>(0, 11) },
 				};
 	} // class HTS401A_Bruno
 }

@@ -109,7 +109,7 @@ internal class HTS801 : EE310, ICustomDeviceErrorMapping
 			uint major = 0, minor = 0, patch = 0;
 			// Low humidity operation needs firmware 1.1 or later. For example, 1.0.9 is removed,
 			// while 1.1.0 and 2.0.0 keep the feature.
-			VersionFormat.SplitFirmwareVersionCoded(_firmwareRev, ref major, ref minor, ref patch);
+			VersionFormat.SplitFirmwareVersionCoded(_firmwareRev, out major, out minor, out patch);
 			if (major < 1 || (major == 1 && minor < 1))
 			{
 				availableFeatures.Remove(DeviceFeature.LowHumidityOperation);
@@ -126,7 +126,7 @@ internal class HTS801 : EE310, ICustomDeviceErrorMapping
 		customDescriptionResourceName = null;
 		if (deviceError.ErrorCode == 0x0B)
 		{
-			deviceError.Severity = DeviceErrorItem.DeviceErrorSeverity.Error;
+			deviceError.Severity = (byte)ErrorSeverity.Error;
 		}
 	}
 	
@@ -257,17 +257,17 @@ internal class HTS801 : EE310, ICustomDeviceErrorMapping
 						Type = SensingElementDataType.C76pF,
 						ReadOnly = false,
 					},
-					new SensingElementData(null)
+					new SensingElementData((string)null)
 					{
 						Type = SensingElementDataType.FKppm,
 						ReadOnly = false,
 					},
-					new SensingElementData(null)
+					new SensingElementData((string)null)
 					{
 						Type = SensingElementDataType.COffset,
 						ReadOnly = false,
 					},
-					new SensingElementData(null)
+					new SensingElementData((string)null)
 					{
 						Type = SensingElementDataType.CGain,
 						ReadOnly = false,
@@ -277,12 +277,12 @@ internal class HTS801 : EE310, ICustomDeviceErrorMapping
 						Type = SensingElementDataType.R0Ohm,
 						ReadOnly = false,
 					},
-					new SensingElementData(null)
+					new SensingElementData((string)null)
 					{
 						Type = SensingElementDataType.TKppm,
 						ReadOnly = false,
 					},
-					new SensingElementData(null)
+					new SensingElementData((string)null)
 					{
 						Type = SensingElementDataType.ROffset,
 						ReadOnly = false,
@@ -296,12 +296,12 @@ internal class HTS801 : EE310, ICustomDeviceErrorMapping
 				Type = SensingElementDataGroupType.SensingElementDataPt1000,
 				Values = new SensingElementData[]
 				{
-					new SensingElementData(null)
+					new SensingElementData((string)null)
 					{
 						Type = SensingElementDataType.R0Ohm,
 						ReadOnly = false,
 					},
-					new SensingElementData(null)
+					new SensingElementData((string)null)
 					{
 						Type = SensingElementDataType.TKppm,
 						ReadOnly = false,
@@ -326,11 +326,11 @@ internal class HTS801 : EE310, ICustomDeviceErrorMapping
 		Definitions = new SlaveSerialNumberDefinition[]
 		{
 			new SlaveSerialNumberDefinition(
-				index: 3,
-				isMandatory: true,
-				resourceKey: "SerialNumberSlave_SmartProbe",
-				isSmartProbeSerialNumber: true,
-				featureToCheck: null),
+				Module: 3,
+				IsOptional: false,
+				ResourceName: "SerialNumberSlave_SmartProbe",
+				MustBeNonEmpty: true,
+				Requires: null),
 		},
 	};
 

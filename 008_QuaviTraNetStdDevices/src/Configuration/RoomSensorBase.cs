@@ -35,6 +35,11 @@ internal abstract class RoomSensorBase : DeviceConfigurationBase
 
   public override bool SuppressDisplaySettings => true;
 
+  /// <summary>
+  /// State mode of the measuring system.
+  /// </summary>
+  public StateMeasSysMode StateMeasSysMode { get; protected set; }
+
   #region Implementation of IDeviceConfiguration
 
   public override CustomModbusMap CustomModbusMap { get; } = new();

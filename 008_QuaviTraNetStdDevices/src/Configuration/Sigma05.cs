@@ -47,12 +47,12 @@ internal class Sigma05 : DeviceConfigurationBase, IDeviceConfigScannableProbes
   public override IReadOnlyDictionary<ConfigurableMode, byte> ModeConfIndex =>
     new Dictionary<ConfigurableMode, byte>
     {
-      {ConfigurableMode.Setup, 0x22},
-      {ConfigurableMode.CustomerUnlock, 0x23},
-      {ConfigurableMode.FactorySettings, 0x24},
-      {ConfigurableMode.FactorySettingsEE, 0x8C},
-      {ConfigurableMode.Calibration, 0x20},
-      {ConfigurableMode.Adjustment, 0x21},
+      {ConfigurableMode.GlobalProbeRetries, 0x22},
+      {ConfigurableMode.GlobalProbeTimeoutMs, 0x23},
+      {ConfigurableMode.GetMaxRequestTimeout, 0x24},
+      {ConfigurableMode.MeanFilterCoefficient, 0x8C},
+      {ConfigurableMode.MinMaxResetIntervalSec, 0x20},
+      {ConfigurableMode.SilenceModbus, 0x21},
     };
 
   public override bool CalibrationDoNotSendPreCondition => true;
@@ -68,7 +68,7 @@ internal class Sigma05 : DeviceConfigurationBase, IDeviceConfigScannableProbes
   public override bool DisplayEnableBackLightSwitch => false;
 
   public override IReadOnlyCollection<DisplayMode> DisplayModes =>
-    new[] {DisplayMode.Value};
+    new[] {DisplayMode.OneLine};
 
   public override bool EnableAnalogOutputModeSelection => true;
 
@@ -80,8 +80,8 @@ internal class Sigma05 : DeviceConfigurationBase, IDeviceConfigScannableProbes
     // During probe discovery, range mismatches are checked silently. Otherwise the user only gets
     // a warning.
     mode = probeDiscovery
-      ? CheckOutputMeasurementRangeMode.Silent
-      : CheckOutputMeasurementRangeMode.OnlyWarn;
+      ? CheckOutputMeasurementRangeMode.Check
+      : CheckOutputMeasurementRangeMode.Warn;
     warningText = AppResources.analogOut_Probe_RangeWarning;
   }
 

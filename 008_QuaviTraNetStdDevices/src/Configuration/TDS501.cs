@@ -86,7 +86,7 @@ internal class TDS501 : EE355
 
     // An absent analog output counts as digital, not unknown.
     _isAnalog =
-      getOutputConfigResult.AnalogOut is {OutputMode: OutputMode.Analog};
+      getOutputConfigResult.AnalogOut is {OutputMode: OutputMode.Current or OutputMode.Voltage};
   }
 
   #endregion

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using QuaviTra.Measurement;
 using QuaviTra.NetStd.Communication.Protocol;
 using QuaviTra.NetStd.Communication.Protocol.Commands;
-using QuaviTra.NetStd.Communication.Protocol.ExecutionResults;
 using QuaviTra.NetStd.Devices.Features;
 using QuaviTra.NetStd.Devices.Common;
 using AOF = QuaviTra.NetStd.Devices.Features.Outputs;

@@ -4,7 +4,6 @@ using QuaviTra.NetStd.Devices.Authentication;
 using QuaviTra.NetStd.Devices.Ethernet;
 using QuaviTra.NetStd.Devices.Ethernet.Features;
 using QuaviTra.NetStd.Devices.Features;
-using QuaviTra.NetStd.Devices.SerialBurst;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -86,7 +86,7 @@ namespace QuaviTra.NetStd.Devices.Features
             var appId = await ApplicationSettings.TryGetApplicationIdAsync(ee31);
             if (appId == null)
             {
-                throw new System.NotSupportedException($"Feature not supported: {DeviceFeature.ApplicationSettings}");
+                throw new System.NotSupportedException($"Feature not supported: {DeviceFeature.DifferentialPressureApplications}");
             }
 
             _currentApplication = appId.Value;

@@ -151,7 +151,7 @@ namespace QuaviTra.NetStd.Devices.Features
                     if (constantValue.UseOutputMV)
                         ConstantOutput = AnalogConstValueType.Measurement;
                     else
-                        ConstantOutput = AnalogConstValueType.AnalogOut;
+                        ConstantOutput = AnalogConstValueType.AnalogValue;
                 }
                 else
                     ConstantOutput = AnalogConstValueType.None;
@@ -241,7 +241,7 @@ namespace QuaviTra.NetStd.Devices.Features
             if (SupportsConstValueOutput)
             {
                 (await (ConstantOutput == AnalogConstValueType.Measurement ? ee31.SetConstantValueAsync(new SetConstantValueCmdParams_Output(PortId, ConstantOutputValue, 1)) :
-                    ConstantOutput == AnalogConstValueType.AnalogOut ? ee31.SetConstantValueAsync(new SetConstantValueCmdParams_MV(PortId, Mode == AnalogOutputMode.Voltage ? MVCode.AoOutV : MVCode.AoOutI, ConstantOutputValue, 1)) :
+                    ConstantOutput == AnalogConstValueType.AnalogValue ? ee31.SetConstantValueAsync(new SetConstantValueCmdParams_MV(PortId, Mode == AnalogOutputMode.Voltage ? MVCode.AoOutV : MVCode.AoOutI, ConstantOutputValue, 1)) :
                         ee31.SetConstantValueAsync(new SetConstantValueCmdParams_Off(PortId))))
                         .ThrowOnFailure();
             }

@@ -11,5 +11,8 @@ namespace QuaviTra.NetStd.Devices.Features
       combined.UnionWith(featuresToAppend);
       return combined;
     }
+
+    public static HashSet<DeviceFeature> Append(this HashSet<DeviceFeature> features, params DeviceFeature[] featuresToAppend)
+      => Append(features, (IEnumerable<DeviceFeature>)featuresToAppend);
   }
 }

@@ -18,7 +18,7 @@ namespace QuaviTra.NetStd.Devices.Features
         /// </summary>
         public static byte EE31_0xD5_Idx { get; set; } = 1;
 
-        public DeviceFeature Type => DeviceFeature.ApplicationSettings;
+        public DeviceFeature Type => DeviceFeature.DifferentialPressureApplications;
         public IReadOnlyCollection<IApplication> AvailableApplications { get; set; }
         public IApplication SelectedApplication { get; set; }
 
@@ -45,8 +45,7 @@ namespace QuaviTra.NetStd.Devices.Features
         /// All four values are read before any application is touched, so a failure leaves the
         /// applications unchanged.
         /// </summary>
-        public async Task ReadFromDeviceAsync(IEE31Protocol ee31,
-            System.Func<Measurement.MVCode, Limit<double>> funcMVLimit)
+        public async Task ReadFromDeviceAsync(IEE31Protocol ee31, OptionalReadFeatureData optionalFeatureData)
         {
             // Read KFactor from device
             var resultKFactor = await ee31.GetKFactorAsync();
@@ -110,7 +109,7 @@ namespace QuaviTra.NetStd.Devices.Features
         /// Parameters are written before the application selection; SelectedApplication must not be
         /// null.
         /// </summary>
-        public async Task WriteToDeviceAsync(IEE31Protocol ee31)
+        public async Task WriteToDeviceAsync(IEE31Protocol ee31, OptionalWriteFeatureData optionalFeatureData)
         {
             float? kFactor = null;
             float? mediumDensity = null;

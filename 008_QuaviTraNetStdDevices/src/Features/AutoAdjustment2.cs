@@ -7,7 +7,7 @@ namespace QuaviTra.NetStd.Devices.Features
   /// <summary>
   /// Cycle time is exchanged in whole minutes and freeze time in whole seconds.
   /// </summary>
-  internal class AutoAdjustment2 : IAutoAdjustment2
+  internal class AutoAdjustment2 : IAutoAdjustment2, IDeviceFeature
   {
     /// <summary>
     /// Cycle time runs from 1 to 43,200 minutes (30 days); freeze time from 1 to 43,200 seconds (12

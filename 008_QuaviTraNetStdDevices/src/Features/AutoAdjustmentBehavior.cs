@@ -8,7 +8,7 @@ namespace QuaviTra.NetStd.Devices.Features
   /// <summary>
   /// A single on/off switch whose labels come from resources resolved on each access.
   /// </summary>
-  internal class AutoAdjustmentBehavior : IAutoAdjustmentBehavior
+  internal class AutoAdjustmentBehavior : IAutoAdjustmentBehavior, IDeviceFeature
   {
     public DeviceFeature Type => DeviceFeature.AutoAdjustmentBehavior;
 

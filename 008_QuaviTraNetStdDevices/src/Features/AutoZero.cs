@@ -11,7 +11,7 @@ using QuaviTra.NetStd.Communication.Protocol.Commands;
 /// The auto-zero mode query doubles as the availability probe: a non-Ok result code means the
 /// feature is not supported.
 /// </summary>
-class AutoZero : IAutoZero
+class AutoZero : IAutoZero, IDeviceFeature
 {
     private GetAutoZeroModeCmdResult? _cachedAutoZeroMode;
     

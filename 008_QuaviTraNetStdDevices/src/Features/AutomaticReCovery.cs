@@ -7,7 +7,7 @@ namespace QuaviTra.NetStd.Devices.Features
   /// <summary>
   /// Automatic recovery: trigger flags are stored as mode-config bytes and timings through Times.
   /// </summary>
-  internal class AutomaticReCovery : IAutomaticReCovery
+  internal class AutomaticReCovery : IAutomaticReCovery, IDeviceFeature
   {
     public DeviceFeature Type => DeviceFeature.ARC;
 

@@ -82,7 +82,7 @@ class AutomaticReCoveryTimes
     {
         if (UseEBCommand)
         {
-            EE31CmdResultBase result = await ee31.SetArcConfigAsync(new (
+            IEECommandResult result = await ee31.SetArcConfigAsync(new (
                 BakeOutTemperature,
                 (uint)bakeOut.TotalSeconds,
                 (uint)interval.TotalSeconds,
@@ -91,19 +91,19 @@ class AutomaticReCoveryTimes
         }
         else
         {
-            EE31CmdResultBase intervalResult = await ee31.SetTimeConfAsync(D6IndexInterval, new()
+            IEECommandResult intervalResult = await ee31.SetTimeConfAsync(D6IndexInterval, new()
             {
                 UInt32 = (uint)interval.TotalSeconds,
             });
             intervalResult.ThrowOnFailure();
             
-            EE31CmdResultBase bakeOutResult = await ee31.SetTimeConfAsync(D6IndexBakeOut, new()
+            IEECommandResult bakeOutResult = await ee31.SetTimeConfAsync(D6IndexBakeOut, new()
             {
                 UInt16 = (ushort)bakeOut.TotalSeconds,
             });
             bakeOutResult.ThrowOnFailure();
             
-            EE31CmdResultBase FreezeResult = await ee31.SetTimeConfAsync(D6IndexFreeze, new()
+            IEECommandResult FreezeResult = await ee31.SetTimeConfAsync(D6IndexFreeze, new()
             {
                 UInt16 = (ushort)freeze.TotalSeconds,
             });
@@ -112,7 +112,7 @@ class AutomaticReCoveryTimes
             // The secondary indexes always get the same value as the primary ones.
             if (D6IndexBakeOut2.HasValue)
             {
-                EE31CmdResultBase bakeOut2Result = await ee31.SetTimeConfAsync(D6IndexBakeOut2.Value, new()
+                IEECommandResult bakeOut2Result = await ee31.SetTimeConfAsync(D6IndexBakeOut2.Value, new()
                 {
                     UInt16 = (ushort)bakeOut.TotalSeconds,
                 });
@@ -121,7 +121,7 @@ class AutomaticReCoveryTimes
 
             if (D6IndexFreeze2.HasValue)
             {
-                EE31CmdResultBase freeze2Result = await ee31.SetTimeConfAsync(D6IndexFreeze2.Value, new()
+                IEECommandResult freeze2Result = await ee31.SetTimeConfAsync(D6IndexFreeze2.Value, new()
                 {
                     UInt16 = (ushort)freeze.TotalSeconds,
                 });

@@ -12,7 +12,7 @@ using QuaviTra.NetStd.Communication.Protocol.Commands;
 /// When AvailableSettings is set, the device stores the reverse position of a setting rather than
 /// its value, and the mapping is applied on read and write.
 /// </summary>
-class Averaging : IAveraging
+class Averaging : IAveraging, IDeviceFeature
 {
     public DeviceFeature Type => DeviceFeature.Averaging;
         

@@ -7,7 +7,7 @@ using Common;
 using QuaviTra.NetStd.Communication.Protocol;
 using QuaviTra.NetStd.Communication.Protocol.Commands;
 
-class BACnetProperties : IBACnetProperties
+class BACnetProperties : IBACnetProperties, IDeviceFeature
 {
     private BACnetProperties()
     {

@@ -13,7 +13,7 @@ using QuaviTra.NetStd.Communication.Protocol.Commands;
 /// The mode is derived from two registers: the 0xD5 mode byte and the default bus protocol (0xE5),
 /// and both are written back.
 /// </summary>
-class CommunicationModeFeature : ICommunicationMode
+class CommunicationModeFeature : ICommunicationMode, IDeviceFeature
 {
     public DeviceFeature Type => DeviceFeature.CommunicationMode;
     

@@ -11,7 +11,7 @@ namespace QuaviTra.NetStd.Devices.Features
     /// mode configuration; the interval, bake-out and freeze times go through
     /// CondensationGuardTimes.
     /// </summary>
-    internal class CondensationGuard : ICondensationGuard
+    internal class CondensationGuard : ICondensationGuard, IDeviceFeature
     {
         public DeviceFeature Type => DeviceFeature.CondensationGuard;
 

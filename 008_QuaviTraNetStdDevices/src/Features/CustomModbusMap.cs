@@ -1,7 +1,6 @@
 using QuaviTra.Measurement;
 using QuaviTra.NetStd.Communication.Protocol;
 using QuaviTra.NetStd.Communication.Protocol.Commands;
-using QuaviTra.NetStd.Communication.Protocol.Commands.MeasurandHelpers;
 using QuaviTra.NetStd.Devices.Common;
 using Newtonsoft.Json;
 using System;
@@ -15,7 +14,7 @@ namespace QuaviTra.NetStd.Devices.Features
     /// User-defined Modbus register map. Each of MaxEntries slots holds one register address.
     /// 0xffff marks an empty slot.
     /// </summary>
-    internal class CustomModbusMap : ICustomModbusMap
+    internal class CustomModbusMap : ICustomModbusMap, IDeviceFeatureResetable
     {
         [JsonIgnore]
         public IReadOnlyCollection<ModbusMapEntry> DeviceModbusMap { get; init; } = _defaultDeviceModbusMap;

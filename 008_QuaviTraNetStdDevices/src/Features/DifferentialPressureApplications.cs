@@ -9,7 +9,7 @@ namespace QuaviTra.NetStd.Devices.Features
   /// Stores all application parameters in shared device registers; the mode-config index selects
   /// the active application.
   /// </summary>
-  internal class DifferentialPressureApplications : IDifferentialPressureApplications
+  internal class DifferentialPressureApplications : IDifferentialPressureApplications, IDeviceFeature
   {
     public DeviceFeature Type => DeviceFeature.DifferentialPressureApplications;
     public static byte EE31_0xD5_Idx { get; set; } = 1;

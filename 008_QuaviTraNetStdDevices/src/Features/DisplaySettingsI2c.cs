@@ -96,9 +96,9 @@ public class DisplaySettingsI2c
 
     /// <summary>
     /// Fills both range tables; until this runs they are empty and UpdateRange leaves the bounds
-    /// unchanged.
+    /// unchanged. Returns this instance.
     /// </summary>
-    internal async Task ReadFromDeviceAsync(I2cLCD lcd, II2CProtocol parentDevice, IEnumerable<IDataPointConfiguration> dataPoints)
+    internal async Task<DisplaySettingsI2c> ReadFromDeviceAsync(I2cLCD lcd, II2CProtocol parentDevice, IEnumerable<IDataPointConfiguration> dataPoints)
     {
         RangeVisualization = await lcd.ReadRangeVisualization(parentDevice, dataPoints);
         RestrictDisplayToLimits = await lcd.GetRestrictDisplayToLimits();
@@ -127,6 +127,7 @@ public class DisplaySettingsI2c
             (MVCode.Temperature, lowerT, upperT),
             (MVCode.Humidity, lowerRh, upperRh),
         ];
+        return this;
     }
 
     /// <summary>

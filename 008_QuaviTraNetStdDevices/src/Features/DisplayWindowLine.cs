@@ -9,7 +9,6 @@ using QuaviTra.NetStd.Communication.Protocol;
 using QuaviTra.NetStd.Communication.Protocol.Commands;
 using QuaviTra.NetStd.Devices.Common;
 using QuaviTra.NetStd.Devices.Configuration;
-using QuaviTra.NetStd.Devices.EE31;
 using QuaviTra.NetStd.Devices.Features.Display;
 
 internal class DisplayWindowLine : IDisplayWindowLine

@@ -7,7 +7,7 @@ using QuaviTra.NetStd.Communication.Protocol;
 using QuaviTra.NetStd.Communication.Protocol.Commands;
 using QuaviTra.NetStd.Devices.Common;
 
-internal class EthernetSettings : IEthernetSettings
+internal class EthernetSettings : IEthernetSettings, IDeviceFeature
 {
     public DeviceFeature Type => DeviceFeature.EthernetSettings;
 
@@ -30,7 +30,7 @@ internal class EthernetSettings : IEthernetSettings
         var ethernetState = await ee31.GetEthernetStateAsync(new(ignoredAddress));
         // Throws if the state cannot be read, so the fields below keep their old values.
         ethernetState.ThrowOnFailure();
-        DynamicIP = ((EthernetState)ethernetState.State).HasFlag(EthernetState.IPv4DHCPEnabled);
+        DynamicIP = ((EthernetState)ethernetState.State).HasFlag(EthernetState.DHCPClientActive);
 
         // The configuration request asks for the DHCP-assigned set (1) or the fixed set (0),
         // matching the state read just above.
@@ -59,6 +59,6 @@ internal class EthernetSettings : IEthernetSettings
 
         var ethernetState = await ee31.GetEthernetStateAsync(new(ignoredAddress));
         // A failed request counts as not available, it does not throw.
-        return (ethernetState.Code == EECmdResultCode.DidExecute) && ((EthernetState)ethernetState.State).HasFlag(EthernetState.EthernetPortAvailable);
+        return (ethernetState.Code == EECmdResultCode.DidExecute) && ((EthernetState)ethernetState.State).HasFlag(EthernetState.ModuleAvailable);
     }
 }

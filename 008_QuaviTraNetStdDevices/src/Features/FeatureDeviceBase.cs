@@ -46,7 +46,7 @@ abstract class FeatureDeviceBase : IDisposable, IAsyncDisposable
     /// <summary>
     /// Event notifying about changed COM port settings
     /// </summary>
-    public event EventHandler<(ComPortSettings old, ComPortSettings current)>? ComPortSettingsChangedEvent;
+    public event EventHandler<(ComPortSettings connImplSet, ComPortSettings connImplSetUpdated)>? ComPortSettingsChangedEvent;
 
     /// <summary>
     /// Event notifying a changed property

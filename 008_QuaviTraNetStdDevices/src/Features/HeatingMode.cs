@@ -11,7 +11,7 @@ namespace QuaviTra.NetStd.Devices.Features;
 /// Holds one heating mode's on/off state, stored under a mode configuration index. Only Switch is
 /// serialized to JSON.
 /// </summary>
-class HeatingMode : IHeatingMode
+class HeatingMode : IHeatingMode, IDeviceFeature
 {
     public HeatingMode()
     {

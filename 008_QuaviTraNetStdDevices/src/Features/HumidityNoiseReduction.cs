@@ -8,7 +8,7 @@ namespace QuaviTra.NetStd.Devices.Features;
 /// Humidity noise filter with an on/off flag and a coefficient, each at its own mode configuration
 /// index (30 and 31 by default).
 /// </summary>
-class HumidityNoiseReduction : IHumidityNoiseReduction
+class HumidityNoiseReduction : IHumidityNoiseReduction, IDeviceFeature
 {
     public DeviceFeature Type => DeviceFeature.HumidityNoiseReduction;
 

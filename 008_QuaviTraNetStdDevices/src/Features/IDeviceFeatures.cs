@@ -4,7 +4,6 @@ using QuaviTra.NetStd.Devices.Authentication;
 using QuaviTra.NetStd.Devices.Common;
 using QuaviTra.NetStd.Devices.Features.Outputs;
 using QuaviTra.NetStd.Devices.Features.ProcessParameters;
-using QuaviTra.NetStd.Devices.Measurement;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -25,7 +24,7 @@ namespace QuaviTra.NetStd.Devices.Features
         /// </summary>
         None = 0,
         Measurement = 1,
-        AnalogOut = 2,
+        AnalogValue = 2,
     }
 
     /// <summary>
@@ -56,6 +55,16 @@ namespace QuaviTra.NetStd.Devices.Features
         AirVelocity = 0x04,
         FilterMonitoring = 0x08,
         LevelIndicator = 0x10,
+        // The default application of each device family, which an unknown id also falls back to.
+        Display = VolumeFlowRate,
+        Measure = VolumeFlowRate,
+        HygroClip = VolumeFlowRate,
+        DFStandardVolumeFlow = 0x20,
+        DFMasssFlow = 0x21,
+        Humidity = 0x22,
+        HumidityMeasureTemperatureAndBarometricPressure = 0x23,
+        MeasureHeatTraceParameter = 0x24,
+        VoltageAndCurrentMeasurand = 0x25,
     }
 
     /// <summary>
@@ -147,7 +156,7 @@ namespace QuaviTra.NetStd.Devices.Features
         BaseStationConnectedDevices,
         CsvDataLogging,
         MeasurementRange,
-        DeviceErrorList,
+        DeviceErrors,
         VolFlowCrossSection,
         CustomerCalibrationOnePoint,
         CustomerCalibrationTwoPoints,
@@ -582,7 +591,7 @@ namespace QuaviTra.NetStd.Devices.Features
         /// <summary>
         /// Each measurand paired with whether it is selected for download.
         /// </summary>
-        IReadOnlyCollection<(MVCode code, bool selected)> AvailableMeasurands { get; set; }
+        IReadOnlyCollection<(MVCode Measurand, bool IsMainMeasurand)> AvailableMeasurands { get; set; }
 
         /// <summary>
         /// Interval between logged samples, in seconds.

@@ -7,7 +7,7 @@ namespace QuaviTra.NetStd.Devices.Features
     /// </summary>
     public interface IRangeBarLimits
     {
-        (float Lower, float Upper) GetLimit(MVCode code);
+        (float lowerLimit, float upperLimit) GetLimit(MVCode code);
         /// <summary>
         /// The lower bound is given before the upper bound.
         /// </summary>

@@ -11,7 +11,7 @@ namespace QuaviTra.NetStd.Devices.Features;
 /// <summary>
 /// Reads logger statistics and downloads stored samples into a semicolon-separated CSV file.
 /// </summary>
-class LogDataDownload : ILogDataDownload
+class LogDataDownload : ILogDataDownload, IDeviceFeature
 {
     #region Events
 
@@ -22,7 +22,7 @@ class LogDataDownload : ILogDataDownload
     /// <summary>
     /// Gets or sets the available measurands to download.
     /// </summary>
-    public IReadOnlyCollection<(MVCode mvCode, bool enabled)> AvailableMeasurands { get; set; } = null!;
+    public IReadOnlyCollection<(MVCode Measurand, bool IsMainMeasurand)> AvailableMeasurands { get; set; } = null!;
 
     #region ILogDataDownloadProvider
 

@@ -34,7 +34,7 @@ namespace QuaviTra.NetStd.Devices.Features;
 /// </description></item>
 /// </list>
 /// </summary>
-internal class LowFlowCutOff : ILowFlowCutOff
+internal class LowFlowCutOff : ILowFlowCutOff, IDeviceFeature
 {
    #region local fields
 

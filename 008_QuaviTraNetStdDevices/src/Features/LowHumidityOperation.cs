@@ -13,7 +13,7 @@ namespace QuaviTra.NetStd.Devices.Features;
 /// <remarks>
 /// This function does not exist for all devices and in this case neither read from nor write to the device is possible.
 /// </remarks>
-internal class LowHumidityOperation : ILowHumidityOperation
+internal class LowHumidityOperation : ILowHumidityOperation, IDeviceFeature
 {
    #region properties
 

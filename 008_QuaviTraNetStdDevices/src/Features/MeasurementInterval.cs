@@ -8,7 +8,7 @@ namespace QuaviTra.NetStd.Devices.Features;
 /// <summary>
 /// Possibility for setting the interval of measurements of the device.
 /// </summary>
-internal class MeasurementIntervalFeature : IMeasurementInterval
+internal class MeasurementIntervalFeature : IMeasurementInterval, IDeviceFeature
 {
    #region IDeviceFeature implementation
 

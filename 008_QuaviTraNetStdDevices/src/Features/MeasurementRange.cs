@@ -7,7 +7,7 @@ namespace QuaviTra.NetStd.Devices.Features;
 /// <summary>
 /// An indication of the measurement range for a certain <see cref="Measurand"/>.
 /// </summary>
-internal class MeasurementRange : IMeasurementRange
+internal class MeasurementRange : IMeasurementRange, IDeviceFeature
 {
    #region IMeasurementRange implementation
 

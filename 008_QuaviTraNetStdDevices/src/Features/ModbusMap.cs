@@ -17,7 +17,7 @@ namespace QuaviTra.NetStd.Devices.Features;
 /// measurands is not fixed. Some measurands might be command only i.e. not contained in the feature value. Up to that,
 /// (for read-only devices) registers might be partially or even completely read-only.
 /// </summary>
-internal class ModbusMap : IModbusMap
+internal class ModbusMap : IModbusMap, IDeviceFeature
 {
    #region IDeviceFeature implementation
 

@@ -12,7 +12,7 @@ namespace QuaviTra.NetStd.Devices.Features;
 /// <remarks>
 /// This function is only available for device <i>without µSD card</i>
 /// </remarks>
-internal class OpticalStatusIndication : IOpticalStatusIndication
+internal class OpticalStatusIndication : IOpticalStatusIndication, IDeviceFeature
 {
    #region local fields
 

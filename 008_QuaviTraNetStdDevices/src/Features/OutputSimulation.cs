@@ -82,7 +82,7 @@ internal class MeasurandOverride : SelectableUnitValue, IMeasurandOverride
 /// Simulation driven by writing override values and a duration parameter; ReadFromDeviceAsync must
 /// run first because it stores the protocol the other calls use.
 /// </summary>
-internal class OutputSimulation : IOutputSimulation
+internal class OutputSimulation : IOutputSimulation, IDeviceFeature
 {
     private IEE31Protocol? _ee31;
 
@@ -100,7 +100,7 @@ internal class OutputSimulation : IOutputSimulation
 
     public async Task<ushort> GetCurrentDurationSecAsync()
     {
-        var result = await _ee31!.ReadParametersAsync(DurationIndex);
+        var result = await _ee31!.ReadParametersAsync([DurationIndex]);
         result.ThrowOnFailure();
 
         // The duration parameter is read as a 16-bit value from the start of the response.

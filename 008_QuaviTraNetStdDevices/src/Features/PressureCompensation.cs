@@ -11,7 +11,7 @@ namespace QuaviTra.NetStd.Devices.Features
 	/// whose index and on/off values are settable properties.
 	/// </summary>
 	internal class PressureCompensation
-		: IPressureCompensation
+		: IPressureCompensation, IDeviceFeature
 	{
 		public DeviceFeature Type => DeviceFeature.PressureCompensation;
 

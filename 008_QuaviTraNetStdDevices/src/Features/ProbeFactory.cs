@@ -225,7 +225,7 @@ namespace QuaviTra.NetStd.Devices.Features
 				for (byte i = 0; i < config.MaxNrOfProbes; ++i)
 				{
 					GetProbeConfigCmdResult probeConfig = await ee31.GetProbeConfigAsync(
-						new GetProbeConfigCmdParams(i, ConfigStorageType.EE313));
+						new GetProbeConfigCmdParams(i, ConfigStorageType.Persistent));
 
 					// Bus addresses 0 and 255 mark an unused slot. Retry and timeout values of
 					// zero or below become null, meaning no override.
@@ -245,7 +245,7 @@ namespace QuaviTra.NetStd.Devices.Features
 				for (byte i = 0; i < config.MaxNrOfDatapoints; ++i)
 				{
 					GetDataPointConfigCmdResult dataPointConfig = await ee31.GetDataPointConfigAsync(
-						new GetDataPointConfigCmdParams(i, ConfigStorageType.EE313));
+						new GetDataPointConfigCmdParams(i, ConfigStorageType.Persistent));
 
 					if (dataPointConfig.Code != EECmdResultCode.Ok)
 						continue;
@@ -321,7 +321,7 @@ namespace QuaviTra.NetStd.Devices.Features
 					{
 						// Limits are read over the EE31 protocol; the finally block always
 						// switches the probe back to Modbus, even after an error.
-						GenericEECmdResult switchProtocol = await TunnelHelper.SwitchProtocolAsync(ee31, probe.BusAddr, BusProtocolType.EE31, modbusSubmodule);
+						var switchProtocol = await TunnelHelper.SwitchProtocolAsync(ee31, probe.BusAddr, BusProtocolType.EE31Slave, modbusSubmodule);
 
 						if (switchProtocol.Code == EECmdResultCode.Ok)
 						{

@@ -5,7 +5,6 @@ using QuaviTra.NetStd.Communication.Protocol;
 using QuaviTra.NetStd.Communication.Protocol.Commands;
 using QuaviTra.NetStd.Devices.Common;
 using QuaviTra.NetStd.Devices.Configuration;
-using QuaviTra.NetStd.Devices.Features.Services;
 
 namespace QuaviTra.NetStd.Devices.Features
 {
@@ -52,7 +51,7 @@ namespace QuaviTra.NetStd.Devices.Features
             {
                if (probeFeature.SwitchToEE31)
                {
-                  await TunnelHelper.SwitchProtocolAsync(ee31, probeBusAddress, BusProtocolType.EE31, modbusSubmodule);
+                  await TunnelHelper.SwitchProtocolAsync(ee31, probeBusAddress, BusProtocolType.EE31Slave, modbusSubmodule);
                }
                await probeFeature.ReadFromProbeAsync(ee31, probeBusAddress, modbusSubmodule);
             }
@@ -60,7 +59,7 @@ namespace QuaviTra.NetStd.Devices.Features
             {
                if (probeFeature.SwitchToEE31)
                {
-                  await TunnelHelper.SwitchProtocolAsync(ee31, probeBusAddress, BusProtocolType.MODBUS, modbusSubmodule);
+                  await TunnelHelper.SwitchProtocolAsync(ee31, probeBusAddress, BusProtocolType.Modbus, modbusSubmodule);
                }
             }
          }
@@ -91,7 +90,7 @@ namespace QuaviTra.NetStd.Devices.Features
             {
                if (probeFeature.SwitchToEE31)
                {
-                  await TunnelHelper.SwitchProtocolAsync(ee31, probeBusAddress, BusProtocolType.EE31, modbusSubmodule);
+                  await TunnelHelper.SwitchProtocolAsync(ee31, probeBusAddress, BusProtocolType.EE31Slave, modbusSubmodule);
                }
                await probeFeature.WriteToProbeAsync(ee31, probeBusAddress, modbusSubmodule);
             }
@@ -99,7 +98,7 @@ namespace QuaviTra.NetStd.Devices.Features
             {
                if (probeFeature.SwitchToEE31)
                {
-                  await TunnelHelper.SwitchProtocolAsync(ee31, probeBusAddress, BusProtocolType.MODBUS, modbusSubmodule);
+                  await TunnelHelper.SwitchProtocolAsync(ee31, probeBusAddress, BusProtocolType.Modbus, modbusSubmodule);
                }
             }
          }

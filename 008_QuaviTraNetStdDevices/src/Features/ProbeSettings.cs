@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using QuaviTra.NetStd.Communication.Protocol;
 using QuaviTra.NetStd.Devices.Common;
 using QuaviTra.NetStd.Devices.Configuration;
-using QuaviTra.NetStd.Devices.Features.Services;
 
 namespace QuaviTra.NetStd.Devices.Features
 {

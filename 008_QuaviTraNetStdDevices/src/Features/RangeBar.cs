@@ -49,7 +49,7 @@ internal class RangeBar : IRangeBarSettings, IRangeBarLimits
 
     public bool? RangeBarBidirectional { get; init; }
 
-    public (float lower, float upper) GetLimit(MVCode code)
+    public (float lowerLimit, float upperLimit) GetLimit(MVCode code)
     {
         var mvClass = MVEnumerator.GetClass(code);
 

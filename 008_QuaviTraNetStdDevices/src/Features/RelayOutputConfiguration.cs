@@ -61,17 +61,17 @@ internal class RelayOutputConfiguration : OutputConfigurationBase<bool, RelayOut
         Description = optionalFeatureData.DeviceConfiguration.GetOutputDescription(
             "relayOut_Description",
             PortId);
-        // Any output mode other than error indicator or window is read as Limit.
+        // Any output mode other than error indicator or window is read as Hysteresis.
         Mode = output.RelayOut.OutputMode == OutputMode.ErrorIndicator ? RelayOutputMode.ErrorIndicator :
             output.RelayOut.OutputMode == OutputMode.Window ? RelayOutputMode.Window :
-            RelayOutputMode.Limit;
-        // High nibble of RelayConfig holds the state: 0x20 open, 0x10 closed, anything else Error.
-        // Example: 0x23 gives OpenCircuit.
+            RelayOutputMode.Hysteresis;
+        // High nibble of RelayConfig holds the state: 0x20 open (Inactive), 0x10 closed (Active), anything else NotAvailable.
+        // Example: 0x23 gives Inactive.
         CurrentState = (output.RelayOut.RelayConfig & 0xF0) == 0x20
-            ? RelayOutputState.OpenCircuit
+            ? RelayOutputState.Inactive
             : (output.RelayOut.RelayConfig & 0xF0) == 0x10
-                ? RelayOutputState.ClosedCircuit
-                : RelayOutputState.Error;
+                ? RelayOutputState.Active
+                : RelayOutputState.NotAvailable;
         // Bit 0x02 set means normally open; e.g. 0x12 is NormallyOpen and 0x11 NormallyClosed.
         NormalState = (output.RelayOut.RelayConfig & 0x02) == 0x02
             ? RelayOutputNormalState.NormallyOpen
@@ -110,12 +110,12 @@ internal class RelayOutputConfiguration : OutputConfigurationBase<bool, RelayOut
         var result = await ee31.SetOutputConfigAsync(Mode == RelayOutputMode.ErrorIndicator
             ? new SetOutputConfigCmdParams_Relay(
                 PortId,
-                NormalState == RelayOutputNormalState.NormallyClosed,
+                NormalState == RelayOutputNormalState.NormallyOpen,
                 ErrorIndication,
                 ErrorIndicationValue)
             : new SetOutputConfigCmdParams_Relay(
                 PortId,
-                NormalState == RelayOutputNormalState.NormallyClosed,
+                NormalState == RelayOutputNormalState.NormallyOpen,
                 optionalFeatureData.MVCodeOrIndexSelector(SelectedDataPoint!),
                 MeasurementRangeMin,
                 MeasurementRangeMax,

@@ -7,6 +7,8 @@ namespace QuaviTra.NetStd.Devices.Features
     {
         Hysteresis,
         Window,
-        ErrorIndicator
+        ErrorIndicator,
+        ImpulseOperationFrequency,
+        ImpulseOperationVolume
     }
 }

@@ -11,7 +11,7 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 
 ///<inheritdoc cref="ISensingElement"/>
-internal class SensingElement : ISensingElement
+internal class SensingElement : ISensingElement, IDeviceFeature
 {
     /// <inheritdoc />
     public DeviceFeature Type => DeviceFeature.SensingElement;
@@ -38,7 +38,7 @@ internal class SensingElement : ISensingElement
             var tryReadOffset = false;
 
             // CMD 5C
-            if (group.Type == SensingElementDataGroupType.Humidity)
+            if (group.Type == SensingElementDataGroupType.SensingElementDataHMC)
             {
                 var humiditySensorResult = await ee31.GetHumiditySensorPropertiesAsync().ConfigureAwait(false);
                 if (humiditySensorResult.Code == EECmdResultCode.OK)
@@ -168,7 +168,7 @@ internal class SensingElement : ISensingElement
             // Collected from the humidity or Pt branch so the CMD 44 step below writes it once per
             // group.
             ISensingElementData rOffset = null;
-            if (group.Type == SensingElementDataGroupType.Humidity)
+            if (group.Type == SensingElementDataGroupType.SensingElementDataHMC)
             {
                 var pF76Data = group.Values.SingleOrDefault(x => x.Type == SensingElementDataType.C76pF);
                 var kPPMData = group.Values.SingleOrDefault(x => x.Type == SensingElementDataType.FKppm);

@@ -22,9 +22,16 @@ internal class SensingElementData : ISensingElementData
         }
     }
 
-    public SensingElementData(string optionalHeadingResourceKey = "")
+    public SensingElementData(string heading = "")
     {
-        this._headingResourceKey = optionalHeadingResourceKey;
+        this._headingResourceKey = heading;
+    }
+
+    public SensingElementData(string heading, SensingElementDataType type, bool readOnly)
+        : this(heading)
+    {
+        this.Type = type;
+        this.ReadOnly = readOnly;
     }
 
     /// <inheritdoc />

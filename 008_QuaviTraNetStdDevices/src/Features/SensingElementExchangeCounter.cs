@@ -8,7 +8,7 @@ namespace QuaviTra.NetStd.Devices.Features;
 using System.Threading.Tasks;
 
 /// <inheritdoc cref="ISensingElementExchangeCounter"/>
-internal class SensingElementExchangeCounter : ISensingElementExchangeCounter
+internal class SensingElementExchangeCounter : ISensingElementExchangeCounter, IDeviceFeature
 {
     /// <inheritdoc />
     public DeviceFeature Type => DeviceFeature.SensingElementExchangeCounter;

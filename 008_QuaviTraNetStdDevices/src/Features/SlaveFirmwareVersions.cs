@@ -50,6 +50,10 @@ internal class SlaveFirmwareVersions {
 }
 
 internal class SlaveFirmwareVersionsFromHWCode : SlaveFirmwareVersions {
+    // The versions come from the hardware code, so there are no module definitions.
+    [System.Diagnostics.CodeAnalysis.SetsRequiredMembers]
+    public SlaveFirmwareVersionsFromHWCode() => Definitions = [];
+
     public override async Task<IReadOnlyCollection<ILabeledValue>> ReadAsync(IDeviceConfiguration config, IEE31Protocol ee31, HashSet<DeviceFeature> availableFeatures) {
         var result = new List<ILabeledValue>();
 

@@ -5,7 +5,7 @@ using System;
 using System.Threading.Tasks;
 
 namespace QuaviTra.NetStd.Devices.Features;
-internal class StandardRefTempAndPressureValue : IRefTempAndPressureValue {
+internal class StandardRefTempAndPressureValue : IRefTempAndPressureValue, IDeviceFeature {
 
     #region IDeviceFeature
     public DeviceFeature Type => DeviceFeature.StandardReferenceValues;

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace QuaviTra.NetStd.Devices.Features;
 
-internal partial class StatusInformation : IStatusInformation, IProbeFeature {
+internal partial class StatusInformation : IStatusInformation, IProbeFeature, IDeviceFeature {
 
     #region IDeviceFeature
     public DeviceFeature Type => DeviceFeature.StatusInformation;
@@ -52,6 +52,9 @@ internal partial class StatusInformation : IStatusInformation, IProbeFeature {
         UpdateStatusInformation(statusCodes);
     }
 
+    // Status information is read-only; nothing is written to the device.
+    public Task WriteToDeviceAsync(IEE31Protocol ee31, OptionalWriteFeatureData optionalFeatureData) => Task.CompletedTask;
+
     public async Task ReadFromProbeAsync(IEE31Protocol ee31, byte probeAddr, byte modbusSubmodule) {
         var modbus = new ModbusHelper(probeAddr);
         var errors = await ee31.TunneledDataAsync(new(modbusSubmodule, modbus.CreateRequest_ReadHoldingRegisters(ModbusStatusRegister, (ushort)1), 0x1F4, 0x00, 0x00));
@@ -76,6 +79,9 @@ internal partial class StatusInformation : IStatusInformation, IProbeFeature {
             UpdateStatusInformation(statusCodes);
         }
     }
+
+    // The status register is read-only; nothing is written to the probe.
+    public Task WriteToProbeAsync(IEE31Protocol ee31, byte probeAddr, byte modbusSubmodule) => Task.CompletedTask;
 
     private void UpdateStatusInformation(IReadOnlyCollection<int> errorCodes) {
         var modList = new List<StatusInformationListItem>();

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using QuaviTra.NetStd.Communication.Protocol;
 using QuaviTra.NetStd.Communication.Protocol.Commands;
 using QuaviTra.NetStd.Devices.Common;
-using QuaviTra.NetStd.Devices.Features.Services;
 
 namespace QuaviTra.NetStd.Devices.Features
 {

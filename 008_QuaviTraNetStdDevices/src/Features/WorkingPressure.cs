@@ -6,7 +6,6 @@ using QuaviTra.Measurement;
 using QuaviTra.NetStd.Communication.Protocol;
 using QuaviTra.NetStd.Communication.Protocol.Commands;
 using QuaviTra.NetStd.Devices.Common;
-using QuaviTra.NetStd.Devices.Features.Services;
 
 namespace QuaviTra.NetStd.Devices.Features
 {

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using QuaviTra.NetStd.Crc;
 using QuaviTra.Measurement;
 using QuaviTra.NetStd.Devices.Features;
-using QuaviTra.NetStd.Devices.Features.Channels;
+using QuaviTra.NetStd.Communication.Protocol;
 using QuaviTra.NetStd.Communication.Protocol.I2C;
 using QuaviTra.NetStd.Communication.Protocol.I2C.Commands;
 
@@ -65,46 +65,35 @@ namespace QuaviTra.NetStd.Devices.I2C
 				switch (asicID.Type)
 				{
 					// HTE50x >>
-					// EE210
-					case AsicType.EE210:
-						return new HTEx(asicID, i2c, i2cUniqueID, deviceIdentifier);
-					// KLEA HTE50x
-					case AsicType.KLEA_HTE50x:
-						return new HTEx(asicID, i2c, i2cUniqueID, deviceIdentifier);
-					// EE21
-					case AsicType.EE21:
-						return new HTEx(asicID, i2c, i2cUniqueID, deviceIdentifier);
-					// EE211
-					case AsicType.EE211:
-						return new HTEx(asicID, i2c, i2cUniqueID, deviceIdentifier);
-					// HTE5xx
-					case AsicType.HTE5xx:
+					// EE210, KLEA HTE50x, EE21, EE211, HTE5xx, LanthanIII
+					case AsicType.HTE005:
+					case AsicType.HTE301:
+					case AsicType.HTE701:
+					case AsicType.HTE003:
+					case AsicType.HTE004:
 						return new HTEx(asicID, i2c, i2cUniqueID, deviceIdentifier);
 					// HMWebDuctHT (DKG-007)
-					case AsicType.HTM51:
+					case AsicType.HTE501:
 						return new HTE501(asicID, i2c, i2cUniqueID, deviceIdentifier);
-                    case AsicType.LanthanIII:
-                        return new HTEx(asicID, i2c, i2cUniqueID, deviceIdentifier);
+					case AsicType.HTE002:
+						return new HTE002(asicID, i2c, i2cUniqueID, deviceIdentifier);
                     // <--
 
                     // TEE50x >>
-                    // EE211X
-                    case AsicType.EE211X:
-						return new TEEx(asicID, i2c, i2cUniqueID, deviceIdentifier);
-					// TEE50x
-					case AsicType.TEE50x:
+                    // EE211X, TEE50x
+					case AsicType.TEE301:
 						return new TEEx(asicID, i2c, i2cUniqueID, deviceIdentifier);
 					// HMWebDuctT (DKG-008)
-					case AsicType.TM51:
+					case AsicType.TEE501:
 						return new TEE501(asicID, i2c, i2cUniqueID, deviceIdentifier);
+					case AsicType.TEE002:
+						return new TEE002(asicID, i2c, i2cUniqueID, deviceIdentifier);
 					// <--
 
                     // TDE50X >>
-                    // EE211D
-                    case AsicType.EE211D:
-                        return new TDEx(asicID, i2c, i2cUniqueID, deviceIdentifier);
-					// TDEX
-					case AsicType.TDEx:
+                    // EE211D, TDEX
+                    case AsicType.TDE501:
+                    case AsicType.TDE502:
                         return new TDEx(asicID, i2c, i2cUniqueID, deviceIdentifier);
                     // <--
                     default:
@@ -243,6 +232,13 @@ namespace QuaviTra.NetStd.Devices.I2C
         /// </summary>
         /// <returns>The unit 2.</returns>
         public async Task<MVCode> GetUnit2() => (MVCode)await ReadRegister(AvailableRegisters[Register.Unit2]);
+
+        /// <summary>
+        /// A switched-off line 2 (unit NONE) means single-line mode; displays that cannot switch
+        /// line 2 off always show two lines.
+        /// </summary>
+        public async Task<DisplayMode> GetDspMd() =>
+            SupportsSecondLineDisabling && await GetUnit2() == MVCode.NONE ? DisplayMode.OneLine : DisplayMode.TwoLines;
 
         /// <summary>
         /// The unit system follows whatever unit is shown on line 1.

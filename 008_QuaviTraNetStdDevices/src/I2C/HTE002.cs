@@ -28,7 +28,7 @@ internal class HTE002 : I2CAsicDeviceWithDisplay
         DeviceFeature.FactorySettings);
 
     /// <inheritdoc />
-    public override IReadOnlyCollection<(MVCode MVCode, Limit<double> Limit, MVCode? Predecessor)> AvailableMVCodes => new (MVCode MVCode, Limit<double> Limit, MVCode? Predecessor)[]
+    public override IReadOnlyCollection<(MVCode, Limit<double>, MVCode?)> AvailableMVCodes => new (MVCode MVCode, Limit<double> Limit, MVCode? Predecessor)[]
     {
         ((MVCode)10, new Limit<double>(0, 100), null),
         ((MVCode)1, new Limit<double>(-80, 200), null),

@@ -94,7 +94,7 @@ namespace QuaviTra.NetStd.Devices.I2C
             }
         }
 
-        public override IReadOnlyCollection<(MVCode code, Limit<double> limit, MVCode? derivatedFrom)>
+        public override IReadOnlyCollection<(MVCode, Limit<double>, MVCode?)>
             AvailableMVCodes
         {
             get
@@ -119,8 +119,8 @@ namespace QuaviTra.NetStd.Devices.I2C
             // Periodic data is read unless the complex mode feature is available and currently set
             // to one of the two single shot modes.
             if (!AvailableFeatures.Contains(DeviceFeature.I2CChangeMeasurementComplexMode) ||
-                (MeasurementModeComplex.CurrentMode != MeasurementModes.SingleShotWithRepeatability &&
-                 MeasurementModeComplex.CurrentMode != MeasurementModes.SingleShotWithoutRepeatability))
+                (MeasurementModeComplex.CurrentMode != MeasurementModes.SingleShot_ClockStreching &&
+                 MeasurementModeComplex.CurrentMode != MeasurementModes.SingleShot))
             {
                 data = await ReadPeriodicMeasurementDataAsync();
             }
@@ -159,7 +159,7 @@ namespace QuaviTra.NetStd.Devices.I2C
         private async Task<IReadOnlyDictionary<MVCode, double>> ReadSingleMeasurementDataAsync()
         {
             await MeasurementModeComplex.StartSingelShotModeAsync(
-                MeasurementModeComplex.CurrentMode == MeasurementModes.SingleShotWithRepeatability);
+                MeasurementModeComplex.CurrentMode == MeasurementModes.SingleShot_ClockStreching);
             // Fixed wait so that the single shot conversion can finish before its result is read.
             await Task.Delay(300);
 
@@ -174,14 +174,14 @@ namespace QuaviTra.NetStd.Devices.I2C
             {
                 AvailableHeatingCurrents =
                 [
-                    new HeatingCurrent { Current = Current.mA_0_18, },
-                    new HeatingCurrent { Current = Current.mA_1_1, },
-                    new HeatingCurrent { Current = Current.mA_1_7, },
-                    new HeatingCurrent { Current = Current.mA_2_6, },
-                    new HeatingCurrent { Current = Current.mA_5_1, },
-                    new HeatingCurrent { Available = false, Current = Current.mA_25, },
-                    new HeatingCurrent { Available = false, Current = Current.mA_49, },
-                    new HeatingCurrent { Available = false, Current = Current.mA_78, },
+                    new HeatingCurrent { Current = Current.C_5mA, },
+                    new HeatingCurrent { Current = Current.C_10mA, },
+                    new HeatingCurrent { Current = Current.C_15mA, },
+                    new HeatingCurrent { Current = Current.C_20mA, },
+                    new HeatingCurrent { Current = Current.C_25mA, },
+                    new HeatingCurrent { Available = false, Current = Current.C_30mA, },
+                    new HeatingCurrent { Available = false, Current = Current.C_35mA, },
+                    new HeatingCurrent { Available = false, Current = Current.C_40mA, },
                 ]
             };
         }

@@ -27,7 +27,7 @@ namespace QuaviTra.NetStd.Devices.I2C
             }
         }
 
-        public override IReadOnlyCollection<(MVCode code, Limit<double> limit, MVCode? derivatedFrom)>
+        public override IReadOnlyCollection<(MVCode, Limit<double>, MVCode?)>
             AvailableMVCodes
         {
             get

@@ -100,7 +100,7 @@ namespace QuaviTra.NetStd.Devices.I2C
         /// <summary>
         /// Available MVCodes for measurands.
         /// </summary>
-        public virtual IReadOnlyCollection<(MVCode Measurand, Limit<double> Limit, MVCode? Inherited)> AvailableMVCodes
+        public virtual IReadOnlyCollection<(MVCode allowedUnit, Limit<double> limit, MVCode? Inherited)> AvailableMVCodes
         {
             // A new array is built on every get. BaseMeasurand calls Single on this list, so each
             // measurand must appear exactly once, or lookups throw.
@@ -386,7 +386,7 @@ namespace QuaviTra.NetStd.Devices.I2C
             // Single throws for a measurand that is not in AvailableMVCodes. A measurand with no
             // Inherited code maps to itself.
             return AvailableMVCodes
-                .Single(x => x.Measurand == calculated)
+                .Single(x => x.allowedUnit == calculated)
                 .Inherited.GetValueOrDefault(calculated);
         }
 

@@ -49,10 +49,10 @@ internal abstract class I2CAsicDeviceWithDisplay : I2CAsicDeviceBase, II2CAsicDe
                 lines,
                 settings ?? (settings = new()
                 {
-                    DisplaySettingsI2c = await this._lcd.ReadFromDeviceAsync<DisplaySettingsI2c>(),
+                    DisplaySettingsI2c = await new DisplaySettingsI2c().ReadFromDeviceAsync(this._lcd, this.I2c, dataPoints),
                     ContrastPct = await this._lcd.GetContrast(),
                     BrightnessPct = await this._lcd.GetBacklight(),
-                    Mode = (DisplayMode)this._lcd.GetDspMd(),
+                    Mode = await this._lcd.GetDspMd(),
                 }),
                 dataPoints,
                 unit,
@@ -77,7 +77,7 @@ internal abstract class I2CAsicDeviceWithDisplay : I2CAsicDeviceBase, II2CAsicDe
         {
             // In single-line mode on chips that can disable line 2, NONE is written instead of the
             // selected measurand.
-            if (this._lcd.SupportsSecondLineDisabling && settings.Mode == DisplayMode.Singleline)
+            if (this._lcd.SupportsSecondLineDisabling && settings.Mode == DisplayMode.OneLine)
                 await this._lcd.SetUnit2(MVCode.NONE);
             else
                 await this._lcd.SetUnit2(lines.ElementAt(1).SelectedDataPoint.Measurand);
@@ -184,7 +184,7 @@ internal abstract class I2CAsicDeviceWithDisplay : I2CAsicDeviceBase, II2CAsicDe
         // with two lines, the entry for line 2 comes first.
         lines.Insert(0, new DisplayWindowLine
         {
-            AvailableDataPoints = new(dataPoints.Where(x => useAllDataPoints || !x.Measurand.IsDifferentClass(unitForSelection))),
+            AvailableDataPoints = dataPoints.Where(x => useAllDataPoints || !x.Measurand.IsDifferentClass(unitForSelection)).ToList(),
             Enabled = true,
             IsReadOnly = false,
             Precision = 0,

@@ -18,7 +18,7 @@ namespace QuaviTra.NetStd.Devices.I2C
         /// Return a list with all available MV for the device.
         /// Additionally an MV value in brackets is returned, if there is an additional fixed unit available (e.g. T[°C]).
         /// </summary>
-        IReadOnlyCollection<(MVCode, Limit<double>, MVCode? UnitTwo)> AvailableMVCodes { get; }
+        IReadOnlyCollection<(MVCode allowedUnit, Limit<double> limit, MVCode? Inherited)> AvailableMVCodes { get; }
 
         /// <summary>
         /// Features that are available here may be used; others may not apply.

@@ -28,7 +28,7 @@ internal class TEE002 : I2CAsicDeviceWithDisplay
         DeviceFeature.FactorySettings);
 
     /// <inheritdoc />
-    public override IReadOnlyCollection<(MVCode MVCode, Limit<double> Limit, MVCode? Predecessor)> AvailableMVCodes => new (MVCode MVCode, Limit<double> Limit, MVCode? Predecessor)[]
+    public override IReadOnlyCollection<(MVCode, Limit<double>, MVCode?)> AvailableMVCodes => new (MVCode MVCode, Limit<double> Limit, MVCode? Predecessor)[]
     {
         ((MVCode)1, new Limit<double>(-40, 130), null),
         ((MVCode)2, new Limit<double>(-40, 266), (MVCode)1),

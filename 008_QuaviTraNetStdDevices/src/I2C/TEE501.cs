@@ -2,7 +2,6 @@ using QuaviTra.Measurement;
 using QuaviTra.NetStd.Communication.Protocol.I2C;
 using QuaviTra.NetStd.Communication.Protocol.I2C.Commands;
 using QuaviTra.NetStd.Devices.Common;
-using QuaviTra.NetStd.Devices.DebugTools;
 using QuaviTra.NetStd.Devices.Features;
 using QuaviTra.NetStd.Devices.I2C.Features;
 using QuaviTra.NetStd.Devices.I2C.Features.MeasurementMode;
@@ -86,7 +85,7 @@ namespace QuaviTra.NetStd.Devices.I2C
         /// <summary>
         /// The humidity limit is paired with Temperatur as its reference measurand.
         /// </summary>
-        public override IReadOnlyCollection<(MVCode code, Limit<double> limit, MVCode? reference)> AvailableMVCodes =>
+        public override IReadOnlyCollection<(MVCode, Limit<double>, MVCode?)> AvailableMVCodes =>
             new[]
             {
                 ( MVCode.Temperatur, new Limit<double>(-40, 135), default( MVCode? ) ),
@@ -95,12 +94,11 @@ namespace QuaviTra.NetStd.Devices.I2C
 
         public async Task<IReadOnlyDictionary<MVCode, double>> ReadMeasurandsAsync()
         {
-            // Periodic reads are used whenever the cached mode is one of the periodic modes; any
+            // Periodic reads are used whenever the cached mode is the periodic mode; any
             // other mode triggers a fresh single shot. The cached mode starts at the enum default
             // until something sets it.
             if (!this.AvailableFeatures.Contains(DeviceFeature.I2CChangeMeasurementComplexMode) ||
-                this.MeasurementModeComplex.CurrentMode == MeasurementModes.Periodic4MPS ||
-                this.MeasurementModeComplex.CurrentMode == MeasurementModes.Periodic05MPS)
+                this.MeasurementModeComplex.CurrentMode == MeasurementModes.Periodic)
             {
                 return await this.ReadPeriodicMeasurementDataAsync();
             }
@@ -120,7 +118,7 @@ namespace QuaviTra.NetStd.Devices.I2C
             // Keeps the synchronized (clock stretching) variant only if it was already the current
             // mode, otherwise falls back to the not synchronized start.
             await this.MeasurementModeComplex.StartSingelShotModeAsync(
-                this.MeasurementModeComplex.CurrentMode == MeasurementModes.SingleShotSynchronized);
+                this.MeasurementModeComplex.CurrentMode == MeasurementModes.SingleShot_ClockStreching);
 
             // Fixed wait for the single-shot conversion to finish before reading the result.
             await Task.Delay(300);
@@ -130,24 +128,24 @@ namespace QuaviTra.NetStd.Devices.I2C
 
         /// <summary>
         /// Only the low three bits decide the repeatability; for example 0x0D masks to 0b101 and
-        /// gives HighRepeatability. Any other pattern gives UnKnown.
+        /// gives High. Any other pattern gives Unknown.
         /// </summary>
         private Repeatability ConvertByteToRepeatability(byte data)
         {
-            var rep = Repeatability.UnKnown;
+            var rep = Repeatability.Unknown;
             switch (data & 0b00000111)
             {
                 case 0b00000010:
-                    rep = Repeatability.LowRepeatability;
+                    rep = Repeatability.Low;
                     break;
                 case 0b00000011:
-                    rep = Repeatability.MediumRepeatability;
+                    rep = Repeatability.Medium;
                     break;
                 case 0b00000101:
-                    rep = Repeatability.HighRepeatability;
+                    rep = Repeatability.High;
                     break;
                 default:
-                    rep = Repeatability.UnKnown;
+                    rep = Repeatability.Unknown;
                     break;
             }
 

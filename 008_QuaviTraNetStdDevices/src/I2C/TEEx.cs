@@ -1,7 +1,6 @@
 using QuaviTra.Measurement;
 using QuaviTra.NetStd.Communication.Protocol.I2C;
 using QuaviTra.NetStd.Communication.Protocol.I2C.Commands;
-using QuaviTra.NetStd.Devices.DebugTools;
 using QuaviTra.NetStd.Devices.Features;
 using QuaviTra.NetStd.Devices.I2C.Features;
 using QuaviTra.NetStd.Devices.MCP2221;
@@ -31,7 +30,7 @@ namespace QuaviTra.NetStd.Devices.I2C
         /// <summary>
         /// A new list is built on every access, so callers may keep the result without it changing.
         /// </summary>
-        public override IReadOnlyCollection<(MVCode code, Limit<double> limit, MVCode? reference)> AvailableMVCodes =>
+        public override IReadOnlyCollection<(MVCode, Limit<double>, MVCode?)> AvailableMVCodes =>
             new List<(MVCode code, Limit<double> limit, MVCode? reference)>
             {
                 ( MVCode.Temperatur, new Limit<double>(-40, 130), default( MVCode? ) ),

@@ -2,7 +2,6 @@ using QuaviTra.Measurement;
 using QuaviTra.NetStd.Communication.Protocol.I2C;
 using QuaviTra.NetStd.Communication.Protocol.I2C.Commands;
 using QuaviTra.NetStd.Devices.Common;
-using QuaviTra.NetStd.Devices.DebugTools;
 using QuaviTra.NetStd.Devices.Features;
 using QuaviTra.NetStd.Devices.MCP2221;
 using QuaviTra.NetStd.Devices.USBIO9;
@@ -30,6 +29,6 @@ namespace QuaviTra.NetStd.Devices.I2C
             DeviceFeature.Basic,
         };
 
-        public override IReadOnlyCollection<(MVCode code, Limit<double> limit, MVCode? reference)> AvailableMVCodes => Array.Empty<(MVCode code, Limit<double> limit, MVCode? reference)>();
+        public override IReadOnlyCollection<(MVCode, Limit<double>, MVCode?)> AvailableMVCodes => Array.Empty<(MVCode code, Limit<double> limit, MVCode? reference)>();
     }
 }

@@ -2,6 +2,7 @@ using QuaviTra.Measurement;
 using QuaviTra.NetStd.Communication.Protocol.Modbus;
 using QuaviTra.NetStd.Communication.Protocol.Modbus.Commands;
 using QuaviTra.NetStd.Devices.Common;
+using QuaviTra.NetStd.Devices.Features;
 using QuaviTra.NetStd.Devices.MCP2221.Features.MeasurementModes;
 using QuaviTra.NetStd.Devices.MCP2221.Features.SensorSettings;
 using QuaviTra.NetStd.Devices.MCP2221.Features.SensorInfo;

@@ -1,4 +1,4 @@
-namespace QuaviTra.NetStd.Devices.Measurement
+namespace QuaviTra.Measurement
 {
     using System.Threading.Tasks;
 

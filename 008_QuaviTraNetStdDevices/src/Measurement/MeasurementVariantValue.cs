@@ -2,7 +2,7 @@ using QuaviTra.Measurement;
 using QuaviTra.NetStd.Communication.Protocol;
 using QuaviTra.NetStd.Communication.Protocol.Commands;
 
-namespace QuaviTra.NetStd.Devices.Measurement;
+namespace QuaviTra.Measurement;
 
 /// <summary>
 /// Abstracts the measurement (IDC, OUT or CALC) based value.

@@ -1,12 +1,10 @@
 using QuaviTra.Downloader.DeviceFirmware;
 using QuaviTra.Measurement;
 using QuaviTra.NetStd.Communication.Protocol.Commands;
-using QuaviTra.NetStd.Communication.Protocol.Commands.SensorDiscovery;
 using QuaviTra.NetStd.Communication.Protocol.Omniport;
 using QuaviTra.NetStd.Communication.Protocol.Omniport.Commands;
 using QuaviTra.NetStd.Communication.Scan;
 using QuaviTra.NetStd.Communication.Scan.Omniport;
-using QuaviTra.NetStd.Communication.Scan.Omniport.Var;
 using QuaviTra.NetStd.Devices.Common;
 using QuaviTra.NetStd.Devices.Ethernet.Features.ConnectedDevices;
 using QuaviTra.NetStd.Devices.Ethernet.Features.Probes;
@@ -14,15 +12,12 @@ using QuaviTra.NetStd.Devices.Ethernet.Features.Transmitters;
 using QuaviTra.NetStd.Devices.Features;
 using QuaviTra.NetStd.Devices.Features.EventLog;
 using QuaviTra.NetStd.Devices.Features.Histograms;
-using QuaviTra.NetStd.Devices.Features.Measurement;
 using QuaviTra.NetStd.Devices.Features.ProcessParameters;
-using QuaviTra.NetStd.Devices.Features.Versions;
 using QuaviTra.NetStd.Devices.I2C.Features;
 using QuaviTra.NetStd.Devices.I2C.Features.Heating;
 using QuaviTra.NetStd.Devices.I2C.Features.MeasurementMode;
 using QuaviTra.NetStd.Devices.MCP2221.Features.SensorSettings;
 using QuaviTra.NetStd.Devices.Omniport.Features;
-using QuaviTra.NetStd.Devices.Omniport.Features.Measurement;
 using QuaviTra.NetStd.FastIOW;
 using Microsoft.Extensions.Logging;
 using System;
@@ -285,7 +280,7 @@ namespace QuaviTra.NetStd.Devices.Omniport
         public Task<IDifferentialPressureApplications> GetDifferentialPressureApplicationSettingsAsync() => throw new NotImplementedException();
 
         /// <inheritdoc/>
-        public Task<(IDisplaySettings DisplaySettings, IReadOnlyCollection<IDisplayWindowLine> DisplayWindowLines)> GetDisplaySettingsAsync() => throw new NotImplementedException();
+        public Task<(IDisplaySettings, IReadOnlyCollection<IDisplayWindowLine>)> GetDisplaySettingsAsync() => throw new NotImplementedException();
 
         /// <inheritdoc/>
         public Task<IEthernetSettings> GetEthernetSettingsAsync() => throw new NotImplementedException();
@@ -377,7 +372,7 @@ namespace QuaviTra.NetStd.Devices.Omniport
         public Task<bool> GetProbeModbusPropertiesAsync(IProbeConfiguration probe, bool checkCommunicationOnly) => throw new NotImplementedException();
 
         /// <inheritdoc/>
-        public Task<(IProbeSettings ProbeSettings, IReadOnlyCollection<IProbeConfiguration> ProbeList)> GetProbesAsync() => throw new NotImplementedException();
+        public Task<(IProbeSettings, IReadOnlyCollection<IProbeConfiguration>)> GetProbesAsync() => throw new NotImplementedException();
 
         /// <inheritdoc/>
         public Task<IStatusInformation> GetProbeStatusInformationAsync(IProbeConfiguration probe) => throw new NotImplementedException();

@@ -21,6 +21,12 @@ internal class DevicePortBLE : IDevicePortBLE
     /// <inheritdoc/>
     public string? DevicePin { get; set; }
 
+    public static void AddIfNotExists(List<IDevicePort> portList, IReadOnlyCollection<IDevicePort> availablePorts)
+    {
+        // Reuses the known port, so its scan settings survive each poll.
+        portList.Add(availablePorts.SingleOrDefault(x => x is IDevicePortBLE) ?? new DevicePortBLE());
+    }
+
     /// <inheritdoc/>
     public async Task<IReadOnlyCollection<IEEDevice>> StartScanAsync()
     {

@@ -1,6 +1,5 @@
 using QuaviTra.NetStd.Communication.Protocol;
 using QuaviTra.NetStd.Communication.Protocol.I2C;
-using QuaviTra.NetStd.Communication.Protocol.Data;
 using QuaviTra.NetStd.Communication.Scan;
 using QuaviTra.NetStd.Communication.TransmissionLayer;
 using QuaviTra.NetStd.Devices.Common;

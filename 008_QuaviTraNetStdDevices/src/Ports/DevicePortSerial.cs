@@ -3,7 +3,6 @@ using QuaviTra.NetStd.Communication.Protocol;
 using QuaviTra.NetStd.Communication.Scan;
 using QuaviTra.NetStd.Communication.Scan.Omniport;
 using QuaviTra.NetStd.Devices.Omniport;
-using QuaviTra.NetStd.Devices.Utilities;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;

@@ -214,7 +214,7 @@ internal class MCP2221Port : IMCP2221Port
             var mcps = portList.Where(c => c is IMCP2221Port).ToList();
             if (mcps != null && mcps.Count > 0)
             {
-                portList.RemoveRange(mcps);
+                portList.RemoveAll(mcps.Contains);
             }
             // CloseAll runs only on the first call after a disconnect.
             if (!string.IsNullOrEmpty(_lastMcpPortName))

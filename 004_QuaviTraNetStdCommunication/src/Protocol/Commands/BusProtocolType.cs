@@ -23,5 +23,22 @@ public enum BusProtocolType : byte {
 	EEASCII = 186,
 	ModbusMaster = 187,
 	CANopen = 188,
-	IOLink = 189
+	IOLink = 189,
+	// Protocols the device configurations name and no code above stands for
+	PROFIBUS = 190,
+	ModBus_TCP = 191,
+	EE10 = 192,
+	EE20 = 193,
+	EE23 = 194,
+	AsciiLight485 = 195,
+	NoneOrCustomerSpecific11 = 196,
+	NoneOrCustomerSpecific12 = 197,
+	NoneOrCustomerSpecific16 = 198,
+	EE_ASCII_CHECKSUM = 199,
+	EE_ASCII_CHECKSUM_BIN = 200,
+	RS485 = 201,
+	EESensor = 202,
+	EthernetStandard = 203,
+	MCP2221 = 204,
+	LPCommUSB = 205
 }

@@ -22,5 +22,6 @@ enum EE31Result : byte {
 public enum ResetCmdMode {
 	Warm = 0,
 	Cold = 1,
-	Watchdog = 2
+	Watchdog = 2,
+	ProductSpecificParameters = 3
 }

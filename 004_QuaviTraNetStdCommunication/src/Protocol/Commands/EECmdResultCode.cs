@@ -20,6 +20,9 @@ public enum EECmdResultCode {
 	Busy,
 	Timeout,
 	NoSubModule,
+	NotAllowed,
+	InvalidSlaveState,
+	I2cDataNack,
 
 	// Other names of the codes above, as the callers use them
 	OK = Success,

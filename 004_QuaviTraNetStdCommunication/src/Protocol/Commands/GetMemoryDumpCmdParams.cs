@@ -215,7 +215,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
 
             if (address >= 0x100000 && address < 0x1002D0)
             {
-                size = (byte)Math.Min(size, 0x2D0 - (address % 0x2D0));
+                size = (byte)Math.Min(size, 0x2D0 - (address & 0xFFF));
 
                 // Only whole 4-byte values are produced. For example, a size of 10 gives 2 values,
                 // or 8 bytes.
@@ -226,7 +226,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
             }
             else if (address >= 0x101000 && address < 0x1012D0)
             {
-                size = (byte)Math.Min(size, 0x2D0 - (address % 0x2D0));
+                size = (byte)Math.Min(size, 0x2D0 - (address & 0xFFF));
 
                 for (int i = 0; i < size / 4; i++)
                 {
@@ -235,7 +235,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
             }
             else if (address >= 0x102000 && address < 0x102024)
             {
-                size = (byte)Math.Min(size, 0x24 - (address % 0x24));
+                size = (byte)Math.Min(size, 0x24 - (address & 0xFFF));
 
                 for (int i = 0; i < size / 4; i++)
                 {
@@ -244,7 +244,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
             }
             else if (address >= 0x103000 && address < 0x103024)
             {
-                size = (byte)Math.Min(size, 0x24 - (address % 0x24));
+                size = (byte)Math.Min(size, 0x24 - (address & 0xFFF));
 
                 for (int i = 0; i < size / 4; i++)
                 {

@@ -8,7 +8,7 @@ public enum ModbusFunc : byte {
 	Invalid = 0x0,
 	ReadCoils = 0x01,
 	ReadDiscreteInputs = 0x02,
-	ReadHoldingRegister = 0x03,
+	HoldingRegisters = 0x03,
 	ReadInputRegister = 0x04,
 	WriteSingleRegisters = 0x06,
 	WriteMultipleRegisters = 0x10

@@ -114,7 +114,7 @@ public class EventLogPageMemory
 
 		foreach(var page in Pages)
 		{
-			var pageModeResult = await ee31.GetMemoryDumpAsync(startAddress: page.StartAddress, byteCount: 32);
+			var pageModeResult = await ee31.GetMemoryDumpAsync(memoryOffset: page.StartAddress, nrOfBytes: 32);
 
 			if(pageModeResult.Code != EECmdResultCode.Success)
 			{

@@ -37,7 +37,7 @@ namespace QuaviTra.NetStd.Devices.Features.Histograms
         string UnitX,
         string UnitY,
         HistogramType Type,
-        ReadOnlyCollection<(int, int)>? Categories,
+        ReadOnlyCollection<(int lower, int upper)>? Categories,
         byte ResetCmdIndex,
         string ResetMessage,
         bool UserResettable);

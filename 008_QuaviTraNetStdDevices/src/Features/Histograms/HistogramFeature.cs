@@ -8,7 +8,7 @@ namespace QuaviTra.NetStd.Devices.Features.Histograms;
 /// <summary>
 /// Turns the raw pages into labelled histograms and supplies the reset and CSV export actions.
 /// </summary>
-internal class HistogramFeature : IHistogramFeature
+internal class HistogramFeature : IHistogramFeature, IDeviceFeature
 {
     public DeviceFeature Type => DeviceFeature.Histogram;
 

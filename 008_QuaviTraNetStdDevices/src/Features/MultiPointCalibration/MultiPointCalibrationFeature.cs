@@ -4,7 +4,7 @@ using QuaviTra.NetStd.Devices.Common;
 
 namespace QuaviTra.NetStd.Devices.Features.MultiPointCalibration;
 
-internal class MultiPointCalibrationFeature : IMultiPointCalibration
+internal class MultiPointCalibrationFeature : IMultiPointCalibration, IDeviceFeature
 {
     public DeviceFeature Type => DeviceFeature.MultiPointCalibration;
 

@@ -46,7 +46,7 @@ internal static class AnalogOutputFallback
 
         // A voltage range maps to single-ended mode, anything else to differential mode.
         return new AnalogOutputFallbackValues(
-            rangeResult.Voltage ? OutputMode.SingleEndedMode : OutputMode.DifferentialMode,
+            rangeResult.Voltage ? OutputMode.Voltage : OutputMode.Current,
             mvResult.Measurand,
             new Limit<float>(mvResult.RangeMin, mvResult.RangeMax),
             new Limit<float>(rangeResult.RangeMin, rangeResult.RangeMax),
@@ -64,7 +64,7 @@ internal static class AnalogOutputFallback
 #pragma warning restore CA1068
     {
         var result = await ee31.SendCommandAsync(
-            new SetOutputRangeCmdParams(outputNr, fallbackValues.Mode == OutputMode.SingleEndedMode,
+            new SetOutputRangeCmdParams(outputNr, fallbackValues.Mode == OutputMode.Voltage,
                 fallbackValues.PhysRange.Lower,
                 fallbackValues.PhysRange.Upper));
         if (result.Code != EECmdResultCode.Success)

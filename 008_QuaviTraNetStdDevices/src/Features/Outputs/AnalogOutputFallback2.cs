@@ -15,7 +15,7 @@ internal class AnalogOutputFallback2 : IAnalogOutputFallback
     private AnalogOutputFallbackValues? _out1Cache;
     private AnalogOutputFallbackValues? _out2Cache;
 
-    public AnalogOutputFallback2(byte? out1HWPortId, byte? out2HWPortId)
+    public AnalogOutputFallback2(byte? out1HWPortId = null, byte? out2HWPortId = null)
     {
         _out1HWPortId = out1HWPortId;
         _out2HWPortId = out2HWPortId;
@@ -34,7 +34,7 @@ internal class AnalogOutputFallback2 : IAnalogOutputFallback
         }
     }
 
-    public required string ModeChangeJumperWarningTextResourceKey
+    public string ModeChangeJumperWarningTextResourceKey
     {
         get;
         init;
@@ -90,10 +90,10 @@ internal class AnalogOutputFallback2 : IAnalogOutputFallback
         // Sends the physical ranges of both outputs in one command, then measurand and ranges in a
         // second; the second is skipped when the first fails.
         var result = await ee31.SendCommandAsync(
-            new SetOut1Out2RangeCmdParams(_out1Cache.Mode == OutputMode.SingleEndedMode,
+            new SetOut1Out2RangeCmdParams(_out1Cache.Mode == OutputMode.Voltage,
                 _out1Cache.PhysRange.Lower,
                 _out1Cache.PhysRange.Upper,
-                _out2Cache.Mode == OutputMode.SingleEndedMode,
+                _out2Cache.Mode == OutputMode.Voltage,
                 _out2Cache.PhysRange.Lower,
                 _out2Cache.PhysRange.Upper));
 
@@ -131,7 +131,7 @@ internal class AnalogOutputFallback2 : IAnalogOutputFallback
             // Without throwExc the caches are filled even from failed results, so the return value
             // is the only sign of a failed read.
             _out1Cache = new AnalogOutputFallbackValues(
-                rangeResult.Out1_Voltage ? OutputMode.SingleEndedMode : OutputMode.DifferentialMode,
+                rangeResult.Out1_Voltage ? OutputMode.Voltage : OutputMode.Current,
                 mvResult.Out1_MVCode,
                 new Limit<float>(mvResult.Out1_MVRangeMin, mvResult.Out1_MVRangeMax),
                 new Limit<float>(rangeResult.Out1_RangeMin, rangeResult.Out1_RangeMax),
@@ -139,7 +139,7 @@ internal class AnalogOutputFallback2 : IAnalogOutputFallback
                 _out1HWPortId);
 
             _out2Cache = new AnalogOutputFallbackValues(
-                rangeResult.Out2_Voltage ? OutputMode.SingleEndedMode : OutputMode.DifferentialMode,
+                rangeResult.Out2_Voltage ? OutputMode.Voltage : OutputMode.Current,
                 mvResult.Out2_MVCode,
                 new Limit<float>(mvResult.Out2_MVRangeMin, mvResult.Out2_MVRangeMax),
                 new Limit<float>(rangeResult.Out2_RangeMin, rangeResult.Out2_RangeMax),

@@ -8,8 +8,8 @@ internal record AnalogOutputFallbackValues(
     byte Measurand,
     Limit<float> MVRange,
     Limit<float> PhysRange,
-    bool WasRead,
-    byte? HWPortId)
+    bool WasRead = false,
+    byte? HWPortId = null)
 {
     /// <summary>
     /// Unset defaults: NaN ranges, WasRead false and no port id mark values not yet read.

@@ -11,7 +11,7 @@ namespace QuaviTra.NetStd.Devices.Features.ProcessParameters;
 /// <summary>
 /// Keeps the device's stored media slots and a candidate list built from local media files.
 /// </summary>
-internal class GasLibrary : IGasLibrary
+internal class GasLibrary : IGasLibrary, IDeviceFeature
 {
     public DeviceFeature Type => DeviceFeature.GasLibrary;
 

@@ -10,7 +10,7 @@ namespace QuaviTra.NetStd.Devices.Features.VolFlowCrossSection;
 /// Pipe geometry. Cross-section and diameter are both always read and written, whatever
 /// DimensionType says.
 /// </summary>
-internal class VolFlowCrossSection : IVolFlowCrossSection
+internal class VolFlowCrossSection : IVolFlowCrossSection, IDeviceFeature
 {
     public PipeDimensionType DimensionType { get; set; }
     public float CrossSectionMm2 { get; set; }

@@ -177,7 +177,7 @@ public class OmniportFeatureOilDatabase : OmniportFeature
         OilParameters = oilImportList.Take(AllowedNrOfParameters).ToArray();
 
         return oilImportList.Length > AllowedNrOfParameters
-            ? Globals.GetLocalizedString(nameof(Localization.MaxImportedOilsMessage), null,
+            ? Globals.GetLocalizedString(nameof(AppResources.MaxImportedOilsMessage), null,
                 AllowedNrOfParameters, oilImportList.Length)
             : string.Empty;
     }
@@ -216,7 +216,7 @@ public class OmniportFeatureOilDatabase : OmniportFeature
 
             // This code is turned into a typed exception carrying the oil's name and slot so
             // callers can report which entry clashes.
-            if (oilParameter.Code == OmniportCommandResultCode.OilParameterAlreadyInUse)
+            if (oilParameter.Code == OmniportCommandResultCode.OilParamAlreadyInUse)
             {
                 throw new OilParameterAlreadyInUseException(oilParameter.Error)
                 {

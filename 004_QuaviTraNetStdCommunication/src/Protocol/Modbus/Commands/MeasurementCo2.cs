@@ -35,7 +35,7 @@ public class MeasurementCo2
         return result;
     }
 
-    public static async Task<(MVCode, Double)> ReadRawAsync(IModbusProtocol modbus)
+    public static async Task<(MVCode mvCode, Double measuredValue)> ReadRawAsync(IModbusProtocol modbus)
     {
         try
         {
@@ -51,7 +51,7 @@ public class MeasurementCo2
         }
     }
 
-    public static async Task<(MVCode, Double)> ReadAvgAsync(IModbusProtocol modbus)
+    public static async Task<(MVCode mvCode, Double measuredValue)> ReadAvgAsync(IModbusProtocol modbus)
     {
         try
         {

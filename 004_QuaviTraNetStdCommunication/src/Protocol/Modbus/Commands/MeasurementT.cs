@@ -37,7 +37,7 @@ public class MeasurementT
         return result;
     }
 
-    public static async Task<(MVCode, Double)> ReadDegreesCelciusAsync(IModbusProtocol modbus)
+    public static async Task<(MVCode mvCode, Double measuredValue)> ReadDegreesCelciusAsync(IModbusProtocol modbus)
     {
         try
         {
@@ -52,7 +52,7 @@ public class MeasurementT
         }
     }
 
-    public static async Task<(MVCode, Double)> ReadDegreesFarenheitAsync(IModbusProtocol modbus)
+    public static async Task<(MVCode mvCode, Double measuredValue)> ReadDegreesFarenheitAsync(IModbusProtocol modbus)
     {
         try
         {
@@ -65,7 +65,7 @@ public class MeasurementT
         }
     }
 
-    public static async Task<(MVCode, Double)> ReadDegreesKelvinAsync(IModbusProtocol modbus)
+    public static async Task<(MVCode mvCode, Double measuredValue)> ReadDegreesKelvinAsync(IModbusProtocol modbus)
     {
         try
         {

@@ -30,7 +30,7 @@ namespace QuaviTra.NetStd.Devices.I2C.Features.Heating
             // A current read back that is not in the list gives a placeholder that is not
             // available and is OFF.
             return this.AvailableHeatingCurrents?.Where(c => c.Current == currentHeatingCurrent)?.FirstOrDefault() ?? 
-                new HeatingCurrent() { Available = false, Current = Current.OFF };
+                new HeatingCurrent() { Available = false, Current = Current.C_Undefined };
         }
 
         public async Task<HeatingState> GetHeatingStateAsync()
@@ -66,7 +66,7 @@ namespace QuaviTra.NetStd.Devices.I2C.Features.Heating
             {
                 new HeatingCurrent
                 {
-                    Current = Current.OFF,
+                    Current = Current.C_Undefined,
                     Available = true,
                 }
             };

@@ -46,20 +46,20 @@ namespace QuaviTra.NetStd.Devices.I2C.Features.MeasurementMode
             return await MeasurementModeComplex.GetFrequencyAsync(this.I2C);
         }
 
-        public async Task<(MeasurementModes mode, 
-            Frequency frequency, 
-            BitResoloution temperatureResoloution, 
-            BitResoloution humidityResoloution)> GetMeasurementSettingsAsync()
+        public async Task<(MeasurementModes, 
+            Frequency, 
+            BitResoloution, 
+            BitResoloution)> GetMeasurementSettingsAsync()
         {
             this.CheckIfI2cIsAvailable();
 
             var mode = await this.GetCurrentModeAsync();
             var measurementSettings = await MeasurementModeComplex.GetPeriodicMeasurementSettingsAsync(this.I2C, this._tempResoloutionConverter, this._humidityResoloutionConverter);
 
-            return (mode, measurementSettings.frequency, measurementSettings.temperatureResolution, measurementSettings.humidityResoloution);
+            return (mode, measurementSettings.Item1, measurementSettings.Item2, measurementSettings.Item3);
         }
 
-        public async Task<(BitResoloution temperatureResoloution, BitResoloution humidityResoloution)> GetResoloutionsAsync()
+        public async Task<(BitResoloution, BitResoloution)> GetResoloutionsAsync()
         {
             this.CheckIfI2cIsAvailable();
 
@@ -79,9 +79,9 @@ namespace QuaviTra.NetStd.Devices.I2C.Features.MeasurementMode
         {
             this.CheckIfI2cIsAvailable();
 
-            // The cached mode is set before the write, so it reads Periodic4MPS even if the write
+            // The cached mode is set before the write, so it reads Periodic even if the write
             // fails, whatever frequency was requested.
-            this._currentMode = MeasurementModes.Periodic4MPS;
+            this._currentMode = MeasurementModes.Periodic;
             await MeasurementModeComplex.SetPeriodicMeasurementModeAsync(this.I2C, frequency, resoloution_T, resoloution_RH);
         }
 
@@ -89,14 +89,14 @@ namespace QuaviTra.NetStd.Devices.I2C.Features.MeasurementMode
         {
             this.CheckIfI2cIsAvailable();
 
-            // If the status register cannot be read, Periodic05MPS is reported and cached.
-            var currentMode = MeasurementModes.Periodic05MPS;
+            // If the status register cannot be read, Periodic is reported and cached.
+            var currentMode = MeasurementModes.Periodic;
             var statusRegister = await StatusRegisterTwo.ReadFromStatusRegisterAsync(this.I2C);
             if (statusRegister != null)
             {
                 // Bit 10 of the status register set means periodic mode; cleared is taken as
                 // single shot without synchronization.
-                currentMode = statusRegister[10] ? MeasurementModes.Periodic4MPS : MeasurementModes.SingleShotNotSynchronized;
+                currentMode = statusRegister[10] ? MeasurementModes.Periodic : MeasurementModes.SingleShot;
             }
 
             this._currentMode = currentMode;
@@ -110,12 +110,12 @@ namespace QuaviTra.NetStd.Devices.I2C.Features.MeasurementMode
 
             if (!clockStrechning)
             {
-                this._currentMode = MeasurementModes.SingleShotNotSynchronized;
+                this._currentMode = MeasurementModes.SingleShot;
                 await StartSingleShotMeasurement.StartSingleShotClockStrechingDisabledAsync(this.I2C);
             }
             else
             {
-                this._currentMode = MeasurementModes.SingleShotSynchronized;
+                this._currentMode = MeasurementModes.SingleShot_ClockStreching;
                 await StartSingleShotMeasurement.StartSingleShotClockStrechingEnabledAsync(this.I2C);
             }
         }

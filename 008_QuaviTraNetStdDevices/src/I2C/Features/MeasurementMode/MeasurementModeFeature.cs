@@ -27,7 +27,7 @@ namespace QuaviTra.NetStd.Devices.I2C.Features.MeasurementMode
         }
 
         /// <summary>
-        /// The first entry, single shot with UnKnown repeatability, is listed but is refused by
+        /// The first entry, single shot with Unknown repeatability, is listed but is refused by
         /// SetCurrentMeasurementModeAsync.
         /// </summary>
         public IReadOnlyCollection<(Frequency, Repeatability)> AvailableMeasurementModes { get; set; }
@@ -47,9 +47,9 @@ namespace QuaviTra.NetStd.Devices.I2C.Features.MeasurementMode
 
         public async Task SetCurrentMeasurementModeAsync(Frequency frequency, Repeatability repeatability)
         {
-            // Single shot or UnKnown repeatability are returned early without writing and without
+            // Single shot or Unknown repeatability are returned early without writing and without
             // raising an error.
-            if (frequency == Frequency.SingleShotInPowerdownMode || repeatability == Repeatability.UnKnown)
+            if (frequency == Frequency.Unknown || repeatability == Repeatability.Unknown)
             {
                 return;
             }
@@ -61,22 +61,22 @@ namespace QuaviTra.NetStd.Devices.I2C.Features.MeasurementMode
         {
             this.AvailableMeasurementModes = new[]
             {
-                (Frequency.SingleShotInPowerdownMode, Repeatability.UnKnown),
-                (Frequency.FrequencyHz05, Repeatability.HighRepeatability),
-                (Frequency.FrequencyHz05, Repeatability.MediumRepeatability),
-                (Frequency.FrequencyHz05, Repeatability.LowRepeatability),
-                (Frequency.Hz1, Repeatability.HighRepeatability),
-                (Frequency.Hz1, Repeatability.MediumRepeatability),
-                (Frequency.Hz1, Repeatability.LowRepeatability),
-                (Frequency.Hz2, Repeatability.HighRepeatability),
-                (Frequency.Hz2, Repeatability.MediumRepeatability),
-                (Frequency.Hz2, Repeatability.LowRepeatability),
-                (Frequency.Hz4, Repeatability.HighRepeatability),
-                (Frequency.Hz4, Repeatability.MediumRepeatability),
-                (Frequency.Hz4, Repeatability.LowRepeatability),
-                (Frequency.Hz10, Repeatability.HighRepeatability),
-                (Frequency.Hz10, Repeatability.MediumRepeatability),
-                (Frequency.Hz10, Repeatability.LowRepeatability),
+                (Frequency.Unknown, Repeatability.Unknown),
+                (Frequency.Half, Repeatability.High),
+                (Frequency.Half, Repeatability.Medium),
+                (Frequency.Half, Repeatability.Low),
+                (Frequency.One, Repeatability.High),
+                (Frequency.One, Repeatability.Medium),
+                (Frequency.One, Repeatability.Low),
+                (Frequency.Two, Repeatability.High),
+                (Frequency.Two, Repeatability.Medium),
+                (Frequency.Two, Repeatability.Low),
+                (Frequency.Four, Repeatability.High),
+                (Frequency.Four, Repeatability.Medium),
+                (Frequency.Four, Repeatability.Low),
+                (Frequency.Ten, Repeatability.High),
+                (Frequency.Ten, Repeatability.Medium),
+                (Frequency.Ten, Repeatability.Low),
             };
         }
     }
