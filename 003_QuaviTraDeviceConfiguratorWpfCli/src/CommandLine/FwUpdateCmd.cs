@@ -77,17 +77,16 @@ class FwUpdateCmd : CmdBase
       )).Max();
 
     // In unattended mode the window closes as soon as all ports finish. Otherwise closing is
-    // allowed, and the command waits on a pool thread, polling every 100 ms, until the user closes
-    // the window.
+    // allowed, and the command waits, polling every 100 ms on the window's own thread, until the
+    // user closes the window.
     if(Options.Unattended)
       view.Close();
     else
-      await Task.Run(() =>
-      {
-        view.AllowClose = true;
-        while(view.IsVisible)
-          Thread.Sleep(100);
-      });
+    {
+      view.AllowClose = true;
+      while(view.IsVisible)
+        await Task.Delay(100);
+    }
   }
 
   /// <summary>
@@ -214,7 +213,7 @@ class FwUpdateCmd : CmdBase
 
       // Only the progress callback is used, to drive the row's progress bar.
       await FirmwareUpdater.ApplyAsync(device,
-        BusProtocolType.UART, latestUpdate, scanResult.EE31[0].IsBootloader,
+        BusProtocolType.EE31Slave, latestUpdate, scanResult.EE31[0].IsBootloader,
         bootloaderBaud, _ => { },
         progress => progressItem.Progress = progress,
         (_, _) => { });

@@ -18,9 +18,9 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.Services
         readonly IDialogService dialogService;
         readonly string claimType = "https://quavitra.at/roles";
         readonly IReadOnlyDictionary<string, PCS10Role> roles = new Dictionary<string, PCS10Role>() {
-                { ("QuaviTra Intern"), PCS10Role.EEU},
+                { ("QuaviTra Intern"), PCS10Role.EEUser},
                 { ("PCS10-Service") , PCS10Role.Service},
-                { ("PCS10-Developer") , PCS10Role.Dev},
+                { ("PCS10-Developer") , PCS10Role.Developer},
                 };
         public event AsyncEventHandler<EventArgs> AuthenticationChangedEvent;
         public bool Available { get; }

@@ -52,8 +52,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.Settings
         public Dictionary<string, bool> ExpanderStates { get; private set; } = [];
 
         /// <summary>
-        /// Not serialized, so it never reaches the file; UpdateSettings still copies
-        /// EnableOilLibrary from the loaded instance.
+        /// Not serialized, so it never reaches the file and loading the file leaves it as it is.
         /// </summary>
         [JsonIgnore]
         public TemporarySettings Temporary { get; } = new();
@@ -273,7 +272,6 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.Settings
             menuEthernetPortSettings = appSettings.menuEthernetPortSettings;
             csvSettings = appSettings.csvSettings;
             ExpanderStates = appSettings.ExpanderStates;
-            Temporary.EnableOilLibrary = appSettings.Temporary.EnableOilLibrary;
         }
         /// <summary>
         /// async void because it is an event handler; an exception from the save is not observed by

@@ -19,7 +19,7 @@ public interface IUserInteractionProvider : softaware.ViewPort.UserInteraction.I
     /// </summary>
     public Task<UserFile?> GetFileToWriteAsync(string suggestedFileName,
         string? selectedPath,
-        FileType[] fileTypes);
+        params FileType[] fileTypes);
 
     #endregion Methods
 }

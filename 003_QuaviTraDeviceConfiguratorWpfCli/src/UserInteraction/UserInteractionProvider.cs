@@ -15,7 +15,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.UserInteraction;
 /// </summary>
 public class UserInteractionProvider : WpfUserInteractionProvider, IUserInteractionProvider, softaware.ViewPort.UserInteraction.IUserInteractionProvider
 {
-    public Task<UserFile?> GetFileToWriteAsync(string suggestedFileName, string? selectedPath, FileType[] fileTypes)
+    public Task<UserFile?> GetFileToWriteAsync(string suggestedFileName, string? selectedPath, params FileType[] fileTypes)
     {
         // Captures the calling context so the dialog runs on the UI thread; callers must start on
         // that thread.

@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Input;
 using QuaviTra.DeviceConfigurator.Services;
 using QuaviTra.DeviceConfigurator.Services.Interfaces;
-using QuaviTra.DeviceConfigurator.Services.Models;
 using QuaviTra.DeviceConfigurator.WpfClient.Messages;
 using QuaviTra.DeviceConfigurator.WpfClient.Services;
 using QuaviTra.DeviceConfigurator.WpfClient.Settings;

@@ -50,7 +50,11 @@ public class IpAddressSetting
     
     #region Public methods
     public static bool IsDefaultIpSetting(IpAddressSetting setting) { 
-        return DefaultIpAddress == setting;
+        // DefaultIpAddress is a new instance on every read, so the values are compared.
+        var defaultIpAddress = DefaultIpAddress;
+        return setting != null && setting.Name == defaultIpAddress.Name
+            && setting.PartA == defaultIpAddress.PartA && setting.PartB == defaultIpAddress.PartB
+            && setting.PartC == defaultIpAddress.PartC && setting.PartD == defaultIpAddress.PartD;
     }
     
     #endregion

@@ -55,10 +55,12 @@ namespace QuaviTra.NetStd.Devices.Features
         AirVelocity = 0x04,
         FilterMonitoring = 0x08,
         LevelIndicator = 0x10,
-        // The default application of each device family, which an unknown id also falls back to.
+        // Names other device families give to the same ids: Display and HygroClip are the default
+        // application (an unknown id falls back to it), Measure the first application of the
+        // humidity transmitters.
         Display = VolumeFlowRate,
-        Measure = VolumeFlowRate,
         HygroClip = VolumeFlowRate,
+        Measure = 0x01,
         DFStandardVolumeFlow = 0x20,
         DFMasssFlow = 0x21,
         Humidity = 0x22,

@@ -53,7 +53,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         public bool CheckMeasurementRange
         {
             get => AnalogOutputConfiguration
-                .CheckMeasurementRangeMode.HasFlag(CheckOutputMeasurementRangeMode.ErrorShutdown);
+                .CheckMeasurementRangeMode.HasFlag(CheckOutputMeasurementRangeMode.Check);
         }
 
         public bool Expanded { get; set; }
@@ -64,7 +64,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         public bool ShowMeasurementRangeWarning
         {
             get => AnalogOutputConfiguration
-                .CheckMeasurementRangeMode.HasFlag(CheckOutputMeasurementRangeMode.ShowWarning);
+                .CheckMeasurementRangeMode.HasFlag(CheckOutputMeasurementRangeMode.Warn);
         }
 
         public bool IsWriteable
@@ -267,7 +267,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
 
         public bool IsConstantMeasurementChecked
         {
-            get => AnalogOutputConfiguration.ConstantOutput == AnalogConstValueType.MeasuredValue;
+            get => AnalogOutputConfiguration.ConstantOutput == AnalogConstValueType.Measurement;
             set
             {
                 HandleDirtyInfo(nameof(IsConstantMeasurementChecked),
@@ -276,7 +276,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
                 // Unchecking sets None even if the analog constant was the active choice, so the
                 // two checks behave as a radio pair that can also be both off.
                 AnalogOutputConfiguration.ConstantOutput = value
-                    ? AnalogConstValueType.MeasuredValue
+                    ? AnalogConstValueType.Measurement
                     : AnalogConstValueType.None;
                 RaisePropertyChanged(nameof(IsConstantMeasurementChecked));
                 RaisePropertyChanged(nameof(IsConstantAnalogChecked));
@@ -287,7 +287,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
                 if (AnalogOutputConfiguration.CombinedAnalogOutput != null)
                 {
                     AnalogOutputConfiguration.CombinedAnalogOutput.ConstantOutput = value
-                        ? AnalogConstValueType.MeasuredValue
+                        ? AnalogConstValueType.Measurement
                         : AnalogConstValueType.None;
                     RaisePropertyChanged(nameof(IsConstantAnalogCheckedCombined));
                     
@@ -331,7 +331,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
 
                     // A measured-value constant on the main output cannot coexist with an analog
                     // constant on the combined one, so the main output is reset to None.
-                    if (AnalogOutputConfiguration.ConstantOutput == AnalogConstValueType.MeasuredValue
+                    if (AnalogOutputConfiguration.ConstantOutput == AnalogConstValueType.Measurement
                         && AnalogOutputConfiguration.CombinedAnalogOutput.ConstantOutput
                             == AnalogConstValueType.AnalogValue)
                     {
@@ -528,7 +528,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         {
             // Measured value is the source: both analog values follow it. Example: measured 25 in
             // 0..100, analog 0..10 gives 2.5.
-            if (AnalogOutputConfiguration.ConstantOutput == AnalogConstValueType.MeasuredValue)
+            if (AnalogOutputConfiguration.ConstantOutput == AnalogConstValueType.Measurement)
             {
                 // interpolate constOutputValueAnalog
                 constOutputValueAnalog = InterpolateConstantOutputValue(MeasurementRangeMin, MeasurementRangeMax,

@@ -208,7 +208,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
             {
                 // Switching the shape recalculates the area from the other set of dimensions, so
                 // the device area changes even when no dimension is edited.
-                var newTubeShape = value == true ? TubeShape.Round : TubeShape.Rectangular;
+                var newTubeShape = value == true ? TubeShape.Round : TubeShape.Square;
                 if (TrackSetProperty(ref tubeShape, newTubeShape, nameof(ShapeRound)))
                 {
                     UpdateCrossSection();

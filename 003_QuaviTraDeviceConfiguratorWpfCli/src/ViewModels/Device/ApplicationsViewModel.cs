@@ -83,7 +83,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         /// </summary>
         protected override string LabelKey => "DeviceMenu_Applications";
 
-        protected override DeviceFeature[] RequiredDeviceFeatures => new[] { DeviceFeature.DifferentialPressureApplication };
+        protected override DeviceFeature[] RequiredDeviceFeatures => new[] { DeviceFeature.DifferentialPressureApplications };
 
         public override void ClearChanges()
         {

@@ -58,8 +58,8 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         /// <summary>
         /// Gets or sets the hours part of cycle time.
         /// </summary>
-        [Validation.TimeSpanValidation(timeUnit: Validation.TimeSpanValidationAttribute.TimeUnit.Hours, lowerBoundPropertyName: nameof(CycleTimeLowerBound)
-          , upperBoundPropertyName: nameof(CycleTimeUpperBound), minutesPropertyName: nameof(CycleTimeMinutes)
+        [Validation.TimeSpanValidation(actualUnit: Validation.TimeSpanValidationAttribute.TimeUnit.Hours, lowerBoundPropertyName: nameof(CycleTimeLowerBound)
+          , upperBoundPropertyName: nameof(CycleTimeUpperBound), minutesValuePropertyName: nameof(CycleTimeMinutes)
           , ErrorMessageResourceType = typeof(QuaviTra.DeviceConfigurator.WpfClient.Resources.Strings.Strings)
           , ErrorMessageResourceName = "TimeSpanValidationMessageHours")]
         public int CycleTimeHours
@@ -70,8 +70,8 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         /// <summary>
         /// Gets or sets the minutes part of cycle time.
         /// </summary>
-        [Validation.TimeSpanValidation(timeUnit: Validation.TimeSpanValidationAttribute.TimeUnit.Minutes, lowerBoundPropertyName: nameof(CycleTimeLowerBound)
-          , upperBoundPropertyName: nameof(CycleTimeUpperBound), hoursPropertyName: nameof(CycleTimeHours)
+        [Validation.TimeSpanValidation(actualUnit: Validation.TimeSpanValidationAttribute.TimeUnit.Minutes, lowerBoundPropertyName: nameof(CycleTimeLowerBound)
+          , upperBoundPropertyName: nameof(CycleTimeUpperBound), hoursValuePropertyName: nameof(CycleTimeHours)
           , ErrorMessageResourceType = typeof(QuaviTra.DeviceConfigurator.WpfClient.Resources.Strings.Strings)
           , ErrorMessageResourceName = "TimeSpanValidationMessageMinutes")]
         public int CycleTimeMinutes
@@ -95,8 +95,8 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         /// <summary>
         /// Gets or sets the minutes part of freeze time.
         /// </summary>
-        [Validation.TimeSpanValidation(timeUnit: Validation.TimeSpanValidationAttribute.TimeUnit.Minutes, lowerBoundPropertyName: nameof(FreezeTimeLowerBound)
-          , upperBoundPropertyName: nameof(FreezeTimeUpperBound), secondsPropertyName: nameof(FreezeTimeSeconds)
+        [Validation.TimeSpanValidation(actualUnit: Validation.TimeSpanValidationAttribute.TimeUnit.Minutes, lowerBoundPropertyName: nameof(FreezeTimeLowerBound)
+          , upperBoundPropertyName: nameof(FreezeTimeUpperBound), secondsValuePropertyName: nameof(FreezeTimeSeconds)
           , ErrorMessageResourceType = typeof(QuaviTra.DeviceConfigurator.WpfClient.Resources.Strings.Strings)
           , ErrorMessageResourceName = "TimeSpanValidationMessageMinutes")]
         public int FreezeTimeMinutes
@@ -107,8 +107,8 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         /// <summary>
         /// Gets or sets the seconds part of freeze time.
         /// </summary>
-        [Validation.TimeSpanValidation(timeUnit: Validation.TimeSpanValidationAttribute.TimeUnit.Seconds, lowerBoundPropertyName: nameof(FreezeTimeLowerBound)
-          , upperBoundPropertyName: nameof(FreezeTimeUpperBound), minutesPropertyName: nameof(FreezeTimeMinutes)
+        [Validation.TimeSpanValidation(actualUnit: Validation.TimeSpanValidationAttribute.TimeUnit.Seconds, lowerBoundPropertyName: nameof(FreezeTimeLowerBound)
+          , upperBoundPropertyName: nameof(FreezeTimeUpperBound), minutesValuePropertyName: nameof(FreezeTimeMinutes)
           , ErrorMessageResourceType = typeof(QuaviTra.DeviceConfigurator.WpfClient.Resources.Strings.Strings)
           , ErrorMessageResourceName = "TimeSpanValidationMessageSeconds")]
         public int FreezeTimeSeconds

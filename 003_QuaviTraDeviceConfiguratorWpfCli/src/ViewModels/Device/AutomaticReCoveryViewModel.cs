@@ -33,7 +33,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         private int intervalMinutes;
 
         public AutomaticReCoveryViewModel(IEEDevice device, IUserInteractionProvider userInteractionProvider) : base(
-            ErrorCode.ARC_ACTIVE, device,
+            ErrorCode.BakeOutInProgress, device,
             userInteractionProvider)
         {
         }
@@ -72,7 +72,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
             TimeSpanValidationAttribute.TimeUnit.Minutes,
             nameof(HeatingLowerBound),
             nameof(HeatingUpperBound),
-            otherSecondsValidation: nameof(HeatingDurationSeconds),
+            secondsValuePropertyName: nameof(HeatingDurationSeconds),
             ErrorMessageResourceName = nameof(Strings.TimeSpanValidationMessageMinutes),
             ErrorMessageResourceType = typeof(Strings))]
         public int HeatingDurationMinutes
@@ -93,7 +93,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
             TimeSpanValidationAttribute.TimeUnit.Seconds,
             nameof(HeatingLowerBound),
             nameof(HeatingUpperBound),
-            otherMinutesValidation: nameof(HeatingDurationMinutes),
+            minutesValuePropertyName: nameof(HeatingDurationMinutes),
             ErrorMessageResourceName = nameof(Strings.TimeSpanValidationMessageSeconds),
             ErrorMessageResourceType = typeof(Strings))]
         public int HeatingDurationSeconds
@@ -122,8 +122,8 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
             TimeSpanValidationAttribute.TimeUnit.Days,
             nameof(IntervalLowerBound),
             nameof(IntervalUpperBound),
-            otherHoursValidation: nameof(IntervalHours),
-            otherMinutesValidation: nameof(IntervalMinutes),
+            hoursValuePropertyName: nameof(IntervalHours),
+            minutesValuePropertyName: nameof(IntervalMinutes),
             ErrorMessageResourceName = nameof(Strings.TimeSpanValidationMessageDays),
             ErrorMessageResourceType = typeof(Strings))]
         public int IntervalDays
@@ -142,8 +142,8 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
             TimeSpanValidationAttribute.TimeUnit.Hours,
             nameof(IntervalLowerBound),
             nameof(IntervalUpperBound),
-            otherDaysValidation: nameof(IntervalDays),
-            otherMinutesValidation: nameof(IntervalMinutes),
+            daysValuePropertyName: nameof(IntervalDays),
+            minutesValuePropertyName: nameof(IntervalMinutes),
             ErrorMessageResourceName = nameof(Strings.TimeSpanValidationMessageHours),
             ErrorMessageResourceType = typeof(Strings))]
         public int IntervalHours
@@ -162,8 +162,8 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
             TimeSpanValidationAttribute.TimeUnit.Minutes,
             nameof(IntervalLowerBound),
             nameof(IntervalUpperBound),
-            otherDaysValidation: nameof(IntervalDays),
-            otherHoursValidation: nameof(IntervalHours),
+            daysValuePropertyName: nameof(IntervalDays),
+            hoursValuePropertyName: nameof(IntervalHours),
             ErrorMessageResourceName = nameof(Strings.TimeSpanValidationMessageMinutes),
             ErrorMessageResourceType = typeof(Strings))]
         public int IntervalMinutes
@@ -186,7 +186,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
             TimeSpanValidationAttribute.TimeUnit.Minutes,
             nameof(RecoveryLowerBound),
             nameof(RecoveryUpperBound),
-            otherSecondsValidation: nameof(RecoveryDurationSeconds),
+            secondsValuePropertyName: nameof(RecoveryDurationSeconds),
             ErrorMessageResourceName = nameof(Strings.TimeSpanValidationMessageMinutes),
             ErrorMessageResourceType = typeof(Strings))]
         public int RecoveryDurationMinutes
@@ -205,7 +205,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
             TimeSpanValidationAttribute.TimeUnit.Seconds,
             nameof(RecoveryLowerBound),
             nameof(RecoveryUpperBound),
-            otherMinutesValidation: nameof(RecoveryDurationMinutes),
+            minutesValuePropertyName: nameof(RecoveryDurationMinutes),
             ErrorMessageResourceName = nameof(Strings.TimeSpanValidationMessageSeconds),
             ErrorMessageResourceType = typeof(Strings))]
         public int RecoveryDurationSeconds

@@ -1,12 +1,9 @@
 using System.Collections.Concurrent;
 using System.Collections.ObjectModel;
 using QuaviTra.DeviceConfigurator.Services.Interfaces;
-using QuaviTra.DeviceConfigurator.WpfClient.Localizers;
 using QuaviTra.DeviceConfigurator.WpfClient.Services;
 using QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device.BaseStation.Probes;
-using QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device.Helper;
 using QuaviTra.NetStd.Devices.Ethernet;
-using QuaviTra.NetStd.Devices.Ethernet.Base;
 using QuaviTra.NetStd.Devices.Features;
 using Microsoft.Extensions.Logging;
 using WPFLocalizeExtension.Engine;
@@ -64,7 +61,7 @@ public class BaseStationDeviceTransmittersViewModel : DeviceDetailViewModelBase
     ];
   protected override string LabelKey => "DeviceMenu_BaseStationTransmitters";
 
-  protected override DeviceFeature[] RequiredDeviceFeatures => [DeviceFeature.EthernetCommunication];
+  protected override DeviceFeature[] RequiredDeviceFeatures => [DeviceFeature.BaseStationTransmitters];
 
   public override void InitializeViewModel()
   {

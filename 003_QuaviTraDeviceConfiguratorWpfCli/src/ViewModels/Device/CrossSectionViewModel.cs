@@ -116,11 +116,11 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
 
         public bool ShapeRound
         {
-            get => pipeDimensionType == PipeDimensionType.Round;
+            get => pipeDimensionType == PipeDimensionType.Diameter;
             set
             {
                 // Any false maps to Square, so ShapeSquare is always the inverse of ShapeRound.
-                PipeDimensionType tmpDimensionType = value ? PipeDimensionType.Round : PipeDimensionType.Square;
+                PipeDimensionType tmpDimensionType = value ? PipeDimensionType.Diameter : PipeDimensionType.CrossSection;
 
                 if (TrackSetProperty(ref pipeDimensionType, tmpDimensionType))
                 {
@@ -129,7 +129,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
             }
         }
 
-        public bool ShapeSquare => pipeDimensionType == PipeDimensionType.Square;
+        public bool ShapeSquare => pipeDimensionType == PipeDimensionType.CrossSection;
 
         public ShapeUnits ShapeUnit
         {
@@ -248,7 +248,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         private void UpdateCrossSection()
         {
             // A round duct's area is never computed here; it keeps the value read from the device.
-            if(pipeDimensionType == PipeDimensionType.Square)
+            if(pipeDimensionType == PipeDimensionType.CrossSection)
             {
                 crossSection = width * height;
             }

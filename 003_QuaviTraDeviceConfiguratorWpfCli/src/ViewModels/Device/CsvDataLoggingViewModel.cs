@@ -381,7 +381,7 @@ public class CsvDataLoggingViewModel : DeviceDetailAuthViewModelBase<CsvDataLogg
 
     protected override string LabelKey => "DeviceMenu_CsvLogging_Header";
 
-    protected override DeviceFeature[] RequiredDeviceFeatures => new[] { DeviceFeature.ProductComWriteAccess };
+    protected override DeviceFeature[] RequiredDeviceFeatures => new[] { DeviceFeature.CsvDataLogging };
 
     public override Task SyncConfigurationAsync(ILogger logger)
     {
@@ -451,7 +451,7 @@ public class CsvDataLoggingViewModel : DeviceDetailAuthViewModelBase<CsvDataLogg
 
     private void StopLoggingHandler()
     {
-        this.Device?.SetDataLogging(false);
+        this.Device?.SetDataLogging(false, null, null);
     }
 
     private void InitSettings()
@@ -460,11 +460,11 @@ public class CsvDataLoggingViewModel : DeviceDetailAuthViewModelBase<CsvDataLogg
         this.UpdateDateFormatButtons();
         this.UpdateDecimalSeperatorButtons();
 
-        // A property cannot be passed by ref, so the field is copied and written back through the
+        // A property cannot be passed as an out argument, so the field is copied and written back through the
         // setter to refresh the Start command.
         var path = this.logfilePath; // Parameter of GetDataLogging mustn't be passed as property
 
-        if (this.Device?.GetDataLogging(ref path) ?? false)
+        if (this.Device?.GetDataLogging(out path) ?? false)
         {
             this.LoggingActive = true;
         }

@@ -3,7 +3,6 @@ using System.Windows.Data;
 
 using QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device.Common;
 using QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Util;
-using QuaviTra.NetStd.Common.Language;
 using QuaviTra.NetStd.Devices;
 using QuaviTra.NetStd.Devices.Features;
 
@@ -180,8 +179,8 @@ public class CustomModbusMapEntryViewModel : DirtyHandlingNotifyPropertyChanged
     {
         this.AvailableSources =
         [
-            new CustomModbusMapEntrySource { RegisterDataType = ModbusRegisterDataType.FLOAT, SourceRegister = entry.RegisterFloat },
-            new CustomModbusMapEntrySource { RegisterDataType = ModbusRegisterDataType.INT32, SourceRegister = entry.RegisterInt },
+            new CustomModbusMapEntrySource { RegisterDataType = ModbusRegisterDataType.Float, SourceRegister = entry.RegisterFloat },
+            new CustomModbusMapEntrySource { RegisterDataType = ModbusRegisterDataType.Integer, SourceRegister = entry.RegisterInt },
         ];
 
         // User might select another modbus entry. Therefore, we preselect the source entry from the initial query.
@@ -206,7 +205,7 @@ public class CustomModbusMapEntrySource
     /// <summary>
     /// Every type other than FLOAT takes one 16-bit register; FLOAT takes two.
     /// </summary>
-    public ushort UsedRegisters => this.RegisterDataType != ModbusRegisterDataType.FLOAT ? (ushort)1 : (ushort)2;
+    public ushort UsedRegisters => this.RegisterDataType != ModbusRegisterDataType.Float ? (ushort)1 : (ushort)2;
 
     /// <summary>
     /// For example, a FLOAT source reads "FLOAT 32 bit".

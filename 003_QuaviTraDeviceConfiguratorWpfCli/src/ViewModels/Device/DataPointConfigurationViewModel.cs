@@ -4,8 +4,6 @@ using QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Util;
 using QuaviTra.NetStd.Communication.Protocol.Commands;
 using QuaviTra.NetStd.Devices;
 using QuaviTra.NetStd.Devices.Features;
-using QuaviTra.NetStd.Devices.Features.Utility;
-using QuaviTra.NetStd.Devices.Helper;
 using QuaviTra.Measurement;
 using System;
 using System.Collections.Generic;
@@ -61,7 +59,7 @@ public class DataPointConfigurationViewModel : DirtyHandlingNotifyPropertyChange
         ModbusFuncList =
             Enum.GetValues(typeof(ModbusFunc))
                 .OfType<ModbusFunc>()
-                .Where(x => x == ModbusFunc.HoldingRegisters || x == ModbusFunc.InputRegisters)
+                .Where(x => x == ModbusFunc.HoldingRegisters || x == ModbusFunc.ReadInputRegister)
                 .Select(m => new ModbusFuncViewModel(m))
                 .ToList();
 
@@ -207,7 +205,7 @@ public class DataPointConfigurationViewModel : DirtyHandlingNotifyPropertyChange
                 if (ModbusMapManager.TryGetModbusRegisterNumber(
                     value.Code,
                     out ushort registerNumber,
-                    allowModbusMasterMap: false,
+                    reference: false,
                     (ushort)probeConfiguration.BusAddr))
                 {
                     // Assigning through RegisterNumber tracks the change and notifies the UI.
@@ -219,7 +217,7 @@ public class DataPointConfigurationViewModel : DirtyHandlingNotifyPropertyChange
                 if (ModbusMapManager.TryGetModbusRegisterNumber(
                     value.Code,
                     out ushort registerNumber,
-                    allowModbusMasterMap: false,
+                    reference: false,
                     probeConfiguration.ModelText))
                 {
                     RegisterNumber = registerNumber;

@@ -1,4 +1,3 @@
-using QuaviTra.DeviceConfigurator.Resources.Extensions;
 
 namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device;
 

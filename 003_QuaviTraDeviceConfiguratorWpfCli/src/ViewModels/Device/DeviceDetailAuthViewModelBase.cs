@@ -1,18 +1,12 @@
 using QuaviTra.DeviceConfigurator.Services.Interfaces;
-using QuaviTra.DeviceConfigurator.Static.ExceptionServices;
-using QuaviTra.DeviceConfigurator.WpfClient.Localizers;
 using QuaviTra.DeviceConfigurator.WpfClient.Services;
-using QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Dialogs;
-using QuaviTra.NetStd.Communication.Interfaces.Native.Modbus;
 using QuaviTra.NetStd.Communication.Protocol.Modbus;
 using QuaviTra.NetStd.Devices.Authentication;
 using QuaviTra.NetStd.Devices.Features;
-using QuaviTra.NetStd.Devices.Serial;
 using Microsoft.Extensions.Logging;
 using softaware.ViewPort.Core;
 using System.Runtime.CompilerServices;
 using WPFLocalizeExtension.Engine;
-using WPFLocalizeExtension.Extensions;
 namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
 {
 	/// <summary>

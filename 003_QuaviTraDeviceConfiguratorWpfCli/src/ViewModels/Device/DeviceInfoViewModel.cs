@@ -119,7 +119,7 @@ public class DeviceInfoViewModel : DeviceDetailViewModelBase
 		new HelpTextLine
 		{
 			TextResourceKey = "DeviceInformation_AnalogOutput_Probe_Description",
-			IsAvailableFunc = () => (base.Device?.IsFeatureAvailable(DeviceFeature.ProbeDetection) ?? false) && (base.Device?.IsFeatureAvailable(DeviceFeature.AnalogOutput) ?? false)
+			IsAvailableFunc = () => (base.Device?.IsFeatureAvailable(DeviceFeature.Probes) ?? false) && (base.Device?.IsFeatureAvailable(DeviceFeature.AnalogOutputs) ?? false)
 		},
 		new HelpTextLine
 		{
@@ -129,7 +129,7 @@ public class DeviceInfoViewModel : DeviceDetailViewModelBase
 		new HelpTextLine
 		{
 			TextResourceKey = "DeviceInformation_EE650_AnalogOutDescription",
-			IsAvailableFunc = () => (base.Device?.IsFeatureAvailable(DeviceFeature.AnalogOutput) ?? false) && (base.Device?.DeviceName.StartsWith("EE650") ?? false)
+			IsAvailableFunc = () => (base.Device?.IsFeatureAvailable(DeviceFeature.AnalogOutputs) ?? false) && (base.Device?.DeviceName.StartsWith("EE650") ?? false)
 		},
 		new HelpTextLine
 		{
@@ -139,12 +139,12 @@ public class DeviceInfoViewModel : DeviceDetailViewModelBase
 		new HelpTextLine
 		{
 			TextResourceKey = "DeviceInformation_Omniport_FirmwareUpdate_Description",
-			IsAvailableFunc = () => base.Device?.IsFeatureAvailable(DeviceFeature.OmniportSelfFirmwareUpdate) ?? false
+			IsAvailableFunc = () => base.Device?.IsFeatureAvailable(DeviceFeature.OmniportFirmwareUpdate) ?? false
 		},
 		new HelpTextLine
 		{
 			TextResourceKey = "DeviceInformation_EthernetDevice_Description",
-			IsAvailableFunc = () => base.Device?.IsFeatureAvailable(DeviceFeature.DeviceConnectionTest) ?? false
+			IsAvailableFunc = () => base.Device?.IsFeatureAvailable(DeviceFeature.EthernetSettings) ?? false
 		}
 	];
 
@@ -382,7 +382,7 @@ public class DeviceInfoViewModel : DeviceDetailViewModelBase
 
 	protected override string LabelKey => "DeviceMenu_Information";
 
-	protected override DeviceFeature[] RequiredDeviceFeatures => new DeviceFeature[1] { DeviceFeature.GetUniqueIdentifier };
+	protected override DeviceFeature[] RequiredDeviceFeatures => new DeviceFeature[1] { DeviceFeature.Basic };
 
 	protected override IDeviceFeatureInitData[] RequiredDeviceFeatureDatas => new IDeviceFeatureInitData[2]
 	{
@@ -448,7 +448,7 @@ public class DeviceInfoViewModel : DeviceDetailViewModelBase
 		{
 			MeasurementRange = await base.Device.GetMeasurementRangeAsync();
 		}
-		if (base.Device.IsFeatureAvailable(DeviceFeature.OmniportSelfFirmwareUpdate))
+		if (base.Device.IsFeatureAvailable(DeviceFeature.OmniportFirmwareUpdate))
 		{
 			OmniportFirmwareUpdate = await base.Device.GetOmniportFeatureAsync<OmniportFeatureFirmwareUpdate>();
 		}
@@ -589,7 +589,7 @@ public class DeviceInfoViewModel : DeviceDetailViewModelBase
 		// Only relays whose state is not Off are copied over. A relay that switches back to Off
 		// keeps the last non-Off state it was shown with.
 		foreach (IRelayOutputConfiguration relayConfiguration in from r in await base.Device.GetRelayOutputsAsync()
-			where r.CurrentState != RelayOutputState.Off
+			where r.CurrentState != RelayOutputState.Inactive
 			select r)
 		{
 			// SingleOrDefault throws if two view models share a PortId, so port ids are expected
@@ -614,18 +614,18 @@ public class DeviceInfoViewModel : DeviceDetailViewModelBase
 	{
 		// Output lists are not read while an energy-save capable device is outside normal
 		// communication mode. The lists then stay empty, which also disables relay polling.
-		if (base.Device.IsFeatureAvailable(DeviceFeature.EnergySaveModeControl) && (await base.Device.GetCommunicationModeAsync()).SelectedMode != CommunicationMode.Normal)
+		if (base.Device.IsFeatureAvailable(DeviceFeature.CommunicationMode) && (await base.Device.GetCommunicationModeAsync()).SelectedMode != CommunicationMode.Analogue)
 		{
 			return;
 		}
-		if (base.Device.IsFeatureAvailable(DeviceFeature.AnalogOutput))
+		if (base.Device.IsFeatureAvailable(DeviceFeature.AnalogOutputs))
 		{
 			IReadOnlyCollection<IAnalogOutputConfiguration> analogOutputs = await base.Device.GetAnalogOutputsAsync();
 			// Outputs without a selected data point are left out, so AnyAnalogOutputViewModels can
 			// be false even when the device has analog outputs.
 			AnalogOutputViewModels = analogOutputs?.Where((IAnalogOutputConfiguration o) => o.SelectedDataPoint != null).Select((IAnalogOutputConfiguration o) => new AnalogOutputInfoViewModel(o)).ToList() ?? new List<AnalogOutputInfoViewModel>();
 		}
-		if (base.Device.IsFeatureAvailable(DeviceFeature.RelayOutput))
+		if (base.Device.IsFeatureAvailable(DeviceFeature.RelayOutputs))
 		{
 			IReadOnlyCollection<IRelayOutputConfiguration> relayOutputs = await base.Device.GetRelayOutputsAsync();
 			RelayOutputViewModels = relayOutputs?.Select((IRelayOutputConfiguration o) => new RelayOutputInfoViewModel(o)).ToList() ?? new List<RelayOutputInfoViewModel>();

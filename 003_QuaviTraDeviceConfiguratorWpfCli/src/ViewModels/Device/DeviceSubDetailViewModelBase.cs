@@ -11,7 +11,6 @@ using QuaviTra.NetStd.Devices.Features;
 using softaware.ViewPort.Commands;
 using softaware.ViewPort.Core;
 
-using QuaviTra.Extensions.Collections.Generic;
 using QuaviTra.NetStd;
 
 namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device;

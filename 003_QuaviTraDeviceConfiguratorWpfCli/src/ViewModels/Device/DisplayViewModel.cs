@@ -46,7 +46,7 @@ public class DisplayViewModel : DeviceDetailViewModelBase<DisplayViewModel>
         new HelpTextLine
         {
             TextResourceKey = "DeviceDisplaySettings_Probes_Description",
-            IsAvailableFunc = () => Device?.IsFeatureAvailable(DeviceFeature.I2CBus) ?? false
+            IsAvailableFunc = () => Device?.IsFeatureAvailable(DeviceFeature.Probes) ?? false
         },
         new HelpTextLine
         {
@@ -211,7 +211,7 @@ public class DisplayViewModel : DeviceDetailViewModelBase<DisplayViewModel>
         }
     }
 
-    public bool ShowProbeDiscoveryInfo => (Device?.IsFeatureAvailable(DeviceFeature.I2CBus) ?? false) &&
+    public bool ShowProbeDiscoveryInfo => (Device?.IsFeatureAvailable(DeviceFeature.Probes) ?? false) &&
                                           DisplayLines.Any(x => x.DisplayWindowLine.IsReadOnly);
 
     public bool? UseSensorLimits
@@ -275,8 +275,8 @@ public class DisplayViewModel : DeviceDetailViewModelBase<DisplayViewModel>
 
     protected override string LabelKey => "DeviceMenu_DisplaySettings";
 
-    protected override DeviceFeature[] RequiredDeviceFeatures => [DeviceFeature.Display];
-    protected override DeviceFeature[] OptionalDeviceFeatures => [DeviceFeature.I2CBus];
+    protected override DeviceFeature[] RequiredDeviceFeatures => [DeviceFeature.DisplayLines];
+    protected override DeviceFeature[] OptionalDeviceFeatures => [DeviceFeature.Probes];
 
     public override void InitializeViewModel()
     {
@@ -354,7 +354,7 @@ public class DisplayViewModel : DeviceDetailViewModelBase<DisplayViewModel>
         var deviceErrors = await Device.GetDeviceErrorsAsync();
         // Recomputed on each tick, so the flag clears once the device stops reporting the lost
         // connection.
-        HasDisplayError = deviceErrors.Any(x => x.Code == ErrorCode.DisplayConnectionLost);
+        HasDisplayError = deviceErrors.Any(x => x.Code == ErrorCode.DisplayCommunication);
     }
 
     protected override void Dispose(bool disposing)
@@ -395,13 +395,13 @@ public class DisplayViewModel : DeviceDetailViewModelBase<DisplayViewModel>
             // Every line is kept for sync before the mode decides whether it is shown.
             displayWindowLineViewModels.Add(line);
 
-            // Alternating, no mode, or an empty mode list show every line. Mode1, Mode3, Mode4 and
-            // Mode5 show only the first 1, 2, 3 and 4 lines. A line that gets here is skipped.
-            if ((SelectedDisplayMode != DisplayMode.Mode1 || DisplayLines.Count >= 1) &&
-                (SelectedDisplayMode != DisplayMode.Mode3 || DisplayLines.Count >= 2) &&
-                (SelectedDisplayMode != DisplayMode.Mode4 || DisplayLines.Count >= 3) &&
-                (SelectedDisplayMode != DisplayMode.Mode5 || DisplayLines.Count >= 4) &&
-                SelectedDisplayMode != DisplayMode.Alternating &&
+            // OneLineAlternating, no mode, or an empty mode list show every line. OneLine, TwoLines,
+            // ThreeLines and FourLines show only the first 1, 2, 3 and 4 lines. A line that gets here is skipped.
+            if ((SelectedDisplayMode != DisplayMode.OneLine || DisplayLines.Count >= 1) &&
+                (SelectedDisplayMode != DisplayMode.TwoLines || DisplayLines.Count >= 2) &&
+                (SelectedDisplayMode != DisplayMode.ThreeLines || DisplayLines.Count >= 3) &&
+                (SelectedDisplayMode != DisplayMode.FourLines || DisplayLines.Count >= 4) &&
+                SelectedDisplayMode != DisplayMode.OneLineAlternating &&
                 SelectedDisplayMode != null && displaySettings.AvailableModes.Count != 0)
             {
                 continue;
@@ -413,7 +413,7 @@ public class DisplayViewModel : DeviceDetailViewModelBase<DisplayViewModel>
 
     private void DevicePropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
     {
-        if (e.PropertyName == nameof(IComDevice.MeasurementValues))
+        if (e.PropertyName == nameof(IEEDevice.MeasurementValues))
         {
             // The event can come from outside the UI thread, and a bound ObservableCollection must
             // be changed on the dispatcher. Invoke blocks until the rebuild is done.

@@ -7,7 +7,6 @@ using QuaviTra.NetStd.Devices;
 namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
 {
     using softaware.ViewPort.Core;
-    using softaware.ViewPort.Utils.Types;
 
     /// <summary>
     /// Base for views that track one device error code and react when it becomes active or

@@ -9,7 +9,6 @@ using QuaviTra.DeviceConfigurator.Services.Interfaces;
 using QuaviTra.DeviceConfigurator.WpfClient.Resources;
 using QuaviTra.DeviceConfigurator.WpfClient.Resources.Strings;
 using QuaviTra.DeviceConfigurator.WpfClient.Services;
-using QuaviTra.DeviceConfigurator.WpfClient.Themes;
 using QuaviTra.DeviceConfigurator.WpfClient.UserInteraction;
 using QuaviTra.NetStd.Devices;
 using QuaviTra.NetStd.Devices.Features;
@@ -20,6 +19,7 @@ using Microsoft.Extensions.Logging;
 using softaware.ViewPort.Commands;
 using softaware.ViewPort.Messaging;
 using softaware.ViewPort.UserInteraction;
+using IUserInteractionProvider = QuaviTra.DeviceConfigurator.WpfClient.UserInteraction.IUserInteractionProvider;
 
 namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
 {

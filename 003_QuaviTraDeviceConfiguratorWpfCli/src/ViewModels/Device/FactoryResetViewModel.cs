@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 
 using QuaviTra.DeviceConfigurator.Services.Interfaces;
 using QuaviTra.DeviceConfigurator.WpfClient.Resources.Strings;
-using QuaviTra.DeviceConfigurator.WpfClient.Themes;
 using QuaviTra.NetStd.Devices;
 using QuaviTra.NetStd.Devices.Features;
 
@@ -56,7 +55,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         new HelpTextLine
         {
               TextResourceKey = nameof(ResourceStrings.FactorySettings_Probe_Description),
-              IsAvailableFunc = () => Device?.IsFeatureAvailable(DeviceFeature.Probe) ?? false
+              IsAvailableFunc = () => Device?.IsFeatureAvailable(DeviceFeature.Probes) ?? false
         }
     };
 
@@ -74,7 +73,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
     /// <inheritdoc/>
     protected override DeviceFeature[] RequiredDeviceFeatures
     {
-      get => [DeviceFeature.FactoryReset];
+      get => [DeviceFeature.FactorySettings];
     }
 
     /// <inheritdoc/>

@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using QuaviTra.DeviceConfigurator.Services.Interfaces;
 using QuaviTra.DeviceConfigurator.WpfClient.Resources.Strings;
 using QuaviTra.DeviceConfigurator.WpfClient.Services;
-using QuaviTra.DeviceConfigurator.WpfClient.Themes;
 using QuaviTra.DeviceConfigurator.WpfClient.UserInteraction;
 using QuaviTra.NetStd.Devices.Features;
 using QuaviTra.NetStd.Devices.Features.Histograms;
@@ -99,7 +98,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
     protected override string LabelKey => nameof(ResourceStrings.DeviceMenu_Histograms);
 
     /// <inheritdoc/>
-    protected override DeviceFeature[] RequiredDeviceFeatures => [DeviceFeature.Histograms];
+    protected override DeviceFeature[] RequiredDeviceFeatures => [DeviceFeature.Histogram];
 
     /// <inheritdoc/>
     public override void InitializeViewModel()
@@ -135,7 +134,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         [
           GetHistogramCategory(HistogramType.RH, Strings.Histogram_Title_Probe_RH),
           GetHistogramCategory(HistogramType.T, Strings.Histogram_Title_Probe_T),
-          GetHistogramCategory(HistogramType.PCB, Strings.Histogram_Title_PCB)
+          GetHistogramCategory(HistogramType.ElectronicBoard, Strings.Histogram_Title_PCB)
         ];
 
         // The setter does not raise change notification, so the view is notified here.

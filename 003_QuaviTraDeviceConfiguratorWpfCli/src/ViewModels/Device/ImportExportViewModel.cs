@@ -12,6 +12,7 @@ using Microsoft.Extensions.Logging;
 using softaware.ViewPort.Commands;
 using softaware.ViewPort.Messaging;
 using softaware.ViewPort.UserInteraction;
+using IUserInteractionProvider = QuaviTra.DeviceConfigurator.WpfClient.UserInteraction.IUserInteractionProvider;
 
 namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
 {
@@ -45,7 +46,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         {
             new HelpTextHeaderLine { TextResourceKey = this.LabelKey },
             new HelpTextLine { TextResourceKey = "ImportExport_Description", IsAvailableFunc = () => true },
-            new HelpTextLine { TextResourceKey = "ImportExport_Probe_Description", IsAvailableFunc = () => this.Device?.IsFeatureAvailable(DeviceFeature.AdjustmentSmartProbe) ?? false },
+            new HelpTextLine { TextResourceKey = "ImportExport_Probe_Description", IsAvailableFunc = () => this.Device?.IsFeatureAvailable(DeviceFeature.Probes) ?? false },
         };
 
         /// <summary>
@@ -78,9 +79,9 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
 
         protected override string LabelKey => "DeviceMenu_ImportExport";
 
-        protected override DeviceFeature[] RequiredDeviceFeatures => new[] { DeviceFeature.Configuration };
+        protected override DeviceFeature[] RequiredDeviceFeatures => new[] { DeviceFeature.ImportExport };
 
-        protected override DeviceFeature[] OptionalDeviceFeatures => new[] { DeviceFeature.AdjustmentSmartProbe };
+        protected override DeviceFeature[] OptionalDeviceFeatures => new[] { DeviceFeature.Probes };
 
         public void Receive(BreadCrumbViewModelChanged message)
         {
@@ -110,8 +111,8 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
                     var dialogSuccessMessage = LocalizationProvider.GetLocalizedValue<string>("DeviceInformation_ExportSuccess");
                     try
                     {
-                        // Calibration values are always included in the export.
-                        this.ImportExportText = await this.Device.ExportConfigurationAsync(currentUserFile.Path, exportCalibrationValues: true);
+                        // The file was chosen in the save dialog, so an existing one is overwritten.
+                        this.ImportExportText = await this.Device.ExportConfigurationAsync(currentUserFile.Path, overwrite: true);
                         // The shown text now comes from an export, not an import.
                         this.HasImportedConfiguration = false;
                     }

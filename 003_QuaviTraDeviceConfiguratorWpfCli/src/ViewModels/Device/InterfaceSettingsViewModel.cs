@@ -31,7 +31,7 @@ public class InterfaceSettingsViewModel : DeviceDetailViewModelBase<InterfaceSet
         new HelpTextLine
         {
             TextResourceKey = HelpTextResources.InterfaceSettings_ModbusMap_Description,
-            IsAvailableFunc = () => this.Device?.IsFeatureAvailable(DeviceFeature.MODBUS_MAP) ?? false
+            IsAvailableFunc = () => this.Device?.IsFeatureAvailable(DeviceFeature.CustomModbusMap) ?? false
         }
     ];
 
@@ -50,8 +50,8 @@ public class InterfaceSettingsViewModel : DeviceDetailViewModelBase<InterfaceSet
             nameof(BusAddressLowerBound),
             nameof(BusAddressUpperBound),
             nameof(CheckRange),
-            ErrorMessageResourceType = typeof(Strings.Strings),
-            ErrorMessageResourceName = nameof(Strings.Strings.Common_Value_Validation)
+            ErrorMessageResourceType = typeof(Resources.Strings.Strings),
+            ErrorMessageResourceName = nameof(Resources.Strings.Strings.Common_Value_Validation)
         )]
     public int BusAddress
     {
@@ -86,7 +86,7 @@ public class InterfaceSettingsViewModel : DeviceDetailViewModelBase<InterfaceSet
     public override bool HasValidationErrors => !string.IsNullOrEmpty(this.Error);
     protected override string LabelKey => TranslationKeys.DeviceMenu_InterfaceSettings;
 
-    protected override DeviceFeature[] RequiredDeviceFeatures => [DeviceFeature.COMMUNICATION_SETTINGS, DeviceFeature.MODBUS_MAP];
+    protected override DeviceFeature[] RequiredDeviceFeatures => [DeviceFeature.CustomerInterfaceSettings, DeviceFeature.CustomModbusMap];
 
     /// <summary>
     /// Shown when the device has at least one of the two features, not both; each child view model
@@ -153,17 +153,17 @@ public class InterfaceSettingsViewModel : DeviceDetailViewModelBase<InterfaceSet
     }
     private void InitializeCustomerInterfaceSettings()
     {
-        if (this.Device?.IsFeatureAvailable(DeviceFeature.COMMUNICATION_SETTINGS) ?? false)
+        if (this.Device?.IsFeatureAvailable(DeviceFeature.CustomerInterfaceSettings) ?? false)
         {
             this.CustomerInterfaceSettings = this.Device!.GetCustomerInterfaceSettings();
 
             // Generic bus address label, replaced below for Modbus or serial protocols.
             this.busAddressLabelTranlationKey = TranslationKeys.Common_Bus_Address;
-            if (this.Device?.DefaultBusProtocol == BusProtocol.MODBUS)
+            if (this.Device?.DefaultBusProtocol == NetStd.Communication.Protocol.Commands.BusProtocolType.Modbus)
             {
                 this.busAddressLabelTranlationKey = TranslationKeys.Common_Modbus_Address;
             }
-            else if (this.Device?.DefaultBusProtocol == BusProtocol.EE_SERIAL)
+            else if (this.Device?.DefaultBusProtocol == NetStd.Communication.Protocol.Commands.BusProtocolType.EE31Slave)
             {
                 this.busAddressLabelTranlationKey = TranslationKeys.Common_Node_ID;
             }
@@ -176,7 +176,7 @@ public class InterfaceSettingsViewModel : DeviceDetailViewModelBase<InterfaceSet
 
     private async Task InitializeCustomModbusMapAsync()
     {
-        if (this.Device?.IsFeatureAvailable(DeviceFeature.MODBUS_MAP) ?? false)
+        if (this.Device?.IsFeatureAvailable(DeviceFeature.CustomModbusMap) ?? false)
         {
             var modbusMap = await this.Device!.GetCustomModbusMapAsync();
             this.CustomModbusMapViewModel = new CustomModbusMapViewModel(modbusMap);

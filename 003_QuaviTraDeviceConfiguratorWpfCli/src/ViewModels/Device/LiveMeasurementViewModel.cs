@@ -9,7 +9,6 @@ using QuaviTra.Measurement;
 using QuaviTra.NetStd.Devices;
 using QuaviTra.NetStd.Devices.Features;
 using QuaviTra.DeviceConfigurator.Services.Interfaces;
-using QuaviTra.DeviceConfigurator.Services.Views;
 using QuaviTra.DeviceConfigurator.WpfClient.Internal;
 using QuaviTra.DeviceConfigurator.WpfClient.Settings;
 using Microsoft.Extensions.Logging;
@@ -46,8 +45,8 @@ public class LiveMeasurementViewModel : DeviceDetailViewModelBase, IDeviceErrorU
     public override IEnumerable<HelpTextLine> HelpTextLines =>
     [
         new HelpTextHeaderLine { TextResourceKey = LabelKey },
-        new HelpTextLine { TextResourceKey = "DeviceLiveView_Probe_Description", IsAvailableFunc = () => Device?.IsFeatureAvailable(DeviceFeature.ProbeConnector) ?? false },
-        new HelpTextLine { TextResourceKey = "DeviceLiveView_NoProbe_Description", IsAvailableFunc = () => Device?.IsFeatureAvailable(DeviceFeature.ProbeConnector) != true },
+        new HelpTextLine { TextResourceKey = "DeviceLiveView_Probe_Description", IsAvailableFunc = () => Device?.IsFeatureAvailable(DeviceFeature.Probes) ?? false },
+        new HelpTextLine { TextResourceKey = "DeviceLiveView_NoProbe_Description", IsAvailableFunc = () => Device?.IsFeatureAvailable(DeviceFeature.Probes) != true },
         new HelpTextLine { TextResourceKey = "DeviceLiveView_Description" }
     ];
 
@@ -70,9 +69,9 @@ public class LiveMeasurementViewModel : DeviceDetailViewModelBase, IDeviceErrorU
     protected override string LabelKey => "DeviceMenu_LiveView";
 
     protected override DeviceFeature[] RequiredDeviceFeatures =>
-        [DeviceFeature.MeasurementValueStreamer, DeviceFeature.DataBuffer];
+        [DeviceFeature.LiveValues];
 
-    protected override DeviceFeature[]? OptionalDeviceFeatures => [DeviceFeature.ProbeConnector];
+    protected override DeviceFeature[]? OptionalDeviceFeatures => [DeviceFeature.Probes];
 
     public override void InitializeViewModel()
     {
@@ -144,7 +143,7 @@ public class LiveMeasurementViewModel : DeviceDetailViewModelBase, IDeviceErrorU
 
         // With a probe connector each measurement gets its own fixed slot; otherwise each slot can
         // choose from all values and starts on the first code of one class.
-        if (Device!.IsFeatureAvailable(DeviceFeature.ProbeConnector))
+        if (Device!.IsFeatureAvailable(DeviceFeature.Probes))
         {
             foreach (var measurement in Device.MeasurementValues)
             {

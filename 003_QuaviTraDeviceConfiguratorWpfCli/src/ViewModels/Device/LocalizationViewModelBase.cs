@@ -8,7 +8,6 @@ using QuaviTra.DeviceConfigurator.WpfClient.Services;
 using QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device.Base;
 using QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device.Common;
 using QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Util;
-using QuaviTra.Extensions.Collections.Generic;
 
 using softaware.ViewPort.Core;
 

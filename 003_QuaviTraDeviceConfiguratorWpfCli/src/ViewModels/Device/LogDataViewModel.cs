@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using QuaviTra.DeviceConfigurator.Services.Interfaces;
 using QuaviTra.DeviceConfigurator.WpfClient.Services;
-using QuaviTra.DeviceConfigurator.WpfClient.Tools;
 using QuaviTra.DeviceConfigurator.WpfClient.UserInteraction;
 using QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device.Common;
 using QuaviTra.Measurement;
@@ -17,6 +16,7 @@ using Microsoft.Extensions.Logging;
 using MoreLinq;
 using softaware.ViewPort.Commands;
 using softaware.ViewPort.UserInteraction;
+using IUserInteractionProvider = QuaviTra.DeviceConfigurator.WpfClient.UserInteraction.IUserInteractionProvider;
 
 namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
 {
@@ -222,7 +222,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
 
         protected override DeviceFeature[] RequiredDeviceFeatures => new[]
         {
-            DeviceFeature.LogData
+            DeviceFeature.LogDataDownload
         };
 
         public override void InitializeViewModel()

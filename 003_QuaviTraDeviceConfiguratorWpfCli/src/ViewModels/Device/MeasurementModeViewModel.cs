@@ -47,11 +47,11 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         {
             return frequency switch
             {
-                Frequency.FsoHalfTime => "0.5",
-                Frequency.FsoOneTime => "1",
-                Frequency.FsoTwoTimes => "2",
-                Frequency.FsoFourTimes => "4",
-                Frequency.FsoSixTimes => "10",
+                Frequency.Half => "0.5",
+                Frequency.One => "1",
+                Frequency.Two => "2",
+                Frequency.Four => "4",
+                Frequency.Ten => "10",
                 _ => string.Empty,
             };
         }

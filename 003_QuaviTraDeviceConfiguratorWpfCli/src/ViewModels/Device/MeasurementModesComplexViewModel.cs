@@ -82,7 +82,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
             {
                 // This resolution is rejected. Raising the change event makes the view revert to
                 // the previous value.
-                if (value == BitResoloution.Bit7BitResolutionAndVDDAlert)
+                if (value == BitResoloution.OneTwo)
                 {
                     // notify about undifined combination
                     RaisePropertyChanged(nameof(SelectedResoloution_RH));
@@ -98,7 +98,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         {
             // Only idle and periodic devices are queried for their settings; for the other modes
             // the cached mode is shown as is.
-            if (device.MeasurementModeComplex.CurrentMode is MeasurementModes.Idle or MeasurementModes.Periodic)
+            if (device.MeasurementModeComplex.CurrentMode is MeasurementModes.Unknown or MeasurementModes.Periodic)
             {
                 await GetCurrentMeasurementMode();
             }
@@ -118,10 +118,10 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
 
             switch (CurrentMode)
             {
-                case MeasurementModes.Single:
+                case MeasurementModes.SingleShot:
                     await device.MeasurementModeComplex.StartSingelShotModeAsync(false);
                     break;
-                case MeasurementModes.SingleLow:
+                case MeasurementModes.SingleShot_ClockStreching:
                     await device.MeasurementModeComplex.StartSingelShotModeAsync(true);
                     break;
                 default:

@@ -159,7 +159,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
             new HelpTextLine() { TextResourceKey = "NetworkSettings_Description" }
         };
 
-        protected override DeviceFeature[] RequiredDeviceFeatures => new[] { DeviceFeature.NetworkSettings };
+        protected override DeviceFeature[] RequiredDeviceFeatures => new[] { DeviceFeature.EthernetSettings };
 
         public NetworkSettingsViewModel(IComDeviceManager deviceManager)
             : base(deviceManager)

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
 using QuaviTra.DeviceConfigurator.Services.Interfaces;
-using QuaviTra.DeviceConfigurator.WpfClient.Helper;
 using QuaviTra.DeviceConfigurator.WpfClient.Resources.Strings;
 using QuaviTra.NetStd.Communication.Protocol.Omniport;
 using QuaviTra.NetStd.Communication.Protocol.Omniport.Commands;
@@ -21,7 +20,7 @@ using softaware.ViewPort.UserInteraction;
 namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device;
 
 internal class OmniportDataCollectingViewModel
-    : OmniportDetailViewModelBase<OmniportOilDatabaseViewModel>
+    : OmniportDetailViewModelBase<OmniportDataCollectingViewModel>
 {
     private readonly UserInteraction.IUserInteractionProvider userInteractionProvider;
 

@@ -33,7 +33,7 @@ internal abstract class OmniportDetailViewModelBase<TViewModel> : DeviceDetailVi
 
             // Authentication or the retry throwing, for example on a wrong PIN, propagates to the
             // caller; there is no second prompt.
-            await Device.AuthenticateAsync(AuthLevel.Unlocked, pin);
+            await Device.AuthenticateAsync(AuthLevel.User, pin);
             await InitializeViewModelWithPinRequestAsync();
         }
     }

@@ -16,6 +16,7 @@ using QuaviTra.NetStd.Devices.Omniport.Features;
 using Microsoft.Extensions.Logging;
 using softaware.ViewPort.Commands;
 using softaware.ViewPort.UserInteraction;
+using IUserInteractionProvider = QuaviTra.DeviceConfigurator.WpfClient.UserInteraction.IUserInteractionProvider;
 using Strings =QuaviTra.DeviceConfigurator.WpfClient.Resources.Strings.Strings;
 
 namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device;

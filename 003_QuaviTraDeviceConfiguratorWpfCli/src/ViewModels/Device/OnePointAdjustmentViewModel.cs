@@ -38,7 +38,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
             new[] {
                 new HelpTextHeaderLine{ TextResourceKey = LabelKey },
                 new HelpTextLine { ImageSource = "/Assets/two_point_adjustment_offset.jpg" },
-                new HelpTextLine { TextResourceKey = "Adjustment_Probe_Description", IsAvailableFunc = () => Device?.IsFeatureAvailable(DeviceFeature.AdjustmentProbeNumber) == true },
+                new HelpTextLine { TextResourceKey = "Adjustment_Probe_Description", IsAvailableFunc = () => Device?.IsFeatureAvailable(DeviceFeature.Probes) == true },
                 new HelpTextLine { TextResourceKey = "OnePointAdjustment_Description_Text" }
             };
 
@@ -55,7 +55,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         public AdjustmentMeasurandValueSelectionViewModel AdjustmentMeasurandValueSelection { get; }
         protected override DeviceFeature[] RequiredDeviceFeatures => new DeviceFeature[]
         {
-            DeviceFeature.PointOneAdjustmentAvailable
+            DeviceFeature.CustomerCalibrationOnePoint
         };
 
         public bool IsAdjustmentInProgress

@@ -4,8 +4,6 @@ using QuaviTra.NetStd.Devices;
 using QuaviTra.NetStd.Devices.Features;
 using QuaviTra.DeviceConfigurator.Services.Interfaces;
 using QuaviTra.DeviceConfigurator.WpfClient.Settings;
-using QuaviTra.DeviceConfigurator.WpfClient.Utils;
-using QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Common;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -51,10 +49,10 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
                 {
                     new HelpTextHeaderLine {TextResourceKey = LabelKey},
                     new HelpTextLine {TextResourceKey = "DeviceOutputs_ScaleWarning_Description", Warning = true,
-                        IsAvailableFunc = () => (Device?.IsFeatureAvailable(DeviceFeature.AnalogOutput) ?? false)
+                        IsAvailableFunc = () => (Device?.IsFeatureAvailable(DeviceFeature.AnalogOutputs) ?? false)
                         && ((Device?.DeviceName.StartsWith("HTS401") ?? false) || (Device?.DeviceName.StartsWith("AVS701") ?? false))},
                     new HelpTextLine {TextResourceKey = "DeviceOutputs_Probe_Description",
-                        IsAvailableFunc = () => Device?.IsFeatureAvailable(DeviceFeature.Probe) ?? false},
+                        IsAvailableFunc = () => Device?.IsFeatureAvailable(DeviceFeature.Probes) ?? false},
                     new HelpTextLine {TextResourceKey = "DeviceOutputs_EE872_Description",
                         IsAvailableFunc = () => (Device?.IsFeatureAvailable(DeviceFeature.CommunicationMode) ?? false) && (Device?.DeviceName.StartsWith("EE872") ?? false)},
                     new HelpTextLine {ImageSource = "/Assets/DeviceOutputs_EE872_Description.jpg", ImageAlign = System.Windows.HorizontalAlignment.Left, ImageHeight = 100,
@@ -68,7 +66,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
                     new HelpTextLine {TextResourceKey = "DeviceOutputs_EE680_ProtocolSwitch_Description",
                         IsAvailableFunc = () => (Device?.IsFeatureAvailable(DeviceFeature.CommunicationMode) ?? false) && (Device?.DeviceName.StartsWith("EE680") ?? false)},
                     new HelpTextLine {TextResourceKey = "DeviceOutputs_EE820_HybridAnalog",
-                        IsAvailableFunc = () => (Device?.IsFeatureAvailable(DeviceFeature.AnalogOutput) ?? false) && ((Device?.DeviceName.StartsWith("EE820") ?? false) || (Device?.DeviceName.StartsWith("EE850-M10") ?? false))},
+                        IsAvailableFunc = () => (Device?.IsFeatureAvailable(DeviceFeature.AnalogOutputs) ?? false) && ((Device?.DeviceName.StartsWith("EE820") ?? false) || (Device?.DeviceName.StartsWith("EE850-M10") ?? false))},
                     new HelpTextLine {TextResourceKey = "DeviceOutputs_Namur_Description",
                         IsAvailableFunc = () => AnalogOutputConfigurations?.Any(x => x.SupportsErrorIndication) ?? false},
                     new HelpTextLine
@@ -102,7 +100,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
                     new HelpTextLine {TextResourceKey = "DeviceOutputs_H50_RENVENIA_AlarmModule_Description",
                         IsAvailableFunc = () => Device?.ModelText.StartsWith("H50_RENVENIA") ?? false},
                     new HelpTextLine {TextResourceKey = "DeviceOutputs_EE660_Description",
-                        IsAvailableFunc = () => (Device?.IsFeatureAvailable(DeviceFeature.AnalogOutput) ?? false) && (Device?.DeviceName.StartsWith("EE660") ?? false)}
+                        IsAvailableFunc = () => (Device?.IsFeatureAvailable(DeviceFeature.AnalogOutputs) ?? false) && (Device?.DeviceName.StartsWith("EE660") ?? false)}
                 };
             }
         }
@@ -123,7 +121,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         /// Without the communication-mode feature the analog outputs are always shown. With it,
         /// they are hidden unless the selected mode is Analog.
         /// </summary>
-        public bool AnalogOutHiddenByCommunicationMode => CommunicationModeViewModel == null ? false : CommunicationModeViewModel?.SelectedCommunicationMode != CommunicationMode.Analog;
+        public bool AnalogOutHiddenByCommunicationMode => CommunicationModeViewModel == null ? false : CommunicationModeViewModel?.SelectedCommunicationMode != CommunicationMode.Analogue;
 
         /// <summary>
         /// One read-only output is enough to make the whole view read-only.
@@ -150,12 +148,12 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         protected override string LabelKey => "DeviceMenu_Outputs";
 
         protected override DeviceFeature[] RequiredDeviceFeatures => [
-            DeviceFeature.AnalogOutput,
-            DeviceFeature.Relay];
+            DeviceFeature.AnalogOutputs,
+            DeviceFeature.RelayOutputs];
 
         protected override DeviceFeature[] OptionalDeviceFeatures => [
             DeviceFeature.CommunicationMode,
-            DeviceFeature.AnalogOutSimulation];
+            DeviceFeature.OutputSimulation];
 
         #endregion
 
@@ -361,7 +359,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
 
         private async Task InitializeOutputSimulationAsync()
         {
-            if (Device.IsFeatureAvailable(DeviceFeature.AnalogOutSimulation))
+            if (Device.IsFeatureAvailable(DeviceFeature.OutputSimulation))
             {
                 OutputSimulationViewModel = new(Device, applicationSettings);
 

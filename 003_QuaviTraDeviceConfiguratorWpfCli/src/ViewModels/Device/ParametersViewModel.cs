@@ -47,6 +47,38 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
 
         protected override string LabelKey => "DeviceMenu_Parameters";
 
+        /// <summary>
+        /// The features of all sub views; the page is offered when the device has any of them.
+        /// </summary>
+        protected override NetStd.Devices.Features.DeviceFeature[] RequiredDeviceFeatures =>
+        [
+            NetStd.Devices.Features.DeviceFeature.ARC,
+            NetStd.Devices.Features.DeviceFeature.CondensationGuard,
+            NetStd.Devices.Features.DeviceFeature.MeasurementInterval,
+            NetStd.Devices.Features.DeviceFeature.HeatingModeSettings,
+            NetStd.Devices.Features.DeviceFeature.LowHumidityOperation,
+            NetStd.Devices.Features.DeviceFeature.WorkingPressure,
+            NetStd.Devices.Features.DeviceFeature.AutoAdjustment2,
+            NetStd.Devices.Features.DeviceFeature.SensingElementExchangeCounter,
+            NetStd.Devices.Features.DeviceFeature.WaterContentParams,
+            NetStd.Devices.Features.DeviceFeature.PressureCompensation,
+            NetStd.Devices.Features.DeviceFeature.VolFlowCrossSection,
+            NetStd.Devices.Features.DeviceFeature.GasLibrary,
+            NetStd.Devices.Features.DeviceFeature.MediumCorrection,
+            NetStd.Devices.Features.DeviceFeature.StandardReferenceValues,
+            NetStd.Devices.Features.DeviceFeature.Averaging,
+            NetStd.Devices.Features.DeviceFeature.ResponseTime,
+            NetStd.Devices.Features.DeviceFeature.LowFlowCutOff,
+            NetStd.Devices.Features.DeviceFeature.OpticalStatusIndication,
+            NetStd.Devices.Features.DeviceFeature.AutoZero,
+            NetStd.Devices.Features.DeviceFeature.I2CChangeMeasurementMode,
+            NetStd.Devices.Features.DeviceFeature.I2CChangeMeasurementComplexMode,
+            NetStd.Devices.Features.DeviceFeature.I2CConstantCurrentHeater,
+            NetStd.Devices.Features.DeviceFeature.Mcp2221SensorSettings,
+            NetStd.Devices.Features.DeviceFeature.AutoAdjustmentBehavior,
+            NetStd.Devices.Features.DeviceFeature.HumidityNoiseReduction,
+        ];
+
         public override bool IsSupported(IEEDevice device) => deviceManager.AnyFeatureAvailable(device, RequiredDeviceFeatures);
 
         /// <summary>
@@ -57,7 +89,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         {
             var subViews = new List<DeviceSubDetailViewModelBase>();
 
-            if (Device.IsFeatureAvailable(NetStd.Devices.Features.DeviceFeature.AutoRecovery))
+            if (Device.IsFeatureAvailable(NetStd.Devices.Features.DeviceFeature.ARC))
             {
                 subViews.Add(new AutomaticReCoveryViewModel(Device, userInteractionProvider));
             }
@@ -67,12 +99,12 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
                 subViews.Add(new CondensationGuardViewModel(Device, userInteractionProvider));
             }
 
-            if (Device.IsFeatureAvailable(NetStd.Devices.Features.DeviceFeature.MeasurementIntervals))
+            if (Device.IsFeatureAvailable(NetStd.Devices.Features.DeviceFeature.MeasurementInterval))
             {
                 subViews.Add(new MeasurementIntervalsViewModel(Device, userInteractionProvider));
             }
 
-            if (Device.IsFeatureAvailable(NetStd.Devices.Features.DeviceFeature.HeatingMode))
+            if (Device.IsFeatureAvailable(NetStd.Devices.Features.DeviceFeature.HeatingModeSettings))
             {
                 subViews.Add(new HeatingModesViewModel(Device, userInteractionProvider));
             }
@@ -107,7 +139,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
                 subViews.Add(new PressureCompensationViewModel(Device, userInteractionProvider));
             }
 
-            if (Device.IsFeatureAvailable(NetStd.Devices.Features.DeviceFeature.CrossSection))
+            if (Device.IsFeatureAvailable(NetStd.Devices.Features.DeviceFeature.VolFlowCrossSection))
             {
                 subViews.Add(new CrossSectionViewModel(Device, userInteractionProvider));
             }
@@ -127,7 +159,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
                 subViews.Add(new StandardReferenceValuesViewModel(Device, userInteractionProvider));
             }
 
-            if (Device.IsFeatureAvailable(NetStd.Devices.Features.DeviceFeature.MeasurementAveraging))
+            if (Device.IsFeatureAvailable(NetStd.Devices.Features.DeviceFeature.Averaging))
             {
                 subViews.Add(new MeasurementAveragingViewModel(Device, userInteractionProvider));
             }
@@ -152,22 +184,22 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
                 subViews.Add(new AutoZeroViewModel(Device, userInteractionProvider, applicationSettings));
             }
 
-            if (Device.IsFeatureAvailable(NetStd.Devices.Features.DeviceFeature.MeasurementModes))
+            if (Device.IsFeatureAvailable(NetStd.Devices.Features.DeviceFeature.I2CChangeMeasurementMode))
             {
                 subViews.Add(new MeasurementModesViewModel(Device, userInteractionProvider));
             }
 
-            if (Device.IsFeatureAvailable(NetStd.Devices.Features.DeviceFeature.MeasurementModesComplex))
+            if (Device.IsFeatureAvailable(NetStd.Devices.Features.DeviceFeature.I2CChangeMeasurementComplexMode))
             {
                 subViews.Add(new MeasurementModesComplexViewModel(Device, userInteractionProvider));
             }
 
-            if (Device.IsFeatureAvailable(NetStd.Devices.Features.DeviceFeature.ConstantCurrentHeatingModes))
+            if (Device.IsFeatureAvailable(NetStd.Devices.Features.DeviceFeature.I2CConstantCurrentHeater))
             {
                 subViews.Add(new ConstantCurrentHeatingModesViewModel(Device, userInteractionProvider));
             }
 
-            if (Device.IsFeatureAvailable(NetStd.Devices.Features.DeviceFeature.SensorSettings))
+            if (Device.IsFeatureAvailable(NetStd.Devices.Features.DeviceFeature.Mcp2221SensorSettings))
             {
                 subViews.Add(new SensorSettingsViewModel(Device, userInteractionProvider));
             }

@@ -1,11 +1,9 @@
 using QuaviTra.DeviceConfigurator.WpfClient.Resources.Strings;
-using QuaviTra.DeviceConfigurator.WpfClient.Services.Extensions;
 using QuaviTra.DeviceConfigurator.WpfClient.Settings;
 using QuaviTra.DeviceConfigurator.WpfClient.UserInteraction;
 using QuaviTra.DeviceConfigurator.WpfClient.Validation;
 using QuaviTra.NetStd.Devices;
 using QuaviTra.NetStd.Devices.Common;
-using QuaviTra.NetStd.Devices.Complex.MeteoTemplate;
 using QuaviTra.NetStd.Devices.Features;
 using MoreLinq;
 using System;
@@ -141,12 +139,12 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         public bool StatusWarning => !StatusError && StatusInformationViewModel?.StatusInformationItems.Any(x => x.Item.Type == StatusInformationType.Warning) == true;
         public bool StatusError => StatusInformationViewModel?.StatusInformationItems.Any(x =>
                     x.Item.Type == StatusInformationType.Error ||
-                    x.Item.Type == StatusInformationType.ErrorSensor) == true;
+                    x.Item.Type == StatusInformationType.Error) == true;
         public bool StatusNotAvailable => StatusInformationViewModel == null;
         public bool ShowStatusInformationView => StatusInformationViewModel?.StatusInformationItems.Any(x =>
                     x.Item.Type == StatusInformationType.Error ||
                     x.Item.Type == StatusInformationType.Warning ||
-                    x.Item.Type == StatusInformationType.ErrorSensor)
+                    x.Item.Type == StatusInformationType.Error)
                 == true;
         #endregion
 
@@ -477,7 +475,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
                 cachedProbeModelText = ProbeConfiguration.ModelText;
 
                 // Water content is a probe specific feature.
-                if (Device.IsProbeFeatureAvailable(ProbeConfiguration, DeviceFeature.WaterContentParameters))
+                if (Device.IsProbeFeatureAvailable(ProbeConfiguration, DeviceFeature.WaterContentParams))
                 {
                     var waterContentParams = await Device.GetProbeWaterContentParamsAsync(ProbeConfiguration);
                     WaterContentParamsViewModel = new WaterContentParamsProbeViewModel(waterContentParams, ProbeConfiguration, Device, userInteractionProvider, applicationSettings);

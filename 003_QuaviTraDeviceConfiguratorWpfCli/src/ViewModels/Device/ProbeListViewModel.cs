@@ -152,7 +152,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
 
         protected override string LabelKey => "DeviceMenu_ProbeSettings";
 
-        protected override DeviceFeature[] RequiredDeviceFeatures => new[] { DeviceFeature.Multiprobe };
+        protected override DeviceFeature[] RequiredDeviceFeatures => new[] { DeviceFeature.Probes };
 
         /// <summary>
         /// Numbered from the current count, e.g. with 3 probes the new one gets template plus " 4";

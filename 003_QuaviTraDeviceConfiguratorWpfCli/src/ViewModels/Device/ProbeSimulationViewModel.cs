@@ -4,8 +4,6 @@ using QuaviTra.DeviceConfigurator.WpfClient.Validation;
 using QuaviTra.Measurement;
 using QuaviTra.NetStd.Devices;
 using QuaviTra.NetStd.Devices.Features;
-using QuaviTra.NetStd.Devices.Helper;
-using QuaviTra.NetStd.Devices.Implementation.ProbeSimulationV2;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
@@ -195,7 +193,7 @@ public class ProbeSimulationViewModel : DeviceDetailViewModelBase<ProbeSimulatio
     protected override DeviceFeature[] RequiredDeviceFeatures
         => new[]
             {
-                DeviceFeature.ProbeSimulationSettings,
+                DeviceFeature.ProbeSimulation,
             };
 
     #endregion

@@ -40,7 +40,7 @@ public class RelayOutputInfoViewModel : NotifyPropertyChanged
 
     public byte PortId { get; }
 
-    public bool ShowCurrentState => this.currentState != RelayOutputState.NOT_CONFIGURED;
+    public bool ShowCurrentState => this.currentState != RelayOutputState.NotAvailable;
 
-    public bool IsActive => this.currentState == RelayOutputState.ON;
+    public bool IsActive => this.currentState == RelayOutputState.Active;
 }

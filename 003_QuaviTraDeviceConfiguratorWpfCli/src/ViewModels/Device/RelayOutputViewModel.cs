@@ -4,7 +4,6 @@ using QuaviTra.NetStd.Devices;
 using QuaviTra.Measurement;
 using QuaviTra.DeviceConfigurator.WpfClient.Settings;
 using QuaviTra.NetStd.Devices.Features;
-using QuaviTra.NetStd.Devices.Features.Shared;
 using QuaviTra.DeviceConfigurator.WpfClient.Resources.Strings;
 using QuaviTra.DeviceConfigurator.WpfClient.Validation;
 
@@ -79,7 +78,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
 
                                 break;
                             }
-                        case RelayOutputMode.ErrorIndication:
+                        case RelayOutputMode.ErrorIndicator:
                             {
                                 // Entering error indication mode turns the error indication flag
                                 // on and drops the data point, because this mode is not tied to a
@@ -155,7 +154,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
             RelayOutputConfiguration.Mode == RelayOutputMode.ImpulseOperationVolume;
 
         public bool IsErrorIndicationMode =>
-            RelayOutputConfiguration.Mode == RelayOutputMode.ErrorIndication;
+            RelayOutputConfiguration.Mode == RelayOutputMode.ErrorIndicator;
 
         [DynamicRangeValidation(
             nameof(DataPointMeasurandLowerBound),

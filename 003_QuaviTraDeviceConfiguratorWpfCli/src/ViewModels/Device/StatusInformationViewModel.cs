@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Linq.Expressions;
 using QuaviTra.NetStd.Devices.Features;
-using QuaviTra.NetStd.Devices.Features.Extensions;
 using softaware.ViewPort.Core;
 
 namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device;

@@ -2,7 +2,6 @@ using QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device.Base;
 using QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device.BaseStation.Probes;
 using QuaviTra.NetStd.Communication.Protocol.Ethernet;
 using QuaviTra.NetStd.Communication.Protocol.Ethernet.DataObjects;
-using QuaviTra.Xml;
 
 using softaware.ViewPort.Core;
 

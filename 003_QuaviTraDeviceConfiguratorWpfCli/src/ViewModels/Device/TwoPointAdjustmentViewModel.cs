@@ -41,7 +41,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
                 new HelpTextLine { ImageSource = "/Assets/two_point_adjustment_offset.jpg" },
                 new HelpTextLine { 
                     TextResourceKey = "Adjustment_Probe_Description", 
-                    IsAvailableFunc = () => Device?.IsFeatureAvailable(DeviceFeature.AdjustmentProbeNumber) == true 
+                    IsAvailableFunc = () => Device?.IsFeatureAvailable(DeviceFeature.Probes) == true 
                 },
                 new HelpTextLine { TextResourceKey = "TwoPointAdjustment_Description_Text" }
             };
@@ -59,8 +59,8 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         public AdjustmentMeasurandValueSelectionViewModel AdjustmentMeasurandValueSelection { get; }
         protected override DeviceFeature[] RequiredDeviceFeatures => new DeviceFeature[]
         {
-            DeviceFeature.AdjustmentModePointOne,
-            DeviceFeature.PointTwoAdjustmentAvailable
+            DeviceFeature.CustomerCalibration,
+            DeviceFeature.CustomerCalibrationTwoPoints
         };
 
         public bool IsAdjustmentInProgress

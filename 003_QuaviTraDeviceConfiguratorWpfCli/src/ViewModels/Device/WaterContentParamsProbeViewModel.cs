@@ -1,6 +1,5 @@
 using QuaviTra.NetStd.Devices;
 using QuaviTra.NetStd.Devices.Features;
-using QuaviTra.NetStd.Measurement;
 using QuaviTra.DeviceConfigurator.WpfClient.UserInteraction;
 using QuaviTra.DeviceConfigurator.WpfClient.Settings;
 

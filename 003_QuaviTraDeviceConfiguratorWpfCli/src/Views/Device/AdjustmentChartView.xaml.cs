@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device;
+using QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device.Live;
 using Telerik.Windows.Controls.ChartView;
 
 namespace QuaviTra.DeviceConfigurator.WpfClient.Views.Device;
@@ -67,7 +68,7 @@ public partial class AdjustmentChartView : UserControl
 
             viewModel.PropertyChanged += this.OffsetAdjustmentViewModelPropertyChanged;
         }
-        else if (e.NewValue == null && e.OldValue is OffsetAdjustmentViewModel oldViewModel)
+        else if (e.NewValue == null && e.OldValue is AdjustmentChartViewModel oldViewModel)
         {
             this.chart.Visibility = Visibility.Collapsed;
 
@@ -115,8 +116,8 @@ public partial class AdjustmentChartView : UserControl
 
             LineSeries lineSeries = new()
             {
-                CategoryBinding = new PropertyNameDataPointBinding() { PropertyName = nameof(LiveMeasurementValueViewModel.TimeStamp) },
-                ValueBinding = new PropertyNameDataPointBinding() { PropertyName = nameof(LiveMeasurementValueViewModel.Value) },
+                CategoryBinding = new PropertyNameDataPointBinding() { PropertyName = nameof(ChartData<double>.TimeStamp) },
+                ValueBinding = new PropertyNameDataPointBinding() { PropertyName = nameof(ChartData<double>.Value) },
                 VerticalAxis = lineVerticalAxis,
                 ItemsSource = seriesInput.ChartSeries,
                 Stroke = brush,

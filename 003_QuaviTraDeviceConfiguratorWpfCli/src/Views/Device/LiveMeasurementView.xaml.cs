@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 
 using QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device;
+using QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device.Live;
 
 using Telerik.Windows.Controls.ChartView;
 namespace QuaviTra.DeviceConfigurator.WpfClient.Views.Device
@@ -166,8 +167,8 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.Views.Device
                         Style style = new Style(typeof(TextBlock));
                         style.Setters.Add(new Setter { Property = TextBlock.ForegroundProperty, Value = brush });
                         va.LabelStyle = style;
-                        lineSeries.CategoryBinding = new PropertyNameDataPointBinding() { PropertyName = nameof(LiveMeasurementValueViewModelChartItem.TimeStamp) };
-                        lineSeries.ValueBinding = new PropertyNameDataPointBinding() { PropertyName = nameof(LiveMeasurementValueViewModelChartItem.Value) };
+                        lineSeries.CategoryBinding = new PropertyNameDataPointBinding() { PropertyName = nameof(ChartData<double>.TimeStamp) };
+                        lineSeries.ValueBinding = new PropertyNameDataPointBinding() { PropertyName = nameof(ChartData<double>.Value) };
                         lineSeries.VerticalAxis = va;
                         lineSeries.ItemsSource = measurement.ChartSeries;
                         lineSeries.Stroke = brush;

@@ -8,36 +8,36 @@ namespace QuaviTra.Tests.Devices.Features;
 
 public class AuthenticationTests
 {
-    [Fact]
-    public async Task Password_IsCheckedAndChanged()
+    private static async Task<IEEDevice> OpenAsync(string model)
     {
-        var sw = System.Diagnostics.Stopwatch.StartNew();
-        await using var device = await EEDeviceFactory.CreateEmulationDeviceAsync(EmulationDeviceFactory.GetDevice("Sigma 05", true), false, false);
-        Console.Error.WriteLine("XX create " + sw.ElapsedMilliseconds);
+        var device = await EEDeviceFactory.CreateEmulationDeviceAsync(EmulationDeviceFactory.GetDevice(model, true), false, false);
         await device.InitFeaturesAsync(DeviceFeature.Basic);
-        Console.Error.WriteLine("XX basic " + sw.ElapsedMilliseconds);
-        await device.AuthenticateAsync(AuthLevel.Admin, "1234");
-        Console.Error.WriteLine("XX auth " + sw.ElapsedMilliseconds);
-        var ex = await Record.ExceptionAsync(() => device.AuthenticateAsync(AuthLevel.Admin, "9999"));
-        Console.Error.WriteLine("XX wrong " + sw.ElapsedMilliseconds);
-        await device.ChangeAuthAsync(AuthLevel.Admin, "1234", "4321");
-        Console.Error.WriteLine("XX change " + sw.ElapsedMilliseconds);
-        await device.AuthenticateAsync(AuthLevel.Admin, "4321");
-        Console.Error.WriteLine("XX new " + sw.ElapsedMilliseconds);
-        ex = await Record.ExceptionAsync(() => device.AuthenticateAsync(AuthLevel.Admin, "1234"));
-        Console.Error.WriteLine("XX old " + sw.ElapsedMilliseconds + ex?.GetType());
+        return device;
     }
 
     [Fact]
-    public async Task Roles()
+    public async Task DevicePassword_IsCheckedAndChanged()
     {
-        await using var device = await EEDeviceFactory.CreateEmulationDeviceAsync(EmulationDeviceFactory.GetDevice("HTP501", true), false, false);
-        await device.InitFeaturesAsync(DeviceFeature.Basic);
-        Console.Error.WriteLine("XX " + device.IsFeatureAvailable(DeviceFeature.SensingElement));
+        await using var device = await OpenAsync("Sigma 05");
+
+        await device.AuthenticateAsync(AuthLevel.Admin, "1234");
+        await Assert.ThrowsAnyAsync<Exception>(() => device.AuthenticateAsync(AuthLevel.Admin, "9999"));
+
+        await device.ChangeAuthAsync(AuthLevel.Admin, "1234", "4321");
+        await device.AuthenticateAsync(AuthLevel.Admin, "4321");
+        await Assert.ThrowsAnyAsync<Exception>(() => device.AuthenticateAsync(AuthLevel.Admin, "1234"));
+    }
+
+    [Fact]
+    public async Task ProtectedFeature_IsRefusedUntilTheRoleIsGranted()
+    {
+        // HTP501 shows its sensing element settings to E+E users only.
+        await using var device = await OpenAsync("HTP501");
+        Assert.False(device.IsFeatureAvailable(DeviceFeature.SensingElement));
+
         device.Authenticate([PCS10Role.EEUser]);
-        Console.Error.WriteLine("XX " + device.IsFeatureAvailable(DeviceFeature.SensingElement));
+        Assert.True(device.IsFeatureAvailable(DeviceFeature.SensingElement));
         await device.InitFeaturesAsync(DeviceFeature.SensingElement);
-        var s = await device.GetSensingElementSettingsAsync();
-        Console.Error.WriteLine("XX " + s);
+        Assert.NotNull(await device.GetSensingElementSettingsAsync());
     }
 }

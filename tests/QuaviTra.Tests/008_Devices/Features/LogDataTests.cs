@@ -7,12 +7,12 @@ namespace QuaviTra.Tests.Devices.Features;
 
 public class LogDataTests
 {
-    private static async Task<IEEDevice> OpenAsync(string model, DeviceFeature feature)
+    private static async Task<IEEDevice> OpenAsync(string model, params DeviceFeature[] features)
     {
         var device = await EEDeviceFactory.CreateEmulationDeviceAsync(EmulationDeviceFactory.GetDevice(model, true), false, false);
         await device.InitFeaturesAsync(DeviceFeature.Basic);
-        Assert.True(device.IsFeatureAvailable(feature));
-        await device.InitFeaturesAsync(feature);
+        Assert.All(features, f => Assert.True(device.IsFeatureAvailable(f)));
+        await device.InitFeaturesAsync(features);
         return device;
     }
 
@@ -22,34 +22,36 @@ public class LogDataTests
         await using var device = await OpenAsync("EE310", DeviceFeature.LogDataDownload);
         var info = await device.GetLogDataInfoAsync();
         var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "log.csv");
-        var codes = info.AvailableMeasurands.Select(x => x.Measurand).Take(2).ToArray();
-        await device.ReadLogDataAsync(file, null, null, 1, codes, CancellationToken.None);
 
+        await device.ReadLogDataAsync(file, null, null, 1, info.AvailableMeasurands.Select(x => x.Measurand).Take(2).ToArray(), CancellationToken.None);
+
+        // Header and the emulation's four samples of two values each.
         var lines = File.ReadAllLines(file);
         Assert.Equal(5, lines.Length);
+        Assert.EndsWith($";{10f:F3};{40f:F3}", lines[1]);
+        Assert.True(info.OldestSampleUTC < info.YoungestSampleUTC);
     }
 
     [Fact]
-    public async Task EventLog_IsReadAndExported()
+    public async Task EventLogAndHistograms_AreReadAndExported()
     {
-        await using var device = await OpenAsync("HTS801", DeviceFeature.EventLog);
-        var log = await device.GetEventLogAsync(_ => { });
-        var events = await log.DownloadEvents([PCS10Role.Service]);
-        foreach (var e in events) Console.Error.WriteLine($"XX {e.Id} {e.Timestamp} {e.Description}");
-        var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "events.json");
-        await log.ExportEvents(file, device.DeviceName, device.SerialNumber.Value);
-        Console.Error.WriteLine("XX " + File.ReadAllText(file));
-    }
-
-    [Fact]
-    public async Task Histograms_AreReadAndExported()
-    {
-        await using var device = await OpenAsync("HTS801", DeviceFeature.Histogram);
-        var feature = await device.GetHistogramsAsync();
-        foreach (var h in feature.Histograms) Console.Error.WriteLine($"XX {h.Type} {h.Title} {string.Join(",", h.Values.Select(v => v.Value))}");
+        await using var device = await OpenAsync("HTS801", DeviceFeature.EventLog, DeviceFeature.Histogram);
         var dir = Directory.CreateTempSubdirectory().FullName;
-        await feature.Export(dir, device.SerialNumber.Value);
-        foreach (var f in Directory.GetFiles(dir)) Console.Error.WriteLine("XX " + f + "\n" + File.ReadAllText(f));
-        await feature.Histograms.First().ResetAsync();
+
+        var eventLog = await device.GetEventLogAsync(_ => { });
+        var events = await eventLog.DownloadEvents([PCS10Role.Service]);
+        Assert.NotEmpty(events);
+        // "Power on" is a service-only event.
+        Assert.True(eventLog.GetEvents([PCS10Role.User]).Count < events.Count);
+        var json = Path.Combine(dir, "events.json");
+        await eventLog.ExportEvents(json, device.DeviceName, device.SerialNumber.Value);
+        Assert.Equal(events.Count, (await eventLog.ImportEvents(json, [PCS10Role.Service])).Count);
+
+        var histograms = await device.GetHistogramsAsync();
+        // The emulation answers every counter with 10: each range of a histogram sums alike.
+        Assert.Equal(6, histograms.Histograms.Count);
+        Assert.All(histograms.Histograms, h => Assert.Single(h.Values.Select(v => v.Value).Distinct()));
+        await histograms.Export(dir, device.SerialNumber.Value);
+        Assert.Equal(4, Directory.GetFiles(dir, "*.csv").Length);
     }
 }

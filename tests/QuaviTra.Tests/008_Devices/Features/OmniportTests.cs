@@ -1,7 +1,5 @@
-using QuaviTra.NetStd.Communication.Protocol.Omniport.Commands;
 using QuaviTra.NetStd.Communication.TransmissionLayer;
 using QuaviTra.NetStd.Devices;
-using QuaviTra.NetStd.Devices.Common;
 using QuaviTra.NetStd.Devices.Features;
 using QuaviTra.NetStd.Devices.Omniport.Features;
 
@@ -10,39 +8,41 @@ namespace QuaviTra.Tests.Devices.Features;
 public class OmniportTests
 {
     [Fact]
-    public async Task Hub()
+    public async Task Hub_InfoDataCollectingAndOilDatabase()
     {
-        var def = EmulationDeviceFactory.DeviceDefinitions(true).First(EmulationDeviceFactory.IsOmniport);
-        await using var device = await EEDeviceFactory.CreateEmulationDeviceAsync(def, false, false);
+        var definition = EmulationDeviceFactory.DeviceDefinitions(true).First(EmulationDeviceFactory.IsOmniport);
+        await using var device = await EEDeviceFactory.CreateEmulationDeviceAsync(definition, false, false);
         await device.InitFeaturesAsync(DeviceFeature.Basic);
-        Console.Error.WriteLine($"XX {device.ModelText} {device.DeviceName} {device.SerialNumber.Value} {device.FirmwareRev.Rev.Value} {device.UniqueID}");
-        foreach (var f in Enum.GetValues<DeviceFeature>().Where(device.IsFeatureAvailable)) Console.Error.WriteLine("XX feat " + f);
-        await device.AuthenticateAsync(AuthLevel.User, "1234");
-
-        var dc = await device.GetOmniportFeatureAsync<OmniportFeatureDataCollecting>();
-        Console.Error.WriteLine("XX locs " + string.Join(",", dc.Locations.Select(l => l.Row + ":" + l.Content)));
-        dc.Locations.First().Content = "Tank 1";
-        await device.SetOmniportFeatureAsync(dc);
+        Assert.Equal(("PDE00001", "V1.3.0.0"), (device.SerialNumber.Value, device.FirmwareRev.Rev.Value));
         var dir = Directory.CreateTempSubdirectory().FullName;
-        var json = Path.Combine(dir, "dc.json");
-        File.WriteAllText(json, """
-        [{"Device":"Omniport 40","Type":"OMNIPORT40","SN":"PDE00001","Version":"V1.3.0.0",
-          "SensorList":[{"Port":1,"Type":"EE360","SN":"1","Version":"1","Measurings":[{"Name":"T","Value":21.5,"Unit":"°C","Error":"OK"},{"Name":"aw","Value":0.5,"Unit":"","Error":"OK"}]}],
-          "Recording":{"Timestamp (UTC)":"2024-01-02T03:04:05","Location":"Tank 1"}}]
-        """);
-        await dc.ImportAsync(json);
-        Console.Error.WriteLine($"XX {string.Join(",", dc.ImportedLocations)} {string.Join(",", dc.ImportedSensors)} {string.Join(",", dc.ImportedMeasurands)}");
-        dc.GetData([], [], ["T [°C]"]);
-        var csv = Path.Combine(dir, "dc.csv");
-        await dc.ExportAsync(csv, ".");
-        Console.Error.WriteLine("XX " + File.ReadAllText(csv).Replace("\n", " | "));
 
-        var oil = await device.GetOmniportFeatureAsync<OmniportFeatureOilDatabase>();
-        Console.Error.WriteLine("XX oils " + string.Join(",", oil.OilParameters.Select(o => o.Description + o.A + "/" + o.B)));
-        var oj = Path.Combine(dir, "oil.json");
-        await oil.Export(oj);
-        Console.Error.WriteLine("XX " + File.ReadAllText(oj).Replace("\n", " "));
-        Console.Error.WriteLine("XX imp " + await oil.Import(oj));
-        await device.SetOmniportFeatureAsync(oil);
+        var collecting = await device.GetOmniportFeatureAsync<OmniportFeatureDataCollecting>();
+        Assert.Equal(20, collecting.Locations.Count);
+        collecting.Locations.First().Content = "Tank 1";
+        await device.SetOmniportFeatureAsync(collecting);
+        var json = Path.Combine(dir, "collected.json");
+        File.WriteAllText(json, """
+            [{"Device":"Omniport 40","SensorList":[{"Port":1,"Type":"EE360","Measurings":[
+              {"Name":"T","Value":21.5,"Unit":"°C","Error":"OK"},{"Name":"aw","Value":0.5,"Unit":"","Error":"OK"}]}],
+              "Recording":{"Timestamp (UTC)":"2024-01-02T03:04:05","Location":"Tank 1"}}]
+            """);
+        await collecting.ImportAsync(json);
+        Assert.Equal(["T [°C]", "aw []"], collecting.ImportedMeasurands);
+        collecting.GetData([], [], ["T [°C]"]);
+        var csv = Path.Combine(dir, "collected.csv");
+        await collecting.ExportAsync(csv, ".");
+        var rows = File.ReadAllLines(csv);
+        Assert.Equal(("Location;Sensor;Timestamp;T [°C]", 2), (rows[0], rows.Length));
+        Assert.StartsWith("Tank 1;EE360;", rows[1]);
+
+        var oils = await device.GetOmniportFeatureAsync<OmniportFeatureOilDatabase>();
+        Assert.Equal("Test Oil", Assert.Single(oils.OilParameters).Description);
+        oils.OilParameters[0].A = 12.5;
+        var oilFile = Path.Combine(dir, "oils.json");
+        await oils.Export(oilFile);
+        oils.OilParameters = [];
+        Assert.Equal(string.Empty, await oils.Import(oilFile));
+        Assert.Equal(12.5, Assert.Single(oils.OilParameters).A);
+        await device.SetOmniportFeatureAsync(oils);
     }
 }

@@ -1,5 +1,4 @@
 using QuaviTra.DeviceConfigurator.WpfClient.Services;
-using QuaviTra.Extensions.Collections.Generic;
 
 using softaware.ViewPort.Core;
 

@@ -21,6 +21,17 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device.Live
         }
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="ChartData{T}" /> class with a given time stamp.
+        /// </summary>
+        /// <param name="value">The value.</param>
+        /// <param name="timeStamp">The time stamp.</param>
+        public ChartData(T value, DateTime timeStamp)
+        {
+            Value = value;
+            TimeStamp = timeStamp;
+        }
+
+        /// <summary>
         /// Gets or sets the time stamp.
         /// </summary>
         public DateTime TimeStamp { get; set; }

@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device;
+using QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device.Live;
 using QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device.BaseStation.Transmitters;
 using Telerik.Windows.Controls.ChartView;
 using Telerik.Windows.Controls.Legend;
@@ -94,11 +95,11 @@ public partial class BaseStationTransmitterRssiView
             rssiMainAxis.LabelStyle = textBlockStyle;
             lineSeries.CategoryBinding = new PropertyNameDataPointBinding()
                                          {
-                                             PropertyName = nameof(DeviceProbingDataPointViewModel.TimeStamp)
+                                             PropertyName = nameof(ChartData<long>.TimeStamp)
                                          };
             lineSeries.ValueBinding = new PropertyNameDataPointBinding()
                                       {
-                                          PropertyName = nameof(DeviceProbingDataPointViewModel.Value)
+                                          PropertyName = nameof(ChartData<long>.Value)
                                       };
             // Bound to the live collection, so points added later show up without rebuilding the
             // series.

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device;
+using QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device.Live;
 using QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device.BaseStation.Transmitters;
 using Telerik.Windows.Controls.ChartView;
 using Telerik.Windows.Controls.Legend;
@@ -93,11 +94,11 @@ public partial class BaseStationTransmitterStatusView
             tempAxis.LabelStyle = textBlockStyle;
             lineSeries.CategoryBinding = new PropertyNameDataPointBinding()
                                          {
-                                             PropertyName = nameof(DeviceProbingDataPointViewModel.TimeStamp)
+                                             PropertyName = nameof(ChartData<long>.TimeStamp)
                                          };
             lineSeries.ValueBinding = new PropertyNameDataPointBinding()
                                       {
-                                          PropertyName = nameof(DeviceProbingDataPointViewModel.Value)
+                                          PropertyName = nameof(ChartData<long>.Value)
                                       };
             // The series follows the live collection, so new samples appear without rebuilding.
             lineSeries.ItemsSource = tempTxBVm.LiveData;

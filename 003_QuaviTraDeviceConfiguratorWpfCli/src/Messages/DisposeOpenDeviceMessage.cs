@@ -1,0 +1,8 @@
+namespace QuaviTra.DeviceConfigurator.WpfClient.Messages;
+
+/// <summary>
+/// Closes the screens of the open device.
+/// </summary>
+public class DisposeOpenDeviceMessage
+{
+}
