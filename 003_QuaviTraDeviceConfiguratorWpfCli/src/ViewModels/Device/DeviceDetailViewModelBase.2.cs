@@ -148,7 +148,9 @@ public abstract class DeviceDetailViewModelBase : LocalizationViewModelBase, ISy
 
                 // Initialize device features.
                 //
-                var features = RequiredDeviceFeatures.Union(OptionalDeviceFeatures);
+                // The features that RequiredDeviceFeatureDatas carry data for are merged in.
+                var features = RequiredDeviceFeatures.Union(OptionalDeviceFeatures)
+                    .Union(RequiredDeviceFeatureDatas.Select(data => data.FeatureType));
                 // Only features that the device manager reports as still needing initialization
                 // are initialized; if none are left, the init call is skipped.
                 if (deviceManager.TryGetFeaturesToInitialize(device, features, out var featuresToInit))

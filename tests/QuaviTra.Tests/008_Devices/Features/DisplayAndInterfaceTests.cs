@@ -31,7 +31,7 @@ public class DisplayAndInterfaceTests
         await device.SetDisplaySettingsAsync(settings, lines);
 
         var (readSettings, readLines) = await device.GetDisplaySettingsAsync();
-        Assert.Equal((30, settings.Backlight), (readSettings.ContrastPct, readSettings.Backlight));
+        Assert.Equal(((byte?)30, settings.Backlight), (readSettings.ContrastPct, readSettings.Backlight));
         Assert.Equal(first.SelectedDataPoint.Measurand, readLines.First().SelectedDataPoint.Measurand);
         Assert.True(readLines.ElementAt(2).Enabled);
         Assert.Equal(third.SelectedDataPoint.Measurand, readLines.ElementAt(2).SelectedDataPoint.Measurand);
