@@ -51,6 +51,7 @@ namespace QuaviTra.NetStd.Devices.Common
     /// <summary>
     /// Hash for protection of settings
     /// </summary>
+    [JsonProperty(TypeNameHandling = TypeNameHandling.None)]
     public byte[] Hash { get; set; } = Array.Empty<byte>();
 
     /// <summary>
@@ -795,7 +796,8 @@ namespace QuaviTra.NetStd.Devices.Common
       if (type.IsGenericType)
       {
         var definition = type.GetGenericTypeDefinition();
-        var isCollection = definition == typeof(Nullable<>) || (definition.Namespace?.StartsWith("System.Collections", StringComparison.Ordinal) ?? false);
+        var isCollection = definition == typeof(Nullable<>) || (definition.Namespace?.StartsWith("System.Collections", StringComparison.Ordinal) ?? false)
+          || (definition.Namespace?.StartsWith("QuaviTra.", StringComparison.Ordinal) ?? false);
         return isCollection && type.GetGenericArguments().All(IsSettingsType);
       }
       return type.FullName?.StartsWith("QuaviTra.", StringComparison.Ordinal) ?? false;

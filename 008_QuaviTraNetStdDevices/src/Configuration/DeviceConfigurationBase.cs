@@ -362,6 +362,9 @@ namespace QuaviTra.NetStd.Devices.Configuration
       if (ModbusMap != null)
         ret.Add(DeviceFeature.ModbusMap);
 
+      if (CustomModbusMap != null)
+        ret.Add(DeviceFeature.CustomModbusMap);
+
       if (MultiPointCalibration != null)
         ret.Add(DeviceFeature.MultiPointCalibration);
 

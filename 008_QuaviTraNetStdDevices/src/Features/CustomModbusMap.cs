@@ -57,8 +57,9 @@ namespace QuaviTra.NetStd.Devices.Features
 
         public async Task ReadFromDeviceAsync(IEE31Protocol ee31, OptionalReadFeatureData optionalFeatureData)
         {
-            // AvailableDataPoints must be set before this runs. Single throws if two data points
+            // The device's data points come with the read data. Single throws if two data points
             // share one measurand.
+            AvailableDataPoints = optionalFeatureData.AvailableDataPoints.ToList();
             var availableEntries = DeviceModbusMap
                 .Where(x => AvailableDataPoints.Any(y => y.Measurand == x.Measurand))
                 .Select(x => new ModbusMapEntry(x)

@@ -39,13 +39,13 @@ internal class StandardRefTempAndPressureValue : IRefTempAndPressureValue, IDevi
 
         // The device works in °C and mbar. Since 1 mbar = 1 hPa, PresMbar is passed as hPa without
         // scaling.
-        _temperature!.SetValue(result.TempC, MVCode.C, optionalFeatureData.MVLimits);
+        _temperature!.SetValue(result.TempC, MVCode.T, optionalFeatureData.MVLimits);
         _pressure!.SetValue(result.PresMbar, MVCode.hPa, optionalFeatureData.MVLimits);
     }
 
     public async Task WriteToDeviceAsync(IEE31Protocol ee31, OptionalWriteFeatureData optionalFeatureData) {
         // Values are converted back to the device units whatever unit is currently selected.
-        var temperature = _temperature!.GetValue(MVCode.C);
+        var temperature = _temperature!.GetValue(MVCode.T);
         var pressure = _pressure!.GetValue(MVCode.hPa);
 
         (await ee31.SetRefTempAndPressureAsync(temperature, pressure)).ThrowOnFailure();

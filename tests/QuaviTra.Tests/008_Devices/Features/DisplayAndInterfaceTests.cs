@@ -1,4 +1,5 @@
 using System.IO.Ports;
+using QuaviTra.Measurement;
 using QuaviTra.NetStd.Communication.TransmissionLayer;
 using QuaviTra.NetStd.Devices;
 using QuaviTra.NetStd.Devices.Features;
@@ -75,5 +76,27 @@ public class DisplayAndInterfaceTests
         var read = device.GetCustomerInterfaceSettings();
         Assert.Equal(address, read.BusAddress);
         Assert.Equal((settings.AvailableBaud.Last().Value, Parity.Even), (read.ComPortSettings.Baudrate, read.ComPortSettings.Parity));
+    }
+
+    [Fact]
+    public async Task CustomModbusMap_IsWrittenAndReadBack()
+    {
+        await using var device = await OpenAsync("MOP301", DeviceFeature.CustomModbusMap);
+        var map = await device.GetCustomModbusMapAsync();
+        var humidity = map.AvailableEntries.Single(x => x.Measurand == MVCode.RH);
+        var temperature = map.AvailableEntries.Single(x => x.Measurand == MVCode.T);
+        humidity.SelectedDataType = ModbusRegisterDataType.Float;
+        temperature.SelectedDataType = ModbusRegisterDataType.Integer;
+        map.ConfiguredEntries.Clear();
+        map.ConfiguredEntries.Add(humidity);
+        map.ConfiguredEntries.Add(temperature);
+        await device.SetCustomModbusMapAsync(map);
+
+        await device.InitFeaturesAsync(DeviceFeature.CustomModbusMap);
+        var read = (await device.GetCustomModbusMapAsync()).ConfiguredEntries;
+        Assert.Equal(map.MaxEntries, read.Count);
+        Assert.Equal((MVCode.RH, ModbusRegisterDataType.Float), (read[0].Measurand, read[0].SelectedDataType));
+        Assert.Equal((MVCode.T, ModbusRegisterDataType.Integer), (read[1].Measurand, read[1].SelectedDataType));
+        Assert.All(read.Skip(2), x => Assert.Equal(MVCode.NA, x.Measurand));
     }
 }

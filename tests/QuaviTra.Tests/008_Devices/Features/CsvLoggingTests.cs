@@ -1,0 +1,67 @@
+using System.Globalization;
+using QuaviTra.NetStd.Communication.TransmissionLayer;
+using QuaviTra.NetStd.Devices;
+using QuaviTra.NetStd.Devices.CsvLogging;
+using QuaviTra.NetStd.Devices.Features;
+
+namespace QuaviTra.Tests.Devices.Features;
+
+public class CsvLoggingTests
+{
+    private static async Task<IEEDevice> OpenAsync(string model)
+    {
+        var device = await EEDeviceFactory.CreateEmulationDeviceAsync(EmulationDeviceFactory.GetDevice(model, true), false, false);
+        await device.InitFeaturesAsync(DeviceFeature.Basic);
+        return device;
+    }
+
+    private static string[] ReadLines(string file)
+    {
+        // The logger keeps appending while the test reads.
+        using var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
+        return reader.ReadToEnd().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
+    }
+
+    [Fact]
+    public async Task CsvLogging_WritesRowsWithTheDeviceValues()
+    {
+        await using var device = await OpenAsync("EE310");
+        await device.InitFeaturesAsync([DeviceFeature.CsvDataLogging, DeviceFeature.LiveValues]);
+        var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "logs", "EE310.csv");
+
+        device.SetDataLogging(true, file, new CsvSettings(true, ";", ".", 1, false, 48));
+        Assert.True(device.GetDataLogging(out var path));
+        Assert.Equal(file, path);
+        // The first row is written on the next measurement cycle (750 ms), together with the header.
+        string[] lines = [];
+        for (var i = 0; i < 100 && lines.Length < 2; i++)
+        {
+            await Task.Delay(50);
+            lines = File.Exists(file) ? ReadLines(file) : [];
+        }
+        device.SetDataLogging(false, null, null);
+        Assert.False(device.GetDataLogging(out _));
+
+        var header = lines[0].Split(';');
+        var row = lines[1].Split(';');
+        Assert.Equal(["Device Type", "Serial Number", "TimeStamp"], header[..3]);
+        Assert.Equal([device.DeviceName, device.SerialNumber.Value], row[..2]);
+        // One column per live value (each line ends with the separator).
+        Assert.Equal(3 + device.MeasurementValues.Count + 1, header.Length);
+        Assert.Equal(header.Length, row.Length);
+        var celsius = double.Parse(row[Array.IndexOf(header, "Temperature [°C]")], CultureInfo.InvariantCulture);
+        var fahrenheit = double.Parse(row[Array.IndexOf(header, "Temperature [°F]")], CultureInfo.InvariantCulture);
+        Assert.InRange(celsius, 15, 25);
+        Assert.Equal(celsius * 1.8 + 32, fahrenheit, 0.02);
+    }
+
+    [Fact]
+    public async Task CsvLogging_IsRefusedByADeviceWithoutIt()
+    {
+        await using var device = await OpenAsync("Sigma 05");
+
+        Assert.False(device.IsFeatureAvailable(DeviceFeature.CsvDataLogging));
+        Assert.ThrowsAny<Exception>(() => device.SetDataLogging(true, Path.Combine(Path.GetTempPath(), "never.csv"), new CsvSettings()));
+        Assert.False(device.GetDataLogging(out _));
+    }
+}
