@@ -7,7 +7,10 @@ public class AppDownloaderOptions
 {
     public string OnlineUpdateUrl { get; set; }
 
-    public string LocalPath { get; set; }
+    /// <summary>
+    /// Environment variables in the configured path (e.g. %LOCALAPPDATA%) are expanded.
+    /// </summary>
+    public string LocalPath { get; set => field = value == null ? null : Environment.ExpandEnvironmentVariables(value); }
 
     public string ContainerName { get; set; }
 }

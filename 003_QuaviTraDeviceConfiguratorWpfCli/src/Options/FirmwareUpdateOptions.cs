@@ -5,7 +5,10 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.Options;
 /// </summary>
 public class FirmwareUpdateOptions
 {
-    public string LocalPath { get; set; }
+    /// <summary>
+    /// Environment variables in the configured path (e.g. %LOCALAPPDATA%) are expanded.
+    /// </summary>
+    public string LocalPath { get; set => field = value == null ? null : Environment.ExpandEnvironmentVariables(value); }
 
     public string OnlineUpdateUrl { get; set; }
 
