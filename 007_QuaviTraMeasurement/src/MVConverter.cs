@@ -9,7 +9,7 @@ namespace QuaviTra.Measurement
     #endregion Using Directives
 
     /// <summary>
-    /// Converts values between the codes of one class (through <see cref="Conversions"/>).
+    /// Converts values between the codes of one class, and relative humidity into water activity (through <see cref="Conversions"/>).
     /// </summary>
     public static class MVConverter
     {
@@ -51,8 +51,11 @@ namespace QuaviTra.Measurement
                 return value;
             }
 
+            // Water activity (aw = RH / 100) is the one quantity derived across classes.
+            bool convertible = !from.IsDifferentClass(to)
+                || (from.GetClass() == MVClass.Humidity && to.GetClass() == MVClass.WaterActivity);
             MeasValue result;
-            if (!from.IsDifferentClass(to)
+            if (convertible
                 && Conversions.Instance.ConvertMeasValueIfNeeded(to, new MeasValue(from, MVOrigin.Value, value, isRelativeValue), out result))
             {
                 return result.Value;

@@ -59,7 +59,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         public AdjustmentMeasurandValueSelectionViewModel AdjustmentMeasurandValueSelection { get; }
         protected override DeviceFeature[] RequiredDeviceFeatures => new DeviceFeature[]
         {
-            DeviceFeature.CustomerCalibration,
+            DeviceFeature.CustomerCalibrationOnePoint,
             DeviceFeature.CustomerCalibrationTwoPoints
         };
 
