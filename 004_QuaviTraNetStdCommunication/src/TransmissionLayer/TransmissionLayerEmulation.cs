@@ -242,6 +242,12 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer
                     _measValuesMin.Add(mvIdx, float.MaxValue);
                     _measValuesMax.Add(mvIdx, float.MinValue);
                 }
+                // The temperature calibration code is answered as a measurement too: an adjustment starts from its value.
+                if (_calibData.ContainsKey(MVCode.Hygrometer) && _measValues.TryAdd((byte)MVCode.Hygrometer, (float)calibTemp.Value))
+                {
+                    _measValuesMin.Add((byte)MVCode.Hygrometer, float.MaxValue);
+                    _measValuesMax.Add((byte)MVCode.Hygrometer, float.MinValue);
+                }
 
                 // One supported measurement gives display mode 0x81, two or more give 0x83. Only
                 // the first two are shown.

@@ -1,4 +1,5 @@
 using System.Globalization;
+using QuaviTra.Measurement;
 using QuaviTra.NetStd.Communication.TransmissionLayer;
 using QuaviTra.NetStd.Devices;
 using QuaviTra.NetStd.Devices.CsvLogging;
@@ -49,8 +50,10 @@ public class CsvLoggingTests
         // One column per live value (each line ends with the separator).
         Assert.Equal(3 + device.MeasurementValues.Count + 1, header.Length);
         Assert.Equal(header.Length, row.Length);
-        var celsius = double.Parse(row[Array.IndexOf(header, "Temperature [°C]")], CultureInfo.InvariantCulture);
-        var fahrenheit = double.Parse(row[Array.IndexOf(header, "Temperature [°F]")], CultureInfo.InvariantCulture);
+        // Columns are ordered by measurand code.
+        var codes = device.MeasurementValues.Select(x => x.DataPoint.Measurand).Order().ToList();
+        var celsius = double.Parse(row[3 + codes.IndexOf(MVCode.T)], CultureInfo.InvariantCulture);
+        var fahrenheit = double.Parse(row[3 + codes.IndexOf(MVCode.T_US)], CultureInfo.InvariantCulture);
         Assert.InRange(celsius, 15, 25);
         Assert.Equal(celsius * 1.8 + 32, fahrenheit, 0.02);
     }

@@ -1,0 +1,81 @@
+using QuaviTra.NetStd.Communication.TransmissionLayer;
+using QuaviTra.NetStd.Devices;
+using QuaviTra.NetStd.Devices.Features;
+using QuaviTra.NetStd.Devices.Features.MultiPointCalibration;
+
+namespace QuaviTra.Tests.Devices.Features;
+
+public class AdjustmentTests
+{
+    private static async Task<IEEDevice> OpenAsync(string model)
+    {
+        var device = await EEDeviceFactory.CreateEmulationDeviceAsync(EmulationDeviceFactory.GetDevice(model, true), false, false);
+        await device.InitFeaturesAsync(DeviceFeature.Basic);
+        await device.InitFeaturesAsync([DeviceFeature.CustomerCalibration, DeviceFeature.FactorySettings]);
+        return device;
+    }
+
+    // As the adjustment screens: start, then one call per point; the result is read back from the device.
+    private static async Task<ICalibrationData> AdjustAsync(IEEDevice device, params (double Reference, CalibrationPointType Type)[] points)
+    {
+        var calibration = device.CustomerCalibration.Single();
+        await device.CustomerCalibrationInitAsync(CalibrationType.Adjustment, calibration);
+        for (var i = 0; i < points.Length; i++)
+            Assert.True((await device.CustomerCalibrationSetPointAsync(CalibrationType.Adjustment, calibration, points[i].Reference, i + 1, points[i].Type)).Ok);
+        await device.InitFeaturesAsync([DeviceFeature.CustomerCalibration]);
+        return device.CustomerCalibration.Single();
+    }
+
+    [Fact]
+    public async Task OneAndTwoPointAdjustment_AreWrittenAndReadBack_AndResetByTheFactorySettings()
+    {
+        await using var device = await OpenAsync("EE310");
+        // The emulated EE310 measures temperature and humidity; the customer adjusts temperature.
+        var factory = device.CustomerCalibration.Single();
+        Assert.Equal((0, 1), (factory.Offset, factory.Gain));
+        Assert.Contains(device.GetMeasurementValuesForCalibration(DeviceFeature.CustomerCalibration), x => x.DataPoint.Measurand == factory.DataPoint.Measurand);
+
+        // One point (about 20 °C measured): the line moves so that the point shows the reference.
+        var onePoint = await AdjustAsync(device, (25, CalibrationPointType.Lower));
+        Assert.Equal(1, onePoint.Gain);
+        Assert.Equal(25, onePoint.LowerPt * onePoint.Gain + onePoint.Offset, 0.001);
+        Assert.Equal(DateTime.Today, onePoint.Timestamp);
+        var info = Assert.Single(await device.GetCalibrationInfoAsync());
+        Assert.Equal(DateTime.Today, info.Timestamp);
+
+        // Two points: both show their references.
+        var twoPoints = await AdjustAsync(device, (25, CalibrationPointType.Lower), (30, CalibrationPointType.Upper));
+        Assert.NotEqual(1, twoPoints.Gain);
+        Assert.Equal(25, twoPoints.LowerPt * twoPoints.Gain + twoPoints.Offset, 0.001);
+        Assert.Equal(30, twoPoints.UpperPt * twoPoints.Gain + twoPoints.Offset, 0.001);
+
+        // The factory settings list the adjustment; applying it restores offset 0 and gain 1.
+        var reset = Assert.Single(device.FactorySettings, x => x.Type == FactoryResetType.Adjustment);
+        await device.ApplyFactorySettingsAsync(reset);
+        await device.InitFeaturesAsync([DeviceFeature.CustomerCalibration]);
+        Assert.Equal((0, 1), (device.CustomerCalibration.Single().Offset, device.CustomerCalibration.Single().Gain));
+    }
+
+    [Fact]
+    public async Task MultiPointCalibration_IsWrittenReadBackAndCleared()
+    {
+        await using var device = await OpenAsync("HTS801");
+        await device.InitFeaturesAsync([DeviceFeature.MultiPointCalibration]);
+        var calibration = await device.GetMultiPointCalibrationAsync();
+        var temperature = calibration.Tables.First();
+        Assert.Empty(temperature.Entries);
+
+        // As the multi-point screen: the entries of a table are replaced and the whole calibration is written.
+        temperature.Entries = [new(10f, 0.5f), new(30f, -0.25f)];
+        await device.SetMultiPointCalibrationAsync(calibration);
+        await device.InitFeaturesAsync([DeviceFeature.MultiPointCalibration]);
+        Assert.Equal(temperature.Entries, (await device.GetMultiPointCalibrationAsync()).Tables.First().Entries);
+        Assert.Contains(await device.GetCalibrationInfoAsync(), x => x.Name.Contains("multi-point"));
+
+        // Its factory reset item clears the table on the device.
+        await device.InitFeaturesAsync([DeviceFeature.FactorySettings]);
+        await device.ApplyFactorySettingsAsync(device.FactorySettings.Single(x => x is IMultiPointCalibrationTable));
+        await device.InitFeaturesAsync([DeviceFeature.MultiPointCalibration]);
+        Assert.Empty((await device.GetMultiPointCalibrationAsync()).Tables.First().Entries);
+    }
+}
