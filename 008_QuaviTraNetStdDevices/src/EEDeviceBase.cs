@@ -610,13 +610,8 @@ internal abstract class EEDeviceBase<TConfig> : FeatureDeviceBase
     /// <summary>
     /// Writes a feature to the device and marks it to be read again.
     /// </summary>
-    protected async Task WriteFeatureAsync<TI, TImpl>(TI value) where TImpl : TI
-    {
-        ThrowIfInitializing();
-        var feature = (IDeviceFeature)(TImpl)value;
-        await WriteAsync(feature);
-        InvalidateFeature(feature.Type);
-    }
+    protected Task WriteFeatureAsync<TI, TImpl>(TI value) where TImpl : TI
+        => SetFeatureAsync(((IDeviceFeature)(TImpl)value).Type, value);
 
     /// <summary>
     /// Builds the device name from the measurands the device offers.

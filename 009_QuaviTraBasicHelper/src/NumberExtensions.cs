@@ -17,14 +17,6 @@ namespace QuaviTra
 		}
 
 		/// <summary>
-		/// Returns the four bytes of the value in the machine's byte order (BitConverter).
-		/// </summary>
-		public static byte[] GetBytes(this int value)
-		{
-			return BitConverter.GetBytes(value);
-		}
-
-		/// <summary>
 		/// Widens the float to the double with the same shortest decimal form, e.g. 0.1f gives 0.1
 		/// instead of 0.100000001490116.
 		/// </summary>

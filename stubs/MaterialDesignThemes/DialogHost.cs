@@ -22,19 +22,6 @@ namespace MaterialDesignThemes.Wpf
 
     public class DialogClosingEventArgs : RoutedEventArgs
     {
-        public DialogClosingEventArgs(DialogSession session, object parameter)
-        {
-            this.Session = session;
-            this.Parameter = parameter;
-        }
-
-        public DialogSession Session { get; }
-
-        public object Parameter { get; }
-
-        public bool IsCancelled { get; private set; }
-
-        public void Cancel() => this.IsCancelled = true;
     }
 
     public class DialogSession
@@ -46,13 +33,7 @@ namespace MaterialDesignThemes.Wpf
             this.owner = owner;
         }
 
-        public bool IsEnded { get; internal set; }
-
-        public object Content => this.owner.DialogContent;
-
         public void Close() => this.owner.Close(this, null);
-
-        public void Close(object parameter) => this.owner.Close(this, parameter);
     }
 
     /// <summary>
@@ -151,7 +132,7 @@ namespace MaterialDesignThemes.Wpf
         public static Task<object> Show(object content, object dialogIdentifier, DialogClosingEventHandler closingEventHandler)
             => Show(content, dialogIdentifier, null, closingEventHandler);
 
-        public static Task<object> Show(object content, object dialogIdentifier, DialogOpenedEventHandler openedEventHandler, DialogClosingEventHandler closingEventHandler)
+        private static Task<object> Show(object content, object dialogIdentifier, DialogOpenedEventHandler openedEventHandler, DialogClosingEventHandler closingEventHandler)
         {
             var host = GetInstance(dialogIdentifier);
             if (host.IsOpen)
@@ -169,9 +150,7 @@ namespace MaterialDesignThemes.Wpf
             return task;
         }
 
-        public static void Close(object dialogIdentifier) => Close(dialogIdentifier, null);
-
-        public static void Close(object dialogIdentifier, object parameter)
+        public static void Close(object dialogIdentifier)
         {
             var host = GetInstance(dialogIdentifier);
             if (!host.IsOpen)
@@ -179,26 +158,19 @@ namespace MaterialDesignThemes.Wpf
                 throw new InvalidOperationException("DialogHost is not open.");
             }
 
-            host.Close(host.session, parameter);
+            host.Close(host.session, null);
         }
 
         public static bool IsDialogOpen(object dialogIdentifier) => GetInstance(dialogIdentifier).IsOpen;
 
         internal void Close(DialogSession closingSession, object parameter)
         {
-            if (closingSession == null || closingSession != this.session || closingSession.IsEnded)
+            if (closingSession == null || closingSession != this.session)
             {
                 return;
             }
 
-            var args = new DialogClosingEventArgs(closingSession, parameter);
-            this.closingHandler?.Invoke(this, args);
-            if (args.IsCancelled)
-            {
-                return;
-            }
-
-            closingSession.IsEnded = true;
+            this.closingHandler?.Invoke(this, new DialogClosingEventArgs());
             var closingCompletion = this.completion;
             this.session = null;
             this.completion = null;

@@ -6,14 +6,8 @@ namespace Modbus
         public SlaveException(byte slaveAddress, byte functionCode, byte slaveExceptionCode)
             : base($"Function Code: {functionCode}, Exception Code: {slaveExceptionCode} (slave {slaveAddress})")
         {
-            SlaveAddress = slaveAddress;
-            FunctionCode = functionCode;
             SlaveExceptionCode = slaveExceptionCode;
         }
-
-        public byte SlaveAddress { get; }
-
-        public byte FunctionCode { get; }
 
         public byte SlaveExceptionCode { get; }
     }

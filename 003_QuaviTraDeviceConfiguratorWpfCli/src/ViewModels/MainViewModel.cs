@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using QuaviTra.DeviceConfigurator.Services.Interfaces;
@@ -145,8 +144,6 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels
         /// The highest role of the signed-in user; empty when the sign-in carried no role.
         /// </summary>
         public string UserRoleString => auth0ClientService.UserRoles.Count > 0 ? auth0ClientService.UserRoleString : string.Empty;
-
-        public string VersionText => Assembly.GetExecutingAssembly().GetName().Version?.ToString();
 
         public AsyncCommand LoginCommand { get; }
 

@@ -6,7 +6,6 @@ using QuaviTra.NetStd.Devices.Features;
 using QuaviTra.NetStd.Devices.I2C.Features;
 using QuaviTra.NetStd.Devices.I2C.Features.MeasurementMode;
 using QuaviTra.NetStd.Devices.MCP2221;
-using QuaviTra.NetStd.Devices.USBIO9;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,7 +4,6 @@ using QuaviTra.NetStd.Communication.Protocol.I2C.Commands;
 using QuaviTra.NetStd.Devices.Common;
 using QuaviTra.NetStd.Devices.Features;
 using QuaviTra.NetStd.Devices.MCP2221;
-using QuaviTra.NetStd.Devices.USBIO9;
 using System;
 using System.Collections.Generic;
 

@@ -17,7 +17,7 @@ public class DeviceManagerTests
 
         Assert.Equal("Emulation", Assert.Single(emulation.AvailablePorts.OfType<IDevicePortEmulation>()).Name);
         Assert.Empty(noEmulation.AvailablePorts.OfType<IDevicePortEmulation>());
-        // The HttpClient given to the manager now serves an Ethernet port (no address to scan is set).
+        // The HttpClient given to the manager serves an Ethernet port (no address to scan is set).
         Assert.Single(noEmulation.AvailablePorts.OfType<IEthernetPort>());
     }
 

@@ -1,5 +1,4 @@
 using System;
-using static QuaviTra.BasicHelper.BasicInterfaceHelper;
 
 namespace QuaviTra.NetStd.Communication.Protocol.Commands;
 

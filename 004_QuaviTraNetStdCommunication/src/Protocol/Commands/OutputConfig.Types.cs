@@ -150,13 +150,6 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
   /// </summary>
   public class OutputConfig_Pulse : OutputConfigWithMVBase<bool>
   {
-    /// <summary>
-    /// Low nibble: 0x01 normal, 0x02 inverted
-    /// </summary>
-    public byte RelayConfig { get; private set; }
-    public float PulseWidth { get; private set; }
-    public float PulseWeight { get; private set; }
-
     public OutputConfig_Pulse(OutputMode mode, byte[] data) : base(mode, data)
     {
     }
@@ -166,9 +159,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
       int idx = InterpretMV(reverseByteOrder, cmdConv);
       if(idx < 0)
         return false;
-      RelayConfig = Data[2];
-      PulseWidth = ByteConverter.ToFloat(Data, idx, reverseByteOrder);
-      PulseWeight = ByteConverter.ToFloat(Data, idx + 4, reverseByteOrder);
+      // Pulse width and pulse weight (two floats) follow the range.
       idx += 8;
       if(InterpretVariantAndErrorFlag(ref idx) && idx + 1 <= Data.Length)
         ErrorIndicationValue = Data[idx] != 0;

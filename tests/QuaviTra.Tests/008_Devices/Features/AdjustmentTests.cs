@@ -1,20 +1,12 @@
-using QuaviTra.NetStd.Communication.TransmissionLayer;
 using QuaviTra.NetStd.Devices;
 using QuaviTra.NetStd.Devices.Features;
 using QuaviTra.NetStd.Devices.Features.MultiPointCalibration;
+using static QuaviTra.Tests.Devices.Features.EmulatedDevice;
 
 namespace QuaviTra.Tests.Devices.Features;
 
 public class AdjustmentTests
 {
-    private static async Task<IEEDevice> OpenAsync(string model)
-    {
-        var device = await EEDeviceFactory.CreateEmulationDeviceAsync(EmulationDeviceFactory.GetDevice(model, true), false, false);
-        await device.InitFeaturesAsync(DeviceFeature.Basic);
-        await device.InitFeaturesAsync([DeviceFeature.CustomerCalibration, DeviceFeature.FactorySettings]);
-        return device;
-    }
-
     // As the adjustment screens: start, then one call per point; the result is read back from the device.
     private static async Task<ICalibrationData> AdjustAsync(IEEDevice device, params (double Reference, CalibrationPointType Type)[] points)
     {
@@ -29,7 +21,7 @@ public class AdjustmentTests
     [Fact]
     public async Task OneAndTwoPointAdjustment_AreWrittenAndReadBack_AndResetByTheFactorySettings()
     {
-        await using var device = await OpenAsync("EE310");
+        await using var device = await OpenAsync("EE310", DeviceFeature.CustomerCalibration, DeviceFeature.FactorySettings);
         // The emulated EE310 measures temperature and humidity; the customer adjusts temperature.
         var factory = device.CustomerCalibration.Single();
         Assert.Equal((0, 1), (factory.Offset, factory.Gain));
@@ -59,7 +51,7 @@ public class AdjustmentTests
     [Fact]
     public async Task MultiPointCalibration_IsWrittenReadBackAndCleared()
     {
-        await using var device = await OpenAsync("HTS801");
+        await using var device = await OpenAsync("HTS801", DeviceFeature.CustomerCalibration, DeviceFeature.FactorySettings);
         await device.InitFeaturesAsync([DeviceFeature.MultiPointCalibration]);
         var calibration = await device.GetMultiPointCalibrationAsync();
         var temperature = calibration.Tables.First();

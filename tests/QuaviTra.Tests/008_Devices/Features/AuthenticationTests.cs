@@ -1,20 +1,12 @@
-using QuaviTra.NetStd.Communication.TransmissionLayer;
-using QuaviTra.NetStd.Devices;
 using QuaviTra.NetStd.Devices.Authentication;
 using QuaviTra.NetStd.Devices.Common;
 using QuaviTra.NetStd.Devices.Features;
+using static QuaviTra.Tests.Devices.Features.EmulatedDevice;
 
 namespace QuaviTra.Tests.Devices.Features;
 
 public class AuthenticationTests
 {
-    private static async Task<IEEDevice> OpenAsync(string model)
-    {
-        var device = await EEDeviceFactory.CreateEmulationDeviceAsync(EmulationDeviceFactory.GetDevice(model, true), false, false);
-        await device.InitFeaturesAsync(DeviceFeature.Basic);
-        return device;
-    }
-
     [Fact]
     public async Task DevicePassword_IsCheckedAndChanged()
     {

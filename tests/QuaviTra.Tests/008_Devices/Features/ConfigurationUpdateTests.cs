@@ -1,7 +1,6 @@
 using QuaviTra.Measurement;
-using QuaviTra.NetStd.Communication.TransmissionLayer;
-using QuaviTra.NetStd.Devices;
 using QuaviTra.NetStd.Devices.Features;
+using static QuaviTra.Tests.Devices.Features.EmulatedDevice;
 
 namespace QuaviTra.Tests.Devices.Features;
 
@@ -10,9 +9,7 @@ public class ConfigurationUpdateTests
     [Fact]
     public async Task SilentUpdate_WidensTheTemperatureRangeOfAnOldEE680OnConnect()
     {
-        var definition = EmulationDeviceFactory.GetDevice("EE680", true);
-        await using var device = await EEDeviceFactory.CreateEmulationDeviceAsync(definition, false, false);
-        await device.InitFeaturesAsync(DeviceFeature.Basic);
+        await using var device = await OpenAsync("EE680");
 
         var limit = device.MeasurementValues.First(x => x.Unit == MVCode.Temperature).DataPoint.MeasurandLimit;
         Assert.Equal((-20d, 70d), (limit.Lower, limit.Upper));
@@ -22,9 +19,7 @@ public class ConfigurationUpdateTests
     [Fact]
     public async Task OfferedUpdate_SetsTheHeaterOutputOfAnEE872OMAndIsNotOfferedAgain()
     {
-        var definition = EmulationDeviceFactory.GetDevice("EE872OM", true);
-        await using var device = await EEDeviceFactory.CreateEmulationDeviceAsync(definition, false, false);
-        await device.InitFeaturesAsync(DeviceFeature.Basic);
+        await using var device = await OpenAsync("EE872OM");
 
         var update = Assert.Single(device.ConfigurationUpdates);
         await update.ApplyAsync();

@@ -1,21 +1,13 @@
 using System.Globalization;
 using QuaviTra.Measurement;
-using QuaviTra.NetStd.Communication.TransmissionLayer;
-using QuaviTra.NetStd.Devices;
 using QuaviTra.NetStd.Devices.CsvLogging;
 using QuaviTra.NetStd.Devices.Features;
+using static QuaviTra.Tests.Devices.Features.EmulatedDevice;
 
 namespace QuaviTra.Tests.Devices.Features;
 
 public class CsvLoggingTests
 {
-    private static async Task<IEEDevice> OpenAsync(string model)
-    {
-        var device = await EEDeviceFactory.CreateEmulationDeviceAsync(EmulationDeviceFactory.GetDevice(model, true), false, false);
-        await device.InitFeaturesAsync(DeviceFeature.Basic);
-        return device;
-    }
-
     private static string[] ReadLines(string file)
     {
         // The logger keeps appending while the test reads.

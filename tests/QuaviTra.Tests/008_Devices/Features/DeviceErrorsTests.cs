@@ -1,6 +1,6 @@
-using QuaviTra.NetStd.Communication.TransmissionLayer;
 using QuaviTra.NetStd.Devices;
 using QuaviTra.NetStd.Devices.Features;
+using static QuaviTra.Tests.Devices.Features.EmulatedDevice;
 
 namespace QuaviTra.Tests.Devices.Features;
 
@@ -10,9 +10,7 @@ public class DeviceErrorsTests
     public async Task DeviceErrors_AreQuit_UserTextIsWrittenAndReadBack()
     {
         // The Sigma 05 emulation holds one historic error (13, info 2) that can be quit.
-        await using var device = await EEDeviceFactory.CreateEmulationDeviceAsync(EmulationDeviceFactory.GetDevice("Sigma 05", true), false, false);
-        await device.InitFeaturesAsync(DeviceFeature.Basic);
-        await device.InitFeaturesAsync(DeviceFeature.DeviceErrors, DeviceFeature.UserText);
+        await using var device = await OpenAsync("Sigma 05", DeviceFeature.DeviceErrors, DeviceFeature.UserText);
 
         var error = Assert.Single(await device.GetDeviceErrorsAsync());
         Assert.Equal((ErrorCode.DeviceNotAdjusted, 2, true), (error.Code, (int)error.InfoCode, error.CanBeQuit));

@@ -1,8 +1,7 @@
 using System.Text.Json;
-using QuaviTra.NetStd.Communication.TransmissionLayer;
-using QuaviTra.NetStd.Devices;
 using QuaviTra.NetStd.Devices.Exceptions;
 using QuaviTra.NetStd.Devices.Features;
+using static QuaviTra.Tests.Devices.Features.EmulatedDevice;
 
 namespace QuaviTra.Tests.Devices.Features;
 
@@ -13,9 +12,7 @@ public class ExportImportTests
     [Fact]
     public async Task ExportedSettings_AreImportedBack_AndAFileWithAWrongHashIsRefused()
     {
-        await using var device = await EEDeviceFactory.CreateEmulationDeviceAsync(EmulationDeviceFactory.GetDevice("EE310", true), false, false);
-        await device.InitFeaturesAsync(DeviceFeature.Basic);
-        await device.InitFeaturesAsync(Features);
+        await using var device = await OpenAsync("EE310", Features);
         var userText = await device.GetUserTextAsync();
         var pressure = (await device.GetWorkingPressureAsync()).Pressure.Value;
         var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "EE310.json");

@@ -1,21 +1,11 @@
 using QuaviTra.Measurement;
-using QuaviTra.NetStd.Communication.TransmissionLayer;
-using QuaviTra.NetStd.Devices;
 using QuaviTra.NetStd.Devices.Features;
+using static QuaviTra.Tests.Devices.Features.EmulatedDevice;
 
 namespace QuaviTra.Tests.Devices.Features;
 
 public class MeasurementSettingsTests
 {
-    private static async Task<IEEDevice> OpenAsync(string model, params DeviceFeature[] features)
-    {
-        var device = await EEDeviceFactory.CreateEmulationDeviceAsync(EmulationDeviceFactory.GetDevice(model, true), false, false);
-        await device.InitFeaturesAsync(DeviceFeature.Basic);
-        Assert.All(features, f => Assert.True(device.IsFeatureAvailable(f), f.ToString()));
-        await device.InitFeaturesAsync(features);
-        return device;
-    }
-
     [Fact]
     public async Task MeasurementIntervalAndAveraging_AreWrittenAndReadBack()
     {
