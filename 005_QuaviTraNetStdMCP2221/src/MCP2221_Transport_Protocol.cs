@@ -7,10 +7,6 @@ namespace QuaviTra.NetStd.MCP2221
     {
         Undefined,
         UART,
-        I2C,
-        Unknown = Undefined,
-        Uart = UART,
-        USB_CDC = UART,
-        USB_HID = I2C
+        I2C
     }
 }

@@ -137,7 +137,7 @@ namespace QuaviTra.NetStd.Devices
 
             // Coeff[0] is the offset and Coeff[1] the gain, the same order as the write. A failure
             // gives false with the neutral pair 0 and 1.
-            return result.Code == EECmdResultCode.Ok
+            return result.Code == EECmdResultCode.Success
                 ? (true, result.Coeff[0], result.Coeff[1])
                 : (false, 0f, 1f);
         }

@@ -117,7 +117,7 @@ namespace QuaviTra.NetStd.Devices
         {
             EnableBacklightSwitch = enableBackLightSwitch;
             var result = await ee31.GetDisplayDetailsAsync();
-            if (result.Code == EECmdResultCode.ACK)
+            if (result.Code == EECmdResultCode.Success)
             {
                 AlternationIntervalMs = result.SwitchIntervalMs;
                 BrightnessPct = result.BacklightBrightness;
@@ -136,7 +136,7 @@ namespace QuaviTra.NetStd.Devices
             if (await LoadFromDeviceAsync(ee31, enableBackLightSwitch))
             {
                 var result = await ee31.GetDisplayModeAsync();
-                if (result.Code == EECmdResultCode.ACK)
+                if (result.Code == EECmdResultCode.Success)
                 {
                     _assignedMeasurands = result.AssignedMeasurands.ToArray();
                     ModeBits = result.ModeBits;
@@ -153,7 +153,7 @@ namespace QuaviTra.NetStd.Devices
         {
             var result =
                 await ee31.SetDisplayDetailsAsync(new SetDisplayDetailsCmdParams(AlternationIntervalMs, BrightnessPct, ContrastPct, Orientation));
-            return result.Code == EECmdResultCode.ACK;
+            return result.Code == EECmdResultCode.Success;
         }
 
         /// <inheritdoc />
@@ -175,7 +175,7 @@ namespace QuaviTra.NetStd.Devices
                 // set new mode ad measurands
                 var paramMode = new SetDisplayModeCmdParams(ModeBits, displayLines);
                 var resultMode = await ee31.SetDisplayModeAsync(paramMode);
-                return resultMode.Code == EECmdResultCode.ACK;
+                return resultMode.Code == EECmdResultCode.Success;
             }
 
             return false;

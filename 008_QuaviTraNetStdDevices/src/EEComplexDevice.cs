@@ -537,7 +537,7 @@ namespace QuaviTra.NetStd.Devices
 					if (!_deviceConfig.SuppressDisplaySettings)
 					{
 						var result = await _protEE31.GetDisplayModeAsync();
-						if ((result.Code == EECmdResultCode.OK) &&
+						if ((result.Code == EECmdResultCode.Success) &&
 							(result.ModeBits.Mode != DisplayMode.Off || _deviceConfig.DisplayModeOffSupported))
 						{
 							AvailableFeatures.Add(DeviceFeature.DisplayLines);
@@ -547,7 +547,7 @@ namespace QuaviTra.NetStd.Devices
 					if (_deviceConfig.CmdConverters != null)
 					{
 						var result = await _protEE31.GetUnitAsync();
-						if (result.Code == EECmdResultCode.OK)
+						if (result.Code == EECmdResultCode.Success)
 						{
 							_deviceConfig.CmdConverters.SIUS = result.Unit;
 							_lastMeasurementSIUS = result.Unit;
@@ -669,7 +669,7 @@ namespace QuaviTra.NetStd.Devices
 						// The output-config query failing does not rule the output out. If the
 						// analog fallback probe (per function, or device-wide from config)
 						// succeeds, the function is still treated as an analog output.
-						if (output.Code != EECmdResultCode.OK &&
+						if (output.Code != EECmdResultCode.Success &&
 							(await AnalogOutputFallback.IsSupportedAsync(_protEE31, devFunc) ||
 							await (_deviceConfig.AnalogOutputFallback?.IsSupportedAsync(_protEE31) ?? Task.FromResult(false))))
 						{
@@ -682,7 +682,7 @@ namespace QuaviTra.NetStd.Devices
 								AvailableFeatures.Add(DeviceFeature.AnalogOutputs);
 							}
 						}
-						else if (output.Code == EECmdResultCode.OK && !output.Inactive)
+						else if (output.Code == EECmdResultCode.Success && !output.Inactive)
 						{
 							if (output.AnalogOut != null)
 							{
@@ -786,7 +786,7 @@ namespace QuaviTra.NetStd.Devices
 							var factoryLimits = await _protEE31.GetFactoryLimitsAsync(new GetFactoryLimitsCmdParams(
 								0, // nv only
 								range.RangeClass.GetFirstCodeOfClass()));
-							if (factoryLimits.Code != EECmdResultCode.OK)
+							if (factoryLimits.Code != EECmdResultCode.Success)
 							{
 								if (Logger.IsEnabled(LogLevel.Debug)) Logger.LogDebug("Unable to get factory limits for {class} ({code})", range.RangeClass.GetFirstCodeOfClass(), factoryLimits.Code);
 							}
@@ -849,13 +849,13 @@ namespace QuaviTra.NetStd.Devices
 				return (false, new HashSet<byte>());
 			}
 			var result = await _protEE31.GetEnabledMeasValuesAsync();
-			if (result.Code != EECmdResultCode.OK)
+			if (result.Code != EECmdResultCode.Success)
 			{
 				// If the plain request fails, it is retried once with an explicit Value variant.
 				// The result of the second attempt decides.
 				result = await _protEE31.GetEnabledMeasValuesAsync(MVVariant.Value);
 			}
-			return (result.Code == EECmdResultCode.OK, result.Enabled.Keys.ToHashSet());
+			return (result.Code == EECmdResultCode.Success, result.Enabled.Keys.ToHashSet());
 		}
 
 		private async Task GetCustomerInterfaceSettingsFromDeviceAsync()
@@ -896,7 +896,7 @@ namespace QuaviTra.NetStd.Devices
 			if(!(_deviceConfig?.CmdConverters?.LookupOrCreateCmdSpecialTreatment((byte)CustomCmdCode.GetMeasValue)?.Unsupported ?? false))
 			{
 				var result = await _protEE31.GetMeasurementValueAsync(new GetMeasValueCmdParams(mv));
-				if(result.Code == EECmdResultCode.OK)
+				if(result.Code == EECmdResultCode.Success)
 				{
 					return result.Values;
 				}
@@ -904,7 +904,7 @@ namespace QuaviTra.NetStd.Devices
 			else
 			{
 				var result = await _protEE31.GetDataAsync(new GetDataCmdParams(mv));
-				if(result.Code == EECmdResultCode.OK)
+				if(result.Code == EECmdResultCode.Success)
 				{
 					return result.Values;
 				}
@@ -952,7 +952,7 @@ namespace QuaviTra.NetStd.Devices
 						else
 						{
 							var factoryLimits = await _protEE31.GetFactoryLimitsAsync(new GetFactoryLimitsCmdParams(0, mv));
-							success = factoryLimits.Code == EECmdResultCode.OK;
+							success = factoryLimits.Code == EECmdResultCode.Success;
 							factoryLower = factoryLimits.LowerLimit;
 							factoryUpper = factoryLimits.UpperLimit;
 							// Failures are cached too, so a code that fails is not queried again
@@ -1060,7 +1060,7 @@ namespace QuaviTra.NetStd.Devices
 						// An invalid response can mean the device already switched before
 						// replying. The local port is retuned to match, and a read of the
 						// parameters confirms that communication still works, or else throws.
-						if(result.Code == EECmdResultCode.InvalidResponse) // device rejects request already
+						if(result.Code == EECmdResultCode.InvalidResult) // device rejects request already
 						{
 							Logger.LogWarning("Invalid communication parameter change response. Trying fallback.");
 							if(!this._deviceConfig.ComDoNotUpdatePortSettings && tx is not null)
@@ -1200,7 +1200,7 @@ namespace QuaviTra.NetStd.Devices
 						var date = await _protEE31.GetCalibrationDateAsync(new GetCalibrationDateCmdParams(mvCodeForCalib));
 						// One successful read is enough. The values of the failed read are still
 						// copied as they are.
-						if(result.Code == EECmdResultCode.OK || date.Code == EECmdResultCode.OK)
+						if(result.Code == EECmdResultCode.Success || date.Code == EECmdResultCode.Success)
 						{
 							calib.Offset = result.Offset;
 							calib.Gain = result.Gain;
@@ -1226,13 +1226,13 @@ namespace QuaviTra.NetStd.Devices
 			// A failure is only logged, not thrown. The date is written even when the offset/gain
 			// write failed.
 			var calibRes = await _protEE31.SetCalibrationOffsetGainAsync(new SetCalibrationOffsetGainCmdParams(mvCodeForCalib, offset, gain, lower, upper));
-			if(calibRes.Code != EECmdResultCode.OK)
+			if(calibRes.Code != EECmdResultCode.Success)
 			{
 				Logger.LogWarning("Unable to set calibration data for {mv} ({offset:F2}, {gain:F2}, {lower:F2}, {upper:F2})",
 					mvCodeForCalib, offset, gain, lower, upper);
 			}
 			var dateRes = await _protEE31.SetCalibrationDateAsync(new SetCalibrationDateCmdParams(mvCodeForCalib, date));
-			if(dateRes.Code != EECmdResultCode.OK)
+			if(dateRes.Code != EECmdResultCode.Success)
 			{
 				Logger.LogWarning("Unable to set calibration date for {mv} ({date})",
 					mvCodeForCalib, date);

@@ -105,14 +105,14 @@ namespace QuaviTra.NetStd.Devices {
 
     public async Task AuthenticateAsync(AuthLevel authLevel, string authPwd) {
       var res = await _protEE31.AuthenticateAsync(new AuthCmdParams(authPwd, (byte)authLevel));
-      if (res.Code != EECmdResultCode.OK) {
+      if (res.Code != EECmdResultCode.Success) {
         Globals.ThrowExecuteCommandFailure(res);
       }
     }
 
     public async Task ChangeAuthAsync(AuthLevel authLevel, string authPwdOld, string authPwdNew) {
       var res = await _protEE31.AuthenticateAsync(new AuthCmdParams(authPwdOld, authPwdNew, (byte)authLevel));
-      if (res.Code != EECmdResultCode.OK) {
+      if (res.Code != EECmdResultCode.Success) {
         Globals.ThrowExecuteCommandFailure(res);
       }
     }
@@ -174,7 +174,7 @@ namespace QuaviTra.NetStd.Devices {
 
       for (byte nr = 0; nr < _deviceConfig.MaxNrOfDisplayLines; nr++) {
         var lineResult = await _protEE31.GetDisplayWindowSlotConfigAsync(new GetDisplaySlotConfigCmdParams(nr, ConfigStorageType.Current));
-        if (lineResult.Code == EECmdResultCode.OK) {
+        if (lineResult.Code == EECmdResultCode.Success) {
           var line = new DisplayWindowLine {
             AvailableDataPoints = availableDataPoints,
             SelectedDataPoint = availableDataPoints.FirstOrDefault(dp => dp.Id == lineResult.DpIdx),
@@ -264,7 +264,7 @@ namespace QuaviTra.NetStd.Devices {
         // data point 3 is read at index 73; a command failure or any value equal to the
         // communication-error marker counts as a communication error for this probe.
         var res = await _protEE31.GetDataAsync(new GetDataCmdParams(agcDataIds.Select(x => ((byte)(70 + x))).ToArray()));
-        if (res.Code != EECmdResultCode.OK ||
+        if (res.Code != EECmdResultCode.Success ||
             res.Values.Any(x => x == (float)EplusEEReturnValues.CommError)) {
           commError = true;
         }
@@ -368,7 +368,7 @@ namespace QuaviTra.NetStd.Devices {
         if (!probeSettings.SensorDiscoveryOn && _ProbeDiscovery) {
           // save current settings and configs to persistent storage
           var resDispConf = await _protEE31.GetDisplayWindowConfigAsync();
-          if (resDispConf.Code == EECmdResultCode.OK && resDispConf.Active) {
+          if (resDispConf.Code == EECmdResultCode.Success && resDispConf.Active) {
             Logger.LogDebug("Saving display settings to persistent storage");
             // Each display slot is read from current storage and written back unchanged, which
             // moves it into persistent storage.
@@ -552,7 +552,7 @@ namespace QuaviTra.NetStd.Devices {
             // Each probe is switched to the tunneled protocol for its reads, and the inner finally
             // switches it back to the sensor protocol even when the loop continues early.
             var protRes = await TunnelHelper.SwitchProtocolAsync(_protEE31, busAddr, BusProtocolType.EE31Slave, _modbusSubModuleNr);
-            if (protRes.Code != EECmdResultCode.OK) {
+            if (protRes.Code != EECmdResultCode.Success) {
               Logger.LogError("Probe ({busAddr}) communication failed.", busAddr);
               continue;
             }
@@ -562,7 +562,7 @@ namespace QuaviTra.NetStd.Devices {
             // the same probe.
             if (!dictBusAddrToModelText.TryGetValue(busAddr, out var modelText)) {
               var res = await _protEE31.TunneledEE31DataAsync<GetModelTextCmdResult>(_modbusSubModuleNr, busAddr, new GetModelTextCmdParams());
-              if (res.Code != EECmdResultCode.OK) {
+              if (res.Code != EECmdResultCode.Success) {
                 Logger.LogError("Unable to get probe ({busAddr}) model text via EE31 tunnel.", busAddr);
                 continue;
               }
@@ -587,7 +587,7 @@ namespace QuaviTra.NetStd.Devices {
             var resultDate = await _protEE31.TunneledEE31DataAsync<GetCalibrationDateCmdResult>(_modbusSubModuleNr, busAddr, new GetCalibrationDateCmdParams(mvCodeForCalib));
             // Calibration values are only kept when both the offset/gain and the date reads
             // succeed.
-            if (result.Code != EECmdResultCode.OK || resultDate.Code != EECmdResultCode.OK) {
+            if (result.Code != EECmdResultCode.Success || resultDate.Code != EECmdResultCode.Success) {
               continue;
             }
             calib.Offset = result.Offset;
@@ -626,7 +626,7 @@ namespace QuaviTra.NetStd.Devices {
         // The value is read from the probe's data point that measures the calibration measurand
         // when there is one, otherwise from the given data point.
         var res = await _protEE31.GetMeasurementValueAsync(new GetMeasValueCmdParams(new[] { (byte)(dp?.Id ?? dataPoint.Id) }));
-        if (res.Code != EECmdResultCode.OK) {
+        if (res.Code != EECmdResultCode.Success) {
           return null;
         }
         mvCodeForDataPoint = dp?.Measurand ?? dataPoint.Measurand;
@@ -656,21 +656,21 @@ namespace QuaviTra.NetStd.Devices {
       switch (feature) {
         case DeviceFeature.Basic: {
             var res = await _protEE31.GetHardwareConfAsync();
-            if (res.Code == EECmdResultCode.OK) {
+            if (res.Code == EECmdResultCode.Success) {
               _hardwareComponents = res.ComponentList;
               // Relay and analog outputs are registered only when the output configuration reads
               // back active and, for relays, available; the matching feature is added as soon as
               // one output qualifies.
               foreach (var relayId in _hardwareComponents.Where(c => c.Component == (byte)DeviceHardwareComponent.RelayOut && c.Category == (byte)RelayType.Relay).Select(c => c.Attributes[0])) {
                 var get = await _protEE31.GetOutputConfigAsync(new GetOutputConfigCmdParams(relayId));
-                if (get.Code == EECmdResultCode.OK && get.RelayOut != null && !get.RelayOut.NotAvailable && !get.Inactive) {
+                if (get.Code == EECmdResultCode.Success && get.RelayOut != null && !get.RelayOut.NotAvailable && !get.Inactive) {
                   _relayOutputIds.Add(relayId);
                   AvailableFeatures.Add(DeviceFeature.RelayOutputs);
                 }
               }
               foreach (var relayId in _hardwareComponents.Where(c => c.Component == (byte)DeviceHardwareComponent.RelayOut && c.Category == (byte)RelayType.AnalogOut).Select(c => c.Attributes[0])) {
                 var get = await _protEE31.GetOutputConfigAsync(new GetOutputConfigCmdParams(relayId));
-                if (get.Code == EECmdResultCode.OK && get.AnalogOut != null && !get.Inactive) {
+                if (get.Code == EECmdResultCode.Success && get.AnalogOut != null && !get.Inactive) {
                   _analogOutputIds.Add(relayId);
                   AvailableFeatures.Add(DeviceFeature.AnalogOutputs);
                   AvailableFeatures.Add(DeviceFeature.AnalogOutputInformation);
@@ -715,7 +715,7 @@ namespace QuaviTra.NetStd.Devices {
         var listDpId = _MeasurementValues.Where(m => m.DataPoint != null).Select(p => (byte)p.DataPoint.Id).ToList();
         if (listDpId.Count > 0) {
           var res = await _protEE31.GetMeasurementValueAsync(new GetMeasValueCmdParams(listDpId.ToArray()));
-          if (res.Code == EECmdResultCode.OK) {
+          if (res.Code == EECmdResultCode.Success) {
             foreach (var probe in _MeasurementValues) {
               // Values are matched to entries by data point id; an entry whose id was not in the
               // request gets NaN.
@@ -749,11 +749,11 @@ namespace QuaviTra.NetStd.Devices {
         await TunnelHelper.SilenceModbusCommunicationAsync(_protEE31, _deviceConfig, true);
         await TunnelHelper.SwitchProtocolAsync(_protEE31, busAddr, BusProtocolType.EE31Slave, _modbusSubModuleNr);
         var result = await _protEE31.TunneledEE31DataAsync<EECmdResultBase>(_modbusSubModuleNr, busAddr, new SetCalibrationOffsetGainCmdParams(mvCodeForCalib, offset, gain, lower, upper));
-        if (result.Code != EECmdResultCode.OK) {
+        if (result.Code != EECmdResultCode.Success) {
           Logger.LogWarning("Unable to set calibration data for {mvCodeForCalib} ({offset:F2}, {gain:F2}, {lower:F2}, {upper:F2})", mvCodeForCalib, offset, gain, lower, upper);
         }
         result = await _protEE31.TunneledEE31DataAsync<EECmdResultBase>(_modbusSubModuleNr, busAddr, new SetCalibrationDateCmdParams(mvCodeForCalib, date));
-        if (result.Code != EECmdResultCode.OK) {
+        if (result.Code != EECmdResultCode.Success) {
           Logger.LogWarning("Unable to set calibration date for {mvCodeForCalib} ({date})", mvCodeForCalib, date);
         }
       }
@@ -820,7 +820,7 @@ namespace QuaviTra.NetStd.Devices {
 
       if (!_CachedMaxNumbersOfClassAndCategory.TryGetValue(sigClassCat, out var listNrOfClassAndCat)) {
         var res = await _protEE31.GetSupportedParamsAsync(new GetSupportedParamsCmdParams(paramClass, paramCat));
-        if (res.Code != EECmdResultCode.OK) {
+        if (res.Code != EECmdResultCode.Success) {
           // A failed query returns 0 and caches nothing, so a later call queries the device again.
           return 0;
         }
@@ -845,7 +845,7 @@ namespace QuaviTra.NetStd.Devices {
 
       foreach (var nr in listNrOfClassAndCat) {
         var res = await _protEE31.GetSupportedParamsAsync(new GetSupportedParamsCmdParams(paramClass, paramCat, nr));
-        if (res.Code != EECmdResultCode.OK) {
+        if (res.Code != EECmdResultCode.Success) {
           return 0;
         }
         foreach (var id in res.IDsOfClassCategoryAndNumber) {

@@ -76,7 +76,7 @@ public static class EEDeviceFactory
             // The model code reported by the device is preferred over the model text given by the
             // caller; a non-Ok result or an exception falls back to the text lookup below.
             var modelcodeCmdRes = await ee31.GetModelCodeAsync();
-            if (modelcodeCmdRes.Code == EECmdResultCode.Ok)
+            if (modelcodeCmdRes.Code == EECmdResultCode.Success)
                 config = GetConfig(modelcodeCmdRes.ModelCode);
         }
         catch (Exception x)

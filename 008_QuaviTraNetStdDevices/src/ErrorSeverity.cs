@@ -40,8 +40,6 @@ namespace QuaviTra.NetStd.Devices
     /// <summary>
     /// Names the device configurations and the client use for the severities above.
     /// </summary>
-    Info = None,
-    Information = None,
     Warning = SubNormalOp,
     SensorAlarm = SubNormalOp,
     Error = ServiceRecommended,

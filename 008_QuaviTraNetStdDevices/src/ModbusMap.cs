@@ -253,7 +253,7 @@ namespace QuaviTra.NetStd.Devices
             {
                 var res = await ee31.SetModbusMapValueAsync(new SetModbusMapValueCmdParams(modbusMapValue.Code, modbusMapValue.Value));
 
-                if (res.Code != EECmdResultCode.EE_SUCCESS)
+                if (res.Code != EECmdResultCode.Success)
                 {
                     Globals.ThrowExecuteCommandFailure(res);
                 }
@@ -276,7 +276,7 @@ namespace QuaviTra.NetStd.Devices
                 // measValues by index.
                 var res = await ee31.GetMeasurementValueAsync(new GetMeasValueCmdParams(measValues));
 
-                if (res.Code != EECmdResultCode.EE_SUCCESS)
+                if (res.Code != EECmdResultCode.Success)
                 {
                     Globals.ThrowExecuteCommandFailure(res);
                 }

@@ -82,7 +82,7 @@ namespace QuaviTra.NetStd.Devices
                     var modbus = new ModbusHelper(probe.BusAddr);
 
                     TunnelCmdResult res = await ee31.TunneledDataAsync(new TunnelCmdParams(modbusSubmodule, modbus.CreateRequest_ReadHoldingRegisters(0, 17), 500, 0, 0));
-                    if ((res.Code != EECmdResultCode.OK) && (res.Code != EECmdResultCode.ND))
+                    if ((res.Code != EECmdResultCode.Success) && (res.Code != EECmdResultCode.ND))
                     {
                         if (logger.IsDebugEnabled)
                         {
@@ -159,7 +159,7 @@ namespace QuaviTra.NetStd.Devices
                 if (sensorDiscoveryOn)
                 {
                     var _cmdGetOutputConfigResult = await ee31.GetOutputConfigAsync(new GetOutputConfigCmdParams(1));
-                    if (_cmdGetOutputConfigResult.Code != EECmdResultCode.OK
+                    if (_cmdGetOutputConfigResult.Code != EECmdResultCode.Success
                         || _cmdGetOutputConfigResult.Inactive)
                     {
                         return Array.Empty<IProbeConfiguration>();
@@ -177,7 +177,7 @@ namespace QuaviTra.NetStd.Devices
                                 ConfigStorageType.Runtime
                             )
                         );
-                    if (probeConfig.Code == EECmdResultCode.OK)
+                    if (probeConfig.Code == EECmdResultCode.Success)
                     {
                         // Check if valid slave address read -> valid probe
                         if (probeConfig.BusAddr != 0 &&
@@ -213,7 +213,7 @@ namespace QuaviTra.NetStd.Devices
                             )
                         );
 
-                    if (dataPointConfig.Code == EECmdResultCode.OK)
+                    if (dataPointConfig.Code == EECmdResultCode.Success)
                     {
                         // Match to probe looking for id stored in configuration
                         var probeConfig = dataPointConfig.ProbeID < listProbes.Count 
@@ -332,7 +332,7 @@ namespace QuaviTra.NetStd.Devices
                             modbusSubmodule
                         );
 
-                        if (switchEmulationResult.Code == EECmdResultCode.OK)
+                        if (switchEmulationResult.Code == EECmdResultCode.Success)
                         {
                             // Iterate over candidate measurands (main code first, then others in the same class)
                             foreach (var mv in mvCodesToTry)
@@ -347,7 +347,7 @@ namespace QuaviTra.NetStd.Devices
                                         )
                                     );
 
-                                if (getFactoryLimitsRes.Code == EECmdResultCode.OK)
+                                if (getFactoryLimitsRes.Code == EECmdResultCode.Success)
                                 {
                                     try
                                     {
@@ -391,7 +391,7 @@ namespace QuaviTra.NetStd.Devices
                                     new GetModelTextCmdParams()
                                 );
 
-                                if (modelTextResult.Code != EECmdResultCode.OK)
+                                if (modelTextResult.Code != EECmdResultCode.Success)
                                 {
                                     logger.Error($"Unable to get probe ({probe.BusAddr}) model text via EE31 tunnel.");
                                     continue;

@@ -100,7 +100,7 @@ namespace QuaviTra.NetStd.Devices
                                                         null);
             var result = await ee31.SendCommandAsync(cmdParams);
 
-            return result.Code == EECmdResultCode.Ok;
+            return result.Code == EECmdResultCode.Success;
         }
 
         private MVCode MVCodeSIUS(SIUSUnit unitSystem)
@@ -115,7 +115,7 @@ namespace QuaviTra.NetStd.Devices
             DateTime? calibrationDate = null;
 
             var ptCode = await ReadAddress(ee31, AddressOffset);
-            if ((ptCode.Code == EECmdResultCode.Ok) && (ptCode.Data.Length >= 4))
+            if ((ptCode.Code == EECmdResultCode.Success) && (ptCode.Data.Length >= 4))
             {
                 // The float comes from the first 4 bytes. A failed or shorter reply leaves the
                 // value null, and the result is then false.
@@ -123,7 +123,7 @@ namespace QuaviTra.NetStd.Devices
             }
 
             var slopeCode = await ReadAddress(ee31, AddressGain);
-            if ((slopeCode.Code == EECmdResultCode.Ok) && (slopeCode.Data.Length >= 4))
+            if ((slopeCode.Code == EECmdResultCode.Success) && (slopeCode.Data.Length >= 4))
             {
                 gain = ByteConverter.ToFloat(slopeCode.Data, 0, false);
             }
@@ -142,7 +142,7 @@ namespace QuaviTra.NetStd.Devices
             if (AddressDate != null)
             {
                 var calibrationDateCode = await ReadAddress(ee31, AddressDate.Value);
-                if ((calibrationDateCode.Code == EECmdResultCode.Ok) &&
+                if ((calibrationDateCode.Code == EECmdResultCode.Success) &&
                     (calibrationDateCode.Data.Length >= 3))
                 {
                     // check if date is valid

@@ -60,7 +60,7 @@ public static class FirmwareUpdater
             if (!isBootloader)
             {
                 SwitchBootloaderCmdResult makeBootResult = await ee31.SwitchToBootloaderAsync(new SwitchBootloaderCmdParams(hwCode)).ConfigureAwait(false);
-                if (makeBootResult.Code != EECmdResultCode.OK)
+                if (makeBootResult.Code != EECmdResultCode.Success)
                 {
                     FirmwareUpdateException.Throw(1, 10, makeBootResult.Code);
                 }
@@ -110,7 +110,7 @@ public static class FirmwareUpdater
                             (byte)254,
                             ComParamMode.ApplyUntilRestart).ConfigureAwait(false);
 
-                    if (result.Code == EECmdResultCode.OK)
+                    if (result.Code == EECmdResultCode.Success)
                     {
                         uartDevice.UpdatePortSettings(settings9600_8N1);
                         if (logger?.IsEnabled(LogLevel.Debug) == true)
@@ -129,7 +129,7 @@ public static class FirmwareUpdater
             }
 
             StartFWUpdateCmdResult startResult = await ee31.StartFWUpdateAsync(new StartFWUpdateCmdParams(hwCode)).ConfigureAwait(false);
-            if (startResult.Code != EECmdResultCode.OK)
+            if (startResult.Code != EECmdResultCode.Success)
             {
                 FirmwareUpdateException.Throw(1, 30, startResult.Code);
             }
@@ -197,7 +197,7 @@ public static class FirmwareUpdater
                             {
                                 // Execute bootloader command
                                 IEECommandResult execBlResult = await ee31.ExecBootloaderAsync(new ExecBootloaderCmdParams(payload)).ConfigureAwait(false);
-                                if (execBlResult.Code != EECmdResultCode.OK)
+                                if (execBlResult.Code != EECmdResultCode.Success)
                                 {
                                     FirmwareUpdateException.Throw(1, (int)bd.BlockType, execBlResult.Code);
                                 }
@@ -217,7 +217,7 @@ public static class FirmwareUpdater
                                     System.Array.Copy(payload, byteOffs, txBlock, 0, txBlock.Length);
 
                                     IEECommandResult ublkResult = await ee31.UploadFWBlockAsync(new UploadBlockCmdParams(bd.MemoryId, memAddr, txBlock)).ConfigureAwait(false);
-                                    if (ublkResult.Code != EECmdResultCode.OK)
+                                    if (ublkResult.Code != EECmdResultCode.Success)
                                     {
                                         FirmwareUpdateException.Throw(1, (int)bd.BlockType, ublkResult.Code);
                                     }
@@ -234,7 +234,7 @@ public static class FirmwareUpdater
                             {
                                 // Send progress information
                                 IEECommandResult sendInfoResult = await ee31.SendFWProgressInfoAsync(new SendFWProgessInfoCmdParams(payload)).ConfigureAwait(false);
-                                if (sendInfoResult.Code != EECmdResultCode.OK)
+                                if (sendInfoResult.Code != EECmdResultCode.Success)
                                 {
                                     FirmwareUpdateException.Throw(1, (int)bd.BlockType, sendInfoResult.Code);
                                 }
@@ -265,7 +265,7 @@ public static class FirmwareUpdater
             {
                 // End firmware update
                 EndFWUpdateCmdResult endFWUpdResult = await ee31.EndFWUpdateAsync().ConfigureAwait(false);
-                if (endFWUpdResult.Code != EECmdResultCode.OK)
+                if (endFWUpdResult.Code != EECmdResultCode.Success)
                 {
                     FirmwareUpdateException.Throw(1, 90, endFWUpdResult.Code);
                 }

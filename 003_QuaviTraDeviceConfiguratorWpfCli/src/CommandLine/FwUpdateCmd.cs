@@ -128,7 +128,7 @@ class FwUpdateCmd : CmdBase
       {
         //Get HW Code from device
         var hwCodeResult = await device.GetHWCodeAsync();
-        if(hwCodeResult.Code != EECmdResultCode.Ok)
+        if(hwCodeResult.Code != EECmdResultCode.Success)
         {
           progressItem.Status = $"Failed to get hardware code ({hwCodeResult.Code})";
           return 2;
@@ -143,7 +143,7 @@ class FwUpdateCmd : CmdBase
         GetFirmwareRevCmdParams.FromMain(false));
       var fwCurrent = string.Empty;
       uint? fwBuild = null;
-      if(rev.Code != EECmdResultCode.Ok)
+      if(rev.Code != EECmdResultCode.Success)
       {
         progressItem.Status = $"Failed to get firmware version ({rev.Code})";
         return 3;

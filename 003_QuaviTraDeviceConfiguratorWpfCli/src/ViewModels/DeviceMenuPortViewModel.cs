@@ -105,7 +105,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels
           case MCP2221_Transport_Protocol.I2C:
             retValue = "I2C";
             break;
-          case MCP2221_Transport_Protocol.Uart:
+          case MCP2221_Transport_Protocol.UART:
             retValue = "UART";
             break;
         }
@@ -122,7 +122,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels
       {
         SetProperty(ref isI2CChecked, value);
         // Keeps mcpTransport in step with the toggle. Unchecked always means UART, never Unknown.
-        mcpTransport = value ? MCP2221_Transport_Protocol.I2C : MCP2221_Transport_Protocol.Uart;
+        mcpTransport = value ? MCP2221_Transport_Protocol.I2C : MCP2221_Transport_Protocol.UART;
         RaisePropertyChanged(() => SwichtToI2cText);
       }
     }
@@ -280,7 +280,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels
       {
         // Applies the chosen transport before scanning so the scan uses the mode picked in the UI.
         // Unknown leaves the bridge's current mode alone.
-        if (Port is IMCP2221Port mcp && mcpTransport != MCP2221_Transport_Protocol.Unknown)
+        if (Port is IMCP2221Port mcp && mcpTransport != MCP2221_Transport_Protocol.Undefined)
         {
           MCP2221Port = mcp;
           RaisePropertyChanged(() => SwitchUartToI2cAvailable);

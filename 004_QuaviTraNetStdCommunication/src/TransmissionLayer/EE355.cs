@@ -60,13 +60,13 @@ internal class EE355 : EE354, IEBParameters
 			(byte)DateTime.Now.Day,
 		}),
 		// 6B Request measured/calculated value (generic)
-		EmulationCommand.Create(new GenericEmulationCommand(0x6B), EE31NAKError.ParameterNotSupported),
+		EmulationCommand.Create(new GenericEmulationCommand(0x6B), EE31NAKError.Command_Unsupported),
 		// 6F Request sensor value (generic)
 		EmulationCommand.Create(new GenericEmulationCommand(0x6F), new byte[] { 0x00 }),
 		// CD Reset device
-		EmulationCommand.Create(new GenericEmulationCommand(0xCD), EE31NAKError.ParameterNotSupported),
+		EmulationCommand.Create(new GenericEmulationCommand(0xCD), EE31NAKError.Command_Unsupported),
 		// E1 Set device password (generic)
-		EmulationCommand.Create(new GenericEmulationCommand(0xE1), EE31NAKError.ParameterNotSupported),
+		EmulationCommand.Create(new GenericEmulationCommand(0xE1), EE31NAKError.Command_Unsupported),
 		// SetAmbientConditions/GetAmbientConditions
 		EmulationCommand.Create(new SetAmbientConditionsCmdParams(0, 1, 2, 0), new GetAmbientConditionsCmdParams(0, 1, 2)),
 		// All tables written back to factory settings

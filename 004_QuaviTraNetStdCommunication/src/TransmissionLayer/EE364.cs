@@ -67,7 +67,7 @@ internal class EE364 : EmulationDeviceBase, IEmulationDeviceDefinition, IEmulati
 	public IReadOnlyCollection<EmulationCommand> EmulatedCommands => new[]
 	{
 		// 33 + 34 Begin/end firmware update mode
-		EmulationCommand.Create(new byte[] { 0x33, 0x34 }, EE31NAKError.ParameterNotSupported),
+		EmulationCommand.Create(new byte[] { 0x33, 0x34 }, EE31NAKError.Command_Unsupported),
 		// 01 + 02 Read calibration cycle
 		EmulationCommand.Create(new GetLegacyEEPROMValueCmdParams(180 /* Cal_Interval */), BitConverter.GetBytes(0F)), // 0
 		EmulationCommand.Create(new GetLegacyEEPROMValueCmdParams(176 /* Cal_Cycle */), BitConverter.GetBytes(1F)), // 1

@@ -92,9 +92,9 @@ internal class EE371 : EmulationDeviceBase, IEmulationDeviceDefinition, IEmulati
 		// 6F Request sensor value (generic)
 		EmulationCommand.Create(new GenericEmulationCommand(0x6F), new byte[] { 0x00 }),
 		// CD Reset device
-		EmulationCommand.Create(new GenericEmulationCommand(0xCD), EE31NAKError.ParameterNotSupported),
+		EmulationCommand.Create(new GenericEmulationCommand(0xCD), EE31NAKError.Command_Unsupported),
 		// E1 Set device password (generic)
-		EmulationCommand.Create(new GenericEmulationCommand(0xE1), EE31NAKError.ParameterNotSupported),
+		EmulationCommand.Create(new GenericEmulationCommand(0xE1), EE31NAKError.Command_Unsupported),
 		// SetCalibrationCycleTime/GetCalibrationCycleTime
 		EmulationCommand.Create(new SetCalibrationCycleTimeCmdParams(30), new GetCalibrationCycleTimeCmdParams()),
 		// SetOutputFreezeTime/GetOutputFreezeTime

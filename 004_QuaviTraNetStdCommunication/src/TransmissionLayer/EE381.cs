@@ -102,9 +102,9 @@ internal class EE381 : EmulationDeviceBase, IEmulationDeviceDefinition, IEmulati
 		// 73 Request sensor value
 		EmulationCommand.Create(new GenericEmulationCommand(0x73), new byte[] { 0x00 }),
 		// CD Reset device
-		EmulationCommand.Create(new GenericEmulationCommand(0xCD), EE31NAKError.ParameterNotSupported),
+		EmulationCommand.Create(new GenericEmulationCommand(0xCD), EE31NAKError.Command_Unsupported),
 		// E1 Set device password (generic)
-		EmulationCommand.Create(new GenericEmulationCommand(0xE1), EE31NAKError.ParameterNotSupported),
+		EmulationCommand.Create(new GenericEmulationCommand(0xE1), EE31NAKError.Command_Unsupported),
 	};
 
 	/// <summary>

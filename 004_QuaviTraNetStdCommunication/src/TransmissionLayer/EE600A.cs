@@ -157,7 +157,7 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer
                 EmulationCommand.Create
                 (
                             new GetOutputConfigCmdParams (2),
-                            EE31NAKError.InputParameterInvalid
+                            EE31NAKError.Invalid_Parameter
                 ),
             ];
     }

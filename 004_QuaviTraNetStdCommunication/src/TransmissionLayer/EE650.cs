@@ -51,7 +51,7 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer
                                                0x2d,
                                                0xe6
                                    },
-                                   EE31NAKError.NotAvailable
+                                   EE31NAKError.Command_Unsupported
                         ), // GetMeasValue !
                         EmulationCommand.Create
                         (
@@ -61,7 +61,7 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer
                         EmulationCommand.Create
                         (
                                    new GetOutputRangeCmdParams ((byte) 2),
-                                   EE31NAKError.InputParameterInvalid
+                                   EE31NAKError.Invalid_Parameter
                         ),
                         EmulationCommand.Create
                         (
@@ -71,7 +71,7 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer
                         EmulationCommand.Create
                         (
                                    new GetOutputMeasurandAndRangeCmdParams (2),
-                                   EE31NAKError.InputParameterInvalid
+                                   EE31NAKError.Invalid_Parameter
                         ),
         };
     }

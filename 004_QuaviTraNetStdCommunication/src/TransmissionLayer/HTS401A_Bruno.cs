@@ -67,19 +67,19 @@ internal class HTS401A_Bruno : HTS401A_Meldetec, IEBParameters
                 new GetModeConfCmdParams(1)),
             EmulationCommand.Create(
                 new SetModeConfCmdParams(5, EE31Value.Byte0),
-                EE31NAKError.CommandNotAvailable),
+                EE31NAKError.Command_Unsupported),
             EmulationCommand.Create(
                 new SetModeConfCmdParams(6, EE31Value.Byte0),
-                EE31NAKError.CommandNotAvailable),
+                EE31NAKError.Command_Unsupported),
             EmulationCommand.Create(
                 new SetModeConfCmdParams(7, new EE31Value { Byte = 0x63 }),
-                EE31NAKError.CommandNotAvailable),
+                EE31NAKError.Command_Unsupported),
             EmulationCommand.Create(
                 new SetModeConfCmdParams(0x84, EE31Value.Byte0),
-                EE31NAKError.CommandNotAvailable),
+                EE31NAKError.Command_Unsupported),
             EmulationCommand.Create(
                 new SetModeConfCmdParams(0x94, EE31Value.Byte0),
-                EE31NAKError.CommandNotAvailable),
+                EE31NAKError.Command_Unsupported),
             EmulationCommand.Create(
                 new SetTimeConfCmdParams(10, new EE31Value { UInt16 = 1200 }),
                 new GetTimeConfCmdParams(10)),
@@ -114,7 +114,7 @@ internal class HTS401A_Bruno : HTS401A_Meldetec, IEBParameters
                 new SetPolyCoefficientsCmdParams(1, 1, 2, 1, [0f, 1f]),
                 new GetPolyCoefficientsCmdParams(1, 1, 2)),
             EmulationCommand.Create(
-                [0x89], EE31NAKError.UnknownCommand),
+                [0x89], EE31NAKError.Command_Unsupported),
         ];
 
     #endregion

@@ -122,6 +122,6 @@ internal class HTS401A_Meldetec : EmulationDeviceBase, IEmulationDeviceDefinitio
 
         EmulationCommand.Create(
             new byte[] { (byte)'M', (byte)'N' },
-            EE31NAKError.Unhandled)
+            EE31NAKError.Command_Unsupported)
     ];
 }

@@ -74,7 +74,7 @@ internal class HTS401D : EmulationDeviceBase, IEmulationDeviceDefinition, IEBPar
         Create( setCmd: new SetCalibrationDateCmdParams( mvCode: MVCode.DewPoint_C, date: new DateTime( year: 2000, month: 1, day: 1 ) ), new GetCalibrationDateCmdParams( mvCode: MVCode.DewPoint_C ) ),
         Create( setCmd: new SetCalibrationDateCmdParams( mvCode: MVCode.Temperature_C, date: new DateTime( year: 2000, month: 1, day: 1 ) ), new GetCalibrationDateCmdParams( mvCode: MVCode.Temperature_C ) ),
         Create( setCmd: new SetCalibrationDateCmdParams( mvCode: MVCode.Pressure_mbar, date: new DateTime( year: 2000, month: 1, day: 1 ) ), new GetCalibrationDateCmdParams( mvCode: MVCode.Pressure_mbar ) ),
-        Create( cmds: [ 0x2C, 0x2D, 0xCF, 0xA0, 0xA1, 0xA2, 0xA3, 0x4D, 0x4E ], error: EE31NAKError.InvalidCommand ),
+        Create( cmds: [ 0x2C, 0x2D, 0xCF, 0xA0, 0xA1, 0xA2, 0xA3, 0x4D, 0x4E ], error: EE31NAKError.Command_Unsupported ),
 
         Create( setCmd: new SetPolyCoefficientsCmdParams( sensorNr: 1, measurand: 1, polynomNr: 2, degree: 1, coefficients: [ 0, 1 ] ),
             getCmd: new GetPolyCoefficientsCmdParams( sensorNr: 1, measurand: 1, polynomNr: 2 ) )

@@ -61,7 +61,7 @@ internal class HTS801 : EmulationDeviceBase, IEmulationDeviceDefinition, IEmulat
 
     public IReadOnlyCollection<EmulationCommand> EmulatedCommands { get; } =
     [
-        EmulationCommand.Create( cmd: new GenericEmulationCommand( 38 ), error: EE31NAKError.GeneralError ),
+        EmulationCommand.Create( cmd: new GenericEmulationCommand( 38 ), error: EE31NAKError.Command_Unsupported ),
         EmulationCommand.Create(cmd: new GetErrorCmdParams(forService: false), response:[ 0x01, 0x0B, 0x00, 0x00, 0x00 ] ),
         EmulationCommand.Create(cmd: new LastCommandDoneCmdParams(), response: [0x00] ),
         EmulationCommand.Create(setCmd: new SetModeConfCmdParams(modeIdx: 0x02, value: EE31Value.Byte0), new GetModeConfCmdParams(modeIdx: 0x02) ),

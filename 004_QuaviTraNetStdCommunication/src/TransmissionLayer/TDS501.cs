@@ -36,7 +36,7 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer
                         [0, .. BitConverter.GetBytes((ushort)1)]),
                     EmulationCommand.Create(
                         new GenericEmulationCommand(0x5F),
-                        EE31NAKError.UnknownError),
+                        EE31NAKError.Command_Unsupported),
                     CalibrationOffsetGainRH,
                     CalibrationDateRH
                     ];

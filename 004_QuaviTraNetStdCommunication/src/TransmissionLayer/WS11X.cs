@@ -85,7 +85,7 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer
                         new GetParamC1C4CmdParams()),
 
                     EmulationCommand.Create([0x2C,0x2D,0x5F,0xCD,0xA1,0xA3,0xAB,0xAC,0xE0,0xE1,0xE7],
-                        EE31NAKError.UnknownError),
+                        EE31NAKError.Command_Unsupported),
                     ];
         #endregion
     }

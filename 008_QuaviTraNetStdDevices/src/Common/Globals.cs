@@ -93,7 +93,7 @@ namespace QuaviTra.NetStd.Devices.Common
     /// </summary>
     internal static void ThrowExecuteCommandFailure(IEECommandResult result)
     {
-      if (result.Code == EECmdResultCode.Executed)
+      if (result.Code == EECmdResultCode.Success)
       {
         return;
       }

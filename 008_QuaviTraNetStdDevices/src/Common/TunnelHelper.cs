@@ -23,7 +23,7 @@ namespace QuaviTra.NetStd.Devices.Common
         config.ModeConfIndex[ConfigurableMode.SilenceModbus],
         silence ? Communication.Protocol.EE31Value.Byte1 : Communication.Protocol.EE31Value.Byte0
         ));
-      if (modeResult.Code != EECmdResultCode.Executed)
+      if (modeResult.Code != EECmdResultCode.Success)
         Logger.LogError("Command failed with {code}", modeResult.Code);
     }
 

@@ -119,7 +119,7 @@ namespace QuaviTra.NetStd.Devices.Configuration {
 
 				// A failed query leaves DisplayLines in place; the feature is removed only when
 				// the device answers successfully and reports the display window as inactive.
-				if ((result.Code == EECmdResultCode.Successful) && !result.Active) {
+				if ((result.Code == EECmdResultCode.Success) && !result.Active) {
 					// The caller's set is changed in place, so the removal is visible to whoever
 					// passed it in and lasts for that set's lifetime.
 					availableFeatures.Remove(DeviceFeature.DisplayLines);

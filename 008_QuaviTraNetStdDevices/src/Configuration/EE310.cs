@@ -158,7 +158,7 @@ namespace QuaviTra.NetStd.Devices.Configuration
 			{
 				var res = await ee31.GetCommunicationParamsAsync();
 				// On any error code, or when the module state is null, the feature is kept.
-				if (res.Code == EECmdResultCode.NoError)
+				if (res.Code == EECmdResultCode.Success)
 				{
 					if (res.ModuleState is not null)
 					{

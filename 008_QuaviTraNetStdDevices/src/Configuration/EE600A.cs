@@ -60,7 +60,7 @@ internal class EE600A : DeviceConfigurationBase
             Dictionary<ApplicationId, MVCode[]> dictionary = new Dictionary<ApplicationId, MVCode[]>();
 
             //default (display)
-            dictionary.Add(ApplicationId.Display, new[] {
+            dictionary.Add(ApplicationId.VolumeFlowRate, new[] {
                     MVCode.VolumeFlowCalibrated,
                     MVCode.VolumeFlowCalibratedBody,
                     MVCode.VolumeFlowCalibratedLeft,

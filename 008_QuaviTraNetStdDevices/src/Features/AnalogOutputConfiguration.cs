@@ -77,7 +77,7 @@ namespace QuaviTra.NetStd.Devices.Features
                 output = await ee31.GetOutputConfigAsync(new GetOutputConfigCmdParams(PortId));
                 // Any result code other than NoError falls back to the generic fallback reader,
                 // while output stays non-null and its AnalogOut may still supply some fields.
-                if (output.Code != EECmdResultCode.NoError)
+                if (output.Code != EECmdResultCode.Success)
                     analogOutFallback = await AnalogOutputFallback.ReadAsync(ee31, PortId);
             }
 
@@ -141,7 +141,7 @@ namespace QuaviTra.NetStd.Devices.Features
             GetConstantValueCmdResult constantValue = await ee31.GetConstantValueAsync(new GetConstantValueCmdParams(PortId));
             // Both a successful query and the device configuration permission are required; either
             // one alone leaves constant output disabled.
-            SupportsConstValueOutput = constantValue.Code == EECmdResultCode.NoError &&
+            SupportsConstValueOutput = constantValue.Code == EECmdResultCode.Success &&
                 optionalFeatureData.DeviceConfiguration.OutputSupportsConstValueOutputOverride;
 
             if (SupportsConstValueOutput)
@@ -223,7 +223,7 @@ namespace QuaviTra.NetStd.Devices.Features
                     AnalogOutMax,
                     MVVariant.Default,
                     errorIndication,
-                    errorIndicationValue))).Code != EECmdResultCode.NoError)
+                    errorIndicationValue))).Code != EECmdResultCode.Success)
             {
                 (await QuaviTra.NetStd.Devices.Features.Outputs.AnalogOutputFallback.WriteAsync(
                     ee31,

@@ -23,7 +23,7 @@ namespace QuaviTra.NetStd.Devices.Features
         public IApplication SelectedApplication { get; set; }
 
         /// <summary>
-        /// Returns null only when the command fails; an undefined byte maps to HygroClip rather
+        /// Returns null only when the command fails; an undefined byte maps to VolumeFlowRate rather
         /// than failing.
         /// </summary>
         public static async Task<ApplicationId?> TryGetApplicationIdAsync(IEE31Protocol ee31)
@@ -33,8 +33,8 @@ namespace QuaviTra.NetStd.Devices.Features
             {
                 if (!System.Enum.IsDefined(typeof(ApplicationId), modeConfResult.Value.Byte))
                 {
-                    // Set HygroClip as default if invalid
-                    return ApplicationId.HygroClip;
+                    // Set VolumeFlowRate as default if invalid
+                    return ApplicationId.VolumeFlowRate;
                 }
                 return (ApplicationId)modeConfResult.Value.Byte;
             }

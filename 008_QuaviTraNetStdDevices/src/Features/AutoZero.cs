@@ -71,6 +71,6 @@ class AutoZero : IAutoZero, IDeviceFeature
     private async Task<bool?> GetAutoZeroModeAsync(IEE31Protocol ee31)
     {
         _cachedAutoZeroMode ??= await ee31.GetAutoZeroModeAsync();
-        return _cachedAutoZeroMode.Code == EECmdResultCode.Ok ? _cachedAutoZeroMode.IsOn : null;
+        return _cachedAutoZeroMode.Code == EECmdResultCode.Success ? _cachedAutoZeroMode.IsOn : null;
     }
 }

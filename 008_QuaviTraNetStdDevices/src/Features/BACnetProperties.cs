@@ -64,6 +64,6 @@ class BACnetProperties : IBACnetProperties, IDeviceFeature
     private static async Task<uint?> ReadDeviceIDAsync(IEE31Protocol ee31)
     {
         GetBACnetDeviceIDCmdResult result = await ee31.GetBACnetDeviceIDAsync();
-        return result.Code == EECmdResultCode.Ok ? result.DeviceID : null;
+        return result.Code == EECmdResultCode.Success ? result.DeviceID : null;
     }
 }

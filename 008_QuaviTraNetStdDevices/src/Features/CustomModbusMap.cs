@@ -50,7 +50,7 @@ namespace QuaviTra.NetStd.Devices.Features
             if (_isAvailable is null)
             {
                 var result = await ee31.GetCustomModbusMapAsync(0);
-                _isAvailable = result.Code == EECmdResultCode.Ok;
+                _isAvailable = result.Code == EECmdResultCode.Success;
             }
             return _isAvailable.Value;
         }

@@ -23,7 +23,7 @@ namespace QuaviTra.NetStd.Devices.Features
     public static async Task<ApplicationId?> TryGetApplicationIdAsync(IEE31Protocol ee31)
     {
       var result = await ee31.GetModeConfAsync(new GetModeConfCmdParams(EE31_0xD5_Idx));
-      if (result.Code == EECmdResultCode.Executed)
+      if (result.Code == EECmdResultCode.Success)
       {
         if (!Enum.IsDefined(typeof(ApplicationId), result.Value.Byte))
           return ApplicationId.VolumeFlowRate; //the default...

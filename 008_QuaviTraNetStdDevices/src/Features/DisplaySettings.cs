@@ -85,7 +85,7 @@ internal class DisplaySettings : IDisplaySettings
         _deviceConfiguration = deviceConfiguration;
 
         var details = await ee31.GetDisplayDetailsAsync();
-        if (details.Code == EECmdResultCode.Ok)
+        if (details.Code == EECmdResultCode.Success)
         {
             AlternationIntervalMs = details.SwitchIntervalMs;
             // Brightness stays null when the device cannot adjust it, so it is passed on as null
@@ -111,7 +111,7 @@ internal class DisplaySettings : IDisplaySettings
         {
             var mode = await ee31.GetDisplayModeAsync();
 
-            if (mode.Code == EECmdResultCode.Ok)
+            if (mode.Code == EECmdResultCode.Success)
             {
                 ModeBits = mode.ModeBits;
 
@@ -137,7 +137,7 @@ internal class DisplaySettings : IDisplaySettings
                 BrightnessPct,
                 ContrastPct,
                 Orientation));
-        return result.Code == EECmdResultCode.Ok;
+        return result.Code == EECmdResultCode.Success;
     }
 
     public async Task SaveToDeviceAsync(IEE31Protocol ee31, IReadOnlyCollection<IDisplayWindowLine> displayWindowLines)

@@ -59,6 +59,6 @@ internal class EthernetSettings : IEthernetSettings, IDeviceFeature
 
         var ethernetState = await ee31.GetEthernetStateAsync(new(ignoredAddress));
         // A failed request counts as not available, it does not throw.
-        return (ethernetState.Code == EECmdResultCode.DidExecute) && ((EthernetState)ethernetState.State).HasFlag(EthernetState.ModuleAvailable);
+        return (ethernetState.Code == EECmdResultCode.Success) && ((EthernetState)ethernetState.State).HasFlag(EthernetState.ModuleAvailable);
     }
 }

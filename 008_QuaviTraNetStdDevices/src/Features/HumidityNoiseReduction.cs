@@ -73,7 +73,7 @@ class HumidityNoiseReduction : IHumidityNoiseReduction, IDeviceFeature
     {
         // Read onOff
         var resp = await ee31.SendCommandAsync(new GetModeConfCmdParams(CmdD5IndexOnOff));
-        if (resp.Code == EECmdResultCode.Okay)
+        if (resp.Code == EECmdResultCode.Success)
         {
             return (true, resp.Value.Byte != 0);
         }

@@ -55,11 +55,8 @@ namespace QuaviTra.NetStd.Devices.Features
         AirVelocity = 0x04,
         FilterMonitoring = 0x08,
         LevelIndicator = 0x10,
-        // Names other device families give to the same ids: Display and HygroClip are the default
-        // application (an unknown id falls back to it), Measure the first application of the
+        // Names other device families give to the ids: Measure is the first application of the
         // humidity transmitters.
-        Display = VolumeFlowRate,
-        HygroClip = VolumeFlowRate,
         Measure = 0x01,
         DFStandardVolumeFlow = 0x20,
         DFMasssFlow = 0x21,

@@ -45,13 +45,13 @@ class LogDataDownload : ILogDataDownload, IDeviceFeature
     {
         var logConfigResult = await ee31.GetLogConfigAsync();
 
-        if (logConfigResult.Code == EECmdResultCode.Okay)
+        if (logConfigResult.Code == EECmdResultCode.Success)
         {
             SamplingRateSec = logConfigResult.SampleRateSec;
         }
 
         var logStatsResult = await ee31.GetLogStatsAsync();
-        if (logStatsResult.Code == EECmdResultCode.Okay)
+        if (logStatsResult.Code == EECmdResultCode.Success)
         {
             // Rounded to the nearest percent. For example, 1234 of 5000 samples gives 24.68 + 0.5,
             // which becomes 25.

@@ -36,7 +36,7 @@ internal class MeasurementRange : IMeasurementRange, IDeviceFeature
       var       resp = await ee31.SendCommandAsync(new GetFactoryLimitsCmdParams(0, Measurand));
 
       // A failed query is not thrown; it simply leaves Range empty.
-      if (resp.Code == EECmdResultCode.Ok)
+      if (resp.Code == EECmdResultCode.Success)
       {
          // Limits are truncated toward zero for display, e.g. 99.9 shows as 99.
          var lowerLimit = (int)resp.LowerLimit;

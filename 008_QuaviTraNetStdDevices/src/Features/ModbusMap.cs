@@ -42,7 +42,7 @@ internal class ModbusMap : IModbusMap, IDeviceFeature
       {
          var res = await ee31.SetModbusMapValueAsync(new SetModbusMapValueCmdParams(value.Code, value.Value));
 
-         if (res.Code != EECmdResultCode.Ok)
+         if (res.Code != EECmdResultCode.Success)
          {
             // The first failure aborts, so values after it are not written.
             Globals.ThrowExecuteCommandFailure(res);
@@ -61,7 +61,7 @@ internal class ModbusMap : IModbusMap, IDeviceFeature
       {
          var res = await ee31.GetMeasurementValueAsync(new GetMeasValueCmdParams(optionalFeatureData.MVIndexes.ToArray()));
 
-         if (res.Code != EECmdResultCode.Ok)
+         if (res.Code != EECmdResultCode.Success)
          {
             Globals.ThrowExecuteCommandFailure(res);
          }

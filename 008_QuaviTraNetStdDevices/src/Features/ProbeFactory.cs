@@ -118,7 +118,7 @@ namespace QuaviTra.NetStd.Devices.Features
 
 					// An I2C data NACK still carries a usable payload, so it is parsed like a
 					// success.
-					if (probeData.Code == EECmdResultCode.Ok || probeData.Code == EECmdResultCode.I2cDataNack)
+					if (probeData.Code == EECmdResultCode.Success || probeData.Code == EECmdResultCode.I2cDataNack)
 					{
 						byte[] payload = modbus.ReadResponse_ReadHoldingRegistersAsBytes(probeData.Payload);
 						if (payload == null || payload.Length < 34)
@@ -217,7 +217,7 @@ namespace QuaviTra.NetStd.Devices.Features
 					GetOutputConfigCmdResult outputConfig = await ee31.GetOutputConfigAsync(new GetOutputConfigCmdParams(1));
 					// With discovery on, an inactive or unreadable output config means no probes,
 					// so an empty list is returned without scanning.
-					if (outputConfig.Code != EECmdResultCode.Ok || outputConfig.Inactive)
+					if (outputConfig.Code != EECmdResultCode.Success || outputConfig.Inactive)
 						return [];
 				}
 
@@ -229,7 +229,7 @@ namespace QuaviTra.NetStd.Devices.Features
 
 					// Bus addresses 0 and 255 mark an unused slot. Retry and timeout values of
 					// zero or below become null, meaning no override.
-					if (probeConfig.Code != EECmdResultCode.Ok || probeConfig.BusAddr == 0 || probeConfig.BusAddr == 255)
+					if (probeConfig.Code != EECmdResultCode.Success || probeConfig.BusAddr == 0 || probeConfig.BusAddr == 255)
 						continue;
 
 					listProbes.Add(new ProbeConfiguration()
@@ -247,7 +247,7 @@ namespace QuaviTra.NetStd.Devices.Features
 					GetDataPointConfigCmdResult dataPointConfig = await ee31.GetDataPointConfigAsync(
 						new GetDataPointConfigCmdParams(i, ConfigStorageType.Persistent));
 
-					if (dataPointConfig.Code != EECmdResultCode.Ok)
+					if (dataPointConfig.Code != EECmdResultCode.Success)
 						continue;
 
 					// ProbeID indexes the list of found probes, not the slot number, so skipped
@@ -323,7 +323,7 @@ namespace QuaviTra.NetStd.Devices.Features
 						// switches the probe back to Modbus, even after an error.
 						var switchProtocol = await TunnelHelper.SwitchProtocolAsync(ee31, probe.BusAddr, BusProtocolType.EE31Slave, modbusSubmodule);
 
-						if (switchProtocol.Code == EECmdResultCode.Ok)
+						if (switchProtocol.Code == EECmdResultCode.Success)
 						{
 							// EP value limits
 							foreach (MVCode mv in mvCodesToTry)
@@ -332,7 +332,7 @@ namespace QuaviTra.NetStd.Devices.Features
 									await ee31.TunneledEE31DataAsync<GetFactoryLimitsCmdResult>
 									(modbusSubmodule, probe.BusAddr, new GetFactoryLimitsCmdParams(0, mv));
 
-								if (res.Code == EECmdResultCode.Ok)
+								if (res.Code == EECmdResultCode.Success)
 								{
 									try
 									{
@@ -358,7 +358,7 @@ namespace QuaviTra.NetStd.Devices.Features
 								//EE model text
 								GetModelTextCmdResult modelText = await ee31.TunneledEE31DataAsync<GetModelTextCmdResult>(
 									modbusSubmodule, probe.BusAddr, new GetModelTextCmdParams());
-								if (modelText.Code != EECmdResultCode.Ok)
+								if (modelText.Code != EECmdResultCode.Success)
 								{
 									Logger.LogError("Unable to get probe ({addr}) model text via EE31 tunnel.", probe.BusAddr);
 									continue;

@@ -120,7 +120,7 @@ internal class RangeBar : IRangeBarSettings, IRangeBarLimits
             var codeToRead = limitMap.Value.MVCode ?? MVEnumerator.GetFirstCodeOfClass(limitMap.Key);
             var rangeBarLimit = await ee31.GetRangeBarLimitsAsync((byte)codeToRead).ConfigureAwait(false);
             
-            if (rangeBarLimit.Code != EECmdResultCode.OK)
+            if (rangeBarLimit.Code != EECmdResultCode.Success)
             {
                 Logger.LogWarning("Range bar measurand {mv} not supported ({error})", codeToRead, rangeBarLimit.Code);
                 continue;

@@ -62,7 +62,7 @@ internal class RelayOutputConfiguration : OutputConfigurationBase<bool, RelayOut
             "relayOut_Description",
             PortId);
         // Any output mode other than error indicator or window is read as Hysteresis.
-        Mode = output.RelayOut.OutputMode == OutputMode.ErrorIndicator ? RelayOutputMode.ErrorIndicator :
+        Mode = output.RelayOut.OutputMode == OutputMode.Relay_ErrorIndication ? RelayOutputMode.ErrorIndicator :
             output.RelayOut.OutputMode == OutputMode.Window ? RelayOutputMode.Window :
             RelayOutputMode.Hysteresis;
         // High nibble of RelayConfig holds the state: 0x20 open (Inactive), 0x10 closed (Active), anything else NotAvailable.

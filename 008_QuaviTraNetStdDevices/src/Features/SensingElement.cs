@@ -41,7 +41,7 @@ internal class SensingElement : ISensingElement, IDeviceFeature
             if (group.Type == SensingElementDataGroupType.SensingElementDataHMC)
             {
                 var humiditySensorResult = await ee31.GetHumiditySensorPropertiesAsync().ConfigureAwait(false);
-                if (humiditySensorResult.Code == EECmdResultCode.OK)
+                if (humiditySensorResult.Code == EECmdResultCode.Success)
                 {
                     // SingleOrDefault throws if a group configures the same data type twice.
                     var pF76Data = group.Values.SingleOrDefault(x => x.Type == SensingElementDataType.C76pF);
@@ -61,7 +61,7 @@ internal class SensingElement : ISensingElement, IDeviceFeature
 
                 // Index 1 selects the offset/gain set; the write path uses the same index.
                 var sensorOffsetResult = await ee31.GetSensorOffsetGainAsync(new((byte)1)).ConfigureAwait(false);
-                if (sensorOffsetResult.Code == EECmdResultCode.OK)
+                if (sensorOffsetResult.Code == EECmdResultCode.Success)
                 {
                     var olfsetData = group.Values.SingleOrDefault(x => x.Type == SensingElementDataType.COffset);
                     if (olfsetData != null)
@@ -79,7 +79,7 @@ internal class SensingElement : ISensingElement, IDeviceFeature
                 // The flag false here selects the humidity sensor's temperature element, while
                 // true is used for the Pt100/Pt1000 read.
                 var temperatureSensorResult = await ee31.GetTemperatureSensorPropertiesAsync(new(false)).ConfigureAwait(false);
-                if (temperatureSensorResult.Code == EECmdResultCode.OK)
+                if (temperatureSensorResult.Code == EECmdResultCode.Success)
                 {
                     var r0Data = group.Values.SingleOrDefault(x => x.Type == SensingElementDataType.R0Ohm);
                     if (r0Data != null)
@@ -104,13 +104,13 @@ internal class SensingElement : ISensingElement, IDeviceFeature
             if (hasPt1000 && group.CmdD5IndexCheck.HasValue)
             {
                 var pt1000State = await ee31.GetModeConfAsync(new(group.CmdD5IndexCheck.Value)).ConfigureAwait(false);
-                hasPt1000 = pt1000State.Code == EECmdResultCode.OK && pt1000State.Value.Byte > 0;
+                hasPt1000 = pt1000State.Code == EECmdResultCode.Success && pt1000State.Value.Byte > 0;
             }
 
             if (group.Type == SensingElementDataGroupType.SensingElementDataPt100 || hasPt1000)
             {
                     var temperatureSensor = await ee31.GetTemperatureSensorPropertiesAsync(new(true, group.SensorNr)).ConfigureAwait(false);
-                    if (temperatureSensor.Code == EECmdResultCode.OK)
+                    if (temperatureSensor.Code == EECmdResultCode.Success)
                     {
                         var r0Data = group.Values.SingleOrDefault(x => x.Type == SensingElementDataType.R0Ohm);
                         if (r0Data != null)
@@ -133,7 +133,7 @@ internal class SensingElement : ISensingElement, IDeviceFeature
             {
                 // A failed result is skipped silently, like the other optional reads.
                 var sensorResistanceResult = await ee31.GetSensorResistanceOffsetAsync().ConfigureAwait(false);
-                if (sensorResistanceResult.Code == EECmdResultCode.OK)
+                if (sensorResistanceResult.Code == EECmdResultCode.Success)
                 {
                     var rOffsetData = group.Values.SingleOrDefault(x => x.Type == SensingElementDataType.ROffset);
                     if (rOffsetData != null)
@@ -213,7 +213,7 @@ internal class SensingElement : ISensingElement, IDeviceFeature
                     // null is passed.
                     var temperatureResult = await ee31.SetTemperatureSensorPropertiesAsync(new((float)r0Data.Value, (ushort)ktData.Value, true, (group as SensingElementDataGroup)?.SensorNr))
                         .ConfigureAwait(false);
-                    if (temperatureResult.Code != EECmdResultCode.OK)
+                    if (temperatureResult.Code != EECmdResultCode.Success)
                     {
                         Globals.ThrowExecuteCommandFailure(temperatureResult);
                     }

@@ -143,7 +143,7 @@ namespace QuaviTra.NetStd.Devices.Features
       private void UpdateMaxLength(GetOilDescriptionLenCmdResult cmdResult)
       {
          // A failed query or a zero length falls back to 16 characters rather than throwing.
-         if (cmdResult.Code == EECmdResultCode.CMD_CODE_OK && cmdResult.MaxLength > 0)
+         if (cmdResult.Code == EECmdResultCode.Success && cmdResult.MaxLength > 0)
          {
             OilDescriptionMaxLength = cmdResult.MaxLength;
          }

@@ -24,7 +24,7 @@ namespace QuaviTra.NetStd.Devices.Features
       public override async Task ReadFromDeviceAsync(IEE31Protocol ee31, OptionalReadFeatureData optionalFeatureData)
       {
          var getOilDescriptionLenCmdResult = await ee31.GetOilDescriptionLengthAsync();
-         if (getOilDescriptionLenCmdResult.Code == EECmdResultCode.CMD_CODE_OK && getOilDescriptionLenCmdResult.MaxLength > 0)
+         if (getOilDescriptionLenCmdResult.Code == EECmdResultCode.Success && getOilDescriptionLenCmdResult.MaxLength > 0)
          {
             OilDescriptionMaxLength = getOilDescriptionLenCmdResult.MaxLength;
          }

@@ -318,12 +318,12 @@ internal class MCP2221Port : IMCP2221Port
     {
         return Task.Run(() =>
         {
-            if (mode == MCP2221_Transport_Protocol.USB_CDC)
+            if (mode == MCP2221_Transport_Protocol.UART)
             {
                 this.SerialPort = MCP2221_Port_Helper.InitPort(this.Name);
                 this.MobusSerialMaster = MCP2221_Port_Helper.InitMaster(this.SerialPort, mode, Handle, SlaveAddress);
             }
-            else if (mode == MCP2221_Transport_Protocol.USB_HID)
+            else if (mode == MCP2221_Transport_Protocol.I2C)
             {
                 this.Handle = MCP2221Helper.OpenDevice();
                 this.MobusSerialMaster = MCP2221_Port_Helper.InitMaster(this.SerialPort, mode, Handle, SlaveAddress);

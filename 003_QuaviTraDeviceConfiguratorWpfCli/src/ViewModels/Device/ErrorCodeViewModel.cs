@@ -26,7 +26,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
 
         public string Description => error?.DescriptionPlain;
 
-        public ErrorSeverity Severity => error?.Severity ?? ErrorSeverity.Information;
+        public ErrorSeverity Severity => error?.Severity ?? ErrorSeverity.None;
 
         public void DeviceErrorUpdate(IReadOnlyCollection<IDeviceError> deviceErrors)
         {

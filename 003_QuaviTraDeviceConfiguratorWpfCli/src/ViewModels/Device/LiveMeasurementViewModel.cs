@@ -62,7 +62,7 @@ public class LiveMeasurementViewModel : DeviceDetailViewModelBase, IDeviceErrorU
 
     public string? Description => error?.DescriptionPlain;
     
-    public ErrorSeverity Severity => error?.Severity ?? ErrorSeverity.Info;
+    public ErrorSeverity Severity => error?.Severity ?? ErrorSeverity.None;
 
     public override bool NoResetOnSync => true;
 

@@ -20,7 +20,7 @@ namespace QuaviTra.NetStd.Communication.Emulation.DeviceDefinitions
         /// </summary>
         public override IReadOnlyCollection<EmulationCommand> EmulatedCommands { get; } = new[]
         {
-            EmulationCommand.Create(new byte[]{ 0x2C, 0x2D, 0xE6, 0xCF }, EE31NAKError.UnknownError),
+            EmulationCommand.Create(new byte[]{ 0x2C, 0x2D, 0xE6, 0xCF }, EE31NAKError.Command_Unsupported),
             EmulationCommand.Create(new SetOutputRangeCmdParams(1, true, 0, 10), new GetOutputRangeCmdParams(1)),
             EmulationCommand.Create(new SetOutputRangeCmdParams(2, true, 0, 10), new GetOutputRangeCmdParams(2)),
             EmulationCommand.Create(new SetOutputMeasurandAndRangeCmdParams(1, 1, -50, 100), new GetOutputMeasurandAndRangeCmdParams(1)),

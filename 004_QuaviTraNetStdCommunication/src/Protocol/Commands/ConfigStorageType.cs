@@ -12,7 +12,5 @@ public enum ConfigStorageType {
 	Transient = 0,
 	Persistent = 1,
 	Current = Transient,
-	Runtime = Transient,
-	// Used by 008's probe scan for the same read that its older copy makes with Runtime
-	EE313 = Transient
+	Runtime = Transient
 }

@@ -36,16 +36,5 @@ public enum EE31NAKError : byte {
 	Invalid_Parameter = 0xFC,
 	Command_Locked = 0xFD,
 	Command_Unsupported = 0xFE,
-	Checksum_Error_0x72 = 0xFF,
-
-	// Other names of the codes above, as the emulated device definitions use them
-	InputParameterInvalid = Invalid_Parameter,
-	ParameterNotSupported = Command_Unsupported,
-	CommandNotAvailable = Command_Unsupported,
-	NotAvailable = Command_Unsupported,
-	UnknownCommand = Command_Unsupported,
-	InvalidCommand = Command_Unsupported,
-	UnknownError = Command_Unsupported,
-	GeneralError = Command_Unsupported,
-	Unhandled = Command_Unsupported
+	Checksum_Error_0x72 = 0xFF
 }

@@ -21,19 +21,5 @@ public enum EECmdResultCode {
 	NoSubModule,
 	NotAllowed,
 	InvalidSlaveState,
-	I2cDataNack,
-
-	// Other names of the codes above, as the callers use them
-	OK = Success,
-	Ok = Success,
-	Okay = Success,
-	ACK = Success,
-	NoError = Success,
-	EE_SUCCESS = Success,
-	CMD_CODE_OK = Success,
-	Executed = Success,
-	DidExecute = Success,
-	Successful = Success,
-	Nak = Failed,
-	InvalidResponse = InvalidResult
+	I2cDataNack
 }

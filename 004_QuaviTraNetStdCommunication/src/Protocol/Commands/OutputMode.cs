@@ -16,6 +16,5 @@ public enum OutputMode : byte {
 	Relay_ErrorIndication = 18,
 	Pulse = 32,
 	Inactive = 255,
-	Window = Relay_Window,
-	ErrorIndicator = Relay_ErrorIndication
+	Window = Relay_Window
 }
