@@ -124,8 +124,9 @@ internal class EE381 : EmulationDeviceBase, IEmulationDeviceDefinition, IEmulati
 	public override string ModelText => "3810";
 
 	/// <summary>
-	/// Temperature and dew point, as in the configuration mapping: relative humidity has no field
-	/// index here and would take index 1 of the temperature.
+	/// Every measurand of the configuration mapping: the device has no list of enabled values, so the
+	/// configurator reads all field indexes of its mapping.
 	/// </summary>
-	public override IReadOnlyCollection<MVCode> Measurements => [MVCode.T, MVCode.Td];
+	public override IReadOnlyCollection<MVCode> Measurements =>
+		[MVCode.HC, MVCode.T, MVCode.Tdf, MVCode.Tdf1, MVCode.Tdf2, MVCode.Td, MVCode.Tdf4, MVCode.Tdf5, MVCode.Tw, MVCode.Tx, MVCode.Hvb];
 }

@@ -81,6 +81,21 @@ public class DeviceManagerTests
         Assert.Contains(device.MeasurementValues, x => !double.IsNaN(x.CurrentValue));
     }
 
+    [Theory]
+    [InlineData("3710")] // EE371
+    [InlineData("3810")] // EE381
+    public async Task EmulatedDeviceWithFieldIndexMapping_ShowsEveryLiveValue(string modelText)
+    {
+        // Without a list of enabled values the device is asked for every field index of its mapping at once.
+        await using var device = await EEDeviceFactory.CreateEmulationDeviceAsync(EmulationDeviceFactory.GetDevice(modelText, true), false, false);
+        await device.InitFeaturesAsync(DeviceFeature.Basic);
+
+        for (var i = 0; i < 40 && device.MeasurementValues.Any(x => double.IsNaN(x.CurrentValue)); i++)
+            await Task.Delay(100);
+        Assert.NotEmpty(device.MeasurementValues);
+        Assert.All(device.MeasurementValues, x => Assert.False(double.IsNaN(x.CurrentValue), x.DataPoint.Measurand.ToString()));
+    }
+
     [Fact]
     public async Task FeatureSetter_WritesToTheDeviceAndTheFeatureIsReadAgain()
     {
