@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using QuaviTra.NetStd.Devices.Common;
+using QuaviTra.NetStd.Devices.Features;
 
 namespace QuaviTra.NetStd.Devices
 {

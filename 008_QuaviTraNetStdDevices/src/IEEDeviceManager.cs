@@ -1,5 +1,4 @@
 using QuaviTra.NetStd.Communication.TransmissionLayer;
-using QuaviTra.NetStd.Devices.Bus;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
