@@ -472,7 +472,7 @@ namespace QuaviTra.Measurement
         wetBulbTemp = 205,
         TU = 206,
         wetFactorTemp = 206,
-        U0 = 207,
+        U0 = RelativeHumidity,
         x = 207,
         ABSOLUT_PRESSURE = Pressure__MBAR,
         xw = 208,
