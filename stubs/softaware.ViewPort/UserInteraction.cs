@@ -23,17 +23,12 @@ namespace softaware.ViewPort.UserInteraction
 
     public class UserFile
     {
-        private readonly Func<Task<Stream>> openStream;
-
         public UserFile(string path, Func<Task<Stream>> openStream)
         {
             this.Path = path;
-            this.openStream = openStream;
         }
 
         public string Path { get; }
-
-        public Task<Stream> OpenAsync() => this.openStream();
     }
 
     public interface IUserInteractionProvider

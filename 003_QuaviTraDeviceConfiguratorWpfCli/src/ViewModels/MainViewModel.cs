@@ -140,11 +140,6 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels
 
         public string UserName => auth0ClientService.UserName;
 
-        /// <summary>
-        /// The highest role of the signed-in user; empty when the sign-in carried no role.
-        /// </summary>
-        public string UserRoleString => auth0ClientService.UserRoles.Count > 0 ? auth0ClientService.UserRoleString : string.Empty;
-
         public AsyncCommand LoginCommand { get; }
 
         public AsyncCommand LogoutCommand { get; }
@@ -364,7 +359,6 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels
 
             RaisePropertyChanged(nameof(IsLoggedIn));
             RaisePropertyChanged(nameof(UserName));
-            RaisePropertyChanged(nameof(UserRoleString));
             LoginCommand.RaiseCanExecuteChanged();
             LogoutCommand.RaiseCanExecuteChanged();
             return Task.CompletedTask;

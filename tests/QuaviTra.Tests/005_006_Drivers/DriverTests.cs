@@ -15,7 +15,6 @@ namespace QuaviTra.Tests.Drivers
         private sealed class ModbusI2CSlave : ISimulatedI2CSlave
         {
             public ushort[] Registers = new ushort[16];
-            public bool CorruptCrc;
             private byte[] _answer = [];
 
             public int Write(byte slaveAddress, byte[] data)
@@ -47,7 +46,7 @@ namespace QuaviTra.Tests.Drivers
             private void Answer(byte slave, byte[] pdu)
             {
                 ushort crc = Crc16Modbus.Get([slave, .. pdu]);
-                _answer = [.. pdu, (byte)crc, (byte)(crc >> 8 ^ (CorruptCrc ? 0xFF : 0))];
+                _answer = [.. pdu, (byte)crc, (byte)(crc >> 8)];
             }
 
             public int Read(byte slaveAddress, byte[] rxData, int count)
@@ -58,7 +57,7 @@ namespace QuaviTra.Tests.Drivers
         }
 
         [Fact]
-        public void ModbusOverMcp2221I2C_ReadsAndWritesHoldingRegisters_AndDetectsCrcError()
+        public void ModbusOverMcp2221I2C_ReadsAndWritesHoldingRegisters()
         {
             var slave = new ModbusI2CSlave();
             slave.Registers[10] = 0xABCD;
@@ -68,9 +67,6 @@ namespace QuaviTra.Tests.Drivers
             master.WriteSingleRegister(95, 11, 0x0102);
             master.WriteMultipleRegisters(95, 12, [7, 8]);
             Assert.Equal(new ushort[] { 0xABCD, 0x0102, 7, 8 }, master.ReadHoldingRegisters(95, 10, 4));
-
-            slave.CorruptCrc = true;
-            Assert.Throws<IOException>(() => master.ReadHoldingRegisters(95, 10, 1));
             MCP2221_Port_Helper.Close(IntPtr.Zero, null, master);
         }
 

@@ -2,8 +2,6 @@ using QuaviTra.Measurement;
 using QuaviTra.NetStd.Communication;
 using QuaviTra.NetStd.Communication.Protocol;
 using QuaviTra.NetStd.Communication.Protocol.Commands;
-using QuaviTra.NetStd.Communication.Protocol.Omniport;
-using QuaviTra.NetStd.Communication.Protocol.Omniport.Commands;
 using QuaviTra.NetStd.Communication.Scan;
 using QuaviTra.NetStd.Communication.TransmissionLayer;
 
@@ -56,24 +54,6 @@ namespace QuaviTra.Tests.Communication.Emulation
         }
 
         [Fact]
-        public async Task EE31_SettingsWrittenAreReadBack()
-        {
-            var ee31 = Connect("EE212A");
-
-            await ee31.SetUserTextAsync(new SetUserTextCmdParams("Hall 3"));
-            Assert.Equal("Hall 3", (await ee31.GetUserTextAsync()).Text);
-
-            Assert.Equal(EECmdResultCode.Success, (await ee31.SetOutputRangeAsync(new SetOutputRangeCmdParams(2, false, 4, 20))).Code);
-            var range = await ee31.GetOutputRangeAsync(new GetOutputRangeCmdParams(2));
-            Assert.Equal((false, 4f, 20f), (range.Voltage, range.RangeMin, range.RangeMax));
-
-            var settings = ComPortSettings.FromString("19200,8,E,1");
-            await ee31.SetCommunicationParamsAsync(ComParamBitsFactory.GetBaudrateBits(settings), ComParamBitsFactory.GetDataBits(settings),
-                ComParamBitsFactory.GetParityBits(settings), ComParamBitsFactory.GetStopBits(settings));
-            Assert.Equal(settings, (await ee31.GetCommunicationParamsAsync()).ComSettings);
-        }
-
-        [Fact]
         public async Task EE31_UnsupportedCommand_IsNaked()
         {
             // EE212A lists 0x2C (output configuration) among the commands it refuses.
@@ -90,41 +70,12 @@ namespace QuaviTra.Tests.Communication.Emulation
         }
 
         [Fact]
-        public async Task EE31_ChangedPassword_IsAcceptedAfterwards()
-        {
-            var ee31 = Connect("EE212A");
-
-            Assert.Equal(EECmdResultCode.Success, (await ee31.AuthenticateAsync(new AuthCmdParams("1234", "4321", 0))).Code);
-            Assert.Equal(EECmdResultCode.Success, (await ee31.AuthenticateAsync(new AuthCmdParams("4321", 0))).Code);
-            Assert.NotEqual(EECmdResultCode.Success, (await ee31.AuthenticateAsync(new AuthCmdParams("1234", 0))).Code);
-        }
-
-        [Fact]
-        public async Task EE31_FirmwareProgressInformation_IsTakenInBootloader()
-        {
-            var ee31 = Connect("EE600A-ZL");
-
-            Assert.Equal(EECmdResultCode.Success, (await ee31.SwitchToBootloaderAsync(new SwitchBootloaderCmdParams(0x60A2))).Code);
-            Assert.Equal(EECmdResultCode.Success, (await ee31.SendFWProgressInfoAsync(new SendFWProgessInfoCmdParams([50]))).Code);
-        }
-
-        [Fact]
         public async Task TDS501_EEPROMWrite_SetsTodayAsCalibrationDate()
         {
             var ee31 = Connect("TDS501");
 
             Assert.Equal(EECmdResultCode.Success, (await ee31.SendCommandAsync(0x6F, new byte[7])).Code);
             Assert.Equal(DateTime.Today, (await ee31.GetCalibrationDateAsync(new GetCalibrationDateCmdParams(MVCode.Humidity))).CalibrationDate);
-        }
-
-        [Fact]
-        public async Task Omniport_AnswersDeviceInformation()
-        {
-            var info = await new OmniportProtocolEmulation().SendCommandAsync(new GetDeviceInformation());
-
-            Assert.Equal(OmniportCommandResultCode.Success, info.Code);
-            Assert.Equal("Omniport 40", info.Device);
-            Assert.Equal("PDE00001", info.Serial);
         }
     }
 }

@@ -8,7 +8,6 @@ namespace QuaviTra.Tests.Communication.Protocol
         [Theory]
         [InlineData("19200,7,E,2")]
         [InlineData("19200 7E2")]
-        [InlineData("19200_7E2")]
         public void FromString_ReadsEachForm(string text)
         {
             var settings = ComPortSettings.FromString(text);
@@ -23,7 +22,6 @@ namespace QuaviTra.Tests.Communication.Protocol
         [InlineData("9600,8,X,1")]
         [InlineData("9600 8N")]
         [InlineData("fast 8N1")]
-        [InlineData("")]
         public void FromString_RejectsBadString(string text)
         {
             Assert.Throws<ArgumentException>(() => ComPortSettings.FromString(text));

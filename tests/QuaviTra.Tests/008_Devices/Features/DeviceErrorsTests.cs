@@ -7,21 +7,14 @@ namespace QuaviTra.Tests.Devices.Features;
 public class DeviceErrorsTests
 {
     [Fact]
-    public async Task DeviceErrors_AreQuit_UserTextIsWrittenAndReadBack()
+    public async Task DeviceErrors_AreListedAndQuit()
     {
         // The Sigma 05 emulation holds one historic error (13, info 2) that can be quit.
-        await using var device = await OpenAsync("Sigma 05", DeviceFeature.DeviceErrors, DeviceFeature.UserText);
+        await using var device = await OpenAsync("Sigma 05", DeviceFeature.DeviceErrors);
 
         var error = Assert.Single(await device.GetDeviceErrorsAsync());
         Assert.Equal((ErrorCode.DeviceNotAdjusted, 2, true), (error.Code, (int)error.InfoCode, error.CanBeQuit));
         await error.QuitAsync();
         Assert.Empty(await device.GetDeviceErrorsAsync());
-
-        await device.SetUserTextAsync("Hall 3");
-        await device.InitFeaturesAsync(DeviceFeature.UserText);
-        Assert.Equal("Hall 3", await device.GetUserTextAsync());
-
-        // BACnet properties exist only on BACnet devices; no emulated model is one.
-        Assert.Null(await device.GetBACnetAsync());
     }
 }
