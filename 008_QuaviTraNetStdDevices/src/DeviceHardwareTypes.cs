@@ -18,7 +18,7 @@ namespace QuaviTra.NetStd.Devices
   public enum DeviceHardwareComponent : byte
   {
     RelayOut = 1,
-    ModbusSubdevice = 2,
+    ModbusSubdevice = 0,
   }
 
   /// <summary>

@@ -404,7 +404,7 @@ internal abstract class EEDeviceBase<TConfig> : FeatureDeviceBase
 
     public Task SetHumidityNoiseReductionAsync(IHumidityNoiseReduction humidityNoiseReduction) => SetFeatureAsync(DeviceFeature.HumidityNoiseReduction, humidityNoiseReduction);
 
-    public Task<ILogDataDownload> GetLogDataInfoAsync() => GetFeatureAsync<ILogDataDownload>(DeviceFeature.LogDataDownload);
+    public async Task<ILogDataDownload> GetLogDataInfoAsync() => await ReadFeatureAsync(await GetFeatureAsync<ILogDataDownload>(DeviceFeature.LogDataDownload));
 
     public Task<ILowFlowCutOff> GetLowFlowCutOffAsync() => GetFeatureAsync<ILowFlowCutOff>(DeviceFeature.LowFlowCutOff);
 
@@ -496,7 +496,7 @@ internal abstract class EEDeviceBase<TConfig> : FeatureDeviceBase
 
     public Task SetStandardRefValuesAsync(IRefTempAndPressureValue standardReferenceValues) => SetFeatureAsync(DeviceFeature.StandardReferenceValues, standardReferenceValues);
 
-    public Task<IStatusInformation> GetStatusInformationAsync() => GetFeatureAsync<IStatusInformation>(DeviceFeature.StatusInformation);
+    public async Task<IStatusInformation> GetStatusInformationAsync() => await ReadFeatureAsync(await GetFeatureAsync<IStatusInformation>(DeviceFeature.StatusInformation));
 
     public Task<string> GetUserTextAsync()
     {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 
+using QuaviTra.Measurement;
 using QuaviTra.NetStd.Communication.Protocol.Commands;
 
 namespace QuaviTra.NetStd.Communication.TransmissionLayer {
@@ -33,8 +34,31 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer {
 
     /// <inheritdoc />
     public override IEECmdConverters CmdConverters { get; } = new EECmdConverters {
-      UseMVCodeInsteadOfEE31Index = false
+      UseMVCodeInsteadOfEE31Index = false,
+      CfgMVCodeTranslations = new Dictionary<byte, IList<MVCodeTranslationData>> {
+        { 0x67, [
+          new() { EE31Index = 0, MVCode = MVCode.FrostPointTemperature, MVCodeUS = MVCode.FrostPointTemperatureUS },
+          new() { EE31Index = 1, MVCode = MVCode.RelativeHumidity, MVCodeUS = MVCode.RelativeHumidity },
+          new() { EE31Index = 2, MVCode = MVCode.ElectricCurrent, MVCodeUS = MVCode.ElectricCurrentUS },
+          new() { EE31Index = 3, MVCode = MVCode.LowerOutputLimit, MVCodeUS = MVCode.LowerOutputLimitUS },
+          new() { EE31Index = 4, MVCode = MVCode.UpperOutputLimit, MVCodeUS = MVCode.UpperOutputLimitUS },
+          new() { EE31Index = 5, MVCode = MVCode.UpperOutputValue, MVCodeUS = MVCode.UpperOutputValueUS },
+          new() { EE31Index = 6, MVCode = MVCode.FrostPointAndFrostPointTemperature, MVCodeUS = MVCode.FrostPointAndFrostPointTemperatureUS },
+          new() { EE31Index = 7, MVCode = MVCode.RelativeHumidityAndFrostPointTemperature, MVCodeUS = MVCode.RelativeHumidityAndFrostPointTemperatureUS },
+          new() { EE31Index = 8, MVCode = MVCode.Pressure2, MVCodeUS = MVCode.Pressure2US },
+          new() { EE31Index = 13, MVCode = MVCode.ActivityA_w, MVCodeUS = MVCode.ActivityA_w },
+          new() { EE31Index = 14, MVCode = MVCode.MixingRatio, MVCodeUS = MVCode.MixingRatio },
+          new() { EE31Index = 17, MVCode = MVCode.MolarConcentration, MVCodeUS = MVCode.MolarConcentration },
+        ] }
+      }
     };
+
+    /// <summary>
+    /// Every measurand of the configuration mapping, as the configurator reads all field indexes of it;
+    /// a model without converters (TDS501) keeps the default measurands.
+    /// </summary>
+    public override IReadOnlyCollection<MVCode> Measurements =>
+      CmdConverters?.CfgMVCodeTranslations[0x67].Select(x => x.MVCode).Distinct().ToList() ?? base.Measurements;
 
     /// <inheritdoc />
     public virtual IReadOnlyCollection<EmulationCommand> EmulatedCommands { get; } = new[] {

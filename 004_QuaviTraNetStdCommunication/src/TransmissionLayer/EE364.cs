@@ -101,5 +101,31 @@ internal class EE364 : EmulationDeviceBase, IEmulationDeviceDefinition, IEmulati
 	public override IEECmdConverters CmdConverters { get; } = new EECmdConverters
 	{
 		UseMVCodeInsteadOfEE31Index = false,
+		CfgMVCodeTranslations = new Dictionary<byte, IList<MVCodeTranslationData>>()
+		{
+			{
+				0x67, // Configuration Mapping
+				new List<MVCodeTranslationData>(12)
+				{
+					new() { EE31Index = 0, MVCode = MVCode.T, MVCodeUS = MVCode.T_US },
+					new() { EE31Index = 1, MVCode = MVCode.RH, MVCodeUS = MVCode.RH },
+					new() { EE31Index = 2, MVCode = MVCode.CO2, MVCodeUS = MVCode.CO2_US },
+					new() { EE31Index = 3, MVCode = MVCode.FrostpointT_C, MVCodeUS = MVCode.FrostpointT_C_US },
+					new() { EE31Index = 4, MVCode = MVCode.FrostpointT_F, MVCodeUS = MVCode.FrostpointT_F_US },
+					new() { EE31Index = 5, MVCode = MVCode.PressureP, MVCodeUS = MVCode.PressureP_US },
+					new() { EE31Index = 6, MVCode = MVCode.ActualCO2Concentation_3_Level, MVCodeUS = MVCode.ActualCO2Concentation_3_Level_US },
+					new() { EE31Index = 7, MVCode = MVCode.ActualCO2Concentation_4_Level, MVCodeUS = MVCode.ActualCO2Concentation_4_Level_US },
+					new() { EE31Index = 8, MVCode = MVCode.FrostpointT_C_dt, MVCodeUS = MVCode.FrostpointT_C_dt_US },
+					new() { EE31Index = 13, MVCode = MVCode.GEE2Percentage, MVCodeUS = MVCode.GEE2Percentage },
+					new() { EE31Index = 14, MVCode = MVCode.Analogue_Output_1, MVCodeUS = MVCode.Analogue_Output_1 },
+					new() { EE31Index = 17, MVCode = MVCode.WorkingPressure, MVCodeUS = MVCode.WorkingPressure },
+				}
+			}
+		},
 	};
+
+	/// <summary>
+	/// Every measurand of the configuration mapping: the configurator reads all field indexes of its mapping.
+	/// </summary>
+	public override IReadOnlyCollection<MVCode> Measurements => CmdConverters.CfgMVCodeTranslations[0x67].Select(x => x.MVCode).ToList();
 }

@@ -2,6 +2,7 @@ using QuaviTra.Measurement;
 using QuaviTra.NetStd.Communication.TransmissionLayer;
 using QuaviTra.NetStd.Devices;
 using QuaviTra.NetStd.Devices.Features;
+using static QuaviTra.Tests.Devices.Features.EmulatedDevice;
 
 namespace QuaviTra.Tests.Devices.Features;
 
@@ -46,5 +47,18 @@ public class LiveValuesTests
 
         // Now the raw value is °F and °C is derived from it.
         await WaitAsync(device, (c, f) => f < 90 && c < 25);
+    }
+
+    [Theory]
+    [InlineData("Sigma 05")] // the values of its probe, found on the probe bus of its hardware list
+    [InlineData("3540")] // read by the field indexes of its 0x67 table
+    public async Task LiveValues_OfAProbeAndOfMappedFieldIndexes_AreNumbers(string model)
+    {
+        await using var device = await OpenAsync(model, DeviceFeature.LiveValues);
+
+        for (var i = 0; i < 40 && device.MeasurementValues.Any(x => double.IsNaN(x.CurrentValue)); i++)
+            await Task.Delay(100);
+        Assert.NotEmpty(device.MeasurementValues);
+        Assert.All(device.MeasurementValues, x => Assert.False(double.IsNaN(x.CurrentValue), x.DataPoint.Measurand.ToString()));
     }
 }

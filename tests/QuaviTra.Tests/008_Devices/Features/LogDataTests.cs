@@ -1,3 +1,6 @@
+using System.Reflection;
+using QuaviTra.NetStd.Communication.Protocol;
+using QuaviTra.NetStd.Communication.TransmissionLayer;
 using QuaviTra.NetStd.Devices.Authentication;
 using QuaviTra.NetStd.Devices.Features;
 using static QuaviTra.Tests.Devices.Features.EmulatedDevice;
@@ -20,6 +23,12 @@ public class LogDataTests
         Assert.Equal(5, lines.Length);
         Assert.EndsWith($";{10f:F3};{40f:F3}", lines[1]);
         Assert.True(info.OldestSampleUTC < info.YoungestSampleUTC);
+
+        // The screen polls the info each second: once the log is erased on the same link, the poll shows it empty.
+        Assert.NotEqual(0, info.MemoryUsagePercent);
+        var link = (ITransmissionLayer)device.GetType().GetProperty("TransmissionLayer", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(device);
+        await EECommProtocolFactory.GetEE31Protocol(link).ClearLogAsync();
+        Assert.Equal(0, (await device.GetLogDataInfoAsync()).MemoryUsagePercent);
     }
 
     [Fact]
