@@ -124,7 +124,7 @@ internal class FirmwareUpdateDefinition : IFirmwareUpdateDefinition
     /// <returns>
     /// A hash code for this instance, suitable for use in hashing algorithms and data structures like a hash table.
     /// </returns>
-    public override int GetHashCode() => HashCode.Combine(SuitableForHWCodes, FirmwareVersionCoded, BuildInfo);
+    public override int GetHashCode() => HashCode.Combine(SuitableForHWCodes.Count, FirmwareVersionCoded, BuildInfo?.BuildNo, BuildInfo?.ReleaseInfo, BuildInfo?.ReleaseState);
 
     /// <summary>
     /// Gets the update definitions suitable for the passed hardware code.
