@@ -61,7 +61,19 @@ public class FirmwareDownloader : DownloaderBase
                         string localFilename = Path.Combine(localPath, Path.GetFileName(remoteFileUrl));
                         if (!File.Exists(localFilename))
                         {
-                            await DownloadFileAsync(new Uri(remoteFileUrl), localFilename, cancellationTokenSource);
+                            try
+                            {
+                                await DownloadFileAsync(new Uri(remoteFileUrl), localFilename, cancellationTokenSource);
+                            }
+                            catch
+                            {
+                                // Remove an incomplete file so it is not used later
+                                if (File.Exists(localFilename))
+                                {
+                                    File.Delete(localFilename);
+                                }
+                                throw;
+                            }
 
                             // Check if downloaded file has correct MD5
                             string downloadedFileMD5 = string.Empty;
