@@ -207,7 +207,15 @@ namespace QuaviTra.DeviceConfigurator.WpfClient
                 mainWindow.Show();
                 await Current.Dispatcher.Invoke(async () =>
                 {
-                    await this.CheckForAppDownloadsAsync();
+                    try
+                    {
+                        await this.CheckForAppDownloadsAsync();
+                    }
+                    catch (Exception updateExc)
+                    {
+                        // The application is already running, so a failed update check must not end it.
+                        NLog.LogManager.GetCurrentClassLogger().Warn(updateExc, "Update check failed.");
+                    }
                 });
             }
             catch (Exception exc)
