@@ -27,7 +27,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient
 
             // Captured before any UpdateCulture call, so they hold the OS values. Every language
             // keeps the OS decimal and list separators.
-            this.osNumberDecimalSeparator = CultureInfo.CurrentUICulture.NumberFormat.NumberDecimalSeparator;
+            this.osNumberDecimalSeparator = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
             this.osListSeparator = CultureInfo.CurrentCulture.TextInfo.ListSeparator;
 
             // Makes code-page encodings available, which .NET does not provide by default.
