@@ -31,8 +31,8 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.Services
             get
             {
                 // Reports the highest role by enum order. An authenticated user with no matching
-                // claim has an empty set, and Max then throws.
-                return UserRoles.Max().ToString();
+                // claim has an empty set, which is reported as None.
+                return UserRoles.DefaultIfEmpty(PCS10Role.None).Max().ToString();
             }
         }
 
