@@ -110,9 +110,13 @@ public class BreadCrumbViewModel: NotifyPropertyChanged,
                 }
             }
         }
-        // Removed crumbs are not disposed here, unlike RemoveAllBreadCrumbItems, so their language
-        // subscriptions remain.
+        // Removed crumbs are disposed here, like in RemoveAllBreadCrumbItems, so their language
+        // subscriptions end.
         BreadCrumbs.RemoveRange(breadCrumbsToRemove);
+        foreach (var item in breadCrumbsToRemove)
+        {
+            item.Dispose();
+        }
         // Items that were deactivated earlier stay inactive, so the selected crumb is the only
         // active one.
         breadCrumbItem.IsActive = true;
