@@ -400,9 +400,9 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
             get => analogOutOverrideValue;
             set
             {
-                // Writes reach the configuration only when the value actually changed, and they
-                // write even while the override is unchecked, which makes it checked.
-                if (TrackSetProperty(ref analogOutOverrideValue, value))
+                // Writes reach the configuration only when the value actually changed and the
+                // override is checked; while unchecked the field just keeps the value.
+                if (TrackSetProperty(ref analogOutOverrideValue, value) && IsAnalogOutOverrideChecked)
                 {
                     AnalogOutputConfiguration.AnalogOutOverride = value;
                 }
@@ -489,8 +489,9 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
                         MeasurementRangeMin);
                     MeasurementRangeMax = (float) MVConverter.ConvertMeasurement(oldMeasurand, newMeasurand,
                         MeasurementRangeMax);
-                    ConstantOutputValueMeasurement = (float) MVConverter.ConvertMeasurement(oldMeasurand, newMeasurand,
-                        ConstantOutputValueMeasurement);
+                    if (AnalogOutputConfiguration.ConstantOutput != AnalogConstValueType.AnalogValue)
+                        ConstantOutputValueMeasurement = (float) MVConverter.ConvertMeasurement(oldMeasurand, newMeasurand,
+                            ConstantOutputValueMeasurement);
 
                 }
                 catch
