@@ -131,9 +131,9 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
             CycleTimeUpperBound = autoAdjustment2.CycleTimeLimit.Upper;
             FreezeTimeLowerBound = autoAdjustment2.FreezeTimeLimit.Lower;
             FreezeTimeUpperBound = autoAdjustment2.FreezeTimeLimit.Upper;
-            // Only the Hours and Minutes components are kept. Days, and any seconds of the cycle
-            // time, are dropped, so a cycle time of 25 h loads as 1 h.
-            cycleTimeHours = autoAdjustment2.CycleTime.Hours;
+            // Whole hours (days included) and the Minutes component are kept; any seconds of the
+            // cycle time are dropped.
+            cycleTimeHours = autoAdjustment2.CycleTime.Days * 24 + autoAdjustment2.CycleTime.Hours;
             cycleTimeMinutes = autoAdjustment2.CycleTime.Minutes;
             // Freeze time keeps only its Minutes and Seconds components; whole hours in the device
             // value are lost.
