@@ -227,16 +227,18 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
                 width /= FactorInchToMm;
                 height /= FactorInchToMm;
                 diameter /= FactorInchToMm;
+                crossSection /= FactorSqInchToSqMm;
             }
             else
             {
                 width *= FactorInchToMm;
                 height *= FactorInchToMm;
                 diameter *= FactorInchToMm;
+                crossSection *= FactorSqInchToSqMm;
             }
 
-            // For a round duct, crossSection is not converted here, so the area written back still
-            // reflects the unit it was computed in.
+            // A round duct keeps its area, so crossSection is converted above too and the area
+            // written back stays the same in mm².
             UpdateCrossSection();
 
             RaisePropertyChanged(() => Width);
