@@ -417,7 +417,14 @@ public class DisplayViewModel : DeviceDetailViewModelBase<DisplayViewModel>
         {
             // The event can come from outside the UI thread, and a bound ObservableCollection must
             // be changed on the dispatcher. Invoke blocks until the rebuild is done.
-            Application.Current.Dispatcher.Invoke(new Action(InitDisplaySettings));
+            // Lines with unsaved edits or validation errors are kept, so their state is not lost.
+            Application.Current.Dispatcher.Invoke(new Action(() =>
+            {
+                if (!displayWindowLineViewModels.Any(line => line.HasChangedData || !string.IsNullOrEmpty(line.Error)))
+                {
+                    InitDisplaySettings();
+                }
+            }));
         }
     }
 }
