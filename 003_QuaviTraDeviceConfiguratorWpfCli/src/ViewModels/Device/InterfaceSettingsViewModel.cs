@@ -199,9 +199,12 @@ public class ComSettingsViewModel : DirtyHandlingNotifyPropertyChanged
         // SingleOrDefault leaves a selection empty when the device's current value is not offered,
         // and throws if a value appears twice in the list.
         this.SelectedBaud = this.CustomerInterfaceSettings.AvailableBaud.SingleOrDefault(x => x.Value == this.CustomerInterfaceSettings.ComPortSettings.Baudrate);
-        this.SelectedDataBit = this.CustomerInterfaceSettings.AvailableDataBits.SingleOrDefault(x => x == this.CustomerInterfaceSettings.ComPortSettings.Databits);
-        this.SelectedParity = this.CustomerInterfaceSettings.AvailableParity.SingleOrDefault(x => x == this.CustomerInterfaceSettings.ComPortSettings.Parity);
-        this.SelectedStopBit = this.CustomerInterfaceSettings.AvailableStopBits.SingleOrDefault(x => x == this.CustomerInterfaceSettings.ComPortSettings.Stopbits);
+        if (this.CustomerInterfaceSettings.AvailableDataBits.Any(x => x == this.CustomerInterfaceSettings.ComPortSettings.Databits))
+            this.SelectedDataBit = this.CustomerInterfaceSettings.AvailableDataBits.SingleOrDefault(x => x == this.CustomerInterfaceSettings.ComPortSettings.Databits);
+        if (this.CustomerInterfaceSettings.AvailableParity.Any(x => x == this.CustomerInterfaceSettings.ComPortSettings.Parity))
+            this.SelectedParity = this.CustomerInterfaceSettings.AvailableParity.SingleOrDefault(x => x == this.CustomerInterfaceSettings.ComPortSettings.Parity);
+        if (this.CustomerInterfaceSettings.AvailableStopBits.Any(x => x == this.CustomerInterfaceSettings.ComPortSettings.Stopbits))
+            this.SelectedStopBit = this.CustomerInterfaceSettings.AvailableStopBits.SingleOrDefault(x => x == this.CustomerInterfaceSettings.ComPortSettings.Stopbits);
     }
 
     public ICommunicationSettings CustomerInterfaceSettings { get; }
