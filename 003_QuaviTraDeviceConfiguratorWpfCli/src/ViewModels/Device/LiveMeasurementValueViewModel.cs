@@ -74,11 +74,17 @@ public sealed class LiveMeasurementValueViewModel : NotifyPropertyChanged, IDisp
         get => selectedMeasurand;
         set
         {
+            // A null value, from an empty list or from the view clearing its selection, keeps the
+            // current selection.
+            if (value == null)
+            {
+                return;
+            }
+
             // Only a switch within the same data point keeps the chart, converted to the new unit;
             // switching to another data point clears it.
             MVCode? previousSelection = null;
 
-            // The getter never returns null here; a null value throws on this dereference.
             if (value.DataPoint.Id == selectedMeasurand?.DataPoint.Id)
             {
                 previousSelection = selectedMeasurand.DataPoint.Measurand;
