@@ -236,11 +236,15 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         {
             logData = await Device.GetLogDataInfoAsync();
             UpdateStats();
-            // The range starts out as the full stored log. The values come from UTC properties and
-            // are later converted with ToUniversalTime, which treats them as local time because
-            // the setters leave their Kind Unspecified.
-            FromDate = logData.OldestSampleUTC;
-            ToDate = logData.YoungestSampleUTC;
+            // The range starts out as the full stored log. The UTC values are shown as local time
+            // here and later converted back with ToUniversalTime, which treats them as local time
+            // because the setters leave their Kind Unspecified.
+            var oldestLocal = logData.OldestSampleUTC.ToLocalTime();
+            var youngestLocal = logData.YoungestSampleUTC.ToLocalTime();
+            FromDate = oldestLocal;
+            FromTime = oldestLocal;
+            ToDate = youngestLocal;
+            ToTime = youngestLocal;
             // Main and other measurands go into separate lists, each sorted by its class-and-code
             // text, so they show up in a fixed order.
             MainMeasurands = logData.AvailableMeasurands.Where(m => m.IsMainMeasurand)
