@@ -197,8 +197,8 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         {
             // A new row copies the reference of the row before it, so it starts inside its
             // neighbours' bounds; an empty table starts at the measurand's upper bound. Inserting
-            // at index 0 into a non-empty table reads Entries[-1] and throws.
-            var entry = new MultiPointCalibrationTableEntry(Entries.Count == 0 ? table.MeasurandUpperBound : Entries[index - 1].Reference, 0);
+            // at index 0 into a non-empty table copies the reference of the first row.
+            var entry = new MultiPointCalibrationTableEntry(Entries.Count == 0 ? table.MeasurandUpperBound : Entries[Math.Max(index - 1, 0)].Reference, 0);
             Entries.Insert(index, new MultiPointAdjustmentTableEntryViewModel(index, entry, () =>
             {
                 UpdateBaseValuesBounds();
