@@ -45,12 +45,13 @@ internal class OmniportOilDatabaseViewModel : OmniportDetailViewModelBase<Omnipo
         this.userInteractionProvider =
             userInteractionProvider ?? throw new ArgumentNullException(nameof(userInteractionProvider));
 
-        // Adding is capped at the device's allowed parameter count; after a change the other
-        // command's enabled state is re-queried so the buttons stay in step with the list size.
+        // Adding is capped at the device's allowed parameter count; after a change both
+        // commands' enabled states are re-queried so the buttons stay in step with the list size.
         AddNewCommand = new Command(() =>
         {
             Oils.Add(new OmniportOilViewModel(OilDatabase.CreateOilParameter()));
             TrackChangedProperty(nameof(Oils));
+            AddNewCommand.RaiseCanExecuteChanged();
             ClearAllCommand.RaiseCanExecuteChanged();
         }, () => Oils.Count < OmniportFeatureOilDatabase.AllowedNrOfParameters);
 
