@@ -187,6 +187,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         private void CancelAdjustment()
         {
             AdjustmentState.Cancel();
+            SetAdjustmentCommand.RaiseCanExecuteChanged();
             AdjustmentMeasurandValueSelection.Reset();
         }
 
@@ -240,10 +241,17 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         private void AdjustmentMeasurandValueSelection_StartAdjustmentClicked(object sender, EventArgs e)
         {
             // Invoke returns once the async lambda reaches its first await, so failures in
-            // StartAdjustmentAsync are not seen by the caller.
+            // StartAdjustmentAsync are handled inside the lambda and shown to the user.
             Application.Current.Dispatcher.Invoke(async () =>
             {
-                await StartAdjustmentAsync();
+                try
+                {
+                    await StartAdjustmentAsync();
+                }
+                catch (Exception ex)
+                {
+                    await dialogService.OpenErrorDialogAsync(ex.Message);
+                }
             });
         }
     }
