@@ -42,7 +42,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
             });
             StopCommand = new AsyncCommand(StopCommandHandler, () =>
             {
-                return IsRunning && !HasError;
+                return IsRunning;
             });
 
             Expanded = applicationSettings
@@ -58,7 +58,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
                 if (base.HasError)
                     return true;
 
-                // Invalid measurand overrides also block both commands, not only the duration
+                // Invalid measurand overrides also block the Start command, not only the duration
                 // fields.
                 return MeasurandOverrides
                     .Any(x => x.HasError);
