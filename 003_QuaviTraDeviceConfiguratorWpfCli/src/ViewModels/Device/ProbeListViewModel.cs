@@ -231,6 +231,11 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
                         .Where(p => p.WaterContentParamsViewModel != null)
                         .Select(p => p.WaterContentParamsViewModel.SyncConfigurationAsync(logger)));
                 Probes.ForEach(vm => vm.UpdateTimerEnabled = true);
+
+                if (Device is not null)
+                {
+                    Device.ProbeListChangedEvent += ProbeListChanged;
+                }
             }
             catch (Exception e)
             {
