@@ -52,7 +52,11 @@ public class ProbeViewModel : NotifyPropertyChanged, IDisposable
 	public long AllertCode
 	{
 		get => allertCode;
-		protected set => SetProperty(ref allertCode, value);
+		protected set
+		{
+			SetProperty(ref allertCode, value);
+			RaisePropertyChanged(nameof(Status));
+		}
 	}
 
 	public Status Status => (Status)AllertCode;  
@@ -137,7 +141,7 @@ public class ProbeViewModel : NotifyPropertyChanged, IDisposable
 		AllertCode = model.AlertCode;
 		ne2PortPos = model.NE2PortPos;
 		ProbeType = model.ProbeType;
-		ProbeSubType = probeSubType;
+		ProbeSubType = model.ProbeSubType;
     SerNrTransmitter = model.SerNrTransmitter;
     Age = model.Age;
 		UpdateIntervalSec = model.UpdateIntervalSecs;
