@@ -30,6 +30,10 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
 
             outputStateViewModel = new RelayOutputInfoViewModel(RelayOutputConfiguration);
 
+            selectedErrorOutputState = RelayOutputConfiguration.ErrorIndicationValue
+                ? ErrorOutputState.Angesteuert
+                : ErrorOutputState.Ruhezustand;
+
             // The expander id includes the port id, so each relay output keeps its own open or
             // closed state in the application settings.
             Expanded = applicationSettings.GetExpanderState(ExpanderId, false);
