@@ -85,13 +85,13 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
                 {
                     await device.Mcp2221SensorSettings.SetCo2CoefficientAsync((ushort)Co2Coefficient.Value);
                 }
-                // Changes are cleared only when every write succeeded; the catch below discards
-                // any exception, so a failed write leaves the data marked changed and nothing is
-                // reported.
+                // Changes are cleared only when every write succeeded; the catch below passes
+                // any exception on to the caller, so a failed write leaves the data marked changed.
                 ClearChanges();
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
