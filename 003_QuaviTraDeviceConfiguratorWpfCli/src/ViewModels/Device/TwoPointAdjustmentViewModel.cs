@@ -73,11 +73,11 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         }
 
         /// <summary>
-        /// Shown if the device has any one of the required features, not necessarily both.
+        /// Shown only if the device has every one of the required features.
         /// </summary>
         public override bool IsSupported(IEEDevice device)
         {
-            return deviceManager.AnyFeatureAvailable(device, RequiredDeviceFeatures);
+            return deviceManager.AllFeaturesAvailable(device, RequiredDeviceFeatures);
         }
 
         public override void InitializeViewModel()
@@ -199,6 +199,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         private void CancelAdjustment()
         {
             AdjustmentState.Cancel();
+            SetAdjustmentCommand.RaiseCanExecuteChanged();
             AdjustmentMeasurandValueSelection.Reset();
         }
 
@@ -251,10 +252,17 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         private void AdjustmentMeasurandValueSelection_StartAdjustmentClicked(object sender, EventArgs e)
         {
             // Invoke returns once the async lambda reaches its first await, so failures in
-            // StartAdjustmentAsync are not seen by the caller.
+            // StartAdjustmentAsync are handled inside the lambda and shown to the user.
             Application.Current.Dispatcher.Invoke(async () =>
             {
-                await StartAdjustmentAsync();
+                try
+                {
+                    await StartAdjustmentAsync();
+                }
+                catch (Exception ex)
+                {
+                    await dialogService.OpenErrorDialogAsync(ex.Message);
+                }
             });
         }
     }
