@@ -108,8 +108,8 @@ public class DeviceMenuItemViewModel : NotifyPropertyChanged, IAsyncDisposable
     {
         try
         {
-            // IsInitializing is reset only on cancellation; any other exception leaves it true and
-            // propagates.
+            // IsInitializing is reset in every case; exceptions other than cancellation
+            // propagate.
             IsInitializing = true;
             await comDeviceManager.InitializeDeviceAsync(Device);
             SerialNumber = Device.SerialNumber.Value;
@@ -120,6 +120,10 @@ public class DeviceMenuItemViewModel : NotifyPropertyChanged, IAsyncDisposable
             IsInitializing = false;
         }
         catch (OperationCanceledException)
+        {
+            IsInitializing = false;
+        }
+        finally
         {
             IsInitializing = false;
         }
