@@ -364,6 +364,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels
         // re-enabled after a failure.
         this.deviceService.PortsInScanMode.Remove(Port);
         IsScanning = false;
+        RaisePropertyChanged(() => SwitchUartToI2cAvailable);
         if (Devices.Count > 0)
         {
           IsExpanded = true;
@@ -437,6 +438,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels
     {
       var portSettings = applicationSettings.GetMenuPortSettingsForPort(Port.Name) ?? GetDefaultMenuPortSettings();
       MenuPortSettings = new ObservableCollection<MenuPortSetting>(portSettings);
+      RaisePropertyChanged(nameof(MenuPortSettings));
     }
 
     private static ReadOnlyCollection<MenuPortSetting> GetDefaultMenuPortSettings()
