@@ -84,7 +84,7 @@ internal class EthernetDeviceMenuPortViewModel : DeviceMenuPortViewModel
     {
         if (Devices.Any(device => device.IsInitializing))
         {
-            await Task.CompletedTask;
+            return;
         }
 
         // IsScanning stays true until the finally block, which keeps ScanDevicesCommand disabled
