@@ -34,13 +34,21 @@ public partial class BaseStationTransmitterRssiView
         // old series instead of adding to them.
         DataContextChanged += OnDataContextChanged;
         Unloaded += OnUnload;
+        Loaded += OnLoad;
+    }
+
+    private void OnLoad(object sender, RoutedEventArgs e)
+    {
+        DataContextChanged -= OnDataContextChanged;
+        DataContextChanged += OnDataContextChanged;
+        Unloaded -= OnUnload;
+        Unloaded += OnUnload;
     }
 
     private void OnUnload(object sender, RoutedEventArgs e)
     {
         DataContextChanged -= OnDataContextChanged;
-        // Both handlers are detached on unload, so the view stops reacting to DataContext changes
-        // and is not rebuilt when loaded again.
+        // Both handlers are detached on unload and attached again when the view is loaded.
         Unloaded -= OnUnload;
     }
 
