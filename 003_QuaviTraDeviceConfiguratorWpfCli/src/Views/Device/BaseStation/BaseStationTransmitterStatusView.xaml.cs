@@ -35,13 +35,21 @@ public partial class BaseStationTransmitterStatusView
         // model.
         DataContextChanged += OnDataContextChanged;
         Unloaded += OnUnload;
+        Loaded += OnLoad;
+    }
+
+    private void OnLoad(object sender, RoutedEventArgs e)
+    {
+        DataContextChanged -= OnDataContextChanged;
+        DataContextChanged += OnDataContextChanged;
+        Unloaded -= OnUnload;
+        Unloaded += OnUnload;
     }
 
     private void OnUnload(object sender, RoutedEventArgs e)
     {
         DataContextChanged -= OnDataContextChanged;
-        // Unsubscribing on unload means a view that is loaded again no longer rebuilds on
-        // DataContext changes.
+        // Unsubscribing on unload is undone when the view is loaded again.
         Unloaded -= OnUnload;
     }
 
