@@ -37,6 +37,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.Views.Device
             };
             chart.IsVisibleChanged += Chart_IsVisibleChanged;
             Unloaded += OnUnloaded;
+            Loaded += OnLoaded;
         }
 
         /// <summary>
@@ -69,6 +70,19 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.Views.Device
             chart.IsVisibleChanged -= Chart_IsVisibleChanged;
             Unloaded -= OnUnloaded;
         }
+
+        /// <summary>
+        /// Attaches the view's own handlers again when the page re-enters the tree.
+        /// </summary>
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            DataContextChanged -= LiveMeasurementView_DataContextChanged;
+            DataContextChanged += LiveMeasurementView_DataContextChanged;
+            chart.IsVisibleChanged -= Chart_IsVisibleChanged;
+            chart.IsVisibleChanged += Chart_IsVisibleChanged;
+            Unloaded -= OnUnloaded;
+            Unloaded += OnUnloaded;
+        }
         
         private void LiveMeasurementView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
@@ -81,13 +95,16 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.Views.Device
                 {
                     CreateChart();
                 }
-                foreach (var item in lmvm.Measurements)
+                if (lmvm.Measurements != null)
                 {
-                    item.PropertyChanged += MeasurementPropertyChanged;
+                    foreach (var item in lmvm.Measurements)
+                    {
+                        item.PropertyChanged += MeasurementPropertyChanged;
+                    }
                 }
             }
             //alten Datensatz löschen
-            else if (e.NewValue is null && e.OldValue is LiveMeasurementViewModel oldLmvm)
+            else if (e.NewValue is null && e.OldValue is LiveMeasurementViewModel oldLmvm && oldLmvm.Measurements != null)
             {
                 // Handlers come off only when the context becomes null, not when one view model
                 // replaces another.
