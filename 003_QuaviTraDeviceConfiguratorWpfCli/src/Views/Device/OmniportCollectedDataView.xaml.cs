@@ -18,6 +18,17 @@ public partial class OmniportDataCollectingView : UserControl {
 
         DataContextChanged += OnDataContextChanged;
         Unloaded += OnUnloaded;
+        Loaded += OnLoaded;
+    }
+
+    /// <summary>
+    /// Subscribes the control's own handlers again after the view has been unloaded.
+    /// </summary>
+    private void OnLoaded(object sender, RoutedEventArgs e) {
+        DataContextChanged -= OnDataContextChanged;
+        DataContextChanged += OnDataContextChanged;
+        Unloaded -= OnUnloaded;
+        Unloaded += OnUnloaded;
     }
 
     /// <summary>
