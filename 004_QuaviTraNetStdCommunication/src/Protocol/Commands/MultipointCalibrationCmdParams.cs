@@ -22,6 +22,7 @@ public class MultiPointCalibrationReadCmdResult : EECmdResultBase
 
     internal override void InterpretResult(bool reverseByteOrder, IEECmdConverters cmdConv, IEECommandParameter cmdParams)
     {
+        Datatype = Data[1];
         // Example: 10 data bytes give 4 each, base at 2–5 and table at 6–9. With an odd remainder,
         // the last byte is dropped.
         int
