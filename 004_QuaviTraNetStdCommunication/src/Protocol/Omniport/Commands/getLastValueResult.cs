@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace QuaviTra.NetStd.Communication.Protocol.Omniport.Commands;
 
@@ -30,9 +31,9 @@ public class GetLastValueResult : OmniportCommandResult
             return;
         }
 
-        // Parses with the current culture; on failure the value stays NaN and Code keeps its
+        // Parses with the invariant culture; on failure the value stays NaN and Code keeps its
         // default.
-        if (double.TryParse(receivedData, out var val))
+        if (double.TryParse(receivedData, NumberStyles.Float, CultureInfo.InvariantCulture, out var val))
             Value = val;
     }
 
