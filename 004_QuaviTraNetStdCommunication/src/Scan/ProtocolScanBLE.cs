@@ -33,19 +33,22 @@ namespace QuaviTra.NetStd.Communication.Scan
             }
 
             ScanConfig scanConfig = new ScanConfig { ScanType = BleScanType.LowLatency };
+            IConnectableObservable<IScanResult> scanStream = CrossBleAdapter.Current.Scan(scanConfig).Publish();
+            IDisposable scanConnection = scanStream.Connect();
             bool continueScanning = true;
             List<ProtocolScanResultEE31> foundDevices = new List<ProtocolScanResultEE31>();
             while (continueScanning)
             {
                 // Each await yields the next advertisement from the scan stream, so the loop
-                // handles one device sighting per pass.
-                IScanResult scanResult = await CrossBleAdapter.Current.Scan(scanConfig);
+                // handles one device sighting per pass; null when none arrives within TimeoutMs.
+                IScanResult scanResult = await scanStream.FirstOrDefaultAsync().Timeout(TimeSpan.FromMilliseconds(TimeoutMs), Observable.Return<IScanResult>(null));
 
                 // Stopping the adapter scan here is the only way out of the loop, by timeout or by
                 // the stream ending.
                 if (IsTimeout || scanResult == null)
                 {
                     CrossBleAdapter.Current.StopScan();
+                    scanConnection.Dispose();
                     break;
                 }
 
