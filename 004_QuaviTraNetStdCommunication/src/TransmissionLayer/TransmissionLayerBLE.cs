@@ -274,10 +274,10 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer
                     IGattCharacteristic characteristic = await _bleDevice.GetCharacteristicsForService(ServiceUuid).FirstOrDefaultAsync(x => x.Uuid == TxCharacteristicUuid);
                     if (characteristic != null)
                     {
-                        // The whole buffer is written, whatever offset and count say. Without a
+                        // Only count bytes starting at offset are written. Without a
                         // response from the device, success only means the write was queued
                         // locally.
-                        await characteristic.WriteWithoutResponse(buffer);
+                        await characteristic.WriteWithoutResponse(buffer.Skip(offset).Take(count).ToArray());
                         break;
                     }
                 }
