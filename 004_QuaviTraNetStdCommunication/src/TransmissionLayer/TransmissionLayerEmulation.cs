@@ -350,6 +350,7 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer
         public async Task WriteBytesAsync(byte[] buffer, int offset, int count)
         {
             _cmdReply.Clear();
+            buffer = buffer.Skip(offset).Take(count).ToArray();
 
             await SleepAsync(30);
 
@@ -892,13 +893,13 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer
                                                     pos += 4;
                                                     // Variant and error indicator are read only on
                                                     // outputs that have them (non-null) and only when
-                                                    // the frame still has bytes.
-                                                    if (pos + 1 <= buffer.Length && _outputVariant[idx].HasValue)
+                                                    // the frame still has bytes before its CRC.
+                                                    if (pos + 1 < buffer.Length && _outputVariant[idx].HasValue)
                                                         _outputVariant[idx] = buffer[pos++];
-                                                    if (pos + 1 <= buffer.Length && _outputErrorIndicator[idx].HasValue)
+                                                    if (pos + 1 < buffer.Length && _outputErrorIndicator[idx].HasValue)
                                                     {
                                                         _outputErrorIndicator[idx] = buffer[pos++] != 0;
-                                                        if (pos + 4 <= buffer.Length)
+                                                        if (pos + 4 < buffer.Length)
                                                             _outputErrorIndicatorValue[idx] = ByteConverter.ToFloat(buffer, pos);
                                                     }
                                                 }
@@ -920,12 +921,12 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer
                                                         _outputFloatFields[idx][5] = ByteConverter.ToFloat(buffer, pos);
                                                         pos += 4;
                                                     }
-                                                    if (pos + 1 <= buffer.Length && _outputVariant[idx].HasValue)
+                                                    if (pos + 1 < buffer.Length && _outputVariant[idx].HasValue)
                                                         _outputVariant[idx] = buffer[pos++];
-                                                    if (pos + 1 <= buffer.Length && _outputErrorIndicator[idx].HasValue)
+                                                    if (pos + 1 < buffer.Length && _outputErrorIndicator[idx].HasValue)
                                                     {
                                                         _outputErrorIndicator[idx] = buffer[pos++] != 0;
-                                                        if (pos + 1 <= buffer.Length)
+                                                        if (pos + 1 < buffer.Length)
                                                             _outputErrorIndicatorValue[idx] = buffer[pos] != 0 ? 1 : 0;
                                                     }
                                                 }
@@ -3093,7 +3094,7 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer
         {
             _paramA = ByteConverter.ToFloat(cmdBuffer, 4);
             _paramB = ByteConverter.ToFloat(cmdBuffer, 8);
-            return PrepareReply(cmdBuffer[2], new byte[1]);
+            return PrepareReply(cmdBuffer[2], ByteConverter.ToUInt16(cmdBuffer, 0), new byte[1]);
         }
 
         private byte[] Cmd_0xAC(byte[] cmdBuffer)
