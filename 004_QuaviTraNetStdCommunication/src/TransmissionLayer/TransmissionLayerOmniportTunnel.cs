@@ -118,6 +118,8 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer
                     {
                         Logger.LogError("Switch sensor at CH{channel} to EE31 communication failed: {error}", _channel, discoveryCmdResult.Code);
                     }
+                    // Leave transparent mode so the next read or write tries the switch again.
+                    await ActivateDefaultCommunicationAsync();
                 }
                 else
                 {
