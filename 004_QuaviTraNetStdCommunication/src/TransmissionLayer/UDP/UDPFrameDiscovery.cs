@@ -206,7 +206,7 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer.UDP
                 StationName = Dns.GetHostName(),
                 Machine = machineUUID ?? Guid.NewGuid(),
                 IP = local,
-                LocalMs = (ulong)(currTime - new DateTime(1970, 1, 1, 0, 0, 0)).TotalMilliseconds,
+                LocalMs = (ulong)(currTime.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds,
                 UpTimeSecs = (uint)(currTime - Process.GetCurrentProcess().StartTime).TotalSeconds,
                 LocalYear = (byte)(currTime.Year - 2000),
                 LocalMonth = (byte)currTime.Month,
