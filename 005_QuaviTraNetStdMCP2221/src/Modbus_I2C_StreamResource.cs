@@ -119,9 +119,10 @@ namespace QuaviTra.NetStd.MCP2221
             {
                 _errorCount = 0;
             }
-            // Bytes 4 and 5 of the request are taken as the register count for the next read; this
-            // requires a buffer of at least 6 bytes.
-            _NrOfRegHint = (( buffer[ 4 ] << 8 ) | buffer[ 5 ]);
+            // Bytes 4 and 5 of the request are taken as the register count for the next read, except
+            // for a single-register write (function 0x06), where they hold the value; this requires
+            // a buffer of at least 6 bytes.
+            _NrOfRegHint = buffer[ 1 ] == 0x06 ? 0 : (( buffer[ 4 ] << 8 ) | buffer[ 5 ]);
         }
 
         public void Dispose()
