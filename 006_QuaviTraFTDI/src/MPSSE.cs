@@ -136,8 +136,8 @@ namespace QuaviTra.FTDI
             uint bytesRead = 0;
             bool timeoutReached = false;
 
-            // The loop only spins while data is missing, and the timeout counter only advances
-            // after a read, so a device that never answers keeps it waiting.
+            // The loop only spins while data is missing, and the timeout counter advances on every
+            // pass, so a device that never answers ends the wait with an error.
             while ((totalBytesRead < bytesToRead) && !timeoutReached)
             {
                 FTDI.FT_STATUS status = _ftdiDevice.GetRxBytesAvailable(ref rxBytesAvailable);
@@ -166,6 +166,14 @@ namespace QuaviTra.FTDI
                     {
                         Thread.Sleep(0);
                     }
+                }
+                else if (++queueTimeout >= _queueTimeoutCount)
+                {
+                    timeoutReached = true;
+                }
+                else
+                {
+                    Thread.Sleep(1);
                 }
             }
 
