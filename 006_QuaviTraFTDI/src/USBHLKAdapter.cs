@@ -54,15 +54,15 @@ namespace QuaviTra.FTDI
                 return status;
             }
 
-            // If addressEnd is 255, the byte counter wraps to 0 and the loop never ends.
-            for (byte i = addressStart; i <= addressEnd; ++i)
+            // The counter is an int so that an addressEnd of 255 still ends the loop.
+            for (int i = addressStart; i <= addressEnd; ++i)
             {
                 // Sending an empty message with a stop probes an address: an acknowledge puts it
                 // in the list, and any failure is counted as absent.
-                status = Send(i, [], true);
+                status = Send((byte)i, [], true);
                 if (status.IsOk)
                 {
-                    result.Add(i);
+                    result.Add((byte)i);
                 }
             }
 
