@@ -124,6 +124,7 @@ namespace QuaviTra.NetStd.Devices
                     Offset = 0.0;
                     Gain = 1.0;
                     Timestamp = null;
+                    return true;
                 }
             }
 
