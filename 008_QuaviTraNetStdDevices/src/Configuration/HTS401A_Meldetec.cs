@@ -110,15 +110,15 @@ namespace QuaviTra.NetStd.Devices.Configuration
 			// the condensation guard.
 			if (deviceError.ErrorCode == 11 && deviceError.InfoCode == 0)
 			{
-				customDescriptionResourceName = AppResources.ArcAtPowerOnInProgress;
+				customDescriptionResourceName = nameof(AppResources.ArcAtPowerOnInProgress);
 			}
 			else if (deviceError.ErrorCode == 11 && deviceError.InfoCode == 1)
 			{
-				customDescriptionResourceName = AppResources.ArcNowOrCyclicInProgress;
+				customDescriptionResourceName = nameof(AppResources.ArcNowOrCyclicInProgress);
 			}
 			else if (deviceError.ErrorCode == 11 && deviceError.InfoCode == 2)
 			{
-				customDescriptionResourceName = AppResources.CgInProgress;
+				customDescriptionResourceName = nameof(AppResources.CgInProgress);
 			}
 			else
 			{
