@@ -33,12 +33,12 @@ namespace QuaviTra.NetStd.Devices
             // from Code below.
             if (config is ICustomDeviceErrorMapping customMapping)
                 customMapping.MapDeviceError(_errorItem, out customDescriptionResourceKey);
-            // Is this a product specific error?
-            if ((0x80 <= errorItem.ErrorCode) && (errorItem.ErrorCode <= 0xff))
-                Code = ErrorCode.ProductSpecific;
             // Map to error code
             if (Enum.IsDefined(typeof(ErrorCode), (int)errorItem.ErrorCode))
                 Code = (ErrorCode)errorItem.ErrorCode;
+            // Is this a product specific error?
+            else if ((0x80 <= errorItem.ErrorCode) && (errorItem.ErrorCode <= 0xff))
+                Code = ErrorCode.ProductSpecific;
             else
                 Code = ErrorCode.Unknown;
             // A severity that is not a defined ErrorSeverity value falls back to None rather than
