@@ -79,7 +79,7 @@ namespace QuaviTra.NetStd.Devices
         public override int GetHashCode()
         {
             var hashCode = 368962406;
-            hashCode = hashCode * -1521134295 + EqualityComparer<IReadOnlyCollection<IDataPointConfiguration>>.Default.GetHashCode(AvailableDataPoints);
+            hashCode = hashCode * -1521134295 + (AvailableDataPoints ?? Array.Empty<IDataPointConfiguration>()).Aggregate(17, (h, p) => h * 31 + EqualityComparer<IDataPointConfiguration>.Default.GetHashCode(p));
             hashCode = hashCode * -1521134295 + Enabled.GetHashCode();
             hashCode = hashCode * -1521134295 + IsReadOnly.GetHashCode();
             hashCode = hashCode * -1521134295 + Precision.GetHashCode();
