@@ -456,26 +456,30 @@ namespace QuaviTra.NetStd.Devices
             // next tick start a second overlapping poll; they are restarted only after the events
             // and the CSV write have completed.
             StopTimers();
-
-            // The property getter throws NotImplementedException if the
-            // BaseStationConnectedDevices feature is not available, so polling depends on that
-            // feature being listed in the Ethernet device's AvailableFeatures.
-            var devices = await BaseStationConnectedDevices.GetConnectedDevicesAsync();
-            // A null result means no new data was read, so neither the data-changed events nor the
-            // CSV logging run for this tick.
-            if (devices != null)
+            try
             {
-                // fire all measurement events only,
-                // if data was updated within ConnectedDevices.GetConnectedDevicesAsync
-                BaseStationConnectedDevices.FireConnectedDeviceDataChanged(devices);
-                // Logging happens after the events are raised, so subscribers see the new data
-                // before it is written to CSV.
-                await _dataLogging.LogDataToCsv(devices);
+                // The property getter throws NotImplementedException if the
+                // BaseStationConnectedDevices feature is not available, so polling depends on that
+                // feature being listed in the Ethernet device's AvailableFeatures.
+                var devices = await BaseStationConnectedDevices.GetConnectedDevicesAsync();
+                // A null result means no new data was read, so neither the data-changed events nor the
+                // CSV logging run for this tick.
+                if (devices != null)
+                {
+                    // fire all measurement events only,
+                    // if data was updated within ConnectedDevices.GetConnectedDevicesAsync
+                    BaseStationConnectedDevices.FireConnectedDeviceDataChanged(devices);
+                    // Logging happens after the events are raised, so subscribers see the new data
+                    // before it is written to CSV.
+                    await _dataLogging.LogDataToCsv(devices);
+                }
             }
-
-            // If the fetch, the event handlers or the CSV write throw, this line is not reached
-            // and polling stays stopped.
-            StartTimers();
+            finally
+            {
+                // If the fetch, the event handlers or the CSV write throw, the timers are still
+                // restarted here so polling continues.
+                StartTimers();
+            }
         }
 
         #endregion
