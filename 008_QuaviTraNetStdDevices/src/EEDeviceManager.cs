@@ -99,13 +99,15 @@ public sealed class EEDeviceManager : IDisposable
                 _availablePorts = comPorts;
                 FireAvailableComPortsUpdated();
             }
-
-            if (!_timerDisposed)
-                _updateTimer.Enabled = true;
         }
         catch (Exception x)
         {
             Logger.LogError(x, "UpdateTimer failed");
+        }
+        finally
+        {
+            if (!_timerDisposed)
+                _updateTimer.Enabled = true;
         }
     }
 
