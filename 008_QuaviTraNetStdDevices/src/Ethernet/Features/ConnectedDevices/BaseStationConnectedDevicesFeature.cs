@@ -22,8 +22,8 @@ namespace QuaviTra.NetStd.Devices.Ethernet.Features.ConnectedDevices
         public event EventHandler<IEnumerable<ConnectedTransmitter>> ConnectedDeviceDataChanged;
 
         /// <summary>
-        /// Raises the change event. If the subscriber's target implements ISynchronizeInvoke and
-        /// needs marshalling, the call goes to that target's thread. Otherwise it runs on the
+        /// Raises the change event. If a subscriber's target implements ISynchronizeInvoke and
+        /// needs marshalling, its call goes to that target's thread. Otherwise it runs on the
         /// current thread.
         /// </summary>
         public void FireConnectedDeviceDataChanged(IEnumerable<ConnectedTransmitter> data)
@@ -34,14 +34,17 @@ namespace QuaviTra.NetStd.Devices.Ethernet.Features.ConnectedDevices
             if (eh != null)
             {
 
-                ISynchronizeInvoke target = eh.Target as ISynchronizeInvoke;
-                if (target != null && target.InvokeRequired)
+                foreach (EventHandler<IEnumerable<ConnectedTransmitter>> handler in eh.GetInvocationList())
                 {
-                    target.Invoke(eh, new object[] { this, data });
-                }
-                else
-                {
-                    eh(this, data);
+                    ISynchronizeInvoke target = handler.Target as ISynchronizeInvoke;
+                    if (target != null && target.InvokeRequired)
+                    {
+                        target.Invoke(handler, new object[] { this, data });
+                    }
+                    else
+                    {
+                        handler(this, data);
+                    }
                 }
             }
         }
