@@ -199,9 +199,10 @@ namespace QuaviTra.NetStd.Devices.Features
             // in that unit system.
             await UpdateUnitSystemAsync(ee31, optionalFeatureData.DeviceConfiguration);
 
-            // A configured fallback writer replaces the config command entirely; mode, measurand
-            // and both ranges are written, but error indication is not.
-            if (optionalFeatureData.DeviceConfiguration.AnalogOutputFallback != null)
+            // A configured fallback writer that reports support replaces the config command entirely;
+            // mode, measurand and both ranges are written, but error indication is not.
+            if (optionalFeatureData.DeviceConfiguration.AnalogOutputFallback != null &&
+                await optionalFeatureData.DeviceConfiguration.AnalogOutputFallback.IsSupportedAsync(ee31))
             {
                 (await optionalFeatureData.DeviceConfiguration.AnalogOutputFallback.WriteAsync(
                     ee31,
