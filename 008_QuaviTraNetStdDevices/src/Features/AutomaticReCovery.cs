@@ -24,12 +24,6 @@ namespace QuaviTra.NetStd.Devices.Features
     public Limit<TimeSpan> BakeOutHoldTimeLimit { get; init; } = new(TimeSpan.FromSeconds(0), TimeSpan.FromHours(1));
     public Limit<TimeSpan> FreezeTimeLimit { get; init; } = new(TimeSpan.FromSeconds(0), TimeSpan.FromHours(1));
 
-    /// <summary>
-    /// Set only by ReadFromDeviceAsync; TriggerNow uses it, so the feature must be read before
-    /// writing.
-    /// </summary>
-    private IEE31Protocol _ee31 = null!;
-
     public float BakeOutTemperature { get; set; }
     public TimeSpan Interval { get; set; }
     public TimeSpan BakeOutHoldTime { get; set; }
@@ -40,7 +34,6 @@ namespace QuaviTra.NetStd.Devices.Features
 
     public async Task ReadFromDeviceAsync(IEE31Protocol ee31, OptionalReadFeatureData optionalFeatureData)
     {
-      _ee31 = ee31;
       // Reset on every read, so a trigger happens only when it is requested after the latest read.
       TriggerNow = false;
       var atInterval = await ee31.GetModeConfAsync(new GetModeConfCmdParams(ModeIdxCyclicIntervalOn));
@@ -66,7 +59,7 @@ namespace QuaviTra.NetStd.Devices.Features
 
       if (TriggerNow)
       {
-        var result = await _ee31.TriggerAutoCalAsync(AutoCalIdxStart);
+        var result = await ee31.TriggerAutoCalAsync(AutoCalIdxStart);
         result.ThrowOnFailure();
       }
     }
