@@ -138,8 +138,7 @@ namespace QuaviTra.NetStd.Devices.Features
 
         /// <summary>
         /// Arguments are measurand, float register, integer register and factor. Concentration
-        /// appears twice, and 4080 is shared by three measurands, so lookups by register can hit
-        /// the Single/SingleOrDefault conflicts described above.
+        /// appears twice, so lookups by measurand can hit the conflicts described above.
         /// </summary>
         static readonly ModbusMapEntry[] _defaultDeviceModbusMap = new ModbusMapEntry[]
         {
@@ -181,8 +180,8 @@ namespace QuaviTra.NetStd.Devices.Features
             new ModbusMapEntry(MVCode.DBmA, 1140, 4070, 0.1f),
             new ModbusMapEntry(MVCode.O2, 1148, 4074, 100),
             new ModbusMapEntry(MVCode.O2_A, 1160, 4080, 1),
-            new ModbusMapEntry(MVCode.CH4, 1162, 4080, 100),
-            new ModbusMapEntry(MVCode.H2, 1164, 4080, 1_000),
+            new ModbusMapEntry(MVCode.CH4, 1162, 4081, 100),
+            new ModbusMapEntry(MVCode.H2, 1164, 4082, 1_000),
             new ModbusMapEntry(MVCode.H2O, 1166, 4083, 10),
             new ModbusMapEntry(MVCode.COeqH2, 1168, 4084, 100),
             new ModbusMapEntry(MVCode.Tv, 1170, 4085, 0.1f),
