@@ -41,7 +41,7 @@ public class DisplaySettingsEqualityComparer : EqualityComparer<IDisplaySettings
                ((int?)x.ContrastPct == (int?)y.ContrastPct) &&
                ((x as DisplaySettings)!.ModeBits?.Bits == (y as DisplaySettings)!.ModeBits?.Bits) &&
                (x.Orientation == y.Orientation) &&
-               ((x.DisplaySettingsI2c == null) || x.DisplaySettingsI2c.Equals(y.DisplaySettingsI2c));
+               ((x.DisplaySettingsI2c == null) ? (y.DisplaySettingsI2c == null) : x.DisplaySettingsI2c.Equals(y.DisplaySettingsI2c));
     }
 
     /// <inheritdoc />
@@ -55,13 +55,21 @@ public class DisplaySettingsEqualityComparer : EqualityComparer<IDisplaySettings
         hash.Add(settings.Active);
         hash.Add(settings.AlternationIntervalMs);
         hash.Add(settings.RangeBarSettings);
-        // The mode and orientation collections are hashed by reference, not by content, although
-        // Equals compares their sequences.
-        hash.Add(settings.AvailableModes);
-        hash.Add(settings.AvailableOrientations);
+        // The mode and orientation collections are hashed by content, as Equals compares their
+        // sequences.
+        foreach (var mode in settings.AvailableModes)
+        {
+            hash.Add(mode);
+        }
+
+        foreach (var orientation in settings.AvailableOrientations)
+        {
+            hash.Add(orientation);
+        }
+
         hash.Add(settings.BrightnessPct);
         hash.Add(settings.ContrastPct);
-        hash.Add(settings.ModeBits);
+        hash.Add(settings.ModeBits?.Bits);
         hash.Add(settings.Orientation);
         hash.Add(settings.DisplaySettingsI2c);
         return hash.ToHashCode();
