@@ -42,8 +42,11 @@ internal class DisplayWindowLine : IDisplayWindowLine
             var appId = await DifferentialPressureApplications.TryGetApplicationIdAsync(ee31);
             if (appId.HasValue && deviceConfig.DisplayModeLimitedByApplication.Any())
             {
-                // If the application has no entry, TryGetValue sets displayModes to null.
-                deviceConfig.DisplayModeLimitedByApplication.TryGetValue(appId.Value, out displayModes);
+                // If the application has no entry, the configured display modes are kept.
+                if (deviceConfig.DisplayModeLimitedByApplication.TryGetValue(appId.Value, out var limitedModes))
+                {
+                    displayModes = limitedModes;
+                }
             }
 
             if (appId.HasValue && deviceConfig.DisplayMVCodesLimitedByApplication.Any())
