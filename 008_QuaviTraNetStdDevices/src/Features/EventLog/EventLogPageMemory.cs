@@ -125,6 +125,7 @@ public class EventLogPageMemory
 
 			// loop over all page elements
 			var state = PageState.Undefined;
+			var crcMismatch = false;
 
 			foreach(var element in pageModeResult.Bytes.Chunk(8))
 			{
@@ -141,15 +142,21 @@ public class EventLogPageMemory
 					_ => PageState.Undefined
 				};
 
-				// An element with a bad CRC adds nothing to the page state. Empty elements are not
+				// An element with a bad CRC marks the whole page as a CRC mismatch. Empty elements are not
 				// CRC-checked.
 				if(pageState != PageState.Empty && CheckElementCRC8(element) == false)
 				{
-					pageResults.Add(PageResult.CRC8Mismatch(page.StartAddress, page.Size, page.ElementsType));
-					continue;
+					crcMismatch = true;
+					break;
 				}
 
 				state |= pageState;
+			}
+
+			if(crcMismatch)
+			{
+				pageResults.Add(PageResult.CRC8Mismatch(page.StartAddress, page.Size, page.ElementsType));
+				continue;
 			}
 
 			// An Empty page counts as Ok here, but ReadAsync reads only Active or Full pages.
