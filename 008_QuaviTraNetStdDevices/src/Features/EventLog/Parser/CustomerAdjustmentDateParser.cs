@@ -10,11 +10,19 @@ internal class CustomerAdjustmentDateParser : IAdditionalInfoParser
 		}
 
 		// Byte 1 is a two-digit year placed in the current century. Byte 2 is the month and byte 3
-		// the day. An invalid month or day makes the DateTime constructor throw.
+		// the day. An invalid month or day leaves the date out.
 		var century = (int)(DateTime.Now.Year / 100) * 100;
-		var dt = new DateTime((century + (int)((additionalInfo[1] >> 8) & 0xFF)),
+		DateTime dt;
+		try
+		{
+			dt = new DateTime((century + (int)((additionalInfo[1] >> 8) & 0xFF)),
 									 (int)((additionalInfo[1] >> 16) & 0xFF),
 									 (int)((additionalInfo[1] >> 24) & 0xFF));
+		}
+		catch(ArgumentOutOfRangeException)
+		{
+			return $"Measurand code: {additionalInfo[0]}";
+		}
 
 		return $"Measurand code: {additionalInfo[0]}, Date: {dt}";
 	}
