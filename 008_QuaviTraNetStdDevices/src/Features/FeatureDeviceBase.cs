@@ -681,7 +681,11 @@ abstract class FeatureDeviceBase : IDisposable, IAsyncDisposable
     /// <param name="features">The features init data.</param>
     private async Task InitFeaturesAsync(Tuple<DeviceFeature, IDeviceFeatureInitData?>[] features)
     {
-        ThrowIfInitializing();
+        lock (_Lock_InitializedFeatures)
+        {
+            ThrowIfInitializing();
+            _isInitializing = true;
+        }
 
         _InitializeFeatureTaskCancellation = new();
         var ct = _InitializeFeatureTaskCancellation.Token;
@@ -697,7 +701,6 @@ abstract class FeatureDeviceBase : IDisposable, IAsyncDisposable
                 AssureCulture();
                 _initFeaturesDone!.Reset();
 
-                _isInitializing = true;
                 // Features are initialized in DeviceFeature declaration order, not in the caller's
                 // order. A feature that depends on another must be declared after it.
                 foreach (DeviceFeature feature in Enum.GetValues(typeof(DeviceFeature)))
