@@ -14,7 +14,7 @@ internal class MeasurementRange : IMeasurementRange, IDeviceFeature
    /// <summary>
    /// The name of the feature
    /// </summary>
-   public string Label => (MVClass == MVClass.RelativeHumidity || MVClass == MVClass.AbsoluteHumidity ? "CO2" : MVClass.MVClassString()) + " " + AppResources.Range;
+   public string Label => (MVClass == MVClass.RelativeHumidity || MVClass == MVClass.AbsoluteHumidity ? "Humidity" : MVClass.MVClassString()) + " " + AppResources.Range;
 
    /// <summary>
    /// The current measurement range like e.g. "0 ... 100".
