@@ -64,7 +64,7 @@ internal class MultiPointCalibrationFeature : IMultiPointCalibration, IDeviceFea
                 {
                     var convertedReference = (float)MVConverter.ConvertMeasurement(parentTable.Measurand, table.Measurand, entry.Reference);
                     var convertedDeviation =
-                        (float)MVConverter.ConvertMeasurement(parentTable.Measurand, table.Measurand, entry.Deviation);
+                        (float)(MVConverter.ConvertMeasurement(parentTable.Measurand, table.Measurand, entry.Reference + entry.Deviation) - convertedReference);
                     newEntries.Add(new MultiPointCalibrationTableEntry(convertedReference, convertedDeviation));
                 }
                 
