@@ -24,12 +24,11 @@ internal class OutputBaseEqualityComparer<TErrorIndicator, TMode> : EqualityComp
             return false;
         }
 
-        // A null AvailableDataPoints on x is treated as empty, so that side does not throw; y's
-        // list is passed as is.
+        // A null AvailableDataPoints on either side is treated as empty, so neither side throws.
         return
             x.ErrorIndication == y.ErrorIndication &&
             EqualityComparer<TMode>.Default.Equals(x.Mode, y.Mode) &&
-            (x.AvailableDataPoints ?? []).SequenceEqual(y.AvailableDataPoints, DataPointEqualityComparer.Instance) &&
+            (x.AvailableDataPoints ?? []).SequenceEqual(y.AvailableDataPoints ?? [], DataPointEqualityComparer.Instance) &&
             x.CheckMeasurementRangeMode == y.CheckMeasurementRangeMode &&
             x.PortId == y.PortId &&
             x.Description == y.Description &&
