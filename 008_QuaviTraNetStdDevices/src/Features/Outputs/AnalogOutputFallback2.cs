@@ -99,12 +99,22 @@ internal class AnalogOutputFallback2 : IAnalogOutputFallback
 
         if (result.Code != EECmdResultCode.Success)
         {
+            _out1Cache = null;
+            _out2Cache = null;
             return result;
         }
 
-        return await ee31.SendCommandAsync(new SetOut1Out2MVAndRangeCmdParams(
+        var mvResult = await ee31.SendCommandAsync(new SetOut1Out2MVAndRangeCmdParams(
             _out1Cache.Measurand, _out1Cache.MVRange.Lower, _out1Cache.MVRange.Upper,
             _out2Cache.Measurand, _out2Cache.MVRange.Lower, _out2Cache.MVRange.Upper));
+
+        if (mvResult.Code != EECmdResultCode.Success)
+        {
+            _out1Cache = null;
+            _out2Cache = null;
+        }
+
+        return mvResult;
     }
 
     /// <summary>
