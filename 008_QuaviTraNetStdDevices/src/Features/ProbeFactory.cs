@@ -78,8 +78,8 @@ namespace QuaviTra.NetStd.Devices.Features
 
 					if (probe != null)
 					{
-						// ModelText is overwritten with the display name for the default variant.
-						probe.ModelText = GetDisplayNameFromModelText(modelText);
+						// DisplayName is set from the model text for the default variant.
+						probe.DisplayName = GetDisplayNameFromModelText(modelText);
 						probeConfigEE = probe;
 					}
 					else
