@@ -18,6 +18,7 @@ internal class SensingElementData : ISensingElementData
         {
             this._headingResourceKey = sensingElementData._headingResourceKey;
             this.Type = sensingElementData.Type;
+            this.ReadOnly = sensingElementData.ReadOnly;
             this.Value = sensingElementData.Value;
         }
     }
