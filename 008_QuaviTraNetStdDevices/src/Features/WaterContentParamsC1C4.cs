@@ -56,7 +56,7 @@ namespace QuaviTra.NetStd.Devices.Features
       /// </summary>
       public override async Task WriteToDeviceAsync(IEE31Protocol ee31, OptionalWriteFeatureData optionalFeatureData)
       {
-         await ee31.SetOilDescriptionAsync(OilDescription);
+         (await ee31.SetOilDescriptionAsync(OilDescription)).ThrowOnFailure();
 
          (await ee31.SendCommandAsync(new SetParamC1C4CmdParams(A, B, C.Value, D.Value))).ThrowOnFailure();
       }
