@@ -90,7 +90,7 @@ namespace QuaviTra.NetStd.Devices
         /// <inheritdoc />
         public override int GetHashCode()
         {
-            return (13 * 7 + SuitableForHWCodes.GetHashCode()) * 7 + FirmwareVersionCoded.GetHashCode();
+            return (13 * 7 + SuitableForHWCodes.Count.GetHashCode()) * 7 + FirmwareVersionCoded.GetHashCode();
         }
 
         /// <inheritdoc />
