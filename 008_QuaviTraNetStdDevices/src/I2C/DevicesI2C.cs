@@ -413,7 +413,7 @@ namespace QuaviTra.NetStd.Devices.I2C
                         anyDataPoint = true;
                     }
                     // other T
-                    foreach (var dataPoint in dataPoints.Where(x => x.Measurand.GetClass() == MVClass.Temperature && x.Measurand != mvCodeToUse)) {
+                    foreach (var dataPoint in dataPoints.Where(x => dataPointT != null && x.Measurand.GetClass() == MVClass.Temperature && x.Measurand != mvCodeToUse)) {
                         dataPoint.WarningMin = (float)Math.Round(MVConverter.ConvertMeasurement(mvCodeToUse, dataPoint.Measurand, (double)dataPointT.WarningMin), 1);
                         dataPoint.WarningMax = (float)Math.Round(MVConverter.ConvertMeasurement(mvCodeToUse, dataPoint.Measurand, (double)dataPointT.WarningMax), 1);
                         dataPoint.SuppressLiveValueWarning = !rangeVisualization;
@@ -441,7 +441,7 @@ namespace QuaviTra.NetStd.Devices.I2C
                         anyDataPoint = true;
                     }
                     // other T
-                    foreach (var dataPoint in dataPoints.Where(x => x.Measurand.GetClass() == MVClass.Temperature && x.Measurand != unit)) {
+                    foreach (var dataPoint in dataPoints.Where(x => dataPointT != null && x.Measurand.GetClass() == MVClass.Temperature && x.Measurand != unit)) {
                         dataPoint.WarningMin = (float)Math.Round(MVConverter.ConvertMeasurement(unit, dataPoint.Measurand, (double)dataPointT.WarningMin), 1);
                         dataPoint.WarningMax = (float)Math.Round(MVConverter.ConvertMeasurement(unit, dataPoint.Measurand, (double)dataPointT.WarningMax), 1);
                         dataPoint.SuppressLiveValueWarning = !rangeVisualization;
