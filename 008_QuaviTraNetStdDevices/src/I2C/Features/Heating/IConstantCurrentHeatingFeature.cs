@@ -12,7 +12,7 @@ namespace QuaviTra.NetStd.Devices.I2C.Features.Heating
         /// <summary>
         /// Only the listed currents should be passed to SetHeatingCurrentAsync.
         /// </summary>
-        IEnumerable<HeatingCurrent> AvailableHeatingCurrents { get; protected set; }
+        IEnumerable<HeatingCurrent> AvailableHeatingCurrents { get; }
 
         Task<HeatingState> GetHeatingStateAsync();
 
