@@ -173,13 +173,12 @@ namespace QuaviTra.NetStd.Devices.I2C
                 Logger.LogDebug("ReadAnalogOutputsAsync(unitSystemHint: {UnitSystem})", unitSystemHint);
             }
 
+            int outputIndex = 0;
             foreach (var output in _deviceIdentifier.Outputs)
             {
-                // Output number counts only outputs that received a configuration. If an earlier
-                // output has no matching data point, later outputs shift down; for example, with
-                // the first output skipped, the second becomes number 0 and is described as output
-                // 1.
-                int nr = outputConfig.Count;
+                // Output number is the output's position in the identifier's output list, whether
+                // or not earlier outputs received a configuration.
+                int nr = outputIndex++;
                 var datapoints = dataPoints.Where(x => MVEnumerator.GetClass(x.Measurand) == output.MeasurandClass).ToList();
                 // Outputs whose measurand class has no data point produce no entry, so the result
                 // can be shorter than the output list, or empty.
