@@ -180,9 +180,9 @@ internal abstract class I2CAsicDeviceWithDisplay : I2CAsicDeviceBase, II2CAsicDe
             unitForSelection = lineNr < availableClasses.Count ? availableClasses[lineNr] : unit;
         }
 
-        // Each line is inserted at index 0, so the returned collection is in reverse read order:
-        // with two lines, the entry for line 2 comes first.
-        lines.Insert(0, new DisplayWindowLine
+        // Each line is appended, so the returned collection is in read order:
+        // with two lines, the entry for line 1 comes first.
+        lines.Add(new DisplayWindowLine
         {
             AvailableDataPoints = dataPoints.Where(x => useAllDataPoints || !x.Measurand.IsDifferentClass(unitForSelection)).ToList(),
             Enabled = true,
