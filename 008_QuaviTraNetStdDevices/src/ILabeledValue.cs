@@ -7,9 +7,9 @@ namespace QuaviTra.NetStd.Devices
     {
         string Label { get; }
         /// <summary>
-        /// The internal setter keeps outside callers from changing the value.
+        /// Read-only here so outside callers cannot change the value through this interface.
         /// </summary>
-        T Value { get; internal set;}
+        T Value { get; }
     }
 
     public interface ILabeledValue : ILabeledValue<string>
