@@ -251,14 +251,19 @@ namespace QuaviTra.NetStd.Devices
                     // For a multicast event, Target is the target of the last subscribed handler.
                     // When that target is an ISynchronizeInvoke that requires it, the whole event
                     // is marshalled to its thread.
-                    var syncTarget = PropertyChanged.Target as System.ComponentModel.ISynchronizeInvoke;
+                    var handler = PropertyChanged;
+                    if (handler == null)
+                    {
+                        return;
+                    }
+                    var syncTarget = handler.Target as System.ComponentModel.ISynchronizeInvoke;
                     if (syncTarget?.InvokeRequired == true)
                     {
-                        syncTarget.Invoke(PropertyChanged, new object[] { this, new PropertyChangedEventArgs(propertyName) });
+                        syncTarget.Invoke(handler, new object[] { this, new PropertyChangedEventArgs(propertyName) });
                     }
                     else
                     {
-                        PropertyChanged.Invoke(this, new PropertyChangedEventArgs(propertyName));
+                        handler.Invoke(this, new PropertyChangedEventArgs(propertyName));
                     }
                 });
             }
