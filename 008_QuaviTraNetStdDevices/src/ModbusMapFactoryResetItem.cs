@@ -12,7 +12,9 @@ namespace QuaviTra.NetStd.Devices
             "ModbusMapFactoryReset_Text";
 
         public ModbusMapFactoryResetItem()
-        { }
+        {
+            UpdateLabel();
+        }
 
         /// <summary>
         /// Copies only when other is a ModbusMapFactoryResetItem; null or any other type yields an
