@@ -61,7 +61,7 @@ internal class DataCollectingFile
         // Sensors are keyed by their type, not their serial number, so two sensors of the same
         // type on different ports give one entry.
         List<string> sensors = dataCollectingDevices
-            .SelectMany(x => x.SensorList)
+            .SelectMany(x => x.SensorList ?? Enumerable.Empty<Sensorlist>())
             .Where(x => !string.IsNullOrEmpty(x.Type))
             .Select(x => x.Type)
             .Distinct()
@@ -70,7 +70,7 @@ internal class DataCollectingFile
         // Each measurand is listed as "Name [Unit]", e.g. "Temperature [°C]"; the same name with a
         // different unit gives a second entry.
         List<string> measurands = dataCollectingDevices
-            .SelectMany(x => x.SensorList)
+            .SelectMany(x => x.SensorList ?? Enumerable.Empty<Sensorlist>())
             .SelectMany(x => x.Measurings)
             .Where(x => !string.IsNullOrEmpty(x.Name))
             .Select(x => $"{x.Name} [{x.Unit}]")
