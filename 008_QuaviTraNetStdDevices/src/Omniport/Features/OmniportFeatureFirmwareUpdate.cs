@@ -99,7 +99,7 @@ public class OmniportFeatureFirmwareUpdate : OmniportFeature
         // The per-user uninstall list is searched first, so a per-user install wins over a
         // machine-wide one.
         InstalledFirmwareUpdateToolLocation =
-            GetInstalledApplication(Registry.CurrentUser, InstalledAppRegSearchPath);
+            GetInstalledApplication(Registry.CurrentUser, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall");
 
         if (string.IsNullOrEmpty(InstalledFirmwareUpdateToolLocation))
         {
