@@ -95,16 +95,15 @@ namespace QuaviTra.NetStd.Devices
         }
 
         /// <summary>
-        /// AvailableDataPoints is hashed by reference here, whereas Equals compares it by content.
-        /// Two equal configurations holding different list instances may therefore hash
-        /// differently.
+        /// AvailableDataPoints is hashed by content and in order, matching Equals; a null list
+        /// hashes like an empty one.
         /// </summary>
         public override int GetHashCode()
         {
             int hashCode = 1841705283;
             hashCode = hashCode * -1521134295 + ErrorIndication.GetHashCode();
             hashCode = hashCode * -1521134295 + EqualityComparer<TMode>.Default.GetHashCode(Mode);
-            hashCode = hashCode * -1521134295 + EqualityComparer<IReadOnlyCollection<IDataPointConfiguration>>.Default.GetHashCode(AvailableDataPoints);
+            hashCode = hashCode * -1521134295 + GetDataPointsHashCode(AvailableDataPoints);
             hashCode = hashCode * -1521134295 + CheckMeasurementRangeMode.GetHashCode();
             hashCode = hashCode * -1521134295 + PortId.GetHashCode();
             hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(Description);
@@ -116,6 +115,19 @@ namespace QuaviTra.NetStd.Devices
             hashCode = hashCode * -1521134295 + EqualityComparer<TErrorIndicator>.Default.GetHashCode(ErrorIndicationValue);
             hashCode = hashCode * -1521134295 + SupportsErrorIndication.GetHashCode();
             hashCode = hashCode * -1521134295 + ShareMode.GetHashCode();
+            return hashCode;
+        }
+
+        private static int GetDataPointsHashCode(IEnumerable<IDataPointConfiguration> dataPoints)
+        {
+            int hashCode = 0;
+            if (null != dataPoints)
+            {
+                foreach (var dataPoint in dataPoints)
+                {
+                    hashCode = hashCode * -1521134295 + EqualityComparer<IDataPointConfiguration>.Default.GetHashCode(dataPoint);
+                }
+            }
             return hashCode;
         }
 
