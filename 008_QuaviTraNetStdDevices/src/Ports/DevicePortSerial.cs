@@ -29,7 +29,7 @@ internal class DevicePortSerial :
 	public async Task<IReadOnlyCollection<IEEDevice>> StartScanAsync()
 	{
 		var scanResult =
-			await DeviceScan.StartUARTAsync(Name, SettingsToScan.ToArray(), BusAddressToScan, DevicePin);
+			await DeviceScan.StartUARTAsync(Name, SettingsToScan?.ToArray() ?? [], BusAddressToScan, DevicePin);
 
 		// A hub result takes precedence, so the I2C and bus results are ignored whenever a hub
 		// answered.
