@@ -301,6 +301,7 @@ internal class MCP2221Port : IMCP2221Port
             MCP2221_Port_Helper.Close(this.Handle, this.SerialPort, this.MobusSerialMaster);
             this.ModbusPrototcol?.Dispose();
             this.McpComplexDevice?.Dispose();
+            this.McpComplexDevice = null;
             this.Handle = IntPtr.Zero;
         });
     }
@@ -357,8 +358,8 @@ internal class MCP2221Port : IMCP2221Port
                 this.McpComplexDevice = new EEComplexDeviceMcp2221(device);
             }
         }
-        // McpComplexDevice is not cleared when no device is found. A device from an earlier scan
-        // still makes this return true.
+        // McpComplexDevice is cleared by CloseAsync, so this returns true only when this scan
+        // found a device.
         return this.McpComplexDevice != null;
     }
 
