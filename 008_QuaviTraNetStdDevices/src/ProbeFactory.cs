@@ -154,6 +154,7 @@ namespace QuaviTra.NetStd.Devices
         {
             Stopwatch stopWatch = logger.IsTraceEnabled ? Stopwatch.StartNew() : null;
             List<IProbeConfiguration> listProbes = new List<IProbeConfiguration>();
+            Dictionary<int, IProbeConfiguration> probesBySlot = new Dictionary<int, IProbeConfiguration>();
             try
             {
                 if (sensorDiscoveryOn)
@@ -198,6 +199,7 @@ namespace QuaviTra.NetStd.Devices
                                     IsReadOnly = sensorDiscoveryOn
                                 };
                             listProbes.Add(probe);
+                            probesBySlot[probeIdx] = probe;
                         }
                     }
                 }
@@ -216,8 +218,8 @@ namespace QuaviTra.NetStd.Devices
                     if (dataPointConfig.Code == EECmdResultCode.Success)
                     {
                         // Match to probe looking for id stored in configuration
-                        var probeConfig = dataPointConfig.ProbeID < listProbes.Count 
-                            ? listProbes[dataPointConfig.ProbeID] 
+                        var probeConfig = probesBySlot.TryGetValue(dataPointConfig.ProbeID, out var slotProbe)
+                            ? slotProbe
                             : null;
 
                         if (probeConfig != null &&
