@@ -49,8 +49,17 @@ internal class ProbeSimulation : IProbeSimulation
 
     public override int GetHashCode()
     {
-        // The collection is hashed by reference, so equal instances with separate lists may hash
-        // differently.
-        return HashCode.Combine(AvailableSimulations, CustomerInterfaceSettings, SelectedSimulation);
+        // The collection is hashed by its items in order, matching Equals.
+        var hash = new HashCode();
+        if (AvailableSimulations != null)
+        {
+            foreach (var simulation in AvailableSimulations)
+            {
+                hash.Add(simulation);
+            }
+        }
+        hash.Add(CustomerInterfaceSettings);
+        hash.Add(SelectedSimulation);
+        return hash.ToHashCode();
     }
 }
