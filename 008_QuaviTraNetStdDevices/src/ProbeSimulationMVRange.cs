@@ -50,9 +50,11 @@ internal class ProbeSimulationMVRange : IProbeSimulationMVRange
     public override int GetHashCode()
     {
         int hashCode = -976878520;
-        // The default comparer hashes the collection by reference, while Equals compares it by
-        // sequence.
-        hashCode = hashCode * -1521134295 + EqualityComparer<IReadOnlyCollection<IProbeSimulationMVRangeValue>>.Default.GetHashCode(AvailableRange);
+        // The collection is hashed by its elements, matching the sequence comparison in Equals.
+        foreach (var value in AvailableRange)
+        {
+            hashCode = hashCode * -1521134295 + EqualityComparer<IProbeSimulationMVRangeValue>.Default.GetHashCode(value);
+        }
         hashCode = hashCode * -1521134295 + RangeClass.GetHashCode();
         hashCode = hashCode * -1521134295 + EqualityComparer<IProbeSimulationMVRangeValue>.Default.GetHashCode(SelectedRange);
         return hashCode;
