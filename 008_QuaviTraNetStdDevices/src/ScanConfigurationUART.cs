@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using QuaviTra.NetStd.Communication;
 
 namespace QuaviTra.NetStd.Devices
@@ -75,8 +76,7 @@ namespace QuaviTra.NetStd.Devices
             //https://stackoverflow.com/questions/2097049/how-to-get-value-from-nullable-types-if-null-then-assign-default-value
             return obj is ScanConfigurationUART p &&
                    (BusAddress ?? -1) == (p.BusAddress ?? -1) &&
-                   EqualityComparer<IEnumerable<ComPortSettings>>.Default
-                .Equals(ComPortSettings, p.ComPortSettings) &&
+                   ComPortSettings.SequenceEqual(p.ComPortSettings) &&
                    Port == p.Port;
         }
 
@@ -85,8 +85,9 @@ namespace QuaviTra.NetStd.Devices
         {
             var hashCode = 1700575265;
             hashCode = hashCode * -1521134295 + BusAddress.GetHashCode();
-            hashCode = hashCode * -1521134295 + EqualityComparer<IEnumerable<ComPortSettings>>
-                .Default.GetHashCode(ComPortSettings);
+            foreach (var settings in ComPortSettings)
+                hashCode = hashCode * -1521134295 + EqualityComparer<ComPortSettings>
+                    .Default.GetHashCode(settings);
             hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default
                 .GetHashCode(Port);
             return hashCode;
