@@ -1,6 +1,7 @@
 using QuaviTra.NetStd.Devices.Common;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace QuaviTra.NetStd.Devices
 {
@@ -42,7 +43,7 @@ namespace QuaviTra.NetStd.Devices
             return other != null &&
                    Type == other.Type &&
                    HideLabel == other.HideLabel &&
-                   EqualityComparer<IEnumerable<ISensingElementData>>.Default.Equals(Values, other.Values);
+                   (Values == null ? other.Values == null : other.Values != null && Values.SequenceEqual(other.Values));
         }
 
         /// <inheritdoc />
@@ -51,7 +52,9 @@ namespace QuaviTra.NetStd.Devices
             var hashCode = 124826832;
             hashCode = hashCode * -1521134295 + Type.GetHashCode();
             hashCode = hashCode * -1521134295 + HideLabel.GetHashCode();
-            hashCode = hashCode * -1521134295 + EqualityComparer<IEnumerable<ISensingElementData>>.Default.GetHashCode(Values);
+            if (Values != null)
+                foreach (var value in Values)
+                    hashCode = hashCode * -1521134295 + (value?.GetHashCode() ?? 0);
             return hashCode;
         }
     }
