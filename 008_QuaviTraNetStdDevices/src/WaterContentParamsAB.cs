@@ -46,8 +46,8 @@ namespace QuaviTra.NetStd.Devices
         public void WriteToDevice(IEE31Protocol ee31)
         {
             ee31.SetParamAB(A, B).ThrowOnFailure();
-            // The result of this call is not checked for failure, unlike SetParamAB.
-            ee31.SetOilDescription(OilDescription);
+            // The result of this call is checked for failure, like SetParamAB.
+            ee31.SetOilDescription(OilDescription).ThrowOnFailure();
         }
 
     }
