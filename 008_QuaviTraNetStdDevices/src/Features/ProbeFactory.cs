@@ -209,6 +209,7 @@ namespace QuaviTra.NetStd.Devices.Features
 			// same level before using it.
 			Stopwatch stopWatch = Logger.IsEnabled(LogLevel.Trace) ? Stopwatch.StartNew() : null;
 			List<IProbeConfiguration> listProbes = [];
+			List<byte> probeSlots = [];
 
 			try
 			{
@@ -239,6 +240,7 @@ namespace QuaviTra.NetStd.Devices.Features
 						TimeoutMsOverride = probeConfig.TimeoutMs <= 0 ? null : probeConfig.TimeoutMs,
 						IsReadOnly = sensorDiscoveryOn,
 					});
+					probeSlots.Add(i);
 				}
 
 				//-------datapoints------//
@@ -250,9 +252,9 @@ namespace QuaviTra.NetStd.Devices.Features
 					if (dataPointConfig.Code != EECmdResultCode.Success)
 						continue;
 
-					// ProbeID indexes the list of found probes, not the slot number, so skipped
-					// slots shift the mapping.
-					IProbeConfiguration probe = dataPointConfig.ProbeID < listProbes.Count ? listProbes[dataPointConfig.ProbeID] : null;
+					// ProbeID is the slot number the probe was read from, not its place in the list.
+					int probeIndex = probeSlots.IndexOf(dataPointConfig.ProbeID);
+					IProbeConfiguration probe = probeIndex >= 0 ? listProbes[probeIndex] : null;
 					// Data points with a zero unit are unused and skipped.
 					if (probe == null || (byte)dataPointConfig.Unit == 0)
 						continue;
