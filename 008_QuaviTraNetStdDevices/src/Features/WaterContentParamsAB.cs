@@ -58,7 +58,7 @@ namespace QuaviTra.NetStd.Devices.Features
          // the description is not written.
          var cmdParams = await CheckBeforeWriteAsync(ee31);
          (await ee31.SendCommandAsync<EECmdResultBase>(cmdParams)).ThrowOnFailure();
-         await ee31.SetOilDescriptionAsync(OilDescription);
+         (await ee31.SetOilDescriptionAsync(OilDescription)).ThrowOnFailure();
       }
 
       public virtual async Task WriteToProbeAsync(IEE31Protocol ee31, byte probeAddr, byte modbusSubmodule)
