@@ -183,13 +183,14 @@ internal class MeasurementValue : IMeasurementValue
             _ = System.Threading.ThreadPool.QueueUserWorkItem(
                 (state) =>
                 {
-                    if (PropertyChanged.Target is System.ComponentModel.ISynchronizeInvoke so && so.InvokeRequired)
+                    var handler = PropertyChanged;
+                    if (handler?.Target is System.ComponentModel.ISynchronizeInvoke so && so.InvokeRequired)
                     {
-                        _ = so.Invoke(PropertyChanged, [this, new System.ComponentModel.PropertyChangedEventArgs(propertyName)]);
+                        _ = so.Invoke(handler, [this, new System.ComponentModel.PropertyChangedEventArgs(propertyName)]);
                     }
                     else
                     {
-                        PropertyChanged.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+                        handler?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
                     }
                 });
         }
