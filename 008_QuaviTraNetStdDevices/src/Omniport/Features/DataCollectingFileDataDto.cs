@@ -54,7 +54,7 @@ public class DataCollectingFileDataDto
         // Distinct by name only, so if one name appears with two units, the unit first met names
         // the column for every row.
         var measurands = devices
-            .SelectMany(x => x.SensorList)
+            .SelectMany(x => x.SensorList ?? Enumerable.Empty<Sensorlist>())
             .SelectMany(x => x.Measurings)
             .Where(x => !string.IsNullOrEmpty(x.Name))
             .Select(x => new
@@ -81,7 +81,7 @@ public class DataCollectingFileDataDto
             // current culture.
             if (DateTime.TryParse(timeString, out DateTime timeStamp))
             {
-                if (device.SensorList.Length > 0)
+                if (device.SensorList?.Length > 0)
                 {
                     foreach (var sensor in device.SensorList)
                     {
