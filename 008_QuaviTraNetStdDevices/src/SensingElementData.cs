@@ -20,11 +20,12 @@ namespace QuaviTra.NetStd.Devices
         public SensingElementData(ISensingElementData other)
         {
             // Only another SensingElementData is copied. Any other implementation gives default
-            // values, and ReadOnly is never copied.
+            // values.
             if (other is SensingElementData sed)
             {
                 this.headingResourceKey = sed.headingResourceKey;
                 this.Type = sed.Type;
+                this.ReadOnly = sed.ReadOnly;
                 this.Value = sed.Value;
             }
         }
