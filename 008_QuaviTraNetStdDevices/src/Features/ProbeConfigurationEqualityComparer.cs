@@ -26,9 +26,9 @@ namespace QuaviTra.NetStd.Devices.Features
 			if (x == null || y == null) { return false; }
 
             // DisplayName is not compared, so probes that differ only in display name are equal. A
-            // null first data point list is treated as empty.
+            // null data point list on either side is treated as empty.
             if (x.BusAddr == y.BusAddr &&
-                (x.DataPointList ?? []).SequenceEqual(y.DataPointList, DataPointEqualityComparer.Instance) &&
+                (x.DataPointList ?? []).SequenceEqual(y.DataPointList ?? [], DataPointEqualityComparer.Instance) &&
                 x.FirmwareRev == y.FirmwareRev &&
                 x.IsReadOnly == y.IsReadOnly &&
                 x.ModelText == y.ModelText &&
