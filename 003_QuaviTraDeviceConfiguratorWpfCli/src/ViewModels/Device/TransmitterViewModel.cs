@@ -38,12 +38,15 @@ public class TransmitterViewModel : NotifyPropertyChanged
   public long AllertCode
   {
     get => allertCode;
-    set => SetProperty(ref allertCode, value);
+    set
+    {
+      SetProperty(ref allertCode, value);
+      RaisePropertyChanged(nameof(Status));
+    }
   }
 
   /// <summary>
-  /// Reinterprets the raw alert code as a Status value, so it tracks AllertCode but raises no
-  /// change notification of its own.
+  /// Reinterprets the raw alert code as a Status value; the AllertCode setter raises its change.
   /// </summary>
   public Status Status => (Status)AllertCode; 
 
