@@ -38,8 +38,16 @@ public partial class AdjustmentChartView : UserControl
             Application.Current.Resources["ChartColorBrush5"] as SolidColorBrush,
         };
 
-        // Unloading detaches both handlers, so a later data context change on an unloaded view no
-        // longer rebuilds the chart.
+        // Unloading detaches both handlers and loading attaches them again.
+        this.Unloaded += this.OnUnloaded;
+        this.Loaded += this.OnLoaded;
+    }
+
+    private void OnLoaded(object sender, RoutedEventArgs e)
+    {
+        this.DataContextChanged -= this.OffsetAdjustmentView_DataContextChanged;
+        this.DataContextChanged += this.OffsetAdjustmentView_DataContextChanged;
+        this.Unloaded -= this.OnUnloaded;
         this.Unloaded += this.OnUnloaded;
     }
 

@@ -44,14 +44,24 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.Views.Device.BaseStation
             InitializeComponent();
             this.DataContextChanged += this.OnDataContextChanged;
             this.Unloaded += this.OnUnloaded;
+            this.Loaded += this.OnLoaded;
         }
         #endregion
 
         #region Event handling
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            // Attaches again what OnUnloaded detached.
+            this.DataContextChanged -= this.OnDataContextChanged;
+            this.DataContextChanged += this.OnDataContextChanged;
+            this.Unloaded -= this.OnUnloaded;
+            this.Unloaded += this.OnUnloaded;
+        }
+
         private void OnUnloaded(object sender, RoutedEventArgs e)
         {
             // Detaches both handlers so the view keeps no subscriptions after unload and this
-            // handler runs only once.
+            // handler runs only once per load.
             this.DataContextChanged -= this.OnDataContextChanged;
             this.Unloaded -= this.OnUnloaded;
 
