@@ -1,3 +1,6 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using ICSharpCode.SharpZipLib.Zip;
 using QuaviTra.Downloader;
 using QuaviTra.Downloader.DeviceFirmware;
@@ -26,6 +29,38 @@ namespace QuaviTra.Tests.Downloader
 
             Assert.Equal(["2.0.1", "1.19.0"], defs.Select(d => d.FirmwareVersionToDisplay));
             Assert.Equal(["EE871_1_19_0.efw", "EE871_2_0_1.efw"], Directory.GetFiles(cache).Select(Path.GetFileName).Order());
+        }
+
+        [Fact]
+        public async Task GetDeviceFirmwareUpdates_DownloadBreaksOff_LeavesNoPartFileInCache()
+        {
+            string cache = Efw.TempDir();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            _ = Task.Run(async () =>
+            {
+                // The file list, then the file, whose connection ends after 4 of 100 announced bytes.
+                string list = $"127.0.0.1:{port}/files/EE871_1_20_0.efw;100;0";
+                foreach (var answer in new[] { $"{list.Length}\r\n\r\n{list}", "100\r\n\r\nEEFW" })
+                {
+                    using var client = await listener.AcceptTcpClientAsync();
+                    using var reader = new StreamReader(client.GetStream(), Encoding.ASCII);
+                    int bodyLength = 0;
+                    for (string line; (line = await reader.ReadLineAsync()) is { Length: > 0 };)
+                        if (line.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase))
+                            bodyLength = int.Parse(line[15..]);
+                    if (bodyLength > 0)
+                        await reader.ReadBlockAsync(new char[bodyLength]);
+                    await client.GetStream().WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nConnection: close\r\nContent-Length: " + answer));
+                }
+            });
+
+            await new FirmwareDownloader($"http://127.0.0.1:{port}/", cache, []).GetDeviceFirmwareUpdatesAsync(
+                "EE871", null, "1.17.4", null, Hw51, [], [], [], false, false, false);
+            listener.Stop();
+
+            Assert.Empty(Directory.GetFiles(cache));
         }
 
         [Fact]

@@ -110,6 +110,19 @@ public class DeviceManagerTests
         Assert.False(device.IsFeatureInitialized(DeviceFeature.WorkingPressure));
     }
 
+    [Fact]
+    public async Task SecondInitWhileTheFirstRuns_IsRefused()
+    {
+        await using var device = await EEDeviceFactory.CreateEmulationDeviceAsync(EmulationDeviceFactory.GetDevice("EE310", true), false, false);
+        await device.InitFeaturesAsync(DeviceFeature.Basic);
+
+        var first = device.InitFeaturesAsync(DeviceFeature.AnalogOutputs);
+        var second = device.InitFeaturesAsync(DeviceFeature.AnalogOutputs);
+        await Assert.ThrowsAnyAsync<Exception>(() => second);
+        await first;
+        Assert.True(device.IsFeatureInitialized(DeviceFeature.AnalogOutputs));
+    }
+
     private static string Version(uint fwRev)
         => VersionFormat.FormatFirmwareVersionForDisplay(fwRev / 1000000, fwRev / 1000 % 1000, fwRev % 1000);
 }

@@ -86,6 +86,17 @@ public class MeasurementSettingsTests
         Assert.Equal((1.5f, -2.5f), (read.A, read.B));
     }
 
+    [Theory]
+    [InlineData("EE360")]
+    [InlineData("3002")]
+    public async Task WaterContentParams_RefusedOilDescriptionFailsTheWrite(string model)
+    {
+        await using var device = await OpenAsync(model, DeviceFeature.WaterContentParams);
+        var parameters = await device.GetWaterContentParamsAsync();
+        parameters.OilDescription = new string('x', parameters.OilDescriptionMaxLength + 1);
+        await Assert.ThrowsAnyAsync<Exception>(() => device.SetWaterContentParamsAsync(parameters));
+    }
+
     [Fact]
     public async Task CondensationGuardAndAutomaticRecovery_AreWrittenAndReadBack()
     {

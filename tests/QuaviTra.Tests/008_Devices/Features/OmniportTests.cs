@@ -45,4 +45,22 @@ public class OmniportTests
         Assert.Equal(12.5, Assert.Single(oils.OilParameters).A);
         await device.SetOmniportFeatureAsync(oils);
     }
+
+    [Fact]
+    public async Task Hub_ImportsARecordWithoutSensorList()
+    {
+        var definition = EmulationDeviceFactory.DeviceDefinitions(true).First(EmulationDeviceFactory.IsOmniport);
+        await using var device = await EEDeviceFactory.CreateEmulationDeviceAsync(definition, false, false);
+        await device.InitFeaturesAsync(DeviceFeature.Basic);
+        var collecting = await device.GetOmniportFeatureAsync<OmniportFeatureDataCollecting>();
+        var json = Path.Combine(Directory.CreateTempSubdirectory().FullName, "collected.json");
+        File.WriteAllText(json, """
+            [{"Device":"Omniport 40","Recording":{"Timestamp (UTC)":"2024-01-02T03:04:05","Location":"Tank 2"}},
+             {"Device":"Omniport 40","SensorList":[{"Port":1,"Type":"EE360","Measurings":[{"Name":"T","Value":21.5,"Unit":"°C","Error":"OK"}]}],
+              "Recording":{"Timestamp (UTC)":"2024-01-02T03:04:05","Location":"Tank 1"}}]
+            """);
+        await collecting.ImportAsync(json);
+        Assert.Equal(["EE360"], collecting.ImportedSensors);
+        Assert.Equal("Tank 1", Assert.Single(collecting.GetData([], [], []).Items).Location);
+    }
 }
