@@ -135,9 +135,8 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
             // cycle time are dropped.
             cycleTimeHours = autoAdjustment2.CycleTime.Days * 24 + autoAdjustment2.CycleTime.Hours;
             cycleTimeMinutes = autoAdjustment2.CycleTime.Minutes;
-            // Freeze time keeps only its Minutes and Seconds components; whole hours in the device
-            // value are lost.
-            freezeTimeMinutes = autoAdjustment2.FreezeTime.Minutes;
+            // Whole minutes (hours included) and the Seconds component of the freeze time are kept.
+            freezeTimeMinutes = (int)autoAdjustment2.FreezeTime.TotalMinutes;
             freezeTimeSeconds = autoAdjustment2.FreezeTime.Seconds;
         }
 
