@@ -115,12 +115,15 @@ public sealed class EEDeviceManager : IDisposable
     {
         if (_availableComPortsUpdated != null)
         {
-            // When the subscriber is a UI object needing marshalling, the event is raised on its
+            // When a subscriber is a UI object needing marshalling, its handler is raised on its
             // thread, with null arguments.
-            if (_availableComPortsUpdated.Target is ISynchronizeInvoke a && a.InvokeRequired)
-                a.Invoke(_availableComPortsUpdated, null);
-            else
-                _availableComPortsUpdated(this, EventArgs.Empty);
+            foreach (EventHandler handler in _availableComPortsUpdated.GetInvocationList())
+            {
+                if (handler.Target is ISynchronizeInvoke a && a.InvokeRequired)
+                    a.Invoke(handler, null);
+                else
+                    handler(this, EventArgs.Empty);
+            }
         }
     }
 

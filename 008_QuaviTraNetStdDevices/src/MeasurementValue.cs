@@ -248,22 +248,24 @@ namespace QuaviTra.NetStd.Devices
                 // announced.
                 ThreadPool.QueueUserWorkItem(state =>
                 {
-                    // For a multicast event, Target is the target of the last subscribed handler.
-                    // When that target is an ISynchronizeInvoke that requires it, the whole event
-                    // is marshalled to its thread.
+                    // Each subscriber whose target is an ISynchronizeInvoke that requires it is
+                    // called on that target's thread.
                     var handler = PropertyChanged;
                     if (handler == null)
                     {
                         return;
                     }
-                    var syncTarget = handler.Target as System.ComponentModel.ISynchronizeInvoke;
-                    if (syncTarget?.InvokeRequired == true)
+                    foreach (PropertyChangedEventHandler single in handler.GetInvocationList())
                     {
-                        syncTarget.Invoke(handler, new object[] { this, new PropertyChangedEventArgs(propertyName) });
-                    }
-                    else
-                    {
-                        handler.Invoke(this, new PropertyChangedEventArgs(propertyName));
+                        var syncTarget = single.Target as System.ComponentModel.ISynchronizeInvoke;
+                        if (syncTarget?.InvokeRequired == true)
+                        {
+                            syncTarget.Invoke(single, new object[] { this, new PropertyChangedEventArgs(propertyName) });
+                        }
+                        else
+                        {
+                            single.Invoke(this, new PropertyChangedEventArgs(propertyName));
+                        }
                     }
                 });
             }

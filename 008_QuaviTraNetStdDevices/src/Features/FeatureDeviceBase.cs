@@ -14,8 +14,8 @@ namespace QuaviTra.NetStd.Devices.Features;
 
 /// <summary>
 /// Base for device objects that initialize features one by one, track which ones are done, and run
-/// a measurement timer and an update timer. Events are raised on the control's thread when the
-/// handler's target implements ISynchronizeInvoke and needs it.
+/// a measurement timer and an update timer. Each event handler is raised on the control's thread
+/// when its target implements ISynchronizeInvoke and needs it.
 /// </summary>
 abstract class FeatureDeviceBase : IDisposable, IAsyncDisposable
 {
@@ -376,20 +376,21 @@ abstract class FeatureDeviceBase : IDisposable, IAsyncDisposable
     /// <param name="progress">The feature and its progress</param>
     protected void FireFeatureProgress(FeatureProgress progress)
     {
-        // For a multicast delegate, Target is the target of the last handler added. That one
-        // target decides whether all handlers are marshaled.
         if (InitFeatureProgress != null)
         {
-            // The 'InvokeRequired' property indicates whether it is necessary to
-            // marshal the call to the control's thread.
-            if (InitFeatureProgress.Target is ISynchronizeInvoke syncInvoke && syncInvoke.InvokeRequired)
+            foreach (EventHandler<FeatureProgress> handler in InitFeatureProgress.GetInvocationList())
             {
-                // This 'Invoke' forces execution on the control's thread.
-                syncInvoke.Invoke(InitFeatureProgress, new object[] { this, progress });
-            }
-            else
-            {
-                InitFeatureProgress.Invoke(this, progress);
+                // The 'InvokeRequired' property indicates whether it is necessary to
+                // marshal the call to the control's thread.
+                if (handler.Target is ISynchronizeInvoke syncInvoke && syncInvoke.InvokeRequired)
+                {
+                    // This 'Invoke' forces execution on the control's thread.
+                    syncInvoke.Invoke(handler, new object[] { this, progress });
+                }
+                else
+                {
+                    handler.Invoke(this, progress);
+                }
             }
         }
     }
@@ -402,16 +403,19 @@ abstract class FeatureDeviceBase : IDisposable, IAsyncDisposable
     {
         if (CsvLoggingChangedEvent != null)
         {
-            // The 'InvokeRequired' property indicates whether it is necessary to
-            // marshal the call to the control's thread.
-            if (CsvLoggingChangedEvent.Target is ISynchronizeInvoke syncInvoke && syncInvoke.InvokeRequired)
+            foreach (EventHandler<bool> handler in CsvLoggingChangedEvent.GetInvocationList())
             {
-                // This 'Invoke' forces execution on the control's thread.
-                syncInvoke.Invoke(CsvLoggingChangedEvent, new object[] { this, active });
-            }
-            else
-            {
-                CsvLoggingChangedEvent.Invoke(this, active);
+                // The 'InvokeRequired' property indicates whether it is necessary to
+                // marshal the call to the control's thread.
+                if (handler.Target is ISynchronizeInvoke syncInvoke && syncInvoke.InvokeRequired)
+                {
+                    // This 'Invoke' forces execution on the control's thread.
+                    syncInvoke.Invoke(handler, new object[] { this, active });
+                }
+                else
+                {
+                    handler.Invoke(this, active);
+                }
             }
         }
     }
@@ -424,16 +428,19 @@ abstract class FeatureDeviceBase : IDisposable, IAsyncDisposable
     {
         if (DeviceException != null)
         {
-            // The 'InvokeRequired' property indicates whether it is necessary to
-            // marshal the call to the control's thread.
-            if (DeviceException.Target is ISynchronizeInvoke syncInvoke && syncInvoke.InvokeRequired)
+            foreach (EventHandler<Exception> handler in DeviceException.GetInvocationList())
             {
-                // This 'Invoke' forces execution on the control's thread.
-                syncInvoke.Invoke(DeviceException, new object[] { this, exc });
-            }
-            else
-            {
-                DeviceException.Invoke(this, exc);
+                // The 'InvokeRequired' property indicates whether it is necessary to
+                // marshal the call to the control's thread.
+                if (handler.Target is ISynchronizeInvoke syncInvoke && syncInvoke.InvokeRequired)
+                {
+                    // This 'Invoke' forces execution on the control's thread.
+                    syncInvoke.Invoke(handler, new object[] { this, exc });
+                }
+                else
+                {
+                    handler.Invoke(this, exc);
+                }
             }
         }
     }
@@ -447,16 +454,19 @@ abstract class FeatureDeviceBase : IDisposable, IAsyncDisposable
         // A null or empty property name raises nothing.
         if (PropertyChanged != null && !string.IsNullOrEmpty(propertyName))
         {
-            // The 'InvokeRequired' property indicates whether it is necessary to
-            // marshal the call to the control's thread.
-            if (PropertyChanged.Target is ISynchronizeInvoke syncInvoke && syncInvoke.InvokeRequired)
+            foreach (PropertyChangedEventHandler handler in PropertyChanged.GetInvocationList())
             {
-                // This 'Invoke' forces execution on the control's thread.
-                syncInvoke.Invoke(PropertyChanged, new object[] { this, new PropertyChangedEventArgs(propertyName) });
-            }
-            else
-            {
-                PropertyChanged.Invoke(this, new PropertyChangedEventArgs(propertyName));
+                // The 'InvokeRequired' property indicates whether it is necessary to
+                // marshal the call to the control's thread.
+                if (handler.Target is ISynchronizeInvoke syncInvoke && syncInvoke.InvokeRequired)
+                {
+                    // This 'Invoke' forces execution on the control's thread.
+                    syncInvoke.Invoke(handler, new object[] { this, new PropertyChangedEventArgs(propertyName) });
+                }
+                else
+                {
+                    handler.Invoke(this, new PropertyChangedEventArgs(propertyName));
+                }
             }
         }
     }
@@ -469,16 +479,19 @@ abstract class FeatureDeviceBase : IDisposable, IAsyncDisposable
     {
         if (ProbeListChangedEvent != null)
         {
-            // The 'InvokeRequired' property indicates whether it is necessary to
-            // marshal the call to the control's thread.
-            if (ProbeListChangedEvent.Target is ISynchronizeInvoke syncInvoke && syncInvoke.InvokeRequired)
+            foreach (EventHandler<IReadOnlyCollection<IProbeConfiguration>> handler in ProbeListChangedEvent.GetInvocationList())
             {
-                // This 'Invoke' forces execution on the control's thread.
-                syncInvoke.Invoke(ProbeListChangedEvent, new object[] { this, probeList });
-            }
-            else
-            {
-                ProbeListChangedEvent.Invoke(this, probeList);
+                // The 'InvokeRequired' property indicates whether it is necessary to
+                // marshal the call to the control's thread.
+                if (handler.Target is ISynchronizeInvoke syncInvoke && syncInvoke.InvokeRequired)
+                {
+                    // This 'Invoke' forces execution on the control's thread.
+                    syncInvoke.Invoke(handler, new object[] { this, probeList });
+                }
+                else
+                {
+                    handler.Invoke(this, probeList);
+                }
             }
         }
     }
@@ -491,16 +504,19 @@ abstract class FeatureDeviceBase : IDisposable, IAsyncDisposable
     {
         if (UserTextChangedEvent != null)
         {
-            // The 'InvokeRequired' property indicates whether it is necessary to
-            // marshal the call to the control's thread.
-            if (UserTextChangedEvent.Target is ISynchronizeInvoke syncInvoke && syncInvoke.InvokeRequired)
+            foreach (EventHandler<string> handler in UserTextChangedEvent.GetInvocationList())
             {
-                // This 'Invoke' forces execution on the control's thread.
-                syncInvoke.Invoke(UserTextChangedEvent, new object[] { this, userText });
-            }
-            else
-            {
-                UserTextChangedEvent.Invoke(this, userText);
+                // The 'InvokeRequired' property indicates whether it is necessary to
+                // marshal the call to the control's thread.
+                if (handler.Target is ISynchronizeInvoke syncInvoke && syncInvoke.InvokeRequired)
+                {
+                    // This 'Invoke' forces execution on the control's thread.
+                    syncInvoke.Invoke(handler, new object[] { this, userText });
+                }
+                else
+                {
+                    handler.Invoke(this, userText);
+                }
             }
         }
     }
@@ -514,16 +530,19 @@ abstract class FeatureDeviceBase : IDisposable, IAsyncDisposable
     {
         if (ComPortSettingsChangedEvent != null)
         {
-            // The 'InvokeRequired' property indicates whether it is necessary to
-            // marshal the call to the control's thread.
-            if (ComPortSettingsChangedEvent.Target is ISynchronizeInvoke syncInvoke && syncInvoke.InvokeRequired)
+            foreach (EventHandler<(ComPortSettings connImplSet, ComPortSettings connImplSetUpdated)> handler in ComPortSettingsChangedEvent.GetInvocationList())
             {
-                // This 'Invoke' forces execution on the control's thread.
-                syncInvoke.Invoke(ComPortSettingsChangedEvent, new object[] { this, (oldSettings, newSettings) });
-            }
-            else
-            {
-                ComPortSettingsChangedEvent.Invoke(this, (oldSettings, newSettings));
+                // The 'InvokeRequired' property indicates whether it is necessary to
+                // marshal the call to the control's thread.
+                if (handler.Target is ISynchronizeInvoke syncInvoke && syncInvoke.InvokeRequired)
+                {
+                    // This 'Invoke' forces execution on the control's thread.
+                    syncInvoke.Invoke(handler, new object[] { this, (oldSettings, newSettings) });
+                }
+                else
+                {
+                    handler.Invoke(this, (oldSettings, newSettings));
+                }
             }
         }
     }

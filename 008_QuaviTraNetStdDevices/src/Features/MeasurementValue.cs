@@ -183,14 +183,16 @@ internal class MeasurementValue : IMeasurementValue
             _ = System.Threading.ThreadPool.QueueUserWorkItem(
                 (state) =>
                 {
-                    var handler = PropertyChanged;
-                    if (handler?.Target is System.ComponentModel.ISynchronizeInvoke so && so.InvokeRequired)
+                    foreach (System.ComponentModel.PropertyChangedEventHandler handler in PropertyChanged?.GetInvocationList() ?? [])
                     {
-                        _ = so.Invoke(handler, [this, new System.ComponentModel.PropertyChangedEventArgs(propertyName)]);
-                    }
-                    else
-                    {
-                        handler?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+                        if (handler.Target is System.ComponentModel.ISynchronizeInvoke so && so.InvokeRequired)
+                        {
+                            _ = so.Invoke(handler, [this, new System.ComponentModel.PropertyChangedEventArgs(propertyName)]);
+                        }
+                        else
+                        {
+                            handler.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+                        }
                     }
                 });
         }
