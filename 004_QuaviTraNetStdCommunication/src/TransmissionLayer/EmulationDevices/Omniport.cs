@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using QuaviTra.Measurement;
 using QuaviTra.NetStd.Communication.Protocol.Commands;
 
@@ -5,6 +6,10 @@ using QuaviTra.NetStd.Communication.Protocol.Commands;
 
 namespace QuaviTra.NetStd.Communication.TransmissionLayer.EmulationDevices
 {
+    /// <summary>
+    /// The emulated Omniport gateway. It is answered by OmniportProtocolEmulation, not by the
+    /// EE31 emulation, so it has no measurands of its own.
+    /// </summary>
     internal partial class Omniport : IEmulationDeviceDefinition
     {
         /// <summary>
@@ -15,5 +20,19 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer.EmulationDevices
         public string DeviceName => "Omniport 40";
 
         public string ModelText => "OMNIPORT40";
+
+        public BusProtocolType BusProtocol => BusProtocolType.EE31Slave;
+
+        public IEECmdConverters? CmdConverters => null;
+
+        public EmulationFirmwareInfo Firmware => new(1000000);
+
+        public ushort HWCode => 0;
+
+        public bool HasDisplay => false;
+
+        public IReadOnlyCollection<MVCode> Measurements => [];
+
+        public ushort ModelCode => 0xFFFF;
     }
 }
