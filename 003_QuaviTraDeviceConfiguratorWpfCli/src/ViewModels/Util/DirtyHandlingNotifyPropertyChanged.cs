@@ -1,115 +1,70 @@
-using System;
-using System.ComponentModel;
+using System.Runtime.CompilerServices;
 
 namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Util
 {
-  using System.Collections.Concurrent;
-  using Device.Base;
   using softaware.ViewPort.Core;
 
   /// <summary>
-  /// Tracks edited properties by name, storing each one's value from before the first edit so
-  /// reverting can be detected.
+  /// Base of the view models whose edits are tracked: a property set through
+  /// <see cref="TrackSetProperty{T}"/> is changed data until it gets its original value back or
+  /// <see cref="ClearChanges"/> is called.
   /// </summary>
-  public class DirtyHandler : INotifyDirtyData
-  {
-    private readonly DirtyHandlingNotifyPropertyChanged viewModel;
-    private readonly ConcurrentDictionary<string, object> changes = new ConcurrentDictionary<string, object>();
-
-    public DirtyHandler(DirtyHandlingNotifyPropertyChanged viewModel)
-    {
-      this.viewModel = viewModel ?? throw new ArgumentNullException(nameof(viewModel));
-    }
-
-    public event PropertyChangedEventHandler DirtyStatusChanged;
-    public bool HasChangedData => changes.Count > 0;
-
-    public object GetChangedData(string propertyName)
-    {
-      if (string.IsNullOrEmpty(propertyName) || !this.changes.ContainsKey(propertyName))
-        return null;
-
-      return this.changes[propertyName];
-    }
-
-    public void ClearChangedData()
-    {
-      changes.Clear();
-      RaiseDataChanged(string.Empty);
-    }
-
-    public void CheckDataChange(string propertyName, object oldValue, object newValue)
-    {
-      if (string.IsNullOrWhiteSpace(propertyName))
-        return;
-
-      // Empty strings count as null, so clearing a text field that was null does not mark it
-      // changed.
-      if (string.Empty.Equals(oldValue))
-        oldValue = null;
-      if (string.Empty.Equals(newValue))
-        newValue = null;
-
-      // A property already tracked becomes clean again only when the new value equals the stored
-      // original; other edits keep the first original.
-      if (this.changes.ContainsKey(propertyName))
-      {
-        if ((this.changes[propertyName] == null && newValue == null) ||
-            (this.changes[propertyName] != null && this.changes[propertyName].Equals(newValue)))
-        {
-          _ = this.changes.TryRemove(propertyName, out _);
-          RaiseDataChanged(propertyName);
-        }
-      }
-      else if ((oldValue != null && !oldValue.Equals(newValue)) || (newValue != null && !newValue.Equals(oldValue)))
-      {
-        if (this.changes.TryAdd(propertyName, oldValue))
-          RaiseDataChanged(propertyName);
-        else
-          throw new ArgumentException("Unable to add specified property to the changed data dictionary.");
-      }
-    }
-
-    /// <summary>
-    /// Marks a property dirty with a null original, which a later CheckDataChange with a null value
-    /// clears; raises no events.
-    /// </summary>
-    public void SetDataChange(string propertyName)
-    {
-      if (string.IsNullOrWhiteSpace(propertyName))
-        return;
-
-      if (!this.changes.ContainsKey(propertyName) && !this.changes.TryAdd(propertyName, null))
-        throw new ArgumentException("Unable to add specified property to the changed data dictionary.");
-    }
-
-    /// <summary>
-    /// Listeners get the property name, with an empty name after a full clear, and HasChangedData
-    /// is re-raised on the owning view model.
-    /// </summary>
-    private void RaiseDataChanged(string propertyName)
-    {
-      this.DirtyStatusChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-      viewModel.RaisePropertyChanged(() => HasChangedData);
-    }
-  }
-
-  public class
-    DirtyHandlingNotifyPropertyChanged<TViewModel> : DirtyHandlingNotifyPropertyChanged, IDataErrorInfo
-    where TViewModel : NotifyPropertyChanged
+  public class DirtyHandlingNotifyPropertyChanged : NotifyPropertyChanged, IDirtyInfo
   {
     public DirtyHandlingNotifyPropertyChanged()
     {
-      // The cast gives null when the concrete type is not TViewModel.
-      ValidationHandler = new ValidationHandler<TViewModel>(this as TViewModel);
+      DirtyHandler = new DirtyHandler(this);
     }
 
-    public ValidationHandler<TViewModel> ValidationHandler { get; }
+    public INotifyDirtyData DirtyHandler { get; }
 
-    public virtual string Error => ValidationHandler.Error;
+    public virtual bool HasChangedData => DirtyHandler.HasChangedData;
 
-    public virtual bool HasError => ValidationHandler.Error != null;
+    /// <summary>
+    /// When false, edits are not recorded as changed data.
+    /// </summary>
+    public virtual bool IsTrackingEnabled => true;
 
-    public string this[string columnName] => ValidationHandler[columnName];
+    /// <summary>
+    /// Forgets all changes, e.g. after they were read from or written to the device.
+    /// </summary>
+    public virtual void ClearChanges()
+    {
+      DirtyHandler.ClearChangedData();
+    }
+
+    /// <summary>
+    /// Sets the field like SetProperty and records the change.
+    /// </summary>
+    protected bool TrackSetProperty<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
+    {
+      var oldValue = field;
+      if (!SetProperty(ref field, value, propertyName))
+        return false;
+
+      HandleDirtyInfo(propertyName, oldValue, value);
+      return true;
+    }
+
+    /// <summary>
+    /// Records the change of a property whose value is kept elsewhere.
+    /// </summary>
+    protected void HandleDirtyInfo<T>(string propertyName, T oldValue, T newValue)
+    {
+      if (IsTrackingEnabled)
+        DirtyHandler.CheckDataChange(propertyName, oldValue, newValue);
+    }
+
+    /// <summary>
+    /// Marks a property as changed without comparing values (e.g. a changed list).
+    /// </summary>
+    protected void TrackChangedProperty(string propertyName)
+    {
+      if (!IsTrackingEnabled)
+        return;
+
+      DirtyHandler.SetDataChange(propertyName);
+      RaisePropertyChanged(nameof(HasChangedData));
+    }
   }
 }
