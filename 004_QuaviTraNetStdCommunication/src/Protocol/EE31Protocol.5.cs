@@ -8,6 +8,90 @@ namespace QuaviTra.NetStd.Communication.Protocol;
 
 internal partial class EE31Protocol : IEE31Protocol, IEECommProtocol
 {
+    public AuthCmdResult Authenticate(AuthCmdParams cmdParams)
+    {
+        var cmd = new AuthCmd();
+        // Blocks the calling thread until the command finishes. Any exception from the
+        // asynchronous path arrives wrapped in an AggregateException.
+        return cmd.ExecuteAsync(this, cmdParams).Result;
+    }
+
+    public ClearLogCmdResult ClearLog()
+    {
+        return Execute<ClearLogCmdParams, ClearLogCmdResult>(new ClearLogCmdParams());
+    }
+
+    public IEECommandResult CounterReset(CounterResetCmdParams cmdParams)
+    {
+        return Execute<CounterResetCmdParams, EECmdResultBase>(cmdParams);
+    }
+
+    public DiscoveryCmdResult Discovery(DiscoveryCmdParams cmdParams)
+    {
+        var cmd = new DiscoveryCmd();
+        // Same blocking pattern as Authenticate: the caller waits on .Result, and errors surface
+        // as AggregateException.
+        return cmd.ExecuteAsync(this, cmdParams).Result;
+    }
+
+    public IEECommandResult DiscoveryAck(DiscoveryAckCmdParams cmdParams)
+    {
+        var cmd = new DiscoveryAckCmd();
+        // Blocks on .Result like Discovery, so the acknowledgement has been fully processed when
+        // this method returns.
+        return cmd.ExecuteAsync(this, cmdParams).Result;
+    }
+
+    public EndFWUpdateCmdResult EndFWUpdate()
+    {
+        return Execute<EndFWUpdateCmdParams, EndFWUpdateCmdResult>(new EndFWUpdateCmdParams());
+    }
+
+    public IEECommandResult ExecBootloader(ExecBootloaderCmdParams cmdParams)
+    {
+        return Execute<ExecBootloaderCmdParams, EECmdResultBase>(cmdParams);
+    }
+
+    public IEECommandResult SendFWProgressInfo(SendFWProgessInfoCmdParams cmdParams)
+    {
+        return Execute<SendFWProgessInfoCmdParams, EECmdResultBase>(cmdParams);
+    }
+
+    public IEECommandResult FactoryReset(FactoryResetCmdParams cmdParams)
+    {
+        return Execute<FactoryResetCmdParams, EECmdResultBase>(cmdParams);
+    }
+
+    public GetAirPressureCmdResult GetAirPressure()
+    {
+        return Execute<GetAirPressureCmdParams, GetAirPressureCmdResult>(new GetAirPressureCmdParams());
+    }
+
+    public GetCalibrationDateCmdResult GetCalibrationDate(GetCalibrationDateCmdParams cmdParams)
+    {
+        return Execute<GetCalibrationDateCmdParams, GetCalibrationDateCmdResult>(cmdParams);
+    }
+
+    public GetCalibrationOffsetGainCmdResult GetCalibrationOffsetGain(GetCalibrationOffsetGainCmdParams cmdParams)
+    {
+        return Execute<GetCalibrationOffsetGainCmdParams, GetCalibrationOffsetGainCmdResult>(cmdParams);
+    }
+
+    public GetConstantValueCmdResult GetConstantValue(GetConstantValueCmdParams cmdParams)
+    {
+        return Execute<GetConstantValueCmdParams, GetConstantValueCmdResult>(cmdParams);
+    }
+
+    public GetDataCmdResult GetData(GetDataCmdParams cmdParams)
+    {
+        return Execute<GetDataCmdParams, GetDataCmdResult>(cmdParams);
+    }
+
+    public GetArcParameterCmdResult GetArcConfig(GetArcParameterCmdParams cmdParams)
+    {
+        return Execute<GetArcParameterCmdParams, GetArcParameterCmdResult>(cmdParams);
+    }
+
     /// <summary>
     /// The parameter-based getters below pass the caller's object straight to Execute. That object
     /// alone decides the command's payload.
