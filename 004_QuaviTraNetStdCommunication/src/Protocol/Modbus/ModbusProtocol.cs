@@ -11,7 +11,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.Modbus;
 /// </summary>
 public class ModbusProtocol : IModbusProtocol, IDisposable
 {
-    private readonly IModbusSerialMaster _transmissioinLayer;
+    private readonly IModbusSerialMaster _modbusMaster;
 
     private byte _slaveAddress;
 
@@ -29,7 +29,7 @@ public class ModbusProtocol : IModbusProtocol, IDisposable
     /// </summary>
     public ModbusProtocol(IModbusSerialMaster transmissionLayer, byte slaveAddress)
     {
-        _transmissioinLayer = transmissionLayer;
+        _modbusMaster = transmissionLayer;
         _slaveAddress = slaveAddress;
     }
 
@@ -44,7 +44,7 @@ public class ModbusProtocol : IModbusProtocol, IDisposable
             lock (_communicationLock)
             {
                 //workaround: disposed objects are not reported and just silently be dead
-                if (_transmissioinLayer == null || _transmissioinLayer.Transport == null)
+                if (_modbusMaster == null || _modbusMaster.Transport == null)
                 {
                     return Array.Empty<ushort>();
                 }
@@ -54,22 +54,22 @@ public class ModbusProtocol : IModbusProtocol, IDisposable
                 var retries = 0;
                 // Retries of -1 means retry forever; otherwise the post-increment allows exactly
                 // Retries attempts, e.g. Retries 3 gives attempts with retries 1, 2, 3.
-                while (_transmissioinLayer?.Transport?.Retries == -1 ||
-                    _transmissioinLayer?.Transport?.Retries > retries++)
+                while (_modbusMaster?.Transport?.Retries == -1 ||
+                    _modbusMaster?.Transport?.Retries > retries++)
                 {
                     try
                     {
                         // Break is reached only on success, so result stays empty only when the
                         // loop never runs, e.g. Retries 0.
-                        result = _transmissioinLayer?.ReadHoldingRegisters(_slaveAddress, registerAddress, numberOfPoints);
+                        result = _modbusMaster?.ReadHoldingRegisters(_slaveAddress, registerAddress, numberOfPoints);
                         break;
                     }
                     catch (Exception)
                     {
                         // Rethrows only after the last allowed attempt; earlier failures are
                         // swallowed and the loop tries again.
-                        if (retries >= _transmissioinLayer?.Transport?.Retries &&
-                            _transmissioinLayer?.Transport?.Retries != -1)
+                        if (retries >= _modbusMaster?.Transport?.Retries &&
+                            _modbusMaster?.Transport?.Retries != -1)
                         {
                             throw;
                         }
@@ -91,25 +91,25 @@ public class ModbusProtocol : IModbusProtocol, IDisposable
             lock (_communicationLock)
             {
                 //workaround: disposed objects are not reported and just silently be dead
-                if (_transmissioinLayer == null || _transmissioinLayer.Transport == null)
+                if (_modbusMaster == null || _modbusMaster.Transport == null)
                 {
                     return Task.CompletedTask;
                 }
 
                 //workaround: https://github.com/NModbus4/NModbus4/issues/35#issuecomment-728409289
                 var retries = 0;
-                while (_transmissioinLayer?.Transport?.Retries == -1 ||
-                    _transmissioinLayer?.Transport?.Retries > retries++)
+                while (_modbusMaster?.Transport?.Retries == -1 ||
+                    _modbusMaster?.Transport?.Retries > retries++)
                 {
                     try
                     {
-                        _transmissioinLayer?.WriteSingleRegister(_slaveAddress, registerAddress, data);
+                        _modbusMaster?.WriteSingleRegister(_slaveAddress, registerAddress, data);
                         break;
                     }
                     catch (Exception)
                     {
-                        if (retries >= _transmissioinLayer?.Transport?.Retries &&
-                            _transmissioinLayer?.Transport?.Retries != -1)
+                        if (retries >= _modbusMaster?.Transport?.Retries &&
+                            _modbusMaster?.Transport?.Retries != -1)
                         {
                             throw;
                         }
@@ -132,25 +132,25 @@ public class ModbusProtocol : IModbusProtocol, IDisposable
             lock (_communicationLock)
             {
                 //workaround: disposed objects are not reported and just silently be dead
-                if (_transmissioinLayer == null || _transmissioinLayer.Transport == null)
+                if (_modbusMaster == null || _modbusMaster.Transport == null)
                 {
                     return Task.CompletedTask;
                 }
 
                 //workaround: https://github.com/NModbus4/NModbus4/issues/35#issuecomment-728409289
                 var retries = 0;
-                while (_transmissioinLayer?.Transport?.Retries == -1 ||
-                    _transmissioinLayer?.Transport?.Retries > retries++)
+                while (_modbusMaster?.Transport?.Retries == -1 ||
+                    _modbusMaster?.Transport?.Retries > retries++)
                 {
                     try
                     {
-                        _transmissioinLayer?.WriteMultipleRegisters(_slaveAddress, registerAddress, data);
+                        _modbusMaster?.WriteMultipleRegisters(_slaveAddress, registerAddress, data);
                         break;
                     }
                     catch (Exception)
                     {
-                        if (retries >= _transmissioinLayer?.Transport?.Retries &&
-                            _transmissioinLayer?.Transport?.Retries != -1)
+                        if (retries >= _modbusMaster?.Transport?.Retries &&
+                            _modbusMaster?.Transport?.Retries != -1)
                         {
                             throw;
                         }
@@ -174,8 +174,8 @@ public class ModbusProtocol : IModbusProtocol, IDisposable
         {
             if (disposing)
             {
-                _transmissioinLayer?.Transport?.Dispose();
-                _transmissioinLayer?.Dispose();
+                _modbusMaster?.Transport?.Dispose();
+                _modbusMaster?.Dispose();
             }
 
             _disposedValue = true;
