@@ -3,23 +3,23 @@ using QuaviTra.DataTypeConverter;
 namespace QuaviTra.NetStd.Communication.Protocol.Commands;
 
 /// <summary>
-///     Parameter class for <see cref="ECommandID.GetHaterPIDRegulationParameter" /> command.
+///     Parameter class for <see cref="ECommandID.GetHeaterPIDRegulationParameter" /> command.
 /// </summary>
-public class GetHaterPIDRegulationParameterCmdParams : EECmd0xEBParamBase<GetHaterPIDRegulationParameterCmdResult>
+public class GetHeaterPIDRegulationParameterCmdParams : EECmd0xEBParamBase<GetHeaterPIDRegulationParameterCmdResult>
 {
 	/// <summary>
 	/// 258 is 0x0102.
 	/// </summary>
-	public GetHaterPIDRegulationParameterCmdParams()
+	public GetHeaterPIDRegulationParameterCmdParams()
 		: base(8, 2, 258, 0, true)
 	{
 	}
 }
 
 /// <summary>
-///     Result class for <see cref="ECommandID.GetHaterPIDRegulationParameter" /> command.
+///     Result class for <see cref="ECommandID.GetHeaterPIDRegulationParameter" /> command.
 /// </summary>
-public class GetHaterPIDRegulationParameterCmdResult : EECmdResultBase
+public class GetHeaterPIDRegulationParameterCmdResult : EECmdResultBase
 {
 	public float P { get; private set; }
 	public float I { get; private set; }
