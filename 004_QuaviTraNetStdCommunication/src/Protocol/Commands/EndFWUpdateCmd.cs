@@ -14,7 +14,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
         public EndFWUpdateCmdParams() :
                     base(0xF1, 
                         2,
-                        Contants.BlockingTimes.BlockingTime5s, 
+                        Constants.BlockingTimes.BlockingTime5s, 
                         new byte[] { 0x5A })
         {
         }

@@ -17,7 +17,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
         public ExecBootloaderCmdParams(byte[] payload) :
                     base(0xF1, 
                             2,
-                            Contants.BlockingTimes.BlockingTime5s)
+                            Constants.BlockingTimes.BlockingTime5s)
         {
             // A null payload is treated as empty, so the frame then holds only function code 0x28.
             payload = payload ?? new byte[0];

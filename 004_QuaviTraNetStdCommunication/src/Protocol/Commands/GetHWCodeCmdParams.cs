@@ -9,7 +9,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
         #region c'tors/dtor
 
         public GetHWCodeCmdParams() :
-                    base(0x37, 1, Contants.BlockingTimes.BlockingTime500ms)
+                    base(0x37, 1, Constants.BlockingTimes.BlockingTime500ms)
         {
         }
 

@@ -17,7 +17,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
         public SendFWProgessInfoCmdParams(byte[] payload) :
                     base(0xF1, 
                             2,
-                            Contants.BlockingTimes.BlockingTime5s)
+                            Constants.BlockingTimes.BlockingTime5s)
         {
             // A null payload is treated as empty, leaving only function code 0x64 in the frame.
             payload = payload ?? new byte[0];

@@ -19,7 +19,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
         public SetEthernetAdapterConfCmdParams(byte[] macID, byte interfaceNr = 0)
             : base(0x26, 
                     1, 
-                    Contants.BlockingTimes.BlockingTime750ms)
+                    Constants.BlockingTimes.BlockingTime750ms)
         {
             if (null == macID || macID.Length != 6)
                 throw new ArgumentException("Array length must be 6", "macID");

@@ -29,7 +29,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
                                             byte interfaceNr = 0)
             : base(0x26,
                     1,
-                    Contants.BlockingTimes.BlockingTime750ms)
+                    Constants.BlockingTimes.BlockingTime750ms)
         {
             // All four addresses are required and checked even when dynamicIp is set, since every
             // field has a fixed place in the frame.

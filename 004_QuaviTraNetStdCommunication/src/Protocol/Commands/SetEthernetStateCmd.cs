@@ -18,7 +18,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
         public SetEthernetStateCmdParams(EthernetState state, byte interfaceNr = 0)
             : base(0x26,
                     1,
-                    Contants.BlockingTimes.BlockingTime750ms)
+                    Constants.BlockingTimes.BlockingTime750ms)
         {
             // Three header bytes plus the 4-byte state value give 7 bytes.
             this.CmdData = new byte[7];

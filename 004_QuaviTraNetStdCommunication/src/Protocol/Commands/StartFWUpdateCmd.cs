@@ -18,7 +18,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
         public StartFWUpdateCmdParams(UInt16 hwCode) :
                     base(0xF1, 
                         2,
-                        Contants.BlockingTimes.BlockingTime5s)
+                        Constants.BlockingTimes.BlockingTime5s)
         {
             // Function code 0x1E followed by the 16-bit hardware code at bytes 1..2.
             this.CmdData = new byte[3];

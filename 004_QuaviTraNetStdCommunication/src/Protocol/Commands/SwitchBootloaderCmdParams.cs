@@ -18,7 +18,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
         public SwitchBootloaderCmdParams(UInt16 hwCode) :
                     base(0xF1, 
                             2,
-                            Contants.BlockingTimes.BlockingTime5s)
+                            Constants.BlockingTimes.BlockingTime5s)
         {
             // Same layout as the start-update frame: function code 0x0A, then the 16-bit hardware
             // code at bytes 1..2, 3 bytes in all.

@@ -37,7 +37,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
         public UploadBlockCmdParams(byte memID, uint startAddr, byte[] blockData) :
                     base(0xF1, 
                             2,
-                            Contants.BlockingTimes.BlockingTime5s)
+                            Constants.BlockingTimes.BlockingTime5s)
         {
             // Header layout: 0x32, memory ID, 4-byte start address at 2, 16-bit block length at 6,
             // CRC16 Modbus of the block at 8.

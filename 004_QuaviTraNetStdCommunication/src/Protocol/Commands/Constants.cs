@@ -3,7 +3,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
     /// <summary>
     /// Constants of the EE31 commands
     /// </summary>
-    public static class Contants
+    public static class Constants
     {
         /// <summary>
         /// Timeouts in milliseconds of commands that keep the device busy
