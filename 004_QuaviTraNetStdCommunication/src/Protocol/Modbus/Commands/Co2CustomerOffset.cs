@@ -11,7 +11,7 @@ public class Co2CustomerOffset
     /// <param name="modbus"></param>
     /// <param name="offset"></param>
     /// <returns></returns>
-    public static async Task SetCostumerCo2Offset(IModbusProtocol modbus, Int16 offset)
+    public static async Task SetCustomerCo2Offset(IModbusProtocol modbus, Int16 offset)
     {
         // The cast keeps the two's-complement bits, so -5 is sent as 65531 and read back as -5 by
         // the getter.
@@ -23,7 +23,7 @@ public class Co2CustomerOffset
     /// </summary>
     /// <param name="modbus"></param>
     /// <returns></returns>
-    public static async Task<Int16> GetCostumerCo2Offset(IModbusProtocol modbus)
+    public static async Task<Int16> GetCustomerCo2Offset(IModbusProtocol modbus)
     {
         var data = await modbus.ReadAsync(_co2OffsetAddress, 1);
         // Reverses the setter cast, so register values above 32767 become negative.

@@ -31,7 +31,7 @@ public class SensorSettingsFeature : FeatureBase, ISensorSettingsFeature
 
     public async Task<Int16> GetCustomerCo2OffsetAsync()
     {
-        return await Co2CustomerOffset.GetCostumerCo2Offset(_transmission);
+        return await Co2CustomerOffset.GetCustomerCo2Offset(_transmission);
     }
 
     public async Task<ushort> GetMeasurementIntervalAsync()
@@ -57,7 +57,7 @@ public class SensorSettingsFeature : FeatureBase, ISensorSettingsFeature
     /// </summary>
     public async Task SetCustomerCo2OffsetAsync(Int16 offset)
     {
-        await Co2CustomerOffset.SetCostumerCo2Offset(_transmission, offset);
+        await Co2CustomerOffset.SetCustomerCo2Offset(_transmission, offset);
         await ContinouseMeasurement.StartContiniouseModeAsync(_transmission);
     }
 
