@@ -68,11 +68,11 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.Validation
                     lowerValue = lowerBoundPropertyInfo.GetValue(validationContext.ObjectInstance);
                 }
 
-                var uppierBoundPropertyInfo = type.GetProperty(upperBoundPropertyName);
-                object? uppierValue = null;
-                if (uppierBoundPropertyInfo != null)
+                var upperBoundPropertyInfo = type.GetProperty(upperBoundPropertyName);
+                object? upperValue = null;
+                if (upperBoundPropertyInfo != null)
                 {
-                    uppierValue = uppierBoundPropertyInfo.GetValue(validationContext.ObjectInstance);
+                    upperValue = upperBoundPropertyInfo.GetValue(validationContext.ObjectInstance);
                 }
 
                 // An inactive switch skips validation entirely, before the null and type checks.
@@ -103,7 +103,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.Validation
                 {
                     if(lowerValue is IComparable lowerComparer)
                     {
-                        if (uppierValue is IComparable upperComparer)
+                        if (upperValue is IComparable upperComparer)
                         {
                             // CompareTo below 1 means less than or equal, so both bounds are
                             // inclusive; e.g. bounds 0 and 10 accept 0 and 10.
@@ -119,12 +119,12 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.Validation
                                     // configured specifier.
                                     var localizedFormat = "{0:" + ErrorMessageValueFormat + "}";
                                     lower = string.Format(LocalizeDictionary.Instance.Culture, localizedFormat, lowerValue);
-                                    upper = string.Format(LocalizeDictionary.Instance.Culture, localizedFormat, uppierValue);
+                                    upper = string.Format(LocalizeDictionary.Instance.Culture, localizedFormat, upperValue);
                                 }
                                 else
                                 {
                                     lower = lowerValue.ToString();
-                                    upper = uppierValue.ToString();
+                                    upper = upperValue.ToString();
                                 }
                                 return new ValidationResult(string.Empty);
                             }

@@ -149,11 +149,11 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.Validation
                     lowerValue = lowerBoundPropertyInfo.GetValue(validationContext.ObjectInstance);
                 }
 
-                var uppierBoundPropertyInfo = type.GetProperty(upperBoundPropertyName);
-                object? uppierValue = null;
-                if (uppierBoundPropertyInfo != null)
+                var upperBoundPropertyInfo = type.GetProperty(upperBoundPropertyName);
+                object? upperValue = null;
+                if (upperBoundPropertyInfo != null)
                 {
-                    uppierValue = uppierBoundPropertyInfo.GetValue(validationContext.ObjectInstance);
+                    upperValue = upperBoundPropertyInfo.GetValue(validationContext.ObjectInstance);
                 }
 
                 // Summation example: Hours 1 plus a minutes property of 30 gives 3600 + 1800 =
@@ -183,7 +183,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.Validation
                 }
 
                 // Both bounds must be TimeSpan; otherwise a FormatException is thrown below.
-                if (lowerValue is TimeSpan lower && uppierValue is TimeSpan upper)
+                if (lowerValue is TimeSpan lower && upperValue is TimeSpan upper)
                 {
                     double lowerSeconds = lower.TotalSeconds;
                     double upperSeconds = upper.TotalSeconds;
