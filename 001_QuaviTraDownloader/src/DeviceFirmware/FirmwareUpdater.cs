@@ -233,7 +233,7 @@ public static class FirmwareUpdater
                         case BlockType.ProgressInformation:
                             {
                                 // Send progress information
-                                IEECommandResult sendInfoResult = await ee31.SendFWProgressInfoAsync(new SendFWProgessInfoCmdParams(payload)).ConfigureAwait(false);
+                                IEECommandResult sendInfoResult = await ee31.SendFWProgressInfoAsync(new SendFWProgressInfoCmdParams(payload)).ConfigureAwait(false);
                                 if (sendInfoResult.Code != EECmdResultCode.Success)
                                 {
                                     FirmwareUpdateException.Throw(1, (int)bd.BlockType, sendInfoResult.Code);

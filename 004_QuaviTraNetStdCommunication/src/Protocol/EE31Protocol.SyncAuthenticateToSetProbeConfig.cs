@@ -52,9 +52,9 @@ internal partial class EE31Protocol : IEE31Protocol, IEECommProtocol
         return Execute<ExecBootloaderCmdParams, EECmdResultBase>(cmdParams);
     }
 
-    public IEECommandResult SendFWProgressInfo(SendFWProgessInfoCmdParams cmdParams)
+    public IEECommandResult SendFWProgressInfo(SendFWProgressInfoCmdParams cmdParams)
     {
-        return Execute<SendFWProgessInfoCmdParams, EECmdResultBase>(cmdParams);
+        return Execute<SendFWProgressInfoCmdParams, EECmdResultBase>(cmdParams);
     }
 
     public IEECommandResult FactoryReset(FactoryResetCmdParams cmdParams)

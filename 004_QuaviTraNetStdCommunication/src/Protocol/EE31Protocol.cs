@@ -736,9 +736,9 @@ namespace QuaviTra.NetStd.Communication.Protocol
         {
             return await ExecuteAsync<ExecBootloaderCmdParams, EECmdResultBase>(cmdParams).ConfigureAwait(false);
         }
-        public async Task<IEECommandResult> SendFWProgressInfoAsync(SendFWProgessInfoCmdParams cmdParams)
+        public async Task<IEECommandResult> SendFWProgressInfoAsync(SendFWProgressInfoCmdParams cmdParams)
         {
-            return await ExecuteAsync<SendFWProgessInfoCmdParams, EECmdResultBase>(cmdParams).ConfigureAwait(false);
+            return await ExecuteAsync<SendFWProgressInfoCmdParams, EECmdResultBase>(cmdParams).ConfigureAwait(false);
         }
 
         public async Task<IEECommandResult> FactoryResetAsync(FactoryResetCmdParams cmdParams)

@@ -941,7 +941,7 @@ namespace QuaviTra.NetStd.Communication.Protocol
         /// </summary>
         /// <param name="cmdParams"></param>
         /// <returns></returns>
-        Task<IEECommandResult> SendFWProgressInfoAsync(SendFWProgessInfoCmdParams cmdParams);
+        Task<IEECommandResult> SendFWProgressInfoAsync(SendFWProgressInfoCmdParams cmdParams);
 
         /// <summary>
         /// Asynchronously End the FW Update
@@ -1901,7 +1901,7 @@ namespace QuaviTra.NetStd.Communication.Protocol
         /// </summary>
         /// <param name="cmdParams"></param>
         /// <returns></returns>
-        IEECommandResult SendFWProgressInfo(SendFWProgessInfoCmdParams cmdParams);
+        IEECommandResult SendFWProgressInfo(SendFWProgressInfoCmdParams cmdParams);
 
         /// <summary>
         /// End the FW Update

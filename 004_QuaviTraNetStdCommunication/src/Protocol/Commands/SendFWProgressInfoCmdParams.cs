@@ -5,16 +5,16 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
     /// <summary>
     /// Parameter class for command "Start Update" 0xf1 with function code 0x64.
     /// </summary>
-    public class SendFWProgessInfoCmdParams : EECmdParamBase
+    public class SendFWProgressInfoCmdParams : EECmdParamBase
     {
         /////////////////////////////////////////////////
         #region c'tors/dtor
 
         /// <summary>
-        /// Create new parameter set for command SendFWProgessInfoCmd.
+        /// Create new parameter set for command SendFWProgressInfoCmd.
         /// </summary>
         /// <param name="payload">Payload for device, can be null or an array.</param>
-        public SendFWProgessInfoCmdParams(byte[] payload) :
+        public SendFWProgressInfoCmdParams(byte[] payload) :
                     base(0xF1, 
                             2,
                             Constants.BlockingTimes.BlockingTime5s)
