@@ -23,7 +23,7 @@ namespace QuaviTra.NetStd.Devices.I2C
         {
             // Periodic measurement is started on a background task, so the constructor returns
             // before the command is sent and any failure in it is not observed here.
-            Task.Run(async () => { await StartPeriodicMeasuement.WriteAsync(i2c); });
+            Task.Run(async () => { await StartPeriodicMeasurement.WriteAsync(i2c); });
         }
 
         public IConstantCurrentHeatingFeature ConstantCurrentHeating
@@ -148,7 +148,7 @@ namespace QuaviTra.NetStd.Devices.I2C
             await QuaviTra.NetStd.Communication.Protocol.I2C.Commands.MeasurementInterval.WriteAsync(I2c,
                 measurementInterval.Value);
             await SoftReset.WriteAsync(I2c);
-            await StartPeriodicMeasuement.WriteAsync(I2c);
+            await StartPeriodicMeasurement.WriteAsync(I2c);
         }
 
         private async Task<IReadOnlyDictionary<MVCode, double>> ReadPeriodicMeasurementDataAsync()

@@ -265,7 +265,7 @@ namespace QuaviTra.NetStd.Devices.I2C
         /// </summary>
         public async Task SetPeriodicMeasurement()
         {
-            await StartPeriodicMeasuement.WriteAsync(I2c);
+            await StartPeriodicMeasurement.WriteAsync(I2c);
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace QuaviTra.NetStd.Devices.I2C
         {
             // Fire-and-forget: the constructor does not wait for this write, and any exception it
             // throws stays inside the unobserved task.
-            Task.Run(async () => await StartPeriodicMeasuement.WriteAsync(i2c));
+            Task.Run(async () => await StartPeriodicMeasurement.WriteAsync(i2c));
         }
 
         public IMeasurementModeComplexFeature MeasurementModeComplex

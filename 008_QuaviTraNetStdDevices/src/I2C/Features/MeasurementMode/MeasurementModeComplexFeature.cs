@@ -125,7 +125,7 @@ namespace QuaviTra.NetStd.Devices.I2C.Features.MeasurementMode
         /// </summary>
         public async Task StartPeriodicMeasurementWithCurrentSettingsAsync()
         {
-            await StartPeriodicMeasuement.WriteAsync(this.I2C);
+            await StartPeriodicMeasurement.WriteAsync(this.I2C);
         }
     }
 }

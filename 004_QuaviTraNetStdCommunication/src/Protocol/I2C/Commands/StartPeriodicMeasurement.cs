@@ -1,6 +1,6 @@
 namespace QuaviTra.NetStd.Communication.Protocol.I2C.Commands
 {
-    public class StartPeriodicMeasuement
+    public class StartPeriodicMeasurement
     {
         private static readonly byte[] _cmd = new byte[] { 0x20, 0x1E };
 
