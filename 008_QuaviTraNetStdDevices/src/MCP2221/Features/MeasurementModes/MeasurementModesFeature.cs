@@ -18,7 +18,7 @@ public class MeasurementModesFeature : FeatureBase,IMeasurementModesFeature
 
     public async Task<bool> IsCurrentModeContiniouse()
     {
-        return await ContinouseMeasurement.CheckIfCurrentModeIsContiniouse(_transmission);
+        return await ContinuousMeasurement.CheckIfCurrentModeIsContiniouse(_transmission);
     }
 
     public async Task<bool> IsCurrentModeSingleShot()
@@ -28,7 +28,7 @@ public class MeasurementModesFeature : FeatureBase,IMeasurementModesFeature
 
     public async Task SetContiniouseMeasurement()
     {
-        await ContinouseMeasurement.StartContiniouseModeAsync(_transmission);
+        await ContinuousMeasurement.StartContiniouseModeAsync(_transmission);
     }
 
     public async Task SetSingleShotMeasurement()

@@ -1,6 +1,6 @@
 namespace QuaviTra.NetStd.Communication.Protocol.Modbus.Commands;
 
-public class ContinouseMeasurement
+public class ContinuousMeasurement
 {
     private static ushort _measurementModeRegisterAddress = 504;
 
