@@ -161,7 +161,7 @@ internal class MCP2221Port : IMCP2221Port
     /// <summary>
     /// Gets the modbus protocol.
     /// </summary>
-    protected IModbusProtocol ModbusPrototcol
+    protected IModbusProtocol ModbusProtocol
     {
         get
         {
@@ -262,7 +262,7 @@ internal class MCP2221Port : IMCP2221Port
     {
         // If the port is not yet initialized, it is set up and scanned first. The method returns
         // false when no device answers.
-        if (McpComplexDevice == null || ModbusPrototcol == null || MobusSerialMaster == null)
+        if (McpComplexDevice == null || ModbusProtocol == null || MobusSerialMaster == null)
         {
             await this.CloseAsync();
             await this.InitModbus(this.CurrentTransportMode);
@@ -299,7 +299,7 @@ internal class MCP2221Port : IMCP2221Port
             // The transport is closed before the protocol and device are disposed. The handle is
             // zeroed last.
             MCP2221_Port_Helper.Close(this.Handle, this.SerialPort, this.MobusSerialMaster);
-            this.ModbusPrototcol?.Dispose();
+            this.ModbusProtocol?.Dispose();
             this.McpComplexDevice?.Dispose();
             this.McpComplexDevice = null;
             this.Handle = IntPtr.Zero;
@@ -336,7 +336,7 @@ internal class MCP2221Port : IMCP2221Port
             }
 
             // for scanning use hardcoded slave address
-            this.ModbusPrototcol = new ModbusProtocol(this.MobusSerialMaster, SlaveAddress);
+            this.ModbusProtocol = new ModbusProtocol(this.MobusSerialMaster, SlaveAddress);
 
             return this.CurrentTransportMode == mode;
         });
@@ -349,7 +349,7 @@ internal class MCP2221Port : IMCP2221Port
         // are repeated.
         await CloseAsync();
         await InitModbus(this.CurrentTransportMode);
-        var mcp = await DeviceScan.StartMcp2221Async(this.ModbusPrototcol);
+        var mcp = await DeviceScan.StartMcp2221Async(this.ModbusProtocol);
         if (mcp != null && mcp.Modbus?.Length > 0)
         {
             var device = await EEDeviceFactory.CreateDeviceAsync(mcp.Modbus.FirstOrDefault().ModbusProtocol);
