@@ -120,8 +120,8 @@ public class TransmitterViewModel : NotifyPropertyChanged
 
   public long AtaiRetries
   {
-    get => ataliRetries;
-    set => SetProperty(ref ataliRetries, value);
+    get => ataiRetries;
+    set => SetProperty(ref ataiRetries, value);
   }
 
   public long TotalTxDur
@@ -219,7 +219,7 @@ public class TransmitterViewModel : NotifyPropertyChanged
   private long upTime;
   private long rssiPct;
   private long rssiVal;
-  private long ataliRetries;
+  private long ataiRetries;
   private long totalTxDur;
   private long age;
   private long updateIntervalSecs;
