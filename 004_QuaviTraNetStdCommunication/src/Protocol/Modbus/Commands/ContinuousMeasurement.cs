@@ -9,7 +9,7 @@ public class ContinuousMeasurement
     /// </summary>
     /// <param name="modbus"></param>
     /// <returns></returns>
-    public static async Task<bool> CheckIfCurrentModeIsContiniouse(IModbusProtocol modbus)
+    public static async Task<bool> CheckIfCurrentModeIsContinuous(IModbusProtocol modbus)
     {
         // Only bit 0 of the mode register counts: clear means continuous, set means single shot;
         // the other bits are ignored.
@@ -21,7 +21,7 @@ public class ContinuousMeasurement
     /// </summary>
     /// <param name="modbus"></param>
     /// <returns></returns>
-    public static async Task StartContiniouseModeAsync(IModbusProtocol modbus)
+    public static async Task StartContinuousModeAsync(IModbusProtocol modbus)
     {
         // Writes the whole register to 0, clearing any other bits too.
         await modbus.WriteAsync(_measurementModeRegisterAddress, 0x00);

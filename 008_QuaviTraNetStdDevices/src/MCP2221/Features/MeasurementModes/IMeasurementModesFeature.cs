@@ -8,9 +8,9 @@ namespace QuaviTra.NetStd.Devices.MCP2221.Features.MeasurementModes
     public interface IMeasurementModesFeature
     {
         Task SetSingleShotMeasurement();
-        Task SetContiniouseMeasurement();
+        Task SetContinuousMeasurement();
         Task<bool> IsCurrentModeSingleShot();
-        Task<bool> IsCurrentModeContiniouse();
+        Task<bool> IsCurrentModeContinuous();
         Task<bool> AreNewSingleShotDataAvailableAsync();
         /// <summary>
         /// If waitForData is true, the call waits for new data before returning.

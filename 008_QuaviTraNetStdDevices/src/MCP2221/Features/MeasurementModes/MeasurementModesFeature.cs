@@ -16,9 +16,9 @@ public class MeasurementModesFeature : FeatureBase,IMeasurementModesFeature
         return await SingleShotMeasurement.AreNewSingleShotDataAvailableAsync(_transmission);
     }
 
-    public async Task<bool> IsCurrentModeContiniouse()
+    public async Task<bool> IsCurrentModeContinuous()
     {
-        return await ContinuousMeasurement.CheckIfCurrentModeIsContiniouse(_transmission);
+        return await ContinuousMeasurement.CheckIfCurrentModeIsContinuous(_transmission);
     }
 
     public async Task<bool> IsCurrentModeSingleShot()
@@ -26,9 +26,9 @@ public class MeasurementModesFeature : FeatureBase,IMeasurementModesFeature
        return await SingleShotMeasurement.CheckIfCurrentModeIsSingleShotAsync(_transmission);
     }
 
-    public async Task SetContiniouseMeasurement()
+    public async Task SetContinuousMeasurement()
     {
-        await ContinuousMeasurement.StartContiniouseModeAsync(_transmission);
+        await ContinuousMeasurement.StartContinuousModeAsync(_transmission);
     }
 
     public async Task SetSingleShotMeasurement()

@@ -49,7 +49,7 @@ public class SensorSettingsFeature : FeatureBase, ISensorSettingsFeature
         }
         await Co2Coefficient.SetCo2Coefficient(_transmission, coefficient);
         // Runs only if the write succeeded; a failed write leaves the current mode unchanged.
-        await ContinuousMeasurement.StartContiniouseModeAsync(_transmission);
+        await ContinuousMeasurement.StartContinuousModeAsync(_transmission);
     }
 
     /// <summary>
@@ -58,7 +58,7 @@ public class SensorSettingsFeature : FeatureBase, ISensorSettingsFeature
     public async Task SetCustomerCo2OffsetAsync(Int16 offset)
     {
         await Co2CustomerOffset.SetCustomerCo2Offset(_transmission, offset);
-        await ContinuousMeasurement.StartContiniouseModeAsync(_transmission);
+        await ContinuousMeasurement.StartContinuousModeAsync(_transmission);
     }
 
     public async Task SetMeasurementIntervalAsync(ushort interval)
@@ -71,6 +71,6 @@ public class SensorSettingsFeature : FeatureBase, ISensorSettingsFeature
         }
 
         await MeasurementInterval.SetMeasurementInterval(_transmission, interval);
-        await ContinuousMeasurement.StartContiniouseModeAsync(_transmission);
+        await ContinuousMeasurement.StartContinuousModeAsync(_transmission);
     }
 }
