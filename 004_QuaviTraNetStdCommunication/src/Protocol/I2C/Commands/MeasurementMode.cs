@@ -76,18 +76,18 @@ namespace QuaviTra.NetStd.Communication.Protocol.I2C.Commands
 
         private static async Task<Frequency> GetFrequency(II2CProtocol i2c)
         {
-            byte[] _freqHighCmd = new byte[] { 0x72, 0xA7, 0x10 };
-            byte[] _freqLowCmd = new byte[] { 0x72, 0xA7, 0x11 };
+            byte[] _freqLowCmd = new byte[] { 0x72, 0xA7, 0x10 };
+            byte[] _freqHighCmd = new byte[] { 0x72, 0xA7, 0x11 };
 
-            byte[] freqHighByte = await i2c.ReadAsync(_freqHighCmd, 1, false);
             byte[] freqLowByte = await i2c.ReadAsync(_freqLowCmd, 1, false);
+            byte[] freqHighByte = await i2c.ReadAsync(_freqHighCmd, 1, false);
             // The first read byte becomes the low byte of the little-endian Int16 under
             // BitConverter on a little-endian host.
-            var freqHighValue = BitConverter.ToInt16(new byte[] { freqHighByte[0], freqLowByte[0] }, 0);
+            var freqValue = BitConverter.ToInt16(new byte[] { freqLowByte[0], freqHighByte[0] }, 0);
 
             // Counts 50 ms steps giving the period in seconds: 40 gives 2 s, mapped to Half a
             // reading per second.
-            var freq = freqHighValue * 0.05;
+            var freq = freqValue * 0.05;
             // Exact double comparison: 2 * 0.05 is 0.1, but 5 * 0.05 is 0.25 and 10 * 0.05 is 0.5,
             // so these match; any other count gives Unknown.
             return freq switch
