@@ -3228,7 +3228,7 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer
             ByteConverter.CopyToArray(busAddr, reply, 0);
             reply[2] = cmd;
             reply[3] = (byte)(1 + bytesAfterACK);
-            reply[4] = 0x06;   // Ack;
+            reply[4] = EEConstants.EE31_ACK;
             return reply;
         }
 
@@ -3249,7 +3249,7 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer
             ByteConverter.CopyToArray(busAddr, reply, 0);
             reply[2] = cmd;
             reply[3] = 2;
-            reply[4] = 0x15;   // Nak
+            reply[4] = EEConstants.EE31_NAK;
             reply[5] = (byte)error;           // NAK Code
             return reply;
         }

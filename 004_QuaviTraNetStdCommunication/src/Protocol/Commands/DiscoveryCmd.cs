@@ -87,7 +87,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
 
             // The 0x04 case applies only to a reply of exactly 5 bytes. 0x06 applies at any
             // length.
-            if ((responseData.Response.Length >= 1 && responseData.Response[0]== 0x06)
+            if ((responseData.Response.Length >= 1 && responseData.Response[0]== EEConstants.EE31_ACK)
                 || (responseData.Response.Length == 5  && responseData.Response[0] == 0x04))
             {   // If there is ACK or Termination, we skip the first byte (comment of the EE31 protocol V2.4 Aug 2017 p22,p30)
                 modelText = StringHelper.ExtractStringContent(responseData.Response, 1, responseData.Response.Length - 1);

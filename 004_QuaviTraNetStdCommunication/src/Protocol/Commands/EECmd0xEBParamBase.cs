@@ -83,7 +83,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
             ByteConverter.CopyToArray(busAddr, cmdBuffer, 0);
             cmdBuffer[2] = cmd;
             cmdBuffer[3] = (byte)(2 + payloadLen);
-            cmdBuffer[4] = 0x06;
+            cmdBuffer[4] = EEConstants.EE31_ACK;
             cmdBuffer[5] = 0;
             System.Array.Copy(CmdData, _signature.Length, cmdBuffer, 6, payloadLen);
 
