@@ -42,7 +42,7 @@ namespace QuaviTra.NetStd.Communication.Protocol
         /// a third argument, 750, which GetCommunicationParamsAsync does not pass.
         /// </summary>
         public async Task<GetDefaultBusProtCmdResult> GetDefaultBusProtocolAsync(byte? portNr = null) =>
-            await ExecuteAsync<EECmdParamBase, GetDefaultBusProtCmdResult>(new EECmdParamBase(230, 1, 750, portNr.HasValue ? new[] { portNr.Value } : null));
+            await ExecuteAsync<EECmdParamBase, GetDefaultBusProtCmdResult>(new EECmdParamBase(230, 1, Constants.BlockingTimes.BlockingTime750ms, portNr.HasValue ? new[] { portNr.Value } : null));
 
         public async Task<GetErrorCmdResult> GetDeviceErrorListAsync(GetErrorCmdParams cmdParams) =>
             await ExecuteAsync<GetErrorCmdParams, GetErrorCmdResult>(cmdParams);

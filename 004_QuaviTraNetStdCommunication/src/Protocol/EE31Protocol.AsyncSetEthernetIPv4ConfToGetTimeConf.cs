@@ -553,7 +553,7 @@ internal partial class EE31Protocol : IEE31Protocol, IEECommProtocol
         // Command 229, sub-code 1. The third argument, 750, is passed to the command constructor
         // along with the payload. The port byte is appended only when given, so the payload is
         // [protocol] or [protocol, port].
-        return await ExecuteAsync<EECmdParamBase, EECmdResultBase>(new(229, 0x01, 750,
+        return await ExecuteAsync<EECmdParamBase, EECmdResultBase>(new(229, 0x01, Constants.BlockingTimes.BlockingTime750ms,
             portNr == null ? [(byte)protocolID] : [(byte)protocolID, portNr.Value]));
     }
 

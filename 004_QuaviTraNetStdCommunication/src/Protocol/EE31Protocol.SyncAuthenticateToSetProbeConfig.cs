@@ -110,7 +110,7 @@ internal partial class EE31Protocol : IEE31Protocol, IEECommProtocol
     {
         // With no port number the command carries no payload, so the device answers for its
         // default port. The additional constructor arguments are passed through exactly as given.
-        return this.Execute<EECmdParamBase, GetDefaultBusProtCmdResult>(new EECmdParamBase(0xe6, 1, 750, (portNr != null) ? [ (byte)portNr ] : null));
+        return this.Execute<EECmdParamBase, GetDefaultBusProtCmdResult>(new EECmdParamBase(0xe6, 1, Constants.BlockingTimes.BlockingTime750ms, (portNr != null) ? [ (byte)portNr ] : null));
     }
 
     public GetErrorCmdResult GetDeviceErrorList(GetErrorCmdParams cmdParams)

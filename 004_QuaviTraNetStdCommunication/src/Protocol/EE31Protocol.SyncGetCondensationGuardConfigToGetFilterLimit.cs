@@ -460,7 +460,7 @@ namespace QuaviTra.NetStd.Communication.Protocol
             // (byte)protocolID, (byte)portNr }. The 0xE5 command with sub-byte 0x01 is passed a
             // wait value of 750 here, unlike the other commands built in this file.
             return Execute<EECmdParamBase, EECmdResultBase>(
-                new EECmdParamBase(0xE5, 0x01, 750, (portNr == null) ?
+                new EECmdParamBase(0xE5, 0x01, Constants.BlockingTimes.BlockingTime750ms, (portNr == null) ?
                 new byte[]{ (byte)protocolID } :
                 new byte[]{ (byte)protocolID, (byte)portNr }));
         }

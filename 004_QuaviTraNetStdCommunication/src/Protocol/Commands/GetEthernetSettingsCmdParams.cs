@@ -6,7 +6,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
     public class GetEthernetSettingsCmdParams : EECmdParamBase
     {
         protected internal GetEthernetSettingsCmdParams(byte interfaceNr, byte dataType, byte ipType)
-            : base((byte)PICmd.GetValue, 1, 750)
+            : base((byte)PICmd.GetValue, 1, Constants.BlockingTimes.BlockingTime750ms)
         {
             // Only data type 2 carries ipType. Every request starts with 0, then the interface
             // number, then the data type.
