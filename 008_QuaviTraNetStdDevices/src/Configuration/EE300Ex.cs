@@ -268,7 +268,7 @@ namespace QuaviTra.NetStd.Devices.Configuration
 						MVClass.HumidityRelative,
 						new SelfAdjustment
 						{
-							CmdWrite = 115,
+							CmdWrite = CmdReadWrite.CalibrationHMC,
 							MVCode = (MVCode)1,
 							CmdRead = 107,
 							AddressOffset = 6292,

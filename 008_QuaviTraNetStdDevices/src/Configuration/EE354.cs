@@ -227,7 +227,7 @@ namespace QuaviTra.NetStd.Devices.Configuration
 				{
 					[MVClass.FrostpointTemperature] = new SelfAdjustment
 					{
-						CmdWrite = 111,
+						CmdWrite = CmdReadWrite.CalibrationTDewPoint,
 						MVCode = MVCode.LowerOutputLimit,
 						CmdRead = 107,
 						AddressOffset = 437,

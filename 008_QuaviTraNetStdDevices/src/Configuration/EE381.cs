@@ -234,7 +234,7 @@ internal class EE381 : DeviceConfigurationBase
                 {
                     MVClass.Temperature, new SelfAdjustment
                     {
-                        CmdWrite = 115, // CmdWriteEE310Adjust
+                        CmdWrite = CmdReadWrite.CalibrationHMC, // CmdWriteEE310Adjust
                         MVCode = MVCode.Temperature,
                         CmdRead = 107,
                         AddressOffset = 180,

@@ -143,7 +143,7 @@ internal class TDS501 : EE355
     {
       [MVClass.DewPoint] = new SelfAdjustmentTDS
       {
-        CmdWrite = 0x6F,
+        CmdWrite = CmdReadWrite.CalibrationTDewPoint,
         MVCode = MVCode.DewPointTemperature,
         MVCodeRead = MVCode.DewPointTemperatureDirectMeasured,
         SupportsCmd63Reset = true,
