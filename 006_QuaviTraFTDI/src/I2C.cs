@@ -186,7 +186,7 @@ namespace QuaviTra.FTDI
             if (mpsse.DeviceType == FTDI.FT_DEVICE.FT_DEVICE_232H)
             {
                 // clock out address byte
-                mpsseData.Add(0x11);
+                mpsseData.Add(LibDefines.MsbFallingEdgeClockByteOut);
                 mpsseData.Add(0x00);
                 mpsseData.Add(0x00);
                 mpsseData.Add(address);
@@ -198,7 +198,7 @@ namespace QuaviTra.FTDI
                 mpsseData.Add(b);
                 mpsseData.Add(dir);
                 // 0x22 with length 0 reads a single bit, the acknowledge slot after the byte.
-                mpsseData.Add(0x22);
+                mpsseData.Add(LibDefines.MsbRisingEdgeClockBitIn);
                 mpsseData.Add(0x00);
             }
             else
@@ -210,7 +210,7 @@ namespace QuaviTra.FTDI
                 mpsseData.Add(dir);
 
                 // clock out address byte
-                mpsseData.Add(0x11);
+                mpsseData.Add(LibDefines.MsbFallingEdgeClockByteOut);
                 mpsseData.Add(0x00);
                 mpsseData.Add(0x00);
                 mpsseData.Add(address);
@@ -223,7 +223,7 @@ namespace QuaviTra.FTDI
                 mpsseData.Add(0x80);
                 mpsseData.Add(b);
                 mpsseData.Add(dir);
-                mpsseData.Add(0x22);
+                mpsseData.Add(LibDefines.MsbRisingEdgeClockBitIn);
                 mpsseData.Add(0x00);
             }
 
@@ -263,7 +263,7 @@ namespace QuaviTra.FTDI
             if (mpsse.DeviceType == FTDI.FT_DEVICE.FT_DEVICE_232H)
             {
                 // clock out data byte
-                mpsseData.Add(0x11);
+                mpsseData.Add(LibDefines.MsbFallingEdgeClockByteOut);
                 mpsseData.Add(0x00);
                 mpsseData.Add(0x00);
                 mpsseData.Add(dataByteToSend);
@@ -274,7 +274,7 @@ namespace QuaviTra.FTDI
                 mpsseData.Add(0x80);
                 mpsseData.Add(b);
                 mpsseData.Add(dir);
-                mpsseData.Add(0x22);
+                mpsseData.Add(LibDefines.MsbRisingEdgeClockBitIn);
                 mpsseData.Add(0x00);
             }
             else
@@ -286,7 +286,7 @@ namespace QuaviTra.FTDI
                 mpsseData.Add(dir);
 
                 // clock out data byte
-                mpsseData.Add(0x11);
+                mpsseData.Add(LibDefines.MsbFallingEdgeClockByteOut);
                 mpsseData.Add(0x00);
                 mpsseData.Add(0x00);
                 mpsseData.Add(dataByteToSend);
@@ -297,7 +297,7 @@ namespace QuaviTra.FTDI
                 mpsseData.Add(0x80);
                 mpsseData.Add(b);
                 mpsseData.Add(dir);
-                mpsseData.Add(0x22);
+                mpsseData.Add(LibDefines.MsbRisingEdgeClockBitIn);
                 mpsseData.Add(0x00);
             }
 
@@ -334,10 +334,10 @@ namespace QuaviTra.FTDI
             {
                 // 0x20 with length zero reads one data byte; 0x13 then clocks out one bit, and
                 // that bit is the acknowledge.
-                mpsseData.Add(0x20);
+                mpsseData.Add(LibDefines.MsbRisingEdgeClockByteIn);
                 mpsseData.Add(0x00);
                 mpsseData.Add(0x00);
-                mpsseData.Add(0x13);
+                mpsseData.Add(LibDefines.MsbFallingEdgeClockBitOut);
                 mpsseData.Add(0x00);
                 // Sending 0x00 acknowledges and asks for another byte; 0xFF leaves the line high,
                 // which tells the device that reading is over.
@@ -366,7 +366,7 @@ namespace QuaviTra.FTDI
                 mpsseData.Add(b);
                 mpsseData.Add(dir);
 
-                mpsseData.Add(0x20);
+                mpsseData.Add(LibDefines.MsbRisingEdgeClockByteIn);
                 mpsseData.Add(0x00);
                 mpsseData.Add(0x00);
 
@@ -375,7 +375,7 @@ namespace QuaviTra.FTDI
                 mpsseData.Add(0x80);
                 mpsseData.Add(b);
                 mpsseData.Add(dir);
-                mpsseData.Add(0x13);
+                mpsseData.Add(LibDefines.MsbFallingEdgeClockBitOut);
                 mpsseData.Add(0x00);
                 if (ack)
                 {

@@ -89,7 +89,7 @@ namespace QuaviTra.FTDI
 
             byte gpioDat, gpioDir;
             // The divisor goes out low byte first; the default 0x1770 is sent as 0x70, 0x17.
-            uint clockDiv = customClockDivisor ?? 0x1770;
+            uint clockDiv = customClockDivisor ?? LibDefines.ClockDivisor;
             // This sends one setup block of clock and loopback commands before the pin states.
             List<byte> gpioDirCommand =
             [
