@@ -67,12 +67,12 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer
             [
                         EmulationCommand.Create
                         (
-                                   new SetOutputConfigCmdParams_Analog (1, 0, 0, 0f, 0f, 0f, 20f, (MVVariant) 0, true,  21f),
+                                   new SetOutputConfigCmdParams_Analog (1, 0, 0, 0f, 0f, 0f, 20f, MVVariant.Default, true,  21f),
                                    new GetOutputConfigCmdParams                (1)
                         ),
                         EmulationCommand.Create
                         (
-                                   new SetOutputConfigCmdParams_Analog (2, 1, 0, 0f, 0f, 0f, 10f, (MVVariant) 0, true,  10.5f),
+                                   new SetOutputConfigCmdParams_Analog (2, 1, 0, 0f, 0f, 0f, 10f, MVVariant.Default, true,  10.5f),
                                    new GetOutputConfigCmdParams                (2)
                         )
             ];
@@ -141,7 +141,7 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer
             [
                 EmulationCommand.Create
                 (
-                           new SetDisplayDetailsCmdParams (null, null, 80, (DisplayOrientation) 0),
+                           new SetDisplayDetailsCmdParams (null, null, 80, DisplayOrientation.Normal),
                            new GetDisplayDetailsCmdParams()
                 ),
                 EmulationCommand.Create
@@ -151,7 +151,7 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer
                 ),
                 EmulationCommand.Create
                 (
-                           new SetOutputConfigCmdParams_Analog (1, 0, 0, 0f, 0f, 4f, 20f, (MVVariant) 0, true, 21f),
+                           new SetOutputConfigCmdParams_Analog (1, 0, 0, 0f, 0f, 4f, 20f, MVVariant.Default, true, 21f),
                            new GetOutputConfigCmdParams(1)
                 ),
                 EmulationCommand.Create

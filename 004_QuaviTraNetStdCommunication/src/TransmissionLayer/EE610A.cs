@@ -50,12 +50,12 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer
             [
                         EmulationCommand.Create
                         (
-                                   new SetOutputConfigCmdParams_Analog (1, 0, 0, 0f, 0f, 0f, 20f, (MVVariant) 0, true,  21f),
+                                   new SetOutputConfigCmdParams_Analog (1, 0, 0, 0f, 0f, 0f, 20f, MVVariant.Default, true,  21f),
                                    new GetOutputConfigCmdParams                (1)
                         ),
                         EmulationCommand.Create
                         (
-                                   new SetOutputConfigCmdParams_Analog (2, 1, 0, 0f, 0f, 0f, 10f, (MVVariant) 0, true,  10.5f),
+                                   new SetOutputConfigCmdParams_Analog (2, 1, 0, 0f, 0f, 0f, 10f, MVVariant.Default, true,  10.5f),
                                    new GetOutputConfigCmdParams                (2)
                         )
             ];
