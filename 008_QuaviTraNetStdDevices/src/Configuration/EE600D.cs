@@ -36,7 +36,7 @@ namespace QuaviTra.NetStd.Devices.Configuration
 
         /// <summary>do not update the COM port settings</summary>
         /// <remarks>EE600D/EE600DAZ uses a separate firmware task for ModBus and so
-        /// the port baudrate come in contradiction with HID, see issue #31856</remarks>
+        /// the port baudrate come in contradiction with HID</remarks>
         public override bool ComDoNotUpdatePortSettings => true;
 
         /// <inheritdoc/>
