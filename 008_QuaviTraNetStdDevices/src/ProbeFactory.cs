@@ -234,7 +234,7 @@ namespace QuaviTra.NetStd.Devices
                             dataPoint.LimitHysteresis =
                                 dataPointConfig.LimitHysteresis;
                             dataPoint.Measurand = dataPointConfig.Unit;
-                            // R003 / #1682 Offset changed on firmware side; to get same behavior on modbus we have to add offset
+                            // R003 Offset changed on firmware side; to get same behavior on modbus we have to add offset
                             dataPoint.RegisterNumber =
                                 (ushort)(dataPointConfig.SourceRegAddr + 1);
                             dataPoint.RequestIntervalMs =

@@ -131,7 +131,7 @@ namespace QuaviTra.NetStd.Devices.Configuration
         public override IEECmdConverters CmdConverters { get; } =
             new EECmdConverters
             {
-                // protocol 0 does not support mvcodes, but EE32.ACTIVE_MEASURANDS_1 and EE32.ACTIVE_MEASURANDS_2. see #14862
+                // protocol 0 does not support mvcodes, but EE32.ACTIVE_MEASURANDS_1 and EE32.ACTIVE_MEASURANDS_2.
                 // all CSHA1 Pressure devices seems to support this indices, so might be a problem, if we run into other devices
                 // (older firmware versions) without support
                 // starting from EE650 (2022) firmware 2.0.2 the device responds with a software error if we use ACTIVE_MEASURANDS_1/2 commands

@@ -16,7 +16,7 @@ namespace QuaviTra.NetStd.Devices.Configuration
         public override IEECmdConverters? CmdConverters { get; } = null;
 
         /// <summary>default comm port baudrates</summary>
-        /// <remarks>removed 300, 600 and 1200, see #32216</remarks>
+        /// <remarks>removed 300, 600 and 1200</remarks>
         public override IReadOnlyCollection<int> ComBaudRates => [9600, 19200, 38400, 57600, 76800, 115200];
 
         ///<inheritdoc/>
