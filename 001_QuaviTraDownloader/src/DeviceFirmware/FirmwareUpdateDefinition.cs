@@ -464,7 +464,7 @@ internal class FirmwareUpdateDefinition : IFirmwareUpdateDefinition
                     }
 
                     byte memId = fileContents[idx++];
-                    uint startAddr = ((uint)fileContents[idx++]) +
+                    uint startAddr = fileContents[idx++] +
                         ((uint)(fileContents[idx++] * 256)) +
                         ((uint)(fileContents[idx++] * 65536)) +
                         ((uint)(fileContents[idx++] * 16777216));

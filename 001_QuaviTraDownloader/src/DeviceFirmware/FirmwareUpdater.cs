@@ -94,7 +94,7 @@ public static class FirmwareUpdater
                     ee31.DestinationBusAddress = 0;
                 }
 
-                await ee31.TransmissionLayer.SleepAsync((int)makeBootResult.WaitForMs).ConfigureAwait(false);
+                await ee31.TransmissionLayer.SleepAsync(makeBootResult.WaitForMs).ConfigureAwait(false);
                 isBootloader = true;
                 bootloaderSwitchCallback.Invoke(isBootloader);
             }
@@ -107,7 +107,7 @@ public static class FirmwareUpdater
                             ComParamBitsFactory.GetDataBits(settings9600_8N1),
                             ComParamBitsFactory.GetParityBits(settings9600_8N1),
                             ComParamBitsFactory.GetStopBits(settings9600_8N1),
-                            (byte)254,
+                            254,
                             ComParamMode.ApplyUntilRestart).ConfigureAwait(false);
 
                     if (result.Code == EECmdResultCode.Success)
@@ -278,7 +278,7 @@ public static class FirmwareUpdater
                     logger.LogDebug("Exit bootloader. Waiting for {wait}ms...", endFWUpdResult.WaitForBootMs);
                 }
 
-                await ee31.TransmissionLayer.SleepAsync((int)endFWUpdResult.WaitForBootMs).ConfigureAwait(false);
+                await ee31.TransmissionLayer.SleepAsync(endFWUpdResult.WaitForBootMs).ConfigureAwait(false);
             }
         }
         finally
