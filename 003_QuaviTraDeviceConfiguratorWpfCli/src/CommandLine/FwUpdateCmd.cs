@@ -151,11 +151,11 @@ class FwUpdateCmd : CmdBase
       else
       {
         fwCurrent = VersionFormat.FormatFirmwareVersionForDisplay(
-          (uint)rev.Major, (uint)rev.Minor, (uint)rev.Revision);
+          rev.Major, rev.Minor, rev.Revision);
         fwBuild = rev.BuildNumber;
       }
       // When there is no build number, the text ends with a trailing space.
-      progressItem.FwCurrent = $"{fwCurrent} {(fwBuild == null ? string.Empty : (object)fwBuild)}";
+      progressItem.FwCurrent = $"{fwCurrent} {(fwBuild == null ? string.Empty : fwBuild)}";
 
       var fwDownloader
         = new FirmwareDownloader(updateUrl, localPath, new[] { searchPath! });

@@ -17,9 +17,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.Services
         /// </summary>
         public async Task<BrowserResult> InvokeAsync(BrowserOptions options, CancellationToken cancellationToken = default)
         {
-            var brs = await dialogService.LoginAsync(options);
-
-            return brs;
+            return await dialogService.LoginAsync(options);
         }
     }
 }

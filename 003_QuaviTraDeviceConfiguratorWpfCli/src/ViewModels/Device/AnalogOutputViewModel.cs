@@ -516,9 +516,7 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
             if (max1 == min1)
                 return 0;
 
-            var interpolatedValue = min2 + (float) Math.Round((value - min1) * (max2 - min2) / (max1 - min1), ConstantValuesRoundDigits);
-          
-            return interpolatedValue;
+            return min2 + (float) Math.Round((value - min1) * (max2 - min2) / (max1 - min1), ConstantValuesRoundDigits);
         }
 
         /// <summary>

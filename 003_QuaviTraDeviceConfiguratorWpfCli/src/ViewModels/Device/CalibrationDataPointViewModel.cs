@@ -37,8 +37,8 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
             // calibration unit and is labelled with it.
             if (dataPoint.Measurand != calibrationData.CalibrationMVCode)
             {
-                this.refLow = this.refLow.HasValue ? (double?)MVConverter.ConvertMeasurement(calibrationData.CalibrationMVCode, dataPoint.Measurand, this.refLow.Value) : null;
-                this.refHigh = this.refHigh.HasValue ? (double?)MVConverter.ConvertMeasurement(calibrationData.CalibrationMVCode, dataPoint.Measurand, this.refHigh.Value) : null;
+                this.refLow = this.refLow.HasValue ? MVConverter.ConvertMeasurement(calibrationData.CalibrationMVCode, dataPoint.Measurand, this.refLow.Value) : null;
+                this.refHigh = this.refHigh.HasValue ? MVConverter.ConvertMeasurement(calibrationData.CalibrationMVCode, dataPoint.Measurand, this.refHigh.Value) : null;
             }
         }
 

@@ -206,7 +206,7 @@ public class DataPointConfigurationViewModel : DirtyHandlingNotifyPropertyChange
                     value.Code,
                     out ushort registerNumber,
                     reference: false,
-                    (ushort)probeConfiguration.BusAddr))
+                    probeConfiguration.BusAddr))
                 {
                     // Assigning through RegisterNumber tracks the change and notifies the UI.
                     RegisterNumber = registerNumber;

@@ -279,7 +279,7 @@ public abstract class DeviceDetailViewModelBase : LocalizationViewModelBase, ISy
         // followed by the custom B.
         var initDatas = features
             .Where(feature => !RequiredDeviceFeatureDatas.Any(d => d.FeatureType == feature))
-            .Select(feature => (IDeviceFeatureInitData)feature.DefaultInitData())
+            .Select(feature => feature.DefaultInitData())
             .ToList();
         initDatas.AddRange(RequiredDeviceFeatureDatas);
         return initDatas;
