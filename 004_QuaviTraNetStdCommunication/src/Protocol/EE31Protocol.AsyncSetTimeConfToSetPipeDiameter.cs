@@ -60,7 +60,7 @@ internal partial class EE31Protocol : IEE31Protocol, IEECommProtocol
         // SetSwitchOffValueCmdParams. Keep the byte order in step with that command if either one
         // changes.
         return await ExecuteAsync<EECmdParamBase, GetSwitchOffValueResult>(new EECmdParamBase(
-            (byte)0xCB, bytesOut));
+            0xCB, bytesOut));
     }
 
     public async Task<GetRefTempAndPressureCmdResult> GetRefTempAndPressureAsync()
@@ -284,7 +284,7 @@ internal partial class EE31Protocol : IEE31Protocol, IEECommProtocol
         }
 
         return await ExecuteAsync<EECmdParamBase, EECmdResultBase>(
-            new EECmdParamBase((byte)0x1D, payload.ToArray()));
+            new EECmdParamBase(0x1D, payload.ToArray()));
     }
 
     /// <summary>
@@ -297,7 +297,7 @@ internal partial class EE31Protocol : IEE31Protocol, IEECommProtocol
 
         // start
         var result = await ExecuteAsync<EECmdParamBase, EECmdResultBase>(
-            new EECmdParamBase((byte)0x1D, new byte[] { 0x02 }));
+            new EECmdParamBase(0x1D, new byte[] { 0x02 }));
 
         // If the start request fails, its result goes back to the caller unchanged and no
         // continuation request is sent.
@@ -310,7 +310,7 @@ internal partial class EE31Protocol : IEE31Protocol, IEECommProtocol
             // Sub-command 0x03 asks for the next chunk. Every request in the loop reuses the same
             // command byte, 0x1D, as the start request.
             result = await ExecuteAsync<EECmdParamBase, EECmdResultBase>(
-                new EECmdParamBase((byte)0x1D, new byte[] { 0x03 }));
+                new EECmdParamBase(0x1D, new byte[] { 0x03 }));
 
             // A failure partway through returns only that failing result. The chunks gathered so
             // far are discarded, not handed back as a partial read.
@@ -337,7 +337,7 @@ internal partial class EE31Protocol : IEE31Protocol, IEECommProtocol
         payload.AddRange(data);
 
         return await ExecuteAsync<EECmdParamBase, EECmdResultBase>(
-            new EECmdParamBase((byte)0x1D, payload.ToArray()));
+            new EECmdParamBase(0x1D, payload.ToArray()));
     }
 
     /// <summary>

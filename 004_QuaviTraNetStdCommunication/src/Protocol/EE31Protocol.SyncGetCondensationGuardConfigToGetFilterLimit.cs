@@ -493,10 +493,8 @@ namespace QuaviTra.NetStd.Communication.Protocol
         {
             // Convert.ToByte throws for an index outside 0..255, so autoCalIdx must fit in one
             // byte. The payload is only that single index byte.
-            var resultEx = Execute<EECmdParamBase, EECmdResultBase>(
+            return Execute<EECmdParamBase, EECmdResultBase>(
                 new EECmdParamBase(0x89, new byte[] { Convert.ToByte(autoCalIdx) }));
-
-            return resultEx;
         }
 
         /// <summary>

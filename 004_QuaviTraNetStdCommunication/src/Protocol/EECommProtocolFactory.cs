@@ -36,8 +36,7 @@ namespace QuaviTra.NetStd.Communication.Protocol
 
       var transLayer = new TransmissionLayerUART(0, port, portSettings, isUniAdapter);
       transLayer.EnsureConnection();
-      var protocolEE31 = GetEE31Protocol(transLayer);
-      return protocolEE31;
+      return GetEE31Protocol(transLayer);
     }
 
     #endregion "EE31Protocol"

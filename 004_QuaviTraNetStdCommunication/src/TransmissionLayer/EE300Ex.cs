@@ -69,7 +69,7 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer {
       EmulationCommand.Create(new GenericEmulationCommand(0x58), new byte[1]),
       EmulationCommand.Create(new byte[] { 0x2C, 0x2D, 0x5F, 0xCD, 0xA1, 0xA3, 0xE0, 0xE1, 0xE7 }, (EE31NAKError)254),
       EmulationCommand.Create(new SetModeConfCmdParams(30, EE31Value.Byte0), new GetModeConfCmdParams(30)),
-      EmulationCommand.Create(new SetModeConfCmdParams((byte)31, new EE31Value {Float = 0.5f}), new GetModeConfCmdParams(31)),
+      EmulationCommand.Create(new SetModeConfCmdParams(31, new EE31Value {Float = 0.5f}), new GetModeConfCmdParams(31)),
     ];
 
     #endregion Properties

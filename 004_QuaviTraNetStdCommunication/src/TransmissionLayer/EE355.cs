@@ -70,7 +70,7 @@ internal class EE355 : EE354, IEBParameters
 		// SetAmbientConditions/GetAmbientConditions
 		EmulationCommand.Create(new SetAmbientConditionsCmdParams(0, 1, 2, 0), new GetAmbientConditionsCmdParams(0, 1, 2)),
 		// All tables written back to factory settings
-		EmulationCommand.Create(new ResetCmdParams(), [(byte)0, .. BitConverter.GetBytes((ushort)1)]),
+		EmulationCommand.Create(new ResetCmdParams(), [0, .. BitConverter.GetBytes((ushort)1)]),
 	};
 
 	/// <summary>

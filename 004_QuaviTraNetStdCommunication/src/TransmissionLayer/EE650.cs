@@ -56,11 +56,11 @@ namespace QuaviTra.NetStd.Communication.TransmissionLayer
                         EmulationCommand.Create
                         (
                                    new SetOutputRangeCmdParams (1, false,  4f,  20f),
-                                   new GetOutputRangeCmdParams ((byte) 1, null)
+                                   new GetOutputRangeCmdParams (1, null)
                         ),
                         EmulationCommand.Create
                         (
-                                   new GetOutputRangeCmdParams ((byte) 2),
+                                   new GetOutputRangeCmdParams (2),
                                    EE31NAKError.Invalid_Parameter
                         ),
                         EmulationCommand.Create

@@ -158,7 +158,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
       CmdData[0] = outputNr;
       if(optionalHybrid_U_I_Signal != null)
       {
-        CmdData[1] = (byte)optionalHybrid_U_I_Signal.Value;
+        CmdData[1] = optionalHybrid_U_I_Signal.Value;
       }
     }
   }

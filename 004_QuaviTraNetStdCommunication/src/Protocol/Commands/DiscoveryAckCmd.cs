@@ -62,7 +62,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
             // The CRC input is 14 bytes: bus address, command, a length of 12 that counts the CRC
             // bytes, and data bytes 0..9.
             ByteConverter.CopyToArray(busAddr, sequence, 0);
-            sequence[2] = (byte)EE31CommandCode.DiscoveryAck;
+            sequence[2] = EE31CommandCode.DiscoveryAck;
             sequence[3] = (byte)CmdData.Length; // length includes checksum bytes
             System.Array.Copy(CmdData, 0, sequence, 4, CmdData.Length - 2);
             var crc = Crc16Modbus.Get(sequence);

@@ -104,7 +104,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
         /// </summary>
         private static bool IsCommand(IEmulationCommand cmd, byte cmdCode, byte[] cmdPayload)
         {
-            if ((byte?)cmd?.Cmd == cmdCode)
+            if (cmd?.Cmd == cmdCode)
             {
                 if (cmd is IEmulationSetCommand && (cmd as IEmulationCommandMatch)?.IsMatching(cmdPayload) == true)
                 {

@@ -34,7 +34,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.Commands
                 // the bytes are sent unchanged as raw indexes.
                 for (byte i = 0; i < MVIndexes.Count; i++)
                 {
-                    CmdData[i] = (byte)protConverters.MVCodeToEE31MVIndex((MVCode)CmdData[i]);
+                    CmdData[i] = protConverters.MVCodeToEE31MVIndex((MVCode)CmdData[i]);
                 }
             }
         }

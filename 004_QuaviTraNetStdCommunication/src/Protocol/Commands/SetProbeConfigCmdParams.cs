@@ -29,7 +29,6 @@ public class SetProbeConfigCmdParams : EECmd0xEBParamBase
     public static SetProbeConfigCmdParams InvalidateProbe(byte probeIdx)
     {
         // Invalidation is written as bus address 0xFF with zero retries and zero timeout.
-        var result = new SetProbeConfigCmdParams(probeIdx, 0xFF, 0, 0);
-        return result;
+        return new SetProbeConfigCmdParams(probeIdx, 0xFF, 0, 0);
     }
 }

@@ -23,10 +23,10 @@ namespace QuaviTra.NetStd.Communication.Protocol.I2C.Commands
             }
 
             // Temperature is a big-endian signed 16-bit value in hundredths: 0x09C4 gives 25.00.
-            double temp = (double)(short)System.BitConverter.ToInt16(new byte[] { result[1], result[0] }, 0) / 100;
+            double temp = (double)System.BitConverter.ToInt16(new byte[] { result[1], result[0] }, 0) / 100;
             // The low two bits of the humidity word are masked off before scaling: 0x1388 gives
             // 50.00.
-            double humidity = ((double)(((short)result[3] << 8) + (result[4] & 0xFC))) / 100;
+            double humidity = ((double)((result[3] << 8) + (result[4] & 0xFC))) / 100;
 
             return new System.Collections.Generic.Dictionary<MVCode, double>() { { MVCode.Temperature_degC, temp }, { MVCode.Rel_humidity, humidity } };
         }

@@ -28,9 +28,9 @@ namespace QuaviTra.NetStd.Communication.Protocol.I2C.Commands
                 return new System.Collections.Generic.Dictionary<MVCode, double>() { { MVCode.Temperature_degC, double.NaN }, { MVCode.Rel_humidity, double.NaN } };
             }
 
-            double temp = (double)(short)System.BitConverter.ToInt16(new byte[] { result[1], result[0] }, 0) / 100;
+            double temp = (double)System.BitConverter.ToInt16(new byte[] { result[1], result[0] }, 0) / 100;
             // Humidity ignores the low two bits of its word before scaling by 1/100.
-            double humidity = ((double)(((short)result[3] << 8) + (result[4] & 0xFC))) / 100;
+            double humidity = ((double)((result[3] << 8) + (result[4] & 0xFC))) / 100;
 
             return new System.Collections.Generic.Dictionary<MVCode, double>() { { MVCode.Temperature_degC, temp }, { MVCode.Rel_humidity, humidity } };
         }

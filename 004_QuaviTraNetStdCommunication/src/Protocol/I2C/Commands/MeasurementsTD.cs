@@ -33,7 +33,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.I2C.Commands
             }
 
             // Signed big-endian hundredths: 0xFF38 gives -2.00.
-            double temp = (double)(short)System.BitConverter.ToInt16(new byte[] { result[1], result[0] }, 0) / 100;
+            double temp = (double)System.BitConverter.ToInt16(new byte[] { result[1], result[0] }, 0) / 100;
             double dewPoint = MVConverter.ConvertMeasurement(MVCode.Dewpoint_temp_degC, MVCode.Dewpoint_temp_degF, temp);
 
             return new System.Collections.Generic.Dictionary<MVCode, double>() { { MVCode.Dewpoint_temp_degC, temp }, { MVCode.Dewpoint_temp_degF, dewPoint } };
@@ -53,7 +53,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.I2C.Commands
                 return new System.Collections.Generic.Dictionary<MVCode, double>() { { MVCode.Dewpoint_temp_degC, double.NaN }, { MVCode.Dewpoint_temp_degF, double.NaN } };
             }
 
-            double temp = (double)(short)System.BitConverter.ToInt16(new byte[] { result[1], result[0] }, 0) / 100;
+            double temp = (double)System.BitConverter.ToInt16(new byte[] { result[1], result[0] }, 0) / 100;
             double dewPoint = MVConverter.ConvertMeasurement(MVCode.Dewpoint_temp_degC, MVCode.Dewpoint_temp_degF, temp);
 
             return new System.Collections.Generic.Dictionary<MVCode, double>() { { MVCode.Dewpoint_temp_degC, temp }, { MVCode.Dewpoint_temp_degF, dewPoint } };

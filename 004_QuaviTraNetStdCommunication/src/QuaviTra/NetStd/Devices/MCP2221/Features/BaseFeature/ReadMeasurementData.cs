@@ -22,8 +22,7 @@ namespace QuaviTra.NetStd.Devices.MCP2221.Features.BaseFeature
             // little-endian machine.
             var hex = new byte[] { (byte)(result[0] & 0xFF), (byte)((result[0] >> 8) & 0xFF), (byte)(result[1] & 0xFF), (byte)((result[1] >> 8) & 0xFF) };
             // BitConverter uses the host byte order, so this layout assumes a little-endian host.
-            float f = BitConverter.ToSingle(hex, 0);
-            return f;
+            return BitConverter.ToSingle(hex, 0);
         }
 
         /// <summary>
@@ -41,8 +40,7 @@ namespace QuaviTra.NetStd.Devices.MCP2221.Features.BaseFeature
                 return double.NaN;
 
             // The raw value is divided by scale, so 2345 with a scale of 100 gives 23.45.
-            double f = (result[0]) / scale;
-            return f;
+            return (result[0]) / scale;
         }
     }
 }
