@@ -62,7 +62,7 @@ namespace QuaviTra.NetStd.MCP2221
                 byte[] desg  = Enumerable.Repeat(( byte )(0xff), 4).ToArray();
                 byte[] gpDir = Enumerable.Repeat(( byte )0xff, 4).ToArray();
                 byte[] gpVal = Enumerable.Repeat(( byte )0xff, 4).ToArray();
-                MCP2221.M_Mcp2221_GetGpioSettings(handle, ( byte )1, desg, gpDir, gpVal);
+                MCP2221.M_Mcp2221_GetGpioSettings(handle, 1, desg, gpDir, gpVal);
                 // The mode is read from the level of GP1: 0 means UART, 1 means I2C, any other
                 // value stays Undefined.
                 if (gpVal[1] == 0)
@@ -107,7 +107,7 @@ namespace QuaviTra.NetStd.MCP2221
                 byte[] desg  = new byte[ 4 ];
                 byte[] gpDir = new byte[ 4 ];
                 byte[] gpVal = new byte[ 4 ];
-                MCP2221.M_Mcp2221_GetGpioSettings(handle, ( byte )1, desg, gpDir, gpVal);
+                MCP2221.M_Mcp2221_GetGpioSettings(handle, 1, desg, gpDir, gpVal);
                 // In the set buffers 0xff marks a pin or field as left unchanged; only the one
                 // value written per step is altered.
                 var desg1  = Enumerable.Repeat(( byte )0xff, 4).ToArray();
@@ -116,17 +116,17 @@ namespace QuaviTra.NetStd.MCP2221
                 // The sequence is GP2 low, GP1 set to the mode level, then GP2 high, with pauses
                 // between, so the mode line is changed while GP2 is held low.
                 gpVal1[2] = 0;
-                MCP2221.M_Mcp2221_SetGpioSettings(handle, ( byte )1, desg1, gpDir1, gpVal1);
+                MCP2221.M_Mcp2221_SetGpioSettings(handle, 1, desg1, gpDir1, gpVal1);
                 // Each value is reset to 0xff after use so the next SetGpioSettings call changes
                 // only its own pin.
                 gpVal1[2] = 0xff;
                 Thread.Sleep(100);
                 gpVal1[1] = ( byte )(mode == MCP2221_Transport_Protocol.UART ? 0 : 1);
-                MCP2221.M_Mcp2221_SetGpioSettings(handle, ( byte )1, desg1, gpDir1, gpVal1);
+                MCP2221.M_Mcp2221_SetGpioSettings(handle, 1, desg1, gpDir1, gpVal1);
                 gpVal1[1] = 0xff;
                 Thread.Sleep(100);
                 gpVal1[2] = 1;
-                MCP2221.M_Mcp2221_SetGpioSettings(handle, ( byte )1, desg1, gpDir1, gpVal1);
+                MCP2221.M_Mcp2221_SetGpioSettings(handle, 1, desg1, gpDir1, gpVal1);
                 // The MCP2221 Needs time to reconfigure pins.
                 Thread.Sleep(1000);
             }
