@@ -56,7 +56,7 @@ namespace QuaviTra.NetStd.Devices
         /// </summary>
         public object Clone()
         {
-            return new CustomerInterfaceSettings((ICustomerInterfaceSettings)this);
+            return new CustomerInterfaceSettings(this);
         }
 
         /// <summary>

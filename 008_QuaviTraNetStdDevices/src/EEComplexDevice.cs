@@ -840,7 +840,7 @@ namespace QuaviTra.NetStd.Devices
 				{
 					var unitUS = _deviceConfig?.CmdConverters?.SIUS == SIUSUnit.UsUnit;
 					var supportedMV = new HashSet<byte>();
-					foreach (var code in translations.Select(x => unitUS ? x.MVCodeUS : x.MVCode).Where(x => (byte)x != 0))
+					foreach (var code in translations.Select(x => unitUS ? x.MVCodeUS : x.MVCode).Where(x => x != 0))
 					{
 						supportedMV.Add((byte)code);
 					}
@@ -881,7 +881,7 @@ namespace QuaviTra.NetStd.Devices
 				// Read-only when the connection runs through a tunnel.
 				_customerInterfaceSettings = new CustomerInterfaceSettings(_deviceConfig)
 				{
-					BusAddress = ((IEECommProtocol)this._protEE31).DestinationBusAddress,
+					BusAddress = this._protEE31.DestinationBusAddress,
 					BusAddressRange = _deviceConfig.GetBusAddressRange(DefaultBusProtocol),
 					ComPortSettings = comSettings,
 					IsReadOnly = this.TransmissionLayer.IsOmniportTunnel,
@@ -1020,7 +1020,7 @@ namespace QuaviTra.NetStd.Devices
 
 					// update settings and destination address for successive requests
 					_customerInterfaceSettings.BusAddress = customerInterfaceSettings.BusAddress;
-					((IEECommProtocol)_protEE31).DestinationBusAddress = customerInterfaceSettings.BusAddress;
+					_protEE31.DestinationBusAddress = customerInterfaceSettings.BusAddress;
 				}
 
 				if(!customerInterfaceSettings.ComPortSettings.Equals(_customerInterfaceSettings.ComPortSettings))
@@ -1194,7 +1194,7 @@ namespace QuaviTra.NetStd.Devices
 					}
 
 					// Code 0 means the class has no calibration code, so nothing is read.
-					if((byte)mvCodeForCalib != 0)
+					if(mvCodeForCalib != 0)
 					{
 						var result = await _protEE31.GetCalibrationOffsetGainAsync(new GetCalibrationOffsetGainCmdParams(mvCodeForCalib));
 						var date = await _protEE31.GetCalibrationDateAsync(new GetCalibrationDateCmdParams(mvCodeForCalib));

@@ -38,7 +38,7 @@ internal class SelfAdjustmentTDS : ISelfAdjustment
     var result = await ee31.SendCommandAsync(this.CmdWrite, data);
     // Only an invalid slave state, or a Nak whose first data byte is 16, maps to the localized
     // failure message.
-    if (result.Code == EECmdResultCode.InvalidSlaveState || (result.Code == EECmdResultCode.Failed && result.Data?.Length > 0 && result.Data[0] == (byte)16))
+    if (result.Code == EECmdResultCode.InvalidSlaveState || (result.Code == EECmdResultCode.Failed && result.Data?.Length > 0 && result.Data[0] == 16))
       return new CalibrationResult(false, Globals.GetLocalizedString(this.FailureMessageResource));
     else
       return new CalibrationResult(true, string.Empty);
@@ -84,7 +84,7 @@ internal class SelfAdjustmentTDS : ISelfAdjustment
     if (!this.SupportsCmd63Reset)
       return false;
     // When UseGlobalReset is set, 0xFF is sent in place of the single measurand code.
-    var param = new CalibrationResetCmdParams((byte)2, this.UseGlobalReset ? (byte)0xFF : (byte)MVCode, new byte?());
+    var param = new CalibrationResetCmdParams(2, this.UseGlobalReset ? (byte)0xFF : (byte)MVCode, new byte?());
     return (await ee31.SendCommandAsync(param)).Code == EECmdResultCode.Success;
   }
 

@@ -255,8 +255,8 @@ namespace QuaviTra.NetStd.Devices.Configuration
 		{
 			// Channels 1 and 2 are the ones compared during variant detection.
 			AnalogOutputFallback = new AnalogOutputFallback2(
-				(byte)1,
-				(byte)2);
+				1,
+				2);
 
 			MeasurementFilter = new HumidityNoiseReduction();
 

@@ -164,7 +164,7 @@ namespace QuaviTra.NetStd.Devices.Configuration
 					{
 						// Only module state 1 hides the interface settings; every other value
 						// leaves them visible.
-						if ((int?)res.ModuleState == 1)
+						if (res.ModuleState == 1)
 						{
 							availableFeatures.Remove(DeviceFeature.CustomerInterfaceSettings);
 						}

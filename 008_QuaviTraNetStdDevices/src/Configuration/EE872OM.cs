@@ -151,11 +151,9 @@ internal class EE872OM : DeviceConfigurationBase, IDeviceConfigMultiComSettings<
     {
         // Any measurand outside the CO2 classes gives the M13 name. A list holding only CO2-class
         // measurands gives M10, and an empty list gives the plain name.
-        var deviceNameResource = supportedMeasurands.Any(x => x.GetClass() != MVClass.CO2 && x.GetClass() != MVClass.CO2INDICATOR && x.GetClass() != MVClass.CO2RELATIVE) ? AppResources.deviceName_EE872OM_M13
+        return supportedMeasurands.Any(x => x.GetClass() != MVClass.CO2 && x.GetClass() != MVClass.CO2INDICATOR && x.GetClass() != MVClass.CO2RELATIVE) ? AppResources.deviceName_EE872OM_M13
             : supportedMeasurands.Any() ? AppResources.deviceName_EE872OM_M10
             : AppResources.deviceName_EE872OM;
-
-        return deviceNameResource;
     }
 
     public override IReadOnlyCollection<Byte> RequestOutputIds(IEnumerable<MVCode> supportedMeasurands)

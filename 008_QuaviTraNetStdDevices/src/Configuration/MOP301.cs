@@ -194,19 +194,19 @@ internal class MOP301 : DeviceConfigurationBase
     },
     StatusCodeToEE31Error = new Dictionary<int, ValueTuple<byte, ErrorSeverity, ushort?>>
     {
-      {1, ((byte)6, ErrorSeverity.SensorAlarm, null)},
-      {2, ((byte)12, ErrorSeverity.SensorError, 1)},
-      {4, ((byte)12, ErrorSeverity.SensorError, 2)},
-      {8, ((byte)20, ErrorSeverity.SensorError, 1)},
-      {16, ((byte)20, ErrorSeverity.SensorError, 2)},
-      {32, ((byte)3, ErrorSeverity.SensorError, null)},
-      {64, ((byte)7, ErrorSeverity.SensorAlarm, 1)},
-      {128, ((byte)7, ErrorSeverity.SensorAlarm, 2)},
-      {256, ((byte)7, ErrorSeverity.SensorAlarm, 3)},
-      {512, ((byte)9, ErrorSeverity.SensorAlarm, 1)},
-      {1024, ((byte)9, ErrorSeverity.SensorAlarm, 2)},
-      {2048, ((byte)9, ErrorSeverity.SensorAlarm, 3)},
-      {4096, ((byte)8, ErrorSeverity.SensorError, null)},
+      {1, (6, ErrorSeverity.SensorAlarm, null)},
+      {2, (12, ErrorSeverity.SensorError, 1)},
+      {4, (12, ErrorSeverity.SensorError, 2)},
+      {8, (20, ErrorSeverity.SensorError, 1)},
+      {16, (20, ErrorSeverity.SensorError, 2)},
+      {32, (3, ErrorSeverity.SensorError, null)},
+      {64, (7, ErrorSeverity.SensorAlarm, 1)},
+      {128, (7, ErrorSeverity.SensorAlarm, 2)},
+      {256, (7, ErrorSeverity.SensorAlarm, 3)},
+      {512, (9, ErrorSeverity.SensorAlarm, 1)},
+      {1024, (9, ErrorSeverity.SensorAlarm, 2)},
+      {2048, (9, ErrorSeverity.SensorAlarm, 3)},
+      {4096, (8, ErrorSeverity.SensorError, null)},
     }
   };
 

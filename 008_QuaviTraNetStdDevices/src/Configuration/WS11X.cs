@@ -165,8 +165,8 @@ namespace QuaviTra.NetStd.Devices.Configuration
                 UseMVCodeInsteadOfEE31Index = false,
                 CmdSpecialTreatments = new Dictionary<byte, CmdSpecialTreatment>
                 {
-                    { (byte)52, new CmdSpecialTreatment{ MaxParams = 12 } },
-                    { (byte)103, new CmdSpecialTreatment{ MaxParams = 12 } }
+                    { 52, new CmdSpecialTreatment{ MaxParams = 12 } },
+                    { 103, new CmdSpecialTreatment{ MaxParams = 12 } }
                 },
                 // these settings are needed for a correct value transfer from the sensor
                 CfgMVCodeTranslations =
@@ -271,8 +271,8 @@ namespace QuaviTra.NetStd.Devices.Configuration
                 UseMVCodeInsteadOfEE31Index = false,
                 CmdSpecialTreatments = new Dictionary<byte, CmdSpecialTreatment>
                 {
-                    { (byte)52, new CmdSpecialTreatment{ MaxParams = 12 } },
-                    { (byte)103, new CmdSpecialTreatment{ MaxParams = 12 } }
+                    { 52, new CmdSpecialTreatment{ MaxParams = 12 } },
+                    { 103, new CmdSpecialTreatment{ MaxParams = 12 } }
                 },
                 // these settings are needed for a correct value transfer from the sensor
                 CfgMVCodeTranslations =

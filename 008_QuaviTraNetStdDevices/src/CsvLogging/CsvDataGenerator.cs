@@ -91,7 +91,7 @@ namespace QuaviTra.NetStd.Devices.CsvLogging
                 // A user-chosen limit applies only if the user is elevated and MaxRecordingHoursOn
                 // is set. For example, an elevated user with the limit on and 72 hours stops after
                 // 72 hours; any other user stops after 48 hours.
-                _maxInterval = (roles.IsElevated(_unlockMaxRangeMinRole) && settings.MaxRecordingHoursOn) ? TimeSpan.FromHours((int)settings.MaxRecordingHours) : TimeSpan.FromHours(_defaultMaxIntervalHours);
+                _maxInterval = (roles.IsElevated(_unlockMaxRangeMinRole) && settings.MaxRecordingHoursOn) ? TimeSpan.FromHours(settings.MaxRecordingHours) : TimeSpan.FromHours(_defaultMaxIntervalHours);
 
                 FilePath = filePath;
                 // Work on a copy so the caller's settings stay untouched when WriteHeader is

@@ -99,7 +99,7 @@ namespace QuaviTra.NetStd.Devices.Features
                 foreach (var mv in mvCodes)
                 {
                     // Read limits
-                    var limitsResult = await ee31.GetAnalogBarLimitsAsync((int)(byte)mv);
+                    var limitsResult = await ee31.GetAnalogBarLimitsAsync((byte)mv);
                     limitsResult.ThrowOnFailure();
 
                     // save ignoring the unit of measurement
@@ -120,7 +120,7 @@ namespace QuaviTra.NetStd.Devices.Features
                     // Throws KeyNotFoundException if no read filled this class for the current
                     // application.
                     var limit = LimitsByCurrentApplication[MVEnumerator.GetClass(code)];
-                    result = await ee31.SetAnalogBarLimitsAsync(new SetAnalogBarLimitsCmdParams((int)(byte)limit.Code, limit.Lower, limit.Upper));
+                    result = await ee31.SetAnalogBarLimitsAsync(new SetAnalogBarLimitsCmdParams((byte)limit.Code, limit.Lower, limit.Upper));
                     result.ThrowOnFailure();
                 }
             }

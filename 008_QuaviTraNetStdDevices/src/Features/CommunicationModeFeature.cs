@@ -41,7 +41,7 @@ class CommunicationModeFeature : ICommunicationMode, IDeviceFeature
         GetFirmwareRevCmdResult fwResult = await ee31.GetFWVersionAsync(GetFirmwareRevCmdParams.FromMain(false));
         fwResult.ThrowOnFailure();
         var fwDevice = VersionFormat.BuildFirmwareVersionCoded(
-            (uint)fwResult.Major, (uint)fwResult.Minor, (uint)fwResult.Revision);
+            fwResult.Major, fwResult.Minor, fwResult.Revision);
         
         // Last() relies on the dictionary's order, which must ascend by version; it throws if no
         // entry is at or below the device firmware.

@@ -33,12 +33,12 @@ public class DisplaySettingsEqualityComparer : EqualityComparer<IDisplaySettings
         // throws on any other implementation. Percent and interval values are compared as nullable
         // ints.
         return (x.Active == y.Active) &&
-               ((int?)x.AlternationIntervalMs == (int?)y.AlternationIntervalMs) &&
+               (x.AlternationIntervalMs == y.AlternationIntervalMs) &&
                (x.RangeBarSettings == y.RangeBarSettings) &&
                x.AvailableModes.SequenceEqual(y.AvailableModes) &&
                x.AvailableOrientations.SequenceEqual(y.AvailableOrientations) &&
-               ((int?)x.BrightnessPct == (int?)y.BrightnessPct) &&
-               ((int?)x.ContrastPct == (int?)y.ContrastPct) &&
+               (x.BrightnessPct == y.BrightnessPct) &&
+               (x.ContrastPct == y.ContrastPct) &&
                ((x as DisplaySettings)!.ModeBits?.Bits == (y as DisplaySettings)!.ModeBits?.Bits) &&
                (x.Orientation == y.Orientation) &&
                ((x.DisplaySettingsI2c == null) ? (y.DisplaySettingsI2c == null) : x.DisplaySettingsI2c.Equals(y.DisplaySettingsI2c));

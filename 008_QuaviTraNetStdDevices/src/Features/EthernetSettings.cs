@@ -30,7 +30,7 @@ internal class EthernetSettings : IEthernetSettings, IDeviceFeature
         var ethernetState = await ee31.GetEthernetStateAsync(new(ignoredAddress));
         // Throws if the state cannot be read, so the fields below keep their old values.
         ethernetState.ThrowOnFailure();
-        DynamicIP = ((EthernetState)ethernetState.State).HasFlag(EthernetState.DHCPClientActive);
+        DynamicIP = ethernetState.State.HasFlag(EthernetState.DHCPClientActive);
 
         // The configuration request asks for the DHCP-assigned set (1) or the fixed set (0),
         // matching the state read just above.
@@ -59,6 +59,6 @@ internal class EthernetSettings : IEthernetSettings, IDeviceFeature
 
         var ethernetState = await ee31.GetEthernetStateAsync(new(ignoredAddress));
         // A failed request counts as not available, it does not throw.
-        return (ethernetState.Code == EECmdResultCode.Success) && ((EthernetState)ethernetState.State).HasFlag(EthernetState.ModuleAvailable);
+        return (ethernetState.Code == EECmdResultCode.Success) && ethernetState.State.HasFlag(EthernetState.ModuleAvailable);
     }
 }

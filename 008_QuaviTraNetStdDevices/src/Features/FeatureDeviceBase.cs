@@ -573,9 +573,7 @@ abstract class FeatureDeviceBase : IDisposable, IAsyncDisposable
             string deviceSetting = File.ReadAllText(settingsFile);
             var deviceImpSetting = ExportImportSettingsContainer.FromJson(deviceSetting, device.ModelText, deviceConfiguration);
             // Settings the device rejects are returned as text and do not throw.
-            var notWritten = await deviceImpSetting.SetFeatureDatasToDeviceAsync(device)!;
-
-            return notWritten;
+            return await deviceImpSetting.SetFeatureDatasToDeviceAsync(device)!;
         }
         catch (Exception exc)
         {

@@ -43,8 +43,7 @@ class HumidityNoiseReduction : IHumidityNoiseReduction, IDeviceFeature
     {
         // The feature counts as available only if reading the on/off index returns Okay. Other
         // result codes give false instead of throwing.
-        var available = (await ReadActive(ee31)).Item1;
-        return available;
+        return (await ReadActive(ee31)).Item1;
     }
 
     /// <inheritdoc />

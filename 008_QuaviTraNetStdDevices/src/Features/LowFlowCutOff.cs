@@ -109,7 +109,7 @@ internal class LowFlowCutOff : ILowFlowCutOff, IDeviceFeature
    {
       // Values are always written in the first available unit, whatever unit is currently
       // selected.
-      var measurand = (MVCode)_switchOff.AvailableUnits.First();
+      var measurand = _switchOff.AvailableUnits.First();
       // A null State counts as enabled; only an explicit false writes zeros for switch-off and
       // hysteresis.
       var val       = State ?? true ? _switchOff.GetValue(measurand)  : 0.0f;

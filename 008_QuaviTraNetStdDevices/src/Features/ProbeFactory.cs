@@ -150,7 +150,7 @@ namespace QuaviTra.NetStd.Devices.Features
                             probe.SerialNumber = serialNr;
                             // Formats the raw 16-bit revision for display; the other fields are
                             // set only after a full 34-byte response.
-                            probe.FirmwareRev = VersionFormat.FormatFirmwareVersionForDisplay((uint)fwRev);
+                            probe.FirmwareRev = VersionFormat.FormatFirmwareVersionForDisplay(fwRev);
 						}
 					}
                     else if (Logger.IsEnabled(LogLevel.Debug))
@@ -256,7 +256,7 @@ namespace QuaviTra.NetStd.Devices.Features
 					int probeIndex = probeSlots.IndexOf(dataPointConfig.ProbeID);
 					IProbeConfiguration probe = probeIndex >= 0 ? listProbes[probeIndex] : null;
 					// Data points with a zero unit are unused and skipped.
-					if (probe == null || (byte)dataPointConfig.Unit == 0)
+					if (probe == null || dataPointConfig.Unit == 0)
 						continue;
 
 					DataPointConfiguration dataPoint = probe.AppendDataPoint() as DataPointConfiguration;

@@ -60,7 +60,7 @@ internal class SensingElement : ISensingElement, IDeviceFeature
                 }
 
                 // Index 1 selects the offset/gain set; the write path uses the same index.
-                var sensorOffsetResult = await ee31.GetSensorOffsetGainAsync(new((byte)1)).ConfigureAwait(false);
+                var sensorOffsetResult = await ee31.GetSensorOffsetGainAsync(new(1)).ConfigureAwait(false);
                 if (sensorOffsetResult.Code == EECmdResultCode.Success)
                 {
                     var olfsetData = group.Values.SingleOrDefault(x => x.Type == SensingElementDataType.COffset);
@@ -184,7 +184,7 @@ internal class SensingElement : ISensingElement, IDeviceFeature
                 var gainData = group.Values.SingleOrDefault(x => x.Type == SensingElementDataType.CGain);
                 if (olfsetData != null && gainData != null)
                 {
-                    (await ee31.SetSensorOffsetGainAsync(new((float)olfsetData.Value, (float)gainData.Value, (byte)1))
+                    (await ee31.SetSensorOffsetGainAsync(new((float)olfsetData.Value, (float)gainData.Value, 1))
                         .ConfigureAwait(false)).ThrowOnFailure();
                 }
 

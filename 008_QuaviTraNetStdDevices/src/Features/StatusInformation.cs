@@ -57,7 +57,7 @@ internal partial class StatusInformation : IStatusInformation, IProbeFeature, ID
 
     public async Task ReadFromProbeAsync(IEE31Protocol ee31, byte probeAddr, byte modbusSubmodule) {
         var modbus = new ModbusHelper(probeAddr);
-        var errors = await ee31.TunneledDataAsync(new(modbusSubmodule, modbus.CreateRequest_ReadHoldingRegisters(ModbusStatusRegister, (ushort)1), 0x1F4, 0x00, 0x00));
+        var errors = await ee31.TunneledDataAsync(new(modbusSubmodule, modbus.CreateRequest_ReadHoldingRegisters(ModbusStatusRegister, 1), 0x1F4, 0x00, 0x00));
         // If the tunnelled request fails, StatusInformations keeps its previous content.
         if(errors.Code == EECmdResultCode.Success) {
             var values = modbus.ReadResponse_ReadHoldingRegisters(errors.Payload);

@@ -35,7 +35,7 @@ internal class DevicePortBLE : IDevicePortBLE
         var scanResults = await DeviceScan.StartBLEAsync(GuidToScan);
         // Select is lazy, so no device is created until Task.WhenAll enumerates the sequence.
         var devices = scanResults.EE31.Select(d =>
-            EEDeviceFactory.CreateDeviceAsync(d.UniqueID, d.ModelText, d.HWCode, d.IsBootloader, false, ((IEECommProtocol)d.EE31).TransmissionLayer));
+            EEDeviceFactory.CreateDeviceAsync(d.UniqueID, d.ModelText, d.HWCode, d.IsBootloader, false, d.EE31.TransmissionLayer));
         // The result keeps scan order, and if any creation fails the whole scan fails.
         return await Task.WhenAll(devices);
     }

@@ -57,7 +57,7 @@ internal class DevicePortSerial :
 			bool isNetwork = scanResult.EE31.Length > 1;
 			return await Task.WhenAll(scanResult.EE31.Select(d
 				=> EEDeviceFactory.CreateDeviceAsync(
-					d.UniqueID, d.ModelText, d.HWCode, d.IsBootloader, isNetwork, ((IEECommProtocol)d.EE31).TransmissionLayer)));
+					d.UniqueID, d.ModelText, d.HWCode, d.IsBootloader, isNetwork, d.EE31.TransmissionLayer)));
 		}
 	}
 

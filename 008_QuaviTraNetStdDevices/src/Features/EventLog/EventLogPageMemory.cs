@@ -49,7 +49,7 @@ public class EventLogPageMemory
 				// The percentage is taken over the summed page sizes, headers included. With two
 				// pages that is 131072 bytes. When no page is read, this loop never runs, so there
 				// is no division by zero.
-				UpdateProgress((int)((double)totalBytesRead / (double)totalSizeOfPagesToRead * 100.0), ref lastProgressPercent, progressUpdate);
+				UpdateProgress((int)((double)totalBytesRead / totalSizeOfPagesToRead * 100.0), ref lastProgressPercent, progressUpdate);
 
 				foreach(var element in memory.Bytes.Chunk(8))
 				{

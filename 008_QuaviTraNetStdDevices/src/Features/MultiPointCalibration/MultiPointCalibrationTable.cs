@@ -29,7 +29,7 @@ internal class MultiPointCalibrationTable : IMultiPointCalibrationTable, IFactor
         }
 
         // The measurand is sent as its byte value, as in the read and write calls.
-        var result = await ee31.MultiPointCalibrationDeleteAsync(_modeWriteCorrection, MultiPointCalibrationFeature.CustomerTable, (int)((byte)Measurand));
+        var result = await ee31.MultiPointCalibrationDeleteAsync(_modeWriteCorrection, MultiPointCalibrationFeature.CustomerTable, (byte)Measurand);
         result.ThrowOnFailure();
     }
 

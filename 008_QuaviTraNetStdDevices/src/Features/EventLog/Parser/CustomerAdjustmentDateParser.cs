@@ -11,7 +11,7 @@ internal class CustomerAdjustmentDateParser : IAdditionalInfoParser
 
 		// Byte 1 is a two-digit year placed in the current century. Byte 2 is the month and byte 3
 		// the day. An invalid month or day leaves the date out.
-		var century = (int)(DateTime.Now.Year / 100) * 100;
+		var century = (DateTime.Now.Year / 100) * 100;
 		DateTime dt;
 		try
 		{

@@ -63,9 +63,7 @@ namespace QuaviTra.NetStd.Devices.I2C.Features.MeasurementMode
         {
             this.CheckIfI2cIsAvailable();
 
-            var resoloutions = await MeasurementModeComplex.GetResoloutionsAsync(this.I2C, this._tempResoloutionConverter, this._humidityResoloutionConverter);
-
-            return resoloutions;
+            return await MeasurementModeComplex.GetResoloutionsAsync(this.I2C, this._tempResoloutionConverter, this._humidityResoloutionConverter);
         }
 
         public async Task SetBitResoloutionAsync(BitResoloution resoloution_T, BitResoloution resoloution_RH)
