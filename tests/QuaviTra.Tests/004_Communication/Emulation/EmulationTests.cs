@@ -27,7 +27,7 @@ namespace QuaviTra.Tests.Communication.Emulation
             var expected = all.Where(d => !EmulationDeviceFactory.IsOmniport(d)).Select(d => $"{d.ModelText}@{d.BusAddr}").Order();
             Assert.Equal(expected, found.Select(r => $"{r.ModelText}@{r.EE31.DestinationBusAddress}").Order());
             // Several definitions share bus address 242.
-            Assert.Equal(242, EmulationDeviceFactory.GetDevice((ushort)242).BusAddr);
+            Assert.Equal(242, EmulationDeviceFactory.GetDevice(242).BusAddr);
         }
 
         [Fact]
