@@ -28,7 +28,7 @@ public interface IMCP2221Port : IDevicePort
     /// <summary>
     /// Gets the IModbusSerialMaster object for communication.
     /// </summary>
-    IModbusSerialMaster MobusSerialMaster { get; }
+    IModbusSerialMaster ModbusSerialMaster { get; }
 
     /// <summary>
     /// Switches the bridge to the given transport mode.

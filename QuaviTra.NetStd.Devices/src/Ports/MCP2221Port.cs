@@ -98,7 +98,7 @@ internal class MCP2221Port : IMCP2221Port
     /// <summary>
     /// Gets the IModbusSerialMaster object for communication.
     /// </summary>
-    public IModbusSerialMaster MobusSerialMaster
+    public IModbusSerialMaster ModbusSerialMaster
     {
         get
         {
@@ -239,7 +239,7 @@ internal class MCP2221Port : IMCP2221Port
             // Initializes in the mode the device currently reports.
             if (await this.InitModbus(this.CurrentTransportMode))
             {
-                if (await this.ScannDevice())
+                if (await this.ScanDevice())
                 {
                     return new List<IEEDevice> { this.McpComplexDevice }.AsReadOnly();
                 }
@@ -262,11 +262,11 @@ internal class MCP2221Port : IMCP2221Port
     {
         // If the port is not yet initialized, it is set up and scanned first. The method returns
         // false when no device answers.
-        if (McpComplexDevice == null || ModbusProtocol == null || MobusSerialMaster == null)
+        if (McpComplexDevice == null || ModbusProtocol == null || ModbusSerialMaster == null)
         {
             await this.CloseAsync();
             await this.InitModbus(this.CurrentTransportMode);
-            if (!await this.ScannDevice())
+            if (!await this.ScanDevice())
             {
                 return false;
             }
@@ -288,7 +288,7 @@ internal class MCP2221Port : IMCP2221Port
         // Reinitializes in the mode the device now reports. The result tells whether the switch
         // took effect.
         await this.InitModbus(this.CurrentTransportMode);
-        await this.ScannDevice();
+        await this.ScanDevice();
         return this.CurrentTransportMode == mode;
     }
 
@@ -298,7 +298,7 @@ internal class MCP2221Port : IMCP2221Port
         {
             // The transport is closed before the protocol and device are disposed. The handle is
             // zeroed last.
-            MCP2221_Port_Helper.Close(this.Handle, this.SerialPort, this.MobusSerialMaster);
+            MCP2221_Port_Helper.Close(this.Handle, this.SerialPort, this.ModbusSerialMaster);
             this.ModbusProtocol?.Dispose();
             this.McpComplexDevice?.Dispose();
             this.McpComplexDevice = null;
@@ -322,12 +322,12 @@ internal class MCP2221Port : IMCP2221Port
             if (mode == MCP2221_Transport_Protocol.UART)
             {
                 this.SerialPort = MCP2221_Port_Helper.InitPort(this.Name);
-                this.MobusSerialMaster = MCP2221_Port_Helper.InitMaster(this.SerialPort, mode, Handle, SlaveAddress);
+                this.ModbusSerialMaster = MCP2221_Port_Helper.InitMaster(this.SerialPort, mode, Handle, SlaveAddress);
             }
             else if (mode == MCP2221_Transport_Protocol.I2C)
             {
                 this.Handle = MCP2221Helper.OpenDevice();
-                this.MobusSerialMaster = MCP2221_Port_Helper.InitMaster(this.SerialPort, mode, Handle, SlaveAddress);
+                this.ModbusSerialMaster = MCP2221_Port_Helper.InitMaster(this.SerialPort, mode, Handle, SlaveAddress);
             }
             else
             {
@@ -336,14 +336,14 @@ internal class MCP2221Port : IMCP2221Port
             }
 
             // for scanning use hardcoded slave address
-            this.ModbusProtocol = new ModbusProtocol(this.MobusSerialMaster, SlaveAddress);
+            this.ModbusProtocol = new ModbusProtocol(this.ModbusSerialMaster, SlaveAddress);
 
             return this.CurrentTransportMode == mode;
         });
     }
 
 
-    protected async virtual Task<bool> ScannDevice()
+    protected async virtual Task<bool> ScanDevice()
     {
         // This method closes and reinitializes on its own, so a caller's earlier close and init
         // are repeated.

@@ -42,7 +42,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.I2C.Commands
         public static async Task<MeasurementMode> ReadAsync(II2CProtocol i2c)
         {
             Frequency freq = await GetFrequency(i2c);
-            Repeatability res = await GetResulution(i2c);
+            Repeatability res = await GetResolution(i2c);
 
             return new MeasurementMode(freq, res);
         }
@@ -101,7 +101,7 @@ namespace QuaviTra.NetStd.Communication.Protocol.I2C.Commands
             };
         }
 
-        private static async Task<Repeatability> GetResulution(II2CProtocol i2c)
+        private static async Task<Repeatability> GetResolution(II2CProtocol i2c)
         {
             byte[] _resolutionCmd = new byte[] { 0x72, 0xA7, 0x0F };
             byte[] resolutionByte = await i2c.ReadAsync(_resolutionCmd, 1, false);
