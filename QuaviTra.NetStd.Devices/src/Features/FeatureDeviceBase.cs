@@ -376,23 +376,7 @@ abstract class FeatureDeviceBase : IDisposable, IAsyncDisposable
     /// <param name="progress">The feature and its progress</param>
     protected void FireFeatureProgress(FeatureProgress progress)
     {
-        if (InitFeatureProgress != null)
-        {
-            foreach (EventHandler<FeatureProgress> handler in InitFeatureProgress.GetInvocationList())
-            {
-                // The 'InvokeRequired' property indicates whether it is necessary to
-                // marshal the call to the control's thread.
-                if (handler.Target is ISynchronizeInvoke syncInvoke && syncInvoke.InvokeRequired)
-                {
-                    // This 'Invoke' forces execution on the control's thread.
-                    syncInvoke.Invoke(handler, new object[] { this, progress });
-                }
-                else
-                {
-                    handler.Invoke(this, progress);
-                }
-            }
-        }
+        InitFeatureProgress.RaiseEach(this, progress);
     }
 
     /// <summary>
@@ -401,23 +385,7 @@ abstract class FeatureDeviceBase : IDisposable, IAsyncDisposable
     /// <param name="active">true if csv logging is active, otherwise false</param>
     protected void FireCsvLoggingChanged(bool active)
     {
-        if (CsvLoggingChangedEvent != null)
-        {
-            foreach (EventHandler<bool> handler in CsvLoggingChangedEvent.GetInvocationList())
-            {
-                // The 'InvokeRequired' property indicates whether it is necessary to
-                // marshal the call to the control's thread.
-                if (handler.Target is ISynchronizeInvoke syncInvoke && syncInvoke.InvokeRequired)
-                {
-                    // This 'Invoke' forces execution on the control's thread.
-                    syncInvoke.Invoke(handler, new object[] { this, active });
-                }
-                else
-                {
-                    handler.Invoke(this, active);
-                }
-            }
-        }
+        CsvLoggingChangedEvent.RaiseEach(this, active);
     }
 
     /// <summary>
@@ -426,23 +394,7 @@ abstract class FeatureDeviceBase : IDisposable, IAsyncDisposable
     /// <param name="exc">The exception to notify.</param>
     protected void FireDeviceExeption(Exception exc)
     {
-        if (DeviceException != null)
-        {
-            foreach (EventHandler<Exception> handler in DeviceException.GetInvocationList())
-            {
-                // The 'InvokeRequired' property indicates whether it is necessary to
-                // marshal the call to the control's thread.
-                if (handler.Target is ISynchronizeInvoke syncInvoke && syncInvoke.InvokeRequired)
-                {
-                    // This 'Invoke' forces execution on the control's thread.
-                    syncInvoke.Invoke(handler, new object[] { this, exc });
-                }
-                else
-                {
-                    handler.Invoke(this, exc);
-                }
-            }
-        }
+        DeviceException.RaiseEach(this, exc);
     }
 
     /// <summary>
@@ -452,22 +404,9 @@ abstract class FeatureDeviceBase : IDisposable, IAsyncDisposable
     protected void FirePropertyChanged(string propertyName)
     {
         // A null or empty property name raises nothing.
-        if (PropertyChanged != null && !string.IsNullOrEmpty(propertyName))
+        if (!string.IsNullOrEmpty(propertyName))
         {
-            foreach (PropertyChangedEventHandler handler in PropertyChanged.GetInvocationList())
-            {
-                // The 'InvokeRequired' property indicates whether it is necessary to
-                // marshal the call to the control's thread.
-                if (handler.Target is ISynchronizeInvoke syncInvoke && syncInvoke.InvokeRequired)
-                {
-                    // This 'Invoke' forces execution on the control's thread.
-                    syncInvoke.Invoke(handler, new object[] { this, new PropertyChangedEventArgs(propertyName) });
-                }
-                else
-                {
-                    handler.Invoke(this, new PropertyChangedEventArgs(propertyName));
-                }
-            }
+            PropertyChanged.RaiseEach(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 
@@ -477,23 +416,7 @@ abstract class FeatureDeviceBase : IDisposable, IAsyncDisposable
     /// <param name="probeList">The probe list.</param>
     protected void FireProbeListChangedChanged(IReadOnlyCollection<IProbeConfiguration> probeList)
     {
-        if (ProbeListChangedEvent != null)
-        {
-            foreach (EventHandler<IReadOnlyCollection<IProbeConfiguration>> handler in ProbeListChangedEvent.GetInvocationList())
-            {
-                // The 'InvokeRequired' property indicates whether it is necessary to
-                // marshal the call to the control's thread.
-                if (handler.Target is ISynchronizeInvoke syncInvoke && syncInvoke.InvokeRequired)
-                {
-                    // This 'Invoke' forces execution on the control's thread.
-                    syncInvoke.Invoke(handler, new object[] { this, probeList });
-                }
-                else
-                {
-                    handler.Invoke(this, probeList);
-                }
-            }
-        }
+        ProbeListChangedEvent.RaiseEach(this, probeList);
     }
 
     /// <summary>
@@ -502,23 +425,7 @@ abstract class FeatureDeviceBase : IDisposable, IAsyncDisposable
     /// <param name="userText">The user text.</param>
     protected void FireUserTextChanged(string userText)
     {
-        if (UserTextChangedEvent != null)
-        {
-            foreach (EventHandler<string> handler in UserTextChangedEvent.GetInvocationList())
-            {
-                // The 'InvokeRequired' property indicates whether it is necessary to
-                // marshal the call to the control's thread.
-                if (handler.Target is ISynchronizeInvoke syncInvoke && syncInvoke.InvokeRequired)
-                {
-                    // This 'Invoke' forces execution on the control's thread.
-                    syncInvoke.Invoke(handler, new object[] { this, userText });
-                }
-                else
-                {
-                    handler.Invoke(this, userText);
-                }
-            }
-        }
+        UserTextChangedEvent.RaiseEach(this, userText);
     }
 
     /// <summary>
@@ -528,23 +435,7 @@ abstract class FeatureDeviceBase : IDisposable, IAsyncDisposable
     /// <param name="newSettings">The new COM port settings.</param>
     protected void FireComPortSettingsChanged(ComPortSettings oldSettings, ComPortSettings newSettings)
     {
-        if (ComPortSettingsChangedEvent != null)
-        {
-            foreach (EventHandler<(ComPortSettings connImplSet, ComPortSettings connImplSetUpdated)> handler in ComPortSettingsChangedEvent.GetInvocationList())
-            {
-                // The 'InvokeRequired' property indicates whether it is necessary to
-                // marshal the call to the control's thread.
-                if (handler.Target is ISynchronizeInvoke syncInvoke && syncInvoke.InvokeRequired)
-                {
-                    // This 'Invoke' forces execution on the control's thread.
-                    syncInvoke.Invoke(handler, new object[] { this, (oldSettings, newSettings) });
-                }
-                else
-                {
-                    handler.Invoke(this, (oldSettings, newSettings));
-                }
-            }
-        }
+        ComPortSettingsChangedEvent.RaiseEach(this, (oldSettings, newSettings));
     }
 
     /// <summary>

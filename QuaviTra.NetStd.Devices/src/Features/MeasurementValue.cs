@@ -1,4 +1,5 @@
 using Microsoft.Extensions.Logging;
+using QuaviTra.NetStd.Devices.Common;
 
 namespace QuaviTra.NetStd.Devices.Features;
 
@@ -181,20 +182,7 @@ internal class MeasurementValue : IMeasurementValue
         {
             // Run event delegate execution in thread-pool to use system context and avoid overrun of caller
             _ = System.Threading.ThreadPool.QueueUserWorkItem(
-                (state) =>
-                {
-                    foreach (System.ComponentModel.PropertyChangedEventHandler handler in PropertyChanged?.GetInvocationList() ?? [])
-                    {
-                        if (handler.Target is System.ComponentModel.ISynchronizeInvoke so && so.InvokeRequired)
-                        {
-                            _ = so.Invoke(handler, [this, new System.ComponentModel.PropertyChangedEventArgs(propertyName)]);
-                        }
-                        else
-                        {
-                            handler.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
-                        }
-                    }
-                });
+                (state) => PropertyChanged.RaiseEach(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName)));
         }
     }
 

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using QuaviTra.NetStd.Communication.Protocol.Ethernet;
 using QuaviTra.NetStd.Communication.Protocol.Ethernet.Commands;
+using QuaviTra.NetStd.Devices.Common;
 
 namespace QuaviTra.NetStd.Devices.Ethernet.Features.ConnectedDevices
 {
@@ -28,25 +29,7 @@ namespace QuaviTra.NetStd.Devices.Ethernet.Features.ConnectedDevices
         /// </summary>
         public void FireConnectedDeviceDataChanged(IEnumerable<ConnectedTransmitter> data)
         {
-            // Copying the delegate first means an unsubscribe between the null check and the call
-            // cannot cause a null call.
-            var eh = ConnectedDeviceDataChanged;
-            if (eh != null)
-            {
-
-                foreach (EventHandler<IEnumerable<ConnectedTransmitter>> handler in eh.GetInvocationList())
-                {
-                    ISynchronizeInvoke target = handler.Target as ISynchronizeInvoke;
-                    if (target != null && target.InvokeRequired)
-                    {
-                        target.Invoke(handler, new object[] { this, data });
-                    }
-                    else
-                    {
-                        handler(this, data);
-                    }
-                }
-            }
+            ConnectedDeviceDataChanged.RaiseEach(this, data);
         }
 
         /// <summary>
