@@ -586,10 +586,10 @@ public class DeviceInfoViewModel : DeviceDetailViewModelBase
 		{
 			return;
 		}
-		// Only relays whose state is not Off are copied over. A relay that switches back to Off
-		// keeps the last non-Off state it was shown with.
+		// Every relay with a known state is copied over, so one that switches back to off is shown
+		// as off.
 		foreach (IRelayOutputConfiguration relayConfiguration in from r in await base.Device.GetRelayOutputsAsync()
-			where r.CurrentState != RelayOutputState.Inactive
+			where r.CurrentState != RelayOutputState.NotAvailable
 			select r)
 		{
 			// SingleOrDefault throws if two view models share a PortId, so port ids are expected
@@ -708,13 +708,13 @@ public class DeviceInfoViewModel : DeviceDetailViewModelBase
 	private void SetFirmwareUpdateInformation()
 	{
 		// The selection is cleared first, so after a refresh with no updates nothing stays
-		// selected. AvailableFirmwares keeps its previous value in that case, and the first
-		// available update becomes the default choice.
+		// selected and the list is empty. Otherwise the first available update becomes the
+		// default choice.
 		SelectedFirmwareUpdate = null;
 		FirmwareRev = base.Device.FirmwareRev.Rev.Value;
+		AvailableFirmwares = base.Device.FirmwareUpdatesAvailable;
 		if (base.Device.FirmwareUpdatesAvailable.Count != 0)
 		{
-			AvailableFirmwares = base.Device.FirmwareUpdatesAvailable;
 			SelectedFirmwareUpdate = AvailableFirmwares.First();
 		}
 		// IsCheckingForFirmwareUpdates is computed from the device's feature state and has no

@@ -141,6 +141,16 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
             get { return base.HasChangedData || this.Entries.Any(x => x.HasChangedData); }
         }
 
+        public override void ClearChanges()
+        {
+            // The entries first, so the notification of the base sees them clean.
+            foreach (var entryViewModel in this.Entries)
+            {
+                entryViewModel.ClearChanges();
+            }
+            base.ClearChanges();
+        }
+
         public override bool HasError
         {
             get { return base.HasError || this.Entries.Any(x => x.HasError); }
@@ -296,6 +306,15 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.ViewModels.Device
         public override bool HasChangedData
         {
             get { return base.HasChangedData || this.Tables.Any(x => x.HasChangedData); }
+        }
+
+        public override void ClearChanges()
+        {
+            foreach (var tableViewModel in this.Tables)
+            {
+                tableViewModel.ClearChanges();
+            }
+            base.ClearChanges();
         }
 
         public override bool HasValidationErrors

@@ -58,11 +58,16 @@ public partial class AdjustmentChartView : UserControl
     }
 
     /// <summary>
-    /// Subscribes to the new view model so the chart rebuilds whenever the selected measurement
-    /// changes.
+    /// Moves the subscription from the old view model to the new one, so the chart rebuilds
+    /// whenever the selected measurement changes.
     /// </summary>
     private void OffsetAdjustmentView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
     {
+        if (e.OldValue is AdjustmentChartViewModel oldViewModel)
+        {
+            oldViewModel.PropertyChanged -= this.OffsetAdjustmentViewModelPropertyChanged;
+        }
+
         if (e.NewValue is AdjustmentChartViewModel viewModel)
         {
             if (viewModel.SelectedMeasurement != null)
@@ -76,11 +81,9 @@ public partial class AdjustmentChartView : UserControl
 
             viewModel.PropertyChanged += this.OffsetAdjustmentViewModelPropertyChanged;
         }
-        else if (e.NewValue == null && e.OldValue is AdjustmentChartViewModel oldViewModel)
+        else if (e.NewValue == null && e.OldValue is AdjustmentChartViewModel)
         {
             this.chart.Visibility = Visibility.Collapsed;
-
-            oldViewModel.PropertyChanged -= this.OffsetAdjustmentViewModelPropertyChanged;
         }
     }
 

@@ -86,6 +86,16 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.Views.Device
         
         private void LiveMeasurementView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            //alten Datensatz löschen
+            if (e.OldValue is LiveMeasurementViewModel oldLmvm && oldLmvm.Measurements != null)
+            {
+                // Handlers come off whenever the context changes, also when one view model
+                // replaces another.
+                foreach (var item in oldLmvm.Measurements)
+                {
+                    item.PropertyChanged -= MeasurementPropertyChanged;
+                }
+            }
             //neuen Datensatz
             if (e.NewValue is LiveMeasurementViewModel lmvm)
             {
@@ -101,16 +111,6 @@ namespace QuaviTra.DeviceConfigurator.WpfClient.Views.Device
                     {
                         item.PropertyChanged += MeasurementPropertyChanged;
                     }
-                }
-            }
-            //alten Datensatz löschen
-            else if (e.NewValue is null && e.OldValue is LiveMeasurementViewModel oldLmvm && oldLmvm.Measurements != null)
-            {
-                // Handlers come off only when the context becomes null, not when one view model
-                // replaces another.
-                foreach (var item in oldLmvm.Measurements)
-                {
-                    item.PropertyChanged -= MeasurementPropertyChanged;
                 }
             }
         }
