@@ -142,8 +142,8 @@ namespace QuaviTra.NetStd.Devices.CsvLogging
                 return;
             }
 
-            // The header decision is made once per Start. WriteHeader is cleared on the private
-            // copy, so later calls skip the file check.
+            // The header decision holds until a Start writes its first row. WriteHeader is then
+            // cleared on the private copy, so later calls skip the file check.
             bool writeHeader = _csvSettings.WriteHeader;
             if (writeHeader)
             {
@@ -163,7 +163,6 @@ namespace QuaviTra.NetStd.Devices.CsvLogging
 
                 // The reader above is disposed at the end of its block, so it no longer holds the
                 // file when the append stream opens.
-                _csvSettings.WriteHeader = false;
             }
 
             try
@@ -189,6 +188,7 @@ namespace QuaviTra.NetStd.Devices.CsvLogging
                 }
 
                 await sw.WriteLineAsync(GenerateCsvLine(timeStamp, name, serial, values, _csvSettings));
+                _csvSettings.WriteHeader = false;
 
                 // Only updated after the row was written, so a failed write does not delay the
                 // next attempt.

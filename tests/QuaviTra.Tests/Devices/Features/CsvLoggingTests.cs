@@ -35,6 +35,19 @@ public class CsvLoggingTests
         device.SetDataLogging(false, null, null);
         Assert.False(device.GetDataLogging(out _));
 
+        // Started again at once into a new file: the first cycle falls within the interval and is dropped, the next row
+        // still comes with the header.
+        var next = Path.ChangeExtension(file, ".2.csv");
+        device.SetDataLogging(true, next, new CsvSettings(true, ";", ".", 1, false, 48));
+        string[] nextLines = [];
+        for (var i = 0; i < 100 && nextLines.Length < 2; i++)
+        {
+            await Task.Delay(50);
+            nextLines = File.Exists(next) ? ReadLines(next) : [];
+        }
+        device.SetDataLogging(false, null, null);
+        Assert.Equal(lines[0], nextLines[0]);
+
         var header = lines[0].Split(';');
         var row = lines[1].Split(';');
         Assert.Equal(["Device Type", "Serial Number", "TimeStamp"], header[..3]);
