@@ -214,7 +214,7 @@ internal class HistogramFeature : IHistogramFeature, IDeviceFeature
             ),
 
 
-            new(AppResources.Histogram_Lifetime, QuaviTra.Measurement.StringLoader.MVCodeString(Measurement.MVCode.dewPoint)!, AppResources.Histogram_Time_s,
+            new(AppResources.Histogram_Lifetime, QuaviTra.Measurement.StringLoader.MVCodeString(Measurement.MVCode.RH)!, AppResources.Histogram_Time_s,
                     HistogramType.Lifetime | HistogramType.SensingElement | HistogramType.RH,
                     new ReadOnlyCollection<(int, int)>(new List<(int, int)>(10)
                     {
@@ -233,7 +233,7 @@ internal class HistogramFeature : IHistogramFeature, IDeviceFeature
                     AppResources.Histogram_Reset_Lifetime_Probe_RHT,
                     false
             ),
-            new(AppResources.Histogram_Analysis, QuaviTra.Measurement.StringLoader.MVCodeString(Measurement.MVCode.dewPoint)!, AppResources.Histogram_Time_s,
+            new(AppResources.Histogram_Analysis, QuaviTra.Measurement.StringLoader.MVCodeString(Measurement.MVCode.RH)!, AppResources.Histogram_Time_s,
                     HistogramType.Analysis | HistogramType.SensingElement | HistogramType.RH,
                     new ReadOnlyCollection<(int, int)>(new List<(int, int)>(10)
                     {

@@ -3,6 +3,7 @@ using QuaviTra.NetStd.Communication.Protocol;
 using QuaviTra.NetStd.Communication.TransmissionLayer;
 using QuaviTra.NetStd.Devices.Authentication;
 using QuaviTra.NetStd.Devices.Features;
+using QuaviTra.NetStd.Devices.Features.Histograms;
 using static QuaviTra.Tests.Devices.Features.EmulatedDevice;
 
 namespace QuaviTra.Tests.Devices.Features;
@@ -50,6 +51,8 @@ public class LogDataTests
         // The emulation answers every counter with 10: each range of a histogram sums alike.
         Assert.Equal(6, histograms.Histograms.Count);
         Assert.All(histograms.Histograms, h => Assert.Single(h.Values.Select(v => v.Value).Distinct()));
+        // The probe's humidity histograms count over relative humidity.
+        Assert.Equal(2, histograms.Histograms.Count(h => h.Type.HasFlag(HistogramType.RH) && h.UnitX == "%RH"));
         await histograms.Export(dir, device.SerialNumber.Value);
         Assert.Equal(4, Directory.GetFiles(dir, "*.csv").Length);
     }
