@@ -47,7 +47,8 @@ namespace QuaviTra.NetStd.Devices
                 ContrastPct = other.ContrastPct;
                 Orientation = other.Orientation;
                 EnableBacklightSwitch = other.EnableBacklightSwitch;
-                ModeBits = other.ModeBits;
+                // The bit field is mutable, so the clone gets its own copy.
+                ModeBits = other.ModeBits == null ? null : new DisplayModeBitField { Bits = other.ModeBits.Bits };
             }
         }
 

@@ -1223,13 +1223,14 @@ namespace QuaviTra.NetStd.Devices
 
 		protected override async Task SetCalibrationDataAsync(IDataPointConfiguration dataPoint, MVCode mvCodeForCalib, float offset, float gain, float lower, float upper, DateTime date)
 		{
-			// A failure is only logged, not thrown. The date is written even when the offset/gain
-			// write failed.
+			// A failed offset/gain write is logged and thrown, so the caller does not take the
+			// adjustment as stored. A failed date write is only logged.
 			var calibRes = await _protEE31.SetCalibrationOffsetGainAsync(new SetCalibrationOffsetGainCmdParams(mvCodeForCalib, offset, gain, lower, upper));
 			if(calibRes.Code != EECmdResultCode.Success)
 			{
 				Logger.LogWarning("Unable to set calibration data for {mv} ({offset:F2}, {gain:F2}, {lower:F2}, {upper:F2})",
 					mvCodeForCalib, offset, gain, lower, upper);
+				calibRes.ThrowOnFailure();
 			}
 			var dateRes = await _protEE31.SetCalibrationDateAsync(new SetCalibrationDateCmdParams(mvCodeForCalib, date));
 			if(dateRes.Code != EECmdResultCode.Success)

@@ -383,9 +383,9 @@ namespace QuaviTra.NetStd.Devices {
             Logger.LogDebug("Skip saving display settings to persistent storage - display not available");
           }
 
-          // Outputs are read first and saved afterwards; the save overrides below do nothing while
-          // discovery is on, and the discovery flag is only cleared further down, so whether
-          // anything is written depends on the order of these steps.
+          // The save overrides below do nothing while discovery is on, so the flag is cleared
+          // before the outputs are copied.
+          _ProbeDiscovery = false;
           if (_analogOutputIds.Count > 0) {
             Logger.LogDebug("Saving analog output settings to persistent storage");
             var analogOutputs = await GetAnalogOutputsAsync();
@@ -426,7 +426,7 @@ namespace QuaviTra.NetStd.Devices {
           probeList = Array.Empty<IProbeConfiguration>();
         }
 
-        // The flag is updated only after the copy above, because that copy depends on the old
+        // The flag is updated only after the branches above, because they depend on the old
         // discovery state.
         _ProbeDiscovery = probeSettings.SensorDiscoveryOn;
       }
@@ -751,6 +751,7 @@ namespace QuaviTra.NetStd.Devices {
         var result = await _protEE31.TunneledEE31DataAsync<EECmdResultBase>(_modbusSubModuleNr, busAddr, new SetCalibrationOffsetGainCmdParams(mvCodeForCalib, offset, gain, lower, upper));
         if (result.Code != EECmdResultCode.Success) {
           Logger.LogWarning("Unable to set calibration data for {mvCodeForCalib} ({offset:F2}, {gain:F2}, {lower:F2}, {upper:F2})", mvCodeForCalib, offset, gain, lower, upper);
+          result.ThrowOnFailure();
         }
         result = await _protEE31.TunneledEE31DataAsync<EECmdResultBase>(_modbusSubModuleNr, busAddr, new SetCalibrationDateCmdParams(mvCodeForCalib, date));
         if (result.Code != EECmdResultCode.Success) {

@@ -232,10 +232,10 @@ internal class EE381 : DeviceConfigurationBase
             Adjustments = new Dictionary<MVClass, ISelfAdjustment>
             {
                 {
-                    MVClass.Temperature, new SelfAdjustment
+                    MVClass.Humidity, new SelfAdjustment
                     {
                         CmdWrite = CmdReadWrite.CalibrationHMC, // CmdWriteEE310Adjust
-                        MVCode = MVCode.Temperature,
+                        MVCode = MVCode.RH,
                         CmdRead = 107,
                         AddressOffset = 180,
                         AddressGain = 176,
@@ -246,10 +246,10 @@ internal class EE381 : DeviceConfigurationBase
                     }
                 },
                 {
-                    MVClass.Humidity, new SelfAdjustment
+                    MVClass.Temperature, new SelfAdjustment
                     {
                         CmdWrite = 88, // CmdWriteEE310TempAdjust
-                        MVCode = MVCode.RH,
+                        MVCode = MVCode.Temperature,
                         CmdRead = 107,
                         AddressOffset = 188,
                         AddressGain = 184,

@@ -44,11 +44,12 @@ class Averaging : IAveraging, IDeviceFeature
 
         if (AvailableSettings.Length > 0)
         {
-            // The reversal maps raw 0 to Length-1; with three settings, raw 0 becomes 2 and raw 2
-            // becomes 0. Raw values at or beyond Length are kept unchanged.
+            // The reversal maps raw 0 to the setting at Length-1; with three settings, raw 0 gives
+            // the value of the third setting and raw 2 that of the first. Raw values at or beyond
+            // Length are kept unchanged.
             if (Nr < AvailableSettings.Length)
             {
-                Nr = AvailableSettings.Length - Nr - 1;
+                Nr = AvailableSettings[AvailableSettings.Length - Nr - 1].Value;
             }
             // Falls back to the first setting when the device reports a value that matches no
             // setting.
@@ -74,9 +75,9 @@ class Averaging : IAveraging, IDeviceFeature
         int nr = Nr;
         if (AvailableSettings.Length > 0)
         {
-            // Applies the same reversal as the read, so a value that round-trips is written back
-            // unchanged.
-            nr = AvailableSettings.Length - Nr - 1;
+            // Applies the same reversal to the position of the setting as the read, so a value
+            // that round-trips is written back unchanged.
+            nr = AvailableSettings.Length - Array.FindIndex(AvailableSettings, x => x.Value == Nr) - 1;
         }
         (await ee31.SetModeConfAsync(new SetModeConfCmdParams(EE31_0xD5_Idx, new EE31Value
         {
