@@ -15,6 +15,18 @@ public class CsvLoggingTests
         return reader.ReadToEnd().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
     }
 
+    // Waits for the first two lines of the file (up to 5 s).
+    private static async Task<string[]> ReadFirstRowsAsync(string file)
+    {
+        string[] lines = [];
+        for (var i = 0; i < 100 && lines.Length < 2; i++)
+        {
+            await Task.Delay(50);
+            lines = File.Exists(file) ? ReadLines(file) : [];
+        }
+        return lines;
+    }
+
     [Fact]
     public async Task CsvLogging_WritesRowsWithTheDeviceValues()
     {
@@ -26,12 +38,7 @@ public class CsvLoggingTests
         Assert.True(device.GetDataLogging(out var path));
         Assert.Equal(file, path);
         // The first row is written on the next measurement cycle (750 ms), together with the header.
-        string[] lines = [];
-        for (var i = 0; i < 100 && lines.Length < 2; i++)
-        {
-            await Task.Delay(50);
-            lines = File.Exists(file) ? ReadLines(file) : [];
-        }
+        var lines = await ReadFirstRowsAsync(file);
         device.SetDataLogging(false, null, null);
         Assert.False(device.GetDataLogging(out _));
 
@@ -39,12 +46,7 @@ public class CsvLoggingTests
         // still comes with the header.
         var next = Path.ChangeExtension(file, ".2.csv");
         device.SetDataLogging(true, next, new CsvSettings(true, ";", ".", 1, false, 48));
-        string[] nextLines = [];
-        for (var i = 0; i < 100 && nextLines.Length < 2; i++)
-        {
-            await Task.Delay(50);
-            nextLines = File.Exists(next) ? ReadLines(next) : [];
-        }
+        var nextLines = await ReadFirstRowsAsync(next);
         device.SetDataLogging(false, null, null);
         Assert.Equal(lines[0], nextLines[0]);
 
